@@ -1,0 +1,688 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Data;
+using System.Runtime.InteropServices;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Core.CompilerServices;
+using BraviNo.FS.CyvaTor.Interfaces;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using BraviNo.FS.CyvaTor.DataAccess;
+using System.IO;
+using BraviNo.FS.CyvaTor.Common;
+
+namespace Bootstrap
+{
+    internal static class MessageInspectorLoader
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal static readonly FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table> MemoizedTableFactory;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal static int Revision;
+        /// <summary>
+        /// Returns an empty array, never null, when the query gives no option, a null table, null
+        /// rows or zero rows; the caller's id is stamped on every record built.
+        /// </summary>
+        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[] LoadMessages(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x, int id, string sql3, FSharpList<Tuple<string, object>> args)
+        {
+            FSharpOption<DataTable> a = x.db.GetDataTable(sql3, args);
+            FSharpOption<DataTable> d;
+            if (a != (FSharpOption<DataTable>)null)
+            {
+                d = a;
+                DataTable e = d.Value;
+                bool h;
+                if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataTable>(e, (DataTable)null))
+                    h = !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataRowCollection>(e.Rows, (DataRowCollection)null);
+                else
+                    h = false;
+                bool i;
+                if (h)
+                    i = ((InternalDataCollectionBase)e.Rows).Count > 0;
+                else
+                    i = false;
+                if (i)
+                {
+                    e = d.Value;
+                    // ToArray consumes the lazy sequence here, so a conversion error in any row
+                    // throws from this call and no partial array is returned.
+                    return SeqModule.ToArray<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>((IEnumerable<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(id, e, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null));
+                }
+            }
+            return new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[0];
+        }
+
+        static MessageInspectorLoader()
+        {
+            // Tables are cached by their (provider, connection string, repo) tuple, so each
+            // distinct triple is built once and reused; a changed connection string creates a
+            // second instance.
+            MessageInspectorLoader.MemoizedTableFactory = BraviNo.FS.CyvaTor.Common.Utils.memoize<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>((FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>)new BraviNo.FS.CyvaTor.DataAccess.MessageInspector.MessageInspectorTableOps.MessageInspectorTupleFactory());
+        }
+
+        [Serializable]
+        internal class DbDialectSelector : OptimizedClosures.FSharpFunc<object, object, object>
+        {
+            public string dbProvider;
+
+            internal DbDialectSelector(string dbProvider)
+            {
+                this.dbProvider = dbProvider;
+            }
+
+            /// <summary>
+            /// The ANSI form is chosen for SQLite and the T-SQL form for every other provider
+            /// string, including null or an unknown provider.
+            /// </summary>
+            public override object Invoke(object ansi, object tSql)
+            {
+                if (SqlTypeProvider.isUsingSQLite(this.dbProvider))
+                {
+                    return ansi;
+                }
+                return tSql;
+            }
+        }
+
+        [Serializable]
+        internal class CountRowsQuery : FSharpFunc<Unit, Tuple<string, FSharpList<string>>>
+        {
+            public BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table SourceTable;
+
+            internal CountRowsQuery(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x)
+            {
+                this.SourceTable = x;
+            }
+
+            public override Tuple<string, FSharpList<string>> Invoke(Unit unitVar0)
+            {
+                return this.SourceTable.sql.CountRows;
+            }
+        }
+
+        [Serializable]
+        internal class FormattedQuery : FSharpFunc<Unit, Tuple<string, FSharpList<string>>>
+        {
+            public FSharpList<string> sqlParams;
+            public string sqlText;
+            public int max;
+
+            internal FormattedQuery(FSharpList<string> sqlParams, string sqlText, int max)
+            {
+                this.sqlParams = sqlParams;
+                this.sqlText = sqlText;
+                this.max = max;
+            }
+
+            public override Tuple<string, FSharpList<string>> Invoke(Unit unitVar0)
+            {
+                // The row limit is substituted into placeholder {0} of the SQL text; for example,
+                // "SELECT TOP {0} ..." with max 50 becomes "SELECT TOP 50 ...". Any other brace in
+                // the text must be doubled, or string.Format throws.
+                return new Tuple<string, FSharpList<string>>(string.Format(this.sqlText, (object)this.max), (FSharpList<string>)this.sqlParams);
+            }
+        }
+
+        internal class RowCollectionEnumeratorFactory : FSharpFunc<Unit, IEnumerator>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public DataRowCollection inputSequence;
+
+            internal RowCollectionEnumeratorFactory(DataRowCollection inputSequence)
+            {
+                this.inputSequence = inputSequence;
+            }
+
+            public override IEnumerator Invoke(Unit unitVar)
+            {
+                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+            }
+        }
+
+        [Serializable]
+        internal class RowCollectionMoveNext : FSharpFunc<IEnumerator, bool>
+        {
+            internal RowCollectionMoveNext()
+            {
+            }
+
+            public override bool Invoke(IEnumerator enumerator)
+            {
+                return enumerator.MoveNext();
+            }
+        }
+
+        [Serializable]
+        internal class RowCollectionCurrent : FSharpFunc<IEnumerator, DataRow>
+        {
+            internal RowCollectionCurrent()
+            {
+            }
+
+            public override DataRow Invoke(IEnumerator enumerator)
+            {
+                return (DataRow)enumerator.Current;
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        internal sealed class RowIdSequence : GeneratedSequenceBase<int>
+        {
+            public DataTable Data;
+            public DataRow row;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<DataRow> @enum;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int State;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int current;
+
+            public RowIdSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, int current)
+            {
+                this.Data = dt;
+                this.row = row;
+                this.@enum = @enum;
+                this.State = pc;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<int> next)
+            {
+                // The state codes are 0 = not started, 2 = enumerator open, 3 = a row has been
+                // yielded and 4 = finished; subtracting 2 maps 4 to 2 (done), 3 to 1 (resume) and
+                // 2 to 0.
+                int index = this.State - 2;
+                if (index == 2)
+                {
+                    this.current = 0;
+                    return 0;
+                }
+                if (index == 1)
+                    this.row = (DataRow)null;
+                else if (index != 0)
+                {
+                    RowIdSequence _ba = this;
+                    DataRowCollection rows = this.Data.Rows;
+                    _ba.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.RowCollectionEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.RowCollectionMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.RowCollectionCurrent()).GetEnumerator();
+                    this.State = 2;
+                }
+                // When index is 0 the MoveNext call is skipped and the enumerator is disposed, so
+                // reaching state 2 on re-entry ends the sequence instead of continuing it.
+                if (index != 0 && this.@enum.MoveNext())
+                {
+                    this.row = this.@enum.Current;
+                    this.State = 3;
+                    // Column 0 goes through ToString and then Convert.ToInt32, so a DBNull value
+                    // becomes an empty string and throws a FormatException rather than yielding 0.
+                    this.current = Convert.ToInt32(this.row.ItemArray[0].ToString());
+                    return 1;
+                }
+                this.State = 4;
+                // The row enumerator is disposed and cleared once it runs dry, so a second call
+                // after the end reports done through state 4 and does not touch a disposed
+                // enumerator.
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                this.@enum = (IEnumerator<DataRow>)null;
+                this.State = 4;
+                this.current = 0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                int index = this.State - 1;
+                // Close disposes only outside states 1 and 4; in state 0 the enumerator is still
+                // null, so it relies on Dispose doing nothing for a null argument.
+                if (index != 0 && index != 3)
+                {
+                    this.State = 4;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                }
+                this.State = 4;
+                this.current = 0;
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    int index = this.State - 1;
+                    return index != 0 && index != 3;
+                }
+            }
+
+            public override int LastGenerated
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.current;
+                }
+            }
+
+            [DebuggerNonUserCode]
+            public override IEnumerator<int> GetFreshEnumerator()
+            {
+                // Each call to GetEnumerator starts a new walk over the same DataTable at state 0,
+                // so a sequence can be enumerated more than once and each pass reads the rows
+                // again.
+                return (IEnumerator<int>)new MessageInspectorLoader.RowIdSequence(this.Data, (DataRow)null, (IEnumerator<DataRow>)null, 0, 0);
+            }
+        }
+
+        [Serializable]
+        internal class DeleteLogsQuery : FSharpFunc<Unit, Tuple<string, FSharpList<string>>>
+        {
+            public BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table SourceTable;
+
+            internal DeleteLogsQuery(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x)
+            {
+                this.SourceTable = x;
+            }
+
+            public override Tuple<string, FSharpList<string>> Invoke(Unit unitVar0)
+            {
+                return this.SourceTable.sql.DeleteLogsByHostProcesscId;
+            }
+        }
+
+        internal class DataRowEnumeratorFactory : FSharpFunc<Unit, IEnumerator>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public DataRowCollection inputSequence;
+
+            internal DataRowEnumeratorFactory(DataRowCollection inputSequence)
+            {
+                this.inputSequence = inputSequence;
+            }
+
+            public override IEnumerator Invoke(Unit unitVar)
+            {
+                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+            }
+        }
+
+        [Serializable]
+        internal class DataRowMoveNext : FSharpFunc<IEnumerator, bool>
+        {
+            internal DataRowMoveNext()
+            {
+            }
+
+            public override bool Invoke(IEnumerator enumerator)
+            {
+                return enumerator.MoveNext();
+            }
+        }
+
+        [Serializable]
+        internal class DataRowCurrent : FSharpFunc<IEnumerator, DataRow>
+        {
+            internal DataRowCurrent()
+            {
+            }
+
+            public override DataRow Invoke(IEnumerator enumerator)
+            {
+                return (DataRow)enumerator.Current;
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        internal sealed class MessageInspectorDtoSequence : GeneratedSequenceBase<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int id;
+            public DataTable SourceTable;
+            public DataRow row;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<DataRow> @enum;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int State;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO current;
+
+            public MessageInspectorDtoSequence(int id, DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO current)
+            {
+                this.id = id;
+                this.SourceTable = dt;
+                this.row = row;
+                this.@enum = @enum;
+                this.State = pc;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> next)
+            {
+                int index = this.State - 2;
+                if (index == 2)
+                {
+                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    return 0;
+                }
+                if (index == 1)
+                    this.row = (DataRow)null;
+                else if (index != 0)
+                {
+                    MessageInspectorDtoSequence _bf = this;
+                    DataRowCollection rows = this.SourceTable.Rows;
+                    _bf.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DataRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DataRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DataRowCurrent()).GetEnumerator();
+                    this.State = 2;
+                }
+                if (index != 0 && this.@enum.MoveNext())
+                {
+                    this.row = this.@enum.Current;
+                    this.State = 3;
+                    // Column 1 is parsed from its text form with Convert.ToBoolean, so it must
+                    // hold "True" or "False" in any case; a SQLite 0/1 integer stored as "1" would
+                    // throw a FormatException and end the whole load.
+                    bool a = Convert.ToBoolean(this.row.ItemArray[1].ToString());
+                    string correlationId = this.row.ItemArray[5].ToString();
+                    // Only the row-is-true branch reads columns 2, 3, 4 and 6; the other branch
+                    // fills those fields with empty strings and DateTime.Now instead of reading
+                    // them.
+                    if (a)
+                    {
+                        string s1 = this.row.ItemArray[3].ToString();
+                        string s2 = this.row.ItemArray[4].ToString();
+                        DateTime date = DBHelper.getDateValue(this.row.ItemArray[6]);
+                        string tag = this.row.ItemArray[2].ToString();
+                        // The DTO id is always -1 here and the owning id comes from the caller, so
+                        // records built this way cannot be matched back to a row by their own key.
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", s1, s2, a, date, tag, false);
+                    }
+                    else
+                    {
+                        // The fault check runs only when column 1 is false, and only on the text
+                        // in column 0; a true row always gets false for the fault flag.
+                        bool soapFault = Utils.isSoapFault(this.row.ItemArray[0].ToString());
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", "", "", a, DateTime.Now, "", soapFault);
+                    }
+                    return 1;
+                }
+                this.State = 4;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                this.@enum = (IEnumerator<DataRow>)null;
+                this.State = 4;
+                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                int index = this.State - 1;
+                if (index != 0 && index != 3)
+                {
+                    this.State = 4;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                }
+                this.State = 4;
+                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    int index = this.State - 1;
+                    return index != 0 && index != 3;
+                }
+            }
+
+            public override BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO LastGenerated
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.current;
+                }
+            }
+
+            [DebuggerNonUserCode]
+            public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
+            {
+                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(this.id, this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
+            }
+        }
+
+        [Serializable]
+        internal class IsRequestPredicate : FSharpFunc<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO, bool>
+        {
+            internal IsRequestPredicate()
+            {
+            }
+
+            public override bool Invoke(BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO i)
+            {
+                return i.isRequest;
+            }
+        }
+
+        internal class DtoRowEnumeratorFactory : FSharpFunc<Unit, IEnumerator>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public DataRowCollection inputSequence;
+
+            internal DtoRowEnumeratorFactory(DataRowCollection inputSequence)
+            {
+                this.inputSequence = inputSequence;
+            }
+
+            public override IEnumerator Invoke(Unit unitVar)
+            {
+                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+            }
+        }
+
+        [Serializable]
+        internal class DtoRowMoveNext : FSharpFunc<IEnumerator, bool>
+        {
+            internal DtoRowMoveNext()
+            {
+            }
+
+            public override bool Invoke(IEnumerator enumerator)
+            {
+                return enumerator.MoveNext();
+            }
+        }
+
+        [Serializable]
+        internal class DtoRowCurrent : FSharpFunc<IEnumerator, DataRow>
+        {
+            internal DtoRowCurrent() { }
+
+            public override DataRow Invoke(IEnumerator enumerator)
+            {
+                return (DataRow)enumerator.Current;
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        internal sealed class MessageInspectorDtoRowSequence : GeneratedSequenceBase<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>
+        {
+            public DataTable SourceTable;
+            public DataRow row;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<DataRow> @enum;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int State;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO current;
+
+            public MessageInspectorDtoRowSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO current)
+            {
+                this.SourceTable = dt;
+                this.row = row;
+                this.@enum = @enum;
+                this.State = pc;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> next)
+            {
+                int index = this.State - 2;
+                if (index == 2)
+                {
+                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    return 0;
+                }
+                if (index == 1)
+                    this.row = (DataRow)null;
+                else if (index != 0)
+                {
+                    MessageInspectorDtoRowSequence _bk = this;
+                    DataRowCollection rows = this.SourceTable.Rows;
+                    _bk.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DtoRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DtoRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DtoRowCurrent()).GetEnumerator();
+                    this.State = 2;
+                }
+                if (index != 0 && this.@enum.MoveNext())
+                {
+                    this.row = this.@enum.Current;
+                    this.State = 3;
+                    MessageInspectorDtoRowSequence _bk = this;
+                    // Columns are read by position, so the SELECT behind this table must return
+                    // exactly these nine columns in this order: two integers, three strings, a
+                    // boolean, a string, a date and a string.
+                    int a = Convert.ToInt32(this.row.ItemArray[0].ToString());
+                    int c = Convert.ToInt32(this.row.ItemArray[1].ToString());
+                    string s1 = this.row.ItemArray[2].ToString();
+                    string s2 = this.row.ItemArray[3].ToString();
+                    string s3 = this.row.ItemArray[4].ToString();
+                    // Like the other boolean columns, this one must convert from its text form;
+                    // "True" or "False" parse, while "1" or "0" throw and stop the enumeration.
+                    bool flag = Convert.ToBoolean(this.row.ItemArray[5].ToString());
+                    string s4 = this.row.ItemArray[6].ToString();
+                    DateTime date = DBHelper.getDateValue(this.row.ItemArray[7]);
+                    string s5 = this.row.ItemArray[8].ToString();
+                    int arg1 = a;
+                    string s3_1 = s3;
+                    int arg2 = c;
+                    string s1_1 = s1;
+                    string s2_1 = s2;
+                    string s4_1 = s4;
+                    bool arg3 = flag;
+                    DateTime dateTime1 = date;
+                    string s5_1 = s5;
+                    // A row whose column 5 is true is never checked for a fault, so only rows
+                    // where that flag is false can be marked as faults, judged by the text in
+                    // column 2.
+                    bool flag1 = flag ? false : Utils.isSoapFault(s1);
+                    _bk.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(arg1, s3_1, arg2, s1_1, s2_1, s4_1, arg3, dateTime1, s5_1, flag1);
+                    return 1;
+                }
+                this.State = 4;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                this.@enum = (IEnumerator<DataRow>)null;
+                this.State = 4;
+                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                int index = this.State - 1;
+                if (index != 0 && index != 3)
+                {
+                    this.State = 4;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                }
+                this.State = 4;
+                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    int index = this.State - 1;
+                    return index != 0 && index != 3;
+                }
+            }
+
+            public override BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO LastGenerated
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.current;
+                }
+            }
+
+            [DebuggerNonUserCode]
+            public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
+            {
+                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoRowSequence(this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
+            }
+        }
+    }
+}
+
+namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
+{
+    [CompilationMapping(SourceConstructFlags.Module)]
+    public static class MessageStatisticsTableOps
+    {
+        internal static BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table instance(string dbProvider, string tsqlConString, string repoName)
+        {
+            // The local database file is kept under the app data folder in a subfolder named after
+            // the repo, so each repo gets its own cyvator.db file.
+            string path = Path.Combine(Utils.appDataPath, repoName);
+            string localFileConString = Path.Combine(path, "cyvator.db");
+            // The repo name must contain a "-"; the part after the first dash names the table, so
+            // "repo-42" becomes T42_MessageStatistics. A name with no dash throws
+            // IndexOutOfRangeException, and only the second segment is used.
+            string str = repoName.Split("-".ToCharArray())[1];
+            string tableName = "T" + str + "_" + "MessageStatistics";
+            // The ANSI statements get no table name while the T-SQL statements are bound to the
+            // per-repo table name, so only the T-SQL path uses the name built above.
+            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, localFileConString, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
+        }
+
+        [CompilationMapping(SourceConstructFlags.Value)]
+        public static FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table> getInstance
+        {
+            get
+            {
+                // This hands out the shared cached factory, so callers get the same Table for the
+                // same triple instead of a new instance on each call.
+                return Bootstrap.MessageStatisticsFunctions.TableFactoryCache;
+            }
+        }
+
+        [Serializable]
+        internal class TableFactory : OptimizedClosures.FSharpFunc<IDBManager, string, string, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>
+        {
+            internal TableFactory() { }
+
+            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+            {
+                return new BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table(dbMgr, dbProv, rp);
+            }
+        }
+
+        [Serializable]
+        internal class TupledInstanceFactory : FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>
+        {
+            internal TupledInstanceFactory() { }
+
+            /// <summary>
+            /// Unpacks the cache key tuple as provider, connection string and repo name, in that
+            /// order; the cache key must be built in the same order.
+            /// </summary>
+            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(Tuple<string, string, string> tupledArg)
+            {
+                string dbProvider = tupledArg.Item1;
+                string tsqlConString = tupledArg.Item2;
+                string repoName = tupledArg.Item3;
+                return BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.MessageStatisticsTableOps.instance(dbProvider, tsqlConString, repoName);
+            }
+        }
+    }
+}

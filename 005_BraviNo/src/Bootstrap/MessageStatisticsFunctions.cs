@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Collections;
+using BraviNo.FS.CyvaTor.Common;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.DataAccess.MessageStatistics;
+
+namespace Bootstrap
+{
+    /// <summary>
+    /// Message statistics helpers. All Dates are processed as UTC dates.
+    /// </summary>
+    internal static class MessageStatisticsFunctions
+    {
+        /// <summary>
+        /// The memoised 'factory' ctor func, keyed by (dbProvider, tSqlConString, repoName).
+        /// </summary>
+        internal static readonly FSharpFunc<Tuple<string, string, string>, Table> TableFactoryCache =
+                Utils.memoize<Tuple<string, string, string>, Table>(new MessageStatisticsTableOps.TupledInstanceFactory());
+
+        internal static MessageStatisticsDTO[] GetMessageStatistics(Table x, int id, object fromDt, object toDt, string sqlStatement, FSharpList<string> sqlParams, Unit unitVar0)
+        {
+            // Values are positional and are paired with sqlParams by Zip, so sqlParams must name
+            // the id, from and to parameters in that order. Zip on lists of different lengths
+            // throws rather than truncating.
+            var paramValues = FSharpList<object>.Cons(id, FSharpList<object>.Cons(fromDt, FSharpList<object>.Cons(toDt, FSharpList<object>.Empty)));
+            FSharpOption<DataTable> result = x.db.GetDataTable(sqlStatement, ListModule.Zip(sqlParams, paramValues));
+            // A null option (None) means the query produced no table; like an empty table, it
+            // yields an empty array rather than null.
+            if (result != null)
+            {
+                DataTable dt = result.Value;
+                if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
+                {
+                    // ToArray forces the lazy row sequence here, so every row is converted before
+                    // the DataTable leaves scope.
+                    return StatisticsDtoSequence(dt).ToArray();
+                }
+            }
+            return new MessageStatisticsDTO[0];
+        }
+
+        internal static double ComputeDurationMs(DateTime respDate, DateTime reqDate)
+        {
+            // A missing response date reads as MinValue and counts as zero, which keeps unanswered
+            // calls from producing a large negative duration.
+            if (respDate == DateTime.MinValue) return (double)0;
+
+            // No clamping: a response stamped before its request gives a negative value, e.g. resp
+            // 10:00:00.000, req 10:00:00.250 gives -250.
+            TimeSpan x = respDate - reqDate;
+            return x.TotalMilliseconds;
+        }
+
+        internal static Tuple<string,double> ToMethodDuration(MessageStatisticsDTO m) =>
+                                            new Tuple<string, double>(m.methodName, 
+                                                                      ComputeDurationMs(m.respDate, m.reqDate));
+
+        /// <summary>
+        /// Ordinal, case-sensitive match; any other method contributes 0, so summing over all rows
+        /// gives the total for methodName only.
+        /// </summary>
+        internal static double SelectDurationForMethod(string methodName, string m2, double ms2) => 
+                                                    string.Equals(m2, methodName) ? ms2: 0;
+
+        internal static IEnumerable<MessageStatisticsCountsDTO> CountsDtoSequence(DataTable dt)
+        {
+            foreach (DataRow row in dt.Rows)
+            {
+                // Columns are read by position: name, then three integer counts. The query's
+                // select order must match.
+                string methodName = row.ItemArray[0].ToString();
+                int first = Convert.ToInt32(row.ItemArray[1].ToString());
+                int second = Convert.ToInt32(row.ItemArray[2].ToString());
+                int third = Convert.ToInt32(row.ItemArray[3].ToString());
+                yield return new MessageStatisticsCountsDTO(methodName, first, second, third);
+            }
+        }
+
+        internal static IEnumerable<MessageStatisticsDTO> StatisticsDtoSequence(DataTable dt)
+        {
+            foreach (DataRow row in dt.Rows)
+            {
+                // Only id, requester and the two dates are read; the other fields get -1, empty
+                // strings or false, so callers must not rely on them.
+                DateTime respDate = DBHelper.getDateValue(row.ItemArray[2]);
+                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[3]);
+                string requester = row.ItemArray[1].ToString();
+                int id = Convert.ToInt32(row.ItemArray[0].ToString());
+                yield return new MessageStatisticsDTO(id, -1, "", "", "", "", -1L, respDate, -1L, reqDate, requester, false);
+            }
+        }
+
+        internal static IEnumerable<MessageStatisticsDTO> FullStatisticsDtoSequence(DataTable dt)
+        {
+            foreach (DataRow row in dt.Rows)
+            {
+                int argsHashCode = Convert.ToInt32(row.ItemArray[1].ToString());
+                string hostName = row.ItemArray[2].ToString();
+                string methodName = row.ItemArray[3].ToString();
+                string argsInput = row.ItemArray[4].ToString();
+                string argsOutput = row.ItemArray[5].ToString();
+                long respTime = Convert.ToInt64(row.ItemArray[6].ToString());
+                DateTime respDate = DBHelper.getDateValue(row.ItemArray[7]);
+                long reqTime = Convert.ToInt64(row.ItemArray[8].ToString());
+                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[9]);
+                object stateValue = row.ItemArray[10];
+                bool state;
+                // A null, empty or whitespace state column maps to false; any other text must
+                // parse as a boolean or Convert throws.
+                if (stateValue != null && !string.IsNullOrEmpty(stateValue.ToString().Trim()))
+                {
+                    state = Convert.ToBoolean(stateValue.ToString());
+                }
+                else
+                {
+                    state = false;
+                }
+                string requester = row.ItemArray[11].ToString();
+                int id = Convert.ToInt32(row.ItemArray[0].ToString());
+                yield return new MessageStatisticsDTO(id, argsHashCode, hostName, methodName, argsInput, argsOutput,
+                                                      respTime, respDate, reqTime, reqDate, requester, state);
+            }
+        }
+    }
+}

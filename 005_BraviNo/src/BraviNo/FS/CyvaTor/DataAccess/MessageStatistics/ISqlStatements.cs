@@ -1,0 +1,35 @@
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using System;
+using System.Data.SQLite;
+using BraviNo.FS.CyvaTor.Entities;
+
+namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
+{
+  /// <summary>
+  /// Request and response have separate save statements, so each is stored by its own call.
+  /// </summary>
+  public interface ISqlStatements : ITableCheckSqlStatement
+  {
+    Tuple<string, FSharpList<string>> SaveRequest { get; }
+
+    Tuple<string, FSharpList<string>> SaveResponse { get; }
+
+    Tuple<string, FSharpList<string>> GetMessagesByMethodName { get; }
+
+    Tuple<string, FSharpList<string>> GetResponseTimesByDate { get; }
+
+    /// <summary>
+    /// Returns per-method averages, not single response times.
+    /// </summary>
+    Tuple<string, FSharpList<string>> GetAveMethodResponseTimesbyDate { get; }
+
+    Tuple<string, FSharpList<string>> GetResponseTimesGreaterThanId { get; }
+
+    Tuple<string, FSharpList<string>> GetResponseTimesByProcId { get; }
+
+    Tuple<string, FSharpList<string>> GetMessageCounts { get; }
+
+    Tuple<string, FSharpList<string>> CountRows { get; }
+  }
+}

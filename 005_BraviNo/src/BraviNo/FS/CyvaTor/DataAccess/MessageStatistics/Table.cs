@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using BraviNo.FS.CyvaTor.Entities;
+
+namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
+{
+    /// <summary>
+    /// Holds the statement set for one message statistics table and picks SQLite or server SQL text
+    /// from the provider name given at construction.
+    /// </summary>
+    [Serializable]
+    public class Table
+    {
+        internal IDBManager db;
+        internal ISqlStatements sql;
+        private readonly string dbProvider;
+
+        internal Table(IDBManager db, string dbProvider, string tableName)
+        {
+            this.db = db;
+            this.dbProvider = dbProvider;
+            ISqlStatements ansi = new AnsiSqlStatement();
+            ISqlStatements t = new TSqlStatement(tableName);
+            // Only the server statements take the table name, so with SQLite the tableName
+            // argument goes unused.
+            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : t;
+        }
+
+        /// <summary>
+        /// Picks the form a date parameter must take: SQLite gets the preformatted string x, any
+        /// other provider gets the DateTime y. Both must describe the same moment.
+        /// </summary>
+        internal object selectByDbProv(string x, DateTime y)
+        {
+            bool isSQLite = SqlTypeProvider.isUsingSQLite(dbProvider);
+            return isSQLite ? (object)x : y;
+        }
+
+        /// save request
+        public void SaveRequest(int maxRows, int hostProcId, string action, string msgId, string toUrl, string encoder, long reqSize, string methodName)
+        {
+            // The timestamp format keeps milliseconds and the offset, e.g. "2024-01-05
+            // 13:04:09.120+01:00", so stored text values sort in time order.
+            object c = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            Tuple<string, FSharpList<string>> saveRequest = sql.SaveRequest;
+            string SQL = saveRequest.Item1;
+
+            int limit;
+            // A non-positive maxRows means "keep what is there now": the limit becomes the current
+            // row count, or 100 when the count query gives no result.
+            if (maxRows <= 0)
+            {
+                FSharpOption<object> count = DBHelper.execScalar(db, FSharpFunc<Unit, string>.FromConverter(_ => sql.CountRows.Item1), FSharpList<object>.Empty);
+                if (count == null)
+                    limit = 100;
+                else
+                    limit = Convert.ToInt32(count.Value);
+            }
+            else
+            {
+                limit = maxRows;
+            }
+
+            // Stands in for the response time until SaveResponse fills it in; SQLite gets the text
+            // of DateTime.MinValue, other providers get DBHelper.sqlMinDate.
+            object sqlMinDate = selectByDbProv(DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DBHelper.sqlMinDate);
+
+            // The limit is spliced into the SQL with string.Format because it sits in a LIMIT/TOP
+            // clause; the value array must keep the order of the statement's parameter names.
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, string>.FromConverter(_ => string.Format(SQL, limit)), ListModule.OfArray(new object[] { hostProcId, action, msgId, toUrl, encoder, reqSize, c, 0L, sqlMinDate, null, methodName }));
+        }
+
+        /// save response
+        public void SaveResponse(string msgId, string encoder, long respSize, bool isFault)
+        {
+            // Matches the request row by msgId, so a response whose request was never saved, or
+            // was trimmed away, updates nothing.
+            object b = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, string>.FromConverter(_ => sql.SaveResponse.Item1), ListModule.OfArray(new object[] { encoder, b, respSize, isFault, msgId }));
+        }
+
+        /// <summary>
+        /// Returns request and response counts per method for one host process; an empty array when
+        /// the query fails or finds nothing.
+        /// </summary>
+        public MessageStatisticsCountsDTO[] GetMessageCounts(int pid)
+        {
+            Tuple<string, FSharpList<string>> statement = sql.GetMessageCounts;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAMS = statement.Item2;
+            FSharpOption<DataTable> result = db.GetDataTable(SQL, ListModule.Zip(PARAMS, ListModule.OfArray(new object[] { pid })));
+            if (result != null)
+            {
+                DataTable dt = result.Value;
+                if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
+                {
+                    var counts = new List<MessageStatisticsCountsDTO>();
+                    foreach (DataRow row in dt.Rows)
+                    {
+                        object v1 = row["RequestsCnt"];
+                        // A count column that is not a long (null or another integer type) becomes
+                        // 0 instead of failing.
+                        long requestsCnt = v1 is long ? (long)v1 : 0L;
+                        object v2 = row["ResponsesCnt"];
+                        long responsesCnt = v2 is long ? (long)v2 : 0L;
+                        object v3 = row["HostProcessID"];
+                        long HostProcessID = v3 is long ? (long)v3 : 0L;
+                        string MethodName = row["MethodName"] as string ?? String.Empty;
+
+                        counts.Add(new MessageStatisticsCountsDTO(requestsCnt: requestsCnt, responsesCnt: responsesCnt, hostProcessID: HostProcessID, methodName: MethodName));
+                    }
+                    return counts.ToArray();
+                }
+            }
+            return new MessageStatisticsCountsDTO[0];
+        }
+
+        public MessageStatisticsDTO[] GetMessagesByMethodName(string methodName)
+        {
+            Tuple<string, FSharpList<string>> statement = sql.GetMessagesByMethodName;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAM = statement.Item2;
+            return getRows(SQL, ListModule.Zip(PARAM, ListModule.OfArray(new object[] { methodName })));
+        }
+
+        public MessageStatisticsDTO[] GetResponseTimesByDate(int id, DateTime fromDate, DateTime toDate)
+        {
+            // The bounds go through the same provider switch as stored dates so that the
+            // comparison in SQL uses matching types.
+            object f = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
+            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+
+            Tuple<string, FSharpList<string>> statement = sql.GetResponseTimesByDate;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAM = statement.Item2;
+            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { id, f, t });
+            return getRows(SQL, ListModule.Zip(PARAM, PARAM_VALS));
+        }
+
+        /// <summary>
+        /// Returns each method's share of the total response time in the range. For example, A=30
+        /// and B=10 give A=0.75 and B=0.25.
+        /// </summary>
+        public Dictionary<string, double> GetAveMethodResponseTimesbyDate(int id, DateTime fromDate, DateTime toDate)
+        {
+            object f = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
+            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+
+            Tuple<string, FSharpList<string>> statement = sql.GetAveMethodResponseTimesbyDate;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAM = statement.Item2;
+
+            // Sorting by ordinal name makes the dictionary's insertion order, and so its
+            // enumeration order, stable.
+            Tuple<string, double>[] dr = getRows(SQL, ListModule.Zip(PARAM, ListModule.OfArray(new object[] { id, f, t })))
+                            .OrderBy(x => x.MethodName, StringComparer.Ordinal)
+                            .Select(x => Tuple.Create(x.MethodName, (double)x.ResponseTime))
+                            .ToArray();
+
+            var es = new Dictionary<string, double>();
+            foreach (Tuple<string, double> item in dr)
+            {
+                // Several rows for one method are summed before the share is worked out.
+                if (es.ContainsKey(item.Item1))
+                    es[item.Item1] = es[item.Item1] + item.Item2;
+                else
+                    es.Add(item.Item1, item.Item2);
+            }
+
+            // If every time is 0, each share is 0/0 and comes out as NaN; with no rows the result
+            // is empty.
+            double SUM = es.Values.Sum();
+            var result = new Dictionary<string, double>();
+            foreach (KeyValuePair<string, double> x in es)
+                result.Add(x.Key, x.Value / SUM);
+            return result;
+        }
+
+        public MessageStatisticsDTO[] GetResponseTimesGreaterThanId(int hostid, int id, DateTime toDate)
+        {
+            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+            Tuple<string, FSharpList<string>> statement = sql.GetResponseTimesGreaterThanId;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAM = statement.Item2;
+            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { hostid, id, t });
+            return getRows(SQL, ListModule.Zip(PARAM, PARAM_VALS));
+        }
+
+        /// Gets the messages belonging to the specified process id
+        public MessageStatisticsDTO[] GetMessageStatByProcId(int hostid)
+        {
+            Tuple<string, FSharpList<string>> statement = sql.GetResponseTimesByProcId;
+            string SQL = statement.Item1;
+            FSharpList<string> PARAM = statement.Item2;
+            return getRows(SQL, ListModule.Zip(PARAM, ListModule.OfArray(new object[] { hostid })));
+        }
+
+        /// <summary>
+        /// Maps the result rows to DTOs. A missing or unexpected numeric value becomes -1, a
+        /// missing date becomes DateTime.MinValue, and a missing string becomes empty.
+        /// </summary>
+        internal MessageStatisticsDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args)
+        {
+            FSharpOption<DataTable> result = db.GetDataTable(sql, args);
+            if (result != null)
+            {
+                DataTable dt = result.Value;
+                if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
+                {
+                    var rows = new List<MessageStatisticsDTO>();
+                    foreach (DataRow row in dt.Rows)
+                    {
+                        object v1 = row["RequestSize"];
+                        // Providers can return an integer column as either int or long, so both
+                        // are widened to long.
+                        long requestSize = v1 is long ? (long)v1 : v1 is int ? (long)(int)v1 : -1L;
+
+                        object v2 = row["ResponseSize"];
+                        long responseSize = v2 is long ? (long)v2 : v2 is int ? (long)(int)v2 : -1L;
+
+                        object v3 = row["ResponseTime"];
+                        long responseTime = v3 is long ? (long)v3 : v3 is int ? (long)(int)v3 : -1L;
+
+                        object v4 = row["HostProcessID"];
+                        long hostID = v4 is long ? (long)v4 : v4 is int ? (long)(int)v4 : -1L;
+
+                        object v5 = row["RequestDT"];
+                        DateTime requestDT = v5 is DateTime ? (DateTime)v5 : DateTime.MinValue;
+
+                        string messageId = row["MessageID"] as string ?? String.Empty;
+                        object v6 = row["IsFault"];
+                        bool isFault = v6 is bool ? (bool)v6 : false;
+                        string methodName = row["MethodName"] as string ?? String.Empty;
+                        object v7 = row["RowData"];
+                        // Unlike the other columns, RowData is read only as a long; an int value
+                        // gives -1.
+                        long rowData = v7 is long ? (long)v7 : -1L;
+
+                        rows.Add(new MessageStatisticsDTO(
+                                        responseSize: responseSize,
+                                        requestSize: requestSize,
+                                        responseTime: responseTime,
+                                        messageId: messageId,
+                                        isFault: isFault,
+                                        requestDT: requestDT,
+                                        hostProcessID: hostID,
+                                        methodName: methodName,
+                                        rowData: rowData));
+                    }
+                    return rows.ToArray();
+                }
+            }
+            return new MessageStatisticsDTO[0];
+        }
+    }
+}

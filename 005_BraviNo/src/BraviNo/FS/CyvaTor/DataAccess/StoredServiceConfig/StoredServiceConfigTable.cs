@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Bootstrap;
+
+namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
+{
+    [Serializable]
+    public class Table
+    {
+        internal readonly IDBManager DbManager;
+
+        internal readonly ISqlStatements sql;
+
+        internal readonly FSharpFunc<object, FSharpFunc<object, object>> selectByDbProv;
+
+        internal Table(IDBManager db, string dbProvider)
+        {
+            DbManager = db;
+            // SQLite gets the ANSI statement set. Every other provider gets the T-SQL set.
+            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? (ISqlStatements)new AnsiSqlStatement() : (ISqlStatements)new TSqlStatement();
+            selectByDbProv = new StoredServiceConfigCache.SqlStatementSelector(dbProvider);
+        }
+
+        public StoredServiceConfigDTO GetConfigByID(int id)
+        {
+            // Item1 is the SQL text and Item2 its parameter names. Zip pairs the names with
+            // values, so the statement must declare exactly one name here.
+            Tuple<string, FSharpList<string>> statement = sql.GetConfigByID;
+            FSharpList<string> parameters = statement.Item2;
+            string sqlText = statement.Item1;
+            StoredServiceConfigDTO[] result = getRows(sqlText, ListModule.Zip<string, object>(parameters, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty)));
+            // An unknown id is reported as an error, not as a null result.
+            if (result.Length == 0)
+            {
+                throw new ArgumentException(string.Format("The id {0} does not exist", id));
+            }
+            return result[0];
+        }
+
+        public StoredServiceConfigDTO[] GetAllStoredConfig()
+        {
+            Tuple<string, FSharpList<string>> statement = sql.GetAllStoredConfig;
+            return getRows(statement.Item1, FSharpList<Tuple<string, object>>.Empty);
+        }
+
+        public int[] GetStoredConfigIds()
+        {
+            StoredServiceConfigDTO[] result = GetAllStoredConfig();
+            if (result == null)
+            {
+                throw new ArgumentNullException("array");
+            }
+
+            int[] res = new int[result.Length];
+            for (int i = 0; i < result.Length; i++)
+            {
+                res[i] = result[i].id;
+            }
+
+            return res;
+        }
+
+        public void DeleteByID(int id)
+        {
+            DBHelper.execNonQuery(DbManager, new StoredServiceConfigCache.DeleteByIdQuery(this), FSharpList<object>.Cons((object)id, FSharpList<object>.Empty));
+        }
+
+        public int InsertRow(string svcName, string svcVersion, string svcQualifed, string content, string desc, string savedBy)
+        {
+            // The selector gets both a text timestamp and a DateTime and picks one by provider.
+            // Both date arguments get the same value, so they match exactly.
+            object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
+            // This order must match the insert statement's placeholders.
+            FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualifed, content, desc, savedBy, svr_datetime, svr_datetime });
+            FSharpOption<object> results = DBHelper.execScalar(DbManager, new StoredServiceConfigCache.InsertRowQuery(this), args);
+            // -1 means the insert returned no scalar, so there is no new id.
+            if (results != null)
+            {
+                return Convert.ToInt32(OptionModule.GetValue<object>(results));
+            }
+            return -1;
+        }
+
+        public int UpdateRow(int rowId, string content, string desc, string savedBy)
+        {
+            object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
+            // rowId is last. The order must match the update statement's placeholders.
+            FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, svr_datetime, svr_datetime, rowId });
+            return DBHelper.execNonQuery(DbManager, new StoredServiceConfigCache.UpdateRowQuery(this), args);
+        }
+
+        internal StoredServiceConfigDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args)
+        {
+            FSharpOption<DataTable> dt = DbManager.GetDataTable(sql2, args);
+
+            if (dt != null)
+            {
+                DataTable table = dt.Value;
+
+                // A missing table, a null table or zero rows all give an empty array, never null.
+                if (table != null && table.Rows != null && table.Rows.Count > 0)
+                {
+                    IEnumerable<StoredServiceConfigDTO> rows = new StoredServiceConfigCache.StoredServiceConfigDtoSequence(table, null, null, 0, null);
+                    return SeqModule.ToArray(rows);
+                }
+            }
+
+            return new StoredServiceConfigDTO[0];
+        }
+    }
+
+    public static partial class StoredServiceConfigTableOps
+    {
+        /// <summary>
+        /// Takes (dbPath, dbProvider) and returns a Table bound to that provider's SQL dialect.
+        /// </summary>
+        public static FSharpFunc<Tuple<string, string>, Table> getInstance
+        {
+            get
+            {
+                return StoredServiceConfigCache.StoredServiceConfigTableFactory;
+            }
+        }
+
+        [Serializable]
+        internal class TableFactoryFunc : FSharpFunc<Tuple<string, string>, Table>
+        {
+            internal TableFactoryFunc()
+            {
+            }
+
+            public override Table Invoke(Tuple<string, string> tupledArg)
+            {
+                string dbPath = tupledArg.Item1;
+                string dbProvider = tupledArg.Item2;
+                return instance(dbPath, dbProvider);
+            }
+        }
+    }
+}

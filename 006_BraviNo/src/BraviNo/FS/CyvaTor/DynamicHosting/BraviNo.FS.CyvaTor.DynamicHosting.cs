@@ -1,0 +1,469 @@
+using Microsoft.FSharp.Core;
+using System;
+using System.Collections.Generic;
+using BraviNo.FS.CyvaTor.Common;
+using Microsoft.FSharp.Collections;
+using System.IO;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.Interfaces;
+using BraviNo.FS.CyvaTor.Entities;
+using System.Configuration;
+using System.Diagnostics;
+using System.Security;
+using System.ServiceModel;
+using System.Threading;
+using System.Xml;
+
+
+namespace BraviNo.FS.CyvaTor.DynamicHosting {
+  public static partial class HostLoader {
+    public static Tuple<string, string, string, string, string, bool, string>[] loadTypesToTempDomain(string path, string domainCfgFile, string[] svcCfgFiles) {
+      AppDomain appDomain = DomainManager.domainMgr.Create("TempDomain", Utils.exePath, domainCfgFile, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
+      Tuple<string, string, string, string, string, bool, string>[] result;
+      try {
+        RemoteTypeLoader rtl = DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(appDomain, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteTypeLoader");
+        // The interface names found in the other domain are reduced to their first item before the
+        // WCF service lookup.
+        Tuple<string, string, string>[] tempVal = rtl.GetServiceInterfaces(DBHelper.dbProviderName, DBHelper.tsqlConString, path, svcCfgFiles);
+        RemoteTypeLoader rtl2 = rtl;
+        if (tempVal == null) {
+          throw new ArgumentNullException("array");
+        }
+        int numtempVal_lb = tempVal.Length;
+        var tempVal_lb = new string[numtempVal_lb];
+        for (int i = 0; i < numtempVal_lb; i++) {
+          tempVal_lb[i] = tempVal[i].Item1;
+        }
+        result = rtl2.GetWcfServices(tempVal_lb);
+      } finally {
+        // Unloading the temporary domain in the finally block releases every assembly loaded for
+        // inspection, even when discovery throws. Only the string tuples cross back, so the result
+        // stays usable after the unload.
+        DomainManager.domainMgr.Unload(appDomain);
+      }
+      return result;
+    }
+
+    public static string[] getWcfConfigs(string[] files) {
+      return ArrayModule.Choose<string, string>(new ServiceConfigSelector(), ArrayModule.Filter<string>(new ConfigFileFilter(), files));
+    }
+
+    public static bool isAdminRunning(string url) {
+      IHostAdmin client = HostAdminSvcOps.client(url);
+      bool result;
+      try {
+        // Any failure, such as an unreachable endpoint, counts as "not running" instead of
+        // propagating.
+        result = ((IHostAdminOperations)client).Ping();
+      } catch (Exception) {
+        result = false;
+      }
+      return result;
+    }
+
+    public static ILoadResult createLoadResult(string groupName, string path, Tuple<string, string, string, string, string, bool, string>[] svcTypes, string[] cfgFiles, string[] files) {
+      ILoadResult result = new LoadResult2(groupName, path, svcTypes, cfgFiles, files);
+      foreach (IHostArtifact artifact in result.ServiceArtifacts) {
+        Logger.logDebug(string.Format("found service{0}:{1}", artifact.Contract, artifact.ServiceAssemblyQualifiedName));
+      }
+      return result;
+    }
+
+    public static List<Process> hostProcesses {
+      get {
+        return global::Bootstrap.HostRegistry.Processes;
+      }
+    }
+
+    public static IHostLoader loader {
+      get {
+        return global::Bootstrap.HostRegistry.Loader;
+      }
+    }
+
+    internal static bool WaitForAdminPing(string url) {
+      // The host gets 5 seconds to start, then up to 60 pings 1 second apart. Once a ping
+      // succeeds, the remaining iterations do nothing and skip the sleep, so the worst case is
+      // about 65 seconds plus the ping time.
+      Thread.Sleep(5000);
+      bool result = false;
+      for (int attempt = 1; attempt <= 60; attempt++) {
+        if (!result) {
+          Thread.Sleep(1000);
+          if (HostLoader.isAdminRunning(url)) {
+            result = true;
+          }
+        }
+      }
+      return result;
+    }
+
+    internal static ILoadResult LoadFromConfig(string path, string groupName, string cfgFilename, Unit unitVar) {
+      // Validation order: the folder must exist, then the config name must be non-empty, then the
+      // config file must exist inside the folder.
+      if (!(Directory.Exists(path))) {
+        string msg = "Path does not exist. " + path;
+        throw new ArgumentException(msg, path);
+      }
+      if (string.IsNullOrEmpty(cfgFilename)) {
+        string msg2 = "Config file name is invalid. " + cfgFilename;
+        throw new ArgumentException(msg2, cfgFilename);
+      }
+      if (!(File.Exists(Path.Combine(path, cfgFilename)))) {
+        string msg3 = "Config file name does not exist. " + cfgFilename;
+        throw new ArgumentException(msg3, cfgFilename);
+      }
+      // Only the top level of the folder is scanned here.
+      string[] files = ServiceDirectoryLoader.loadDir(path, SearchOption.TopDirectoryOnly);
+      for (int i = 0; i < files.Length; i++) {
+        string fo = files[i];
+        Logger.logDebug("found file:" + fo);
+      }
+      // Only the named config file is searched for services, and the same name also serves as the
+      // temporary domain's config.
+      Tuple<string, string, string, string, string, bool, string>[] svcTypes = loadTypesToTempDomain(path, cfgFilename, new string[1] { cfgFilename });
+      if (svcTypes.Length > 0) {
+        return HostLoader.createLoadResult(groupName, path, svcTypes, new string[1] { Path.Combine(path, cfgFilename) }, files);
+      }
+      string msg4 = "Unable to find wcf service assemblies in " + path;
+      // A folder with assemblies but no discovered services is reported as an argument error.
+      throw new ArgumentException(msg4, path);
+    }
+
+    internal static void SyncWebConfig(string path, DirectoryInfo parentDir, Unit unitVar0) {
+      FileInfo[] webConfigInfos = parentDir.GetFiles("web.config");
+      if (webConfigInfos == null) {
+        throw new ArgumentNullException("array");
+      }
+      var webConfigs = new string[webConfigInfos.Length];
+      for (int i = 0; i < webConfigInfos.Length; i++) {
+        webConfigs[i] = webConfigInfos[i].FullName;
+      }
+      for (int i = 0; i < webConfigs.Length; i++) {
+        string source = webConfigs[i];
+        string target = Path.Combine(path, "web.config");
+        bool replace;
+        // When the target folder name ends with "bin" (any case), an existing web.config there is
+        // replaced by the parent's copy. In any other folder, a web.config is copied only if none
+        // exists yet.
+        if (path.ToLowerInvariant().EndsWith("bin")) {
+          replace = File.Exists(target);
+        } else {
+          replace = false;
+        }
+        if (replace) {
+          File.Delete(target);
+          File.Copy(source, target);
+        }
+        if (!File.Exists(target)) {
+          File.Copy(source, target);
+        }
+      }
+    }
+
+    [Serializable]
+    internal class ServiceConfigSelector : FSharpFunc<string, FSharpOption<string>> {
+      public override FSharpOption<string> Invoke(string file) {
+        FSharpOption<XmlDocument> _arg10 = Utils.tryGetXml(new FileInfo(file));
+        if (_arg10 == null) {
+          return null;
+        }
+        XmlDocument doc = _arg10.Value;
+        // Files that are not readable XML, or that declare no service element, are dropped.
+        if (Extensions.SelectNode(doc, "/configuration/system.serviceModel/services/service") == null) {
+          return null;
+        }
+        return FSharpOption<string>.Some(file);
+      }
+    }
+
+    [Serializable]
+    internal class ConfigFileFilter : FSharpFunc<string, bool> {
+      public override bool Invoke(string f) {
+        // The match is case-sensitive, so ".CONFIG" is not picked up.
+        return f.EndsWith(".config");
+      }
+    }
+
+    [Serializable]
+    internal class AssemblyFileFilter : FSharpFunc<string, bool> {
+      public override bool Invoke(string f) {
+        if (f.EndsWith(".dll")) {
+          return true;
+        }
+        return f.EndsWith(".exe");
+      }
+    }
+
+    internal sealed class LoadResult2 : ILoadResult {
+      public string groupName;
+      public string path;
+      public Tuple<string, string, string, string, string, bool, string>[] svcTypes;
+      public string[] cfgFiles;
+      public string[] files;
+      public LoadResult2(string groupName, string path, Tuple<string, string, string, string, string, bool, string>[] svcTypes, string[] cfgFiles, string[] files) {
+        this.groupName = groupName;
+        this.path = path;
+        this.svcTypes = svcTypes;
+        this.cfgFiles = cfgFiles;
+        this.files = files;
+      }
+
+      public IHostArtifact[] ServiceArtifacts {
+        // A new artifact array is built on every read, one entry per discovered service tuple.
+        get {
+          if (svcTypes == null) {
+            throw new ArgumentNullException("array");
+          }
+          int numsvcTypes_lb = svcTypes.Length;
+          var svcTypes_lb = new IHostArtifact[numsvcTypes_lb];
+          for (int i = 0; i < numsvcTypes_lb; i++) {
+            Tuple<string, string, string, string, string, bool, string> svcType = svcTypes[i];
+            svcTypes_lb[i] = HostLoader.createSvcType(groupName, path, svcType.Item1, svcType.Item2, svcType.Item3, svcType.Item4, svcType.Item5, svcType.Item6, svcType.Item7);
+          }
+          return svcTypes_lb;
+        }
+      }
+
+      public string Path {
+        get {
+          return path;
+        }
+      }
+
+      public string[] ConfigFiles {
+        get {
+          return cfgFiles;
+        }
+      }
+
+      public string[] Assemblies {
+        get {
+          // Only .dll and .exe entries of the scanned file list count as assemblies.
+          return ArrayModule.Filter<string>(new AssemblyFileFilter(), files);
+        }
+      }
+    }
+
+    [Serializable]
+    internal class ServiceNameSelector : FSharpFunc<IHostArtifact, string> {
+      public override string Invoke(IHostArtifact h) {
+        return h.ServiceAssemblyQualifiedName;
+      }
+    }
+
+    [Serializable]
+    internal sealed class HostLoaderService : IHostLoader {
+      public HostLoaderService() { }
+      public List<Process> HostProcesses {
+        get {
+          return HostLoader.hostProcesses;
+        }
+      }
+
+      public Uri HostService(string domainName, string rootDir, IEnumerable<IHostArtifact> artifact) {
+        IHostArtifact firstArtifact = SeqModule.Head<IHostArtifact>(artifact);
+        string crc = Utils.computeCrc(firstArtifact.ConfigFullPath);
+        var rnd = new Random();
+        string url = string.Format("net.pipe://{0}/{1}/{2}", System.Environment.MachineName, crc, rnd.Next());
+        // Only the first artifact's config, group and runtime version are passed to the host, so
+        // all artifacts in one call are expected to share them. A missing hostServiceTimeout
+        // setting converts to 0.
+        CmdArgs args = CmdArgsOps.instance(ArrayModule.OfSeq<string>(SeqModule.Map<IHostArtifact, string>(new ServiceNameSelector(), artifact)), rootDir, firstArtifact.ConfigFullPath, url, Convert.ToInt32(ConfigurationManager.AppSettings["hostServiceTimeout"]), firstArtifact.GroupName, firstArtifact.RuntimeVersion);
+        string argsF = CmdArgsOps.saveToFile(args);
+        string hostExe;
+        IHostArtifact firstArtifact1 = SeqModule.Head<IHostArtifact>(artifact);
+        // Runtimes whose version starts with "v4.0" get wcfhost4.exe. Every other runtime gets
+        // wcfhost.exe.
+        var tempVal = firstArtifact1.RuntimeVersion.StartsWith("v4.0") ?
+          Path.Combine(Utils.exePath, "wcfhost4.exe") :
+          Path.Combine(Utils.exePath, "wcfhost.exe");
+        hostExe = tempVal;
+        string u = firstArtifact.HostProcessIdentity.Username;
+        string p = firstArtifact.HostProcessIdentity.Password;
+        string z = firstArtifact.HostProcessIdentity.Domain;
+        var password = new SecureString();
+        char[] tempVal1 = p.ToCharArray();
+        if (tempVal1 == null) {
+          throw new ArgumentNullException("array");
+        }
+        for (int i = 0; i < tempVal1.Length; i++) {
+          password.AppendChar(tempVal1[i]);
+        }
+        Logger.logInfo(String.Format("user:{0}, domain:{1}, pw:*******", u, z));
+        try {
+          Logger.logInfo("Starting host: " + hostExe);
+          string args1 = "\"" + argsF + "\"";
+          var ps = new ProcessStartInfo(hostExe, args1);
+          // UseShellExecute must be false when UserName and Password are set on ProcessStartInfo.
+          ps.UseShellExecute = false;
+          ps.CreateNoWindow = true;
+          ps.ErrorDialog = false;
+          ps.WindowStyle = ProcessWindowStyle.Hidden;
+          // Another account is used only when both the user name and the password are non-empty.
+          // Otherwise the host runs as the current user.
+          if (!(string.IsNullOrEmpty(u)) && !(string.IsNullOrEmpty(p))) {
+            Logger.logInfo("Starting process as : " + z + "/" + u);
+            ps.UserName = u;
+            ps.Domain = z;
+            ps.Password = password;
+          } else {
+            Logger.logInfo("Starting process as CurrentUser");
+          }
+          Process proc = Process.Start(ps);
+          // The process is registered before the ping check and stays in the shared list even if
+          // the ping later fails.
+          HostLoader.hostProcesses.Add(proc);
+        } catch (System.Exception ex) {
+          throw ex;
+        }
+        var serviceUri = new Uri(url + "/" + "HostAdmin");
+
+        if (HostLoader.WaitForAdminPing(serviceUri.ToString())) {
+          return serviceUri;
+        }
+        throw new Exception("Failed to start services defined in " + firstArtifact.ConfigFullPath);
+      }
+
+      public ILoadResult LoadDirWithConfig(string a, string path, string cfgFilename) {
+        if (string.IsNullOrEmpty(path)) {
+          string msg = "Path is invalid. " + path;
+          throw new ArgumentException(msg, path);
+        }
+        return HostLoader.LoadFromConfig(path, a, cfgFilename, null);
+      }
+
+      public ILoadResult LoadDir(string a, string c, SearchOption d) {
+        // The parent folder's web.config is synced into the target folder before the target folder
+        // is scanned.
+        DirectoryInfo parentDir = Directory.GetParent(c);
+        HostLoader.SyncWebConfig(c, parentDir, null);
+        string[] files = ServiceDirectoryLoader.loadDir(c, d);
+        for (int i = 0; i < files.Length; i++) {
+          string fo = files[i];
+          Logger.logDebug("found file:" + fo);
+        }
+        string[] configFiles = HostLoader.getWcfConfigs(files);
+        // An empty domain config is passed, and every scanned .config file that declares services
+        // is searched.
+        Tuple<string, string, string, string, string, bool, string>[] svcTypes = HostLoader.loadTypesToTempDomain(c, "", configFiles);
+        if (svcTypes.Length > 0) {
+          return HostLoader.createLoadResult(a, c, svcTypes, configFiles, files);
+        }
+        string msg = "Unable to find wcf service assemblies in " + c;
+        throw new ArgumentException(msg, c);
+      }
+    }
+  }
+}
+
+namespace Bootstrap {
+  internal static class HostRegistry {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    internal static readonly System.Collections.Generic.List<System.Diagnostics.Process> Processes;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    internal static readonly BraviNo.FS.CyvaTor.DynamicHosting.IHostLoader Loader;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    internal static int RestartCount;
+    /// <summary>
+    /// A single process list and loader instance are created once and shared by every caller
+    /// through HostLoader.
+    /// </summary>
+    static HostRegistry() {
+      Processes = new System.Collections.Generic.List<System.Diagnostics.Process>();
+      Loader = new BraviNo.FS.CyvaTor.DynamicHosting.HostLoader.HostLoaderService();
+    }
+  }
+}
+
+namespace BraviNo.FS.CyvaTor.DynamicHosting {
+  public static class ServiceDirectoryLoader {
+    public static string[] loadDir(string path, SearchOption searchOption) {
+      if (!(Directory.Exists(path)))
+      {
+        string msg = string.Format("{0} does not exist", path);
+        throw new Exception(msg);
+      }
+      string[] binDlls = ArrayModule.Collect<string, string>(new PatternFileFinder(path, searchOption), new string[2] { "*.dll", "*.exe" });
+      // A folder without any .dll or .exe is rejected before any config files are searched.
+      if (binDlls.Length == 0) {
+        string msg2 = string.Format("{0} does not contain any assemblies", path);
+        throw new Exception(msg2);
+      }
+      string[] cfgPatterns;
+      {
+        string[] patterns;
+        {
+          var tempVal = ConfigurationManager.AppSettings["configFilePattern"].Split(",".ToCharArray());
+          // "*gen.config" is always searched in addition to the comma-separated patterns from
+          // configFilePattern. Each pattern is trimmed, so spaces after commas are allowed.
+          var tempVal2 = ArrayModule.Append<string>(new string[1] { "*gen.config" }, tempVal);
+          if (tempVal2 == null) {
+            throw new ArgumentNullException("array");
+          }
+          int numtempVal2_lb = tempVal2.Length;
+          var tempVal2_lb = new string[numtempVal2_lb];
+          for (int i = 0; i < numtempVal2_lb; i++) {
+            tempVal2_lb[i] = tempVal2[i].Trim();
+          }
+          patterns = tempVal2_lb;
+        }
+        cfgPatterns = patterns;
+      }
+      // The setting is trimmed and compared in lower case, so " True " also enables the filter.
+      bool ignoreVsHostConfig = string.Equals(ConfigurationManager.AppSettings["ignoreVsHostConfig"].Trim().ToLower(), "true");
+      // Assemblies come first in the result, followed by config, .txt, .xml and .csv files.
+      // Distinct removes files that several overlapping patterns matched.
+      return ArrayModule.Append<string>(binDlls, SeqModule.ToArray<string>(SeqModule.Distinct<string>(SeqModule.OfArray<string>(ArrayModule.Filter<string>(new VsHostConfigFilter(ignoreVsHostConfig), ArrayModule.Collect<string, string>(new TrimmedPatternFileFinder(path, searchOption), ArrayModule.Append<string>(cfgPatterns, new string[3] { "*.txt", "*.xml", "*.csv" })))))));
+    }
+
+    [Serializable]
+    internal class PatternFileFinder : FSharpFunc<string, string[]> {
+      public string path;
+      public SearchOption searchOption;
+      internal PatternFileFinder(string path, SearchOption searchOption) {
+        this.path = path;
+        this.searchOption = searchOption;
+      }
+
+      public override string[] Invoke(string s) {
+        return Directory.GetFiles(path, s, searchOption);
+      }
+    }
+    [Serializable]
+    internal class VsHostConfigFilter : FSharpFunc<string, bool> {
+      public bool ignoreVsHostConfig;
+      internal VsHostConfigFilter(bool ignoreVsHostConfig) {
+        this.ignoreVsHostConfig = ignoreVsHostConfig;
+      }
+
+      public override bool Invoke(string file) {
+        // When the flag is off, every file is kept. When it is on, only *vshost.exe.config files
+        // are excluded, regardless of case.
+        if (!ignoreVsHostConfig) {
+          return true;
+        }
+        bool _arg8;
+        if (ignoreVsHostConfig) {
+          _arg8 = file.ToLower().EndsWith("vshost.exe.config");
+        } else {
+          _arg8 = false;
+        }
+        return !_arg8;
+      }
+    }
+    [Serializable]
+    internal class TrimmedPatternFileFinder : FSharpFunc<string, string[]> {
+      public string path;
+      public SearchOption searchOption;
+      internal TrimmedPatternFileFinder(string path, SearchOption searchOption) {
+        this.path = path;
+        this.searchOption = searchOption;
+      }
+
+      public override string[] Invoke(string pattern) {
+        return Directory.GetFiles(path, pattern.Trim(), searchOption);
+      }
+    }
+  }
+}

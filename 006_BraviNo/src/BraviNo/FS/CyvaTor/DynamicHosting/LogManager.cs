@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using BraviNo.FS.CyvaTor.Entities;
+using System.Xml.Serialization;
+using Bootstrap;
+using BraviNo.FS.CyvaTor.DataAccess;
+
+namespace BraviNo.FS.CyvaTor.DynamicHosting
+{
+    /// <summary>
+    /// Marked serializable so it can be passed across AppDomain boundaries by value.
+    /// </summary>
+    [Serializable]
+    public class LogManager
+    {
+        internal string dbProvider;
+        internal LogTable.Table logTable;
+        public LogManager(string dbProvider, string tsqlConstring)
+        {
+            this.dbProvider = dbProvider;
+            // The log table is bound once at construction to the given provider and connection
+            // string.
+            logTable = LogTable.LogTableOps.getInstance.Invoke(new System.Tuple<string, string>(this.dbProvider, tsqlConstring));
+        }
+
+        internal LogEntry[] dtoToLogEntry(LogDTO[] logs)
+        {
+            // An empty input gives an empty array; a null input throws.
+            return logs.Select(log => LogEntryMapper.ToLogEntry(log)).ToArray();
+        }
+    }
+}

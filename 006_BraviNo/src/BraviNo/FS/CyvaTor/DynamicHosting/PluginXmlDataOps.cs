@@ -1,0 +1,46 @@
+using System;
+using System.ServiceModel;
+using System.Runtime.CompilerServices;
+using BraviNo.FS.CyvaTor.Entities;
+using BraviNo.FS.CyvaTor.Config;
+
+namespace BraviNo.FS.CyvaTor.DynamicHosting
+{
+  public static partial class PluginXmlDataOps
+  {
+    /// <summary>
+    /// Converts each (plugin, string, string) tuple through mapper, keeping order; a null array
+    /// throws and an empty one gives an empty result.
+    /// </summary>
+    public static PluginXmlData[] createFrom(
+      Tuple<Plugins, string, string>[] instances)
+    {
+      if (instances == null) throw new ArgumentNullException("array");
+      int lengthTmp = instances.Length;
+      var res3 = new PluginXmlData[lengthTmp];
+      for (int i = 0; i <= lengthTmp - 1; ++i)
+      {
+        var tupleTmp = instances[i];
+        res3[i] = PluginXmlDataOps.mapper(tupleTmp.Item1, tupleTmp.Item2, tupleTmp.Item3);
+      }
+      return res3;
+    }
+
+    /// <summary>
+    /// Same as createFrom but for tuples ordered (string, plugin, string), passed to mapper2.
+    /// </summary>
+    public static PluginXmlData[] createFrom2(
+      Tuple<string, Plugins, string>[] instances)
+    {
+      if (instances == null) throw new ArgumentNullException("array");
+      int lengthTmp = instances.Length;
+      var res3 = new PluginXmlData[lengthTmp];
+      for (int i = 0; i <= lengthTmp - 1; ++i)
+      {
+        var tupleTmp2 = instances[i];
+        res3[i] = PluginXmlDataOps.mapper2(tupleTmp2.Item1, tupleTmp2.Item2, tupleTmp2.Item3);
+      }
+      return res3;
+    }
+  }
+}

@@ -1,0 +1,58 @@
+using System.Text;
+using BraviNo.FS.CyvaTor.Common;
+using System;                      
+using BraviNo.CS.CyvaTor.Common;
+using System.IO;
+using System.Xml.Schema;
+
+namespace BraviNo.CS.CyvaTor.Display
+{
+    /// <summary>
+    /// Checks the XML against the runtime configuration schema chosen by the current runtime
+    /// version.
+    /// </summary>
+    public class DotNetConfigXsdValidator : IXmlValidator
+    {        
+        public bool IsCompleted { get; private set; }
+
+        public Pair<bool, string> Validate(string xml)
+        {
+            MemoryStream xmlStream = new MemoryStream(Encoding.UTF8.GetBytes(xml));
+
+            ValidationEventHandler handler = (_, args) =>
+            {
+                if (args.Severity == XmlSeverityType.Error || args.Severity == XmlSeverityType.Warning)
+                {
+                    _errors.AppendLine(String.Format("{0}:{1}", args.Severity.ToString().ToUpperInvariant(), args.Message));
+                }
+            };            
+
+            // Runtimes starting with "v4." use the newer schema; anything else falls back to the
+            // 3.5 schema.
+            string xsd35 = Utils.curDotNetRuntime.StartsWith("v4.") ? Host.DotNetConfig : Host.DotNetConfig35;
+            MemoryStream netXsdStream = new MemoryStream(Encoding.UTF8.GetBytes(xsd35));
+
+            // Result is true only when the handler recorded no errors or warnings, so a warning
+            // alone fails validation.
+            var ex = new ThreadExecute<bool>(() =>
+            {
+                SchemaCop.validate(netXsdStream, xmlStream, handler, handler, () =>
+                {
+                    this.IsCompleted = true;
+                });                                
+
+                return _errors.Length <= 0;
+            });
+
+            return new Pair<bool, string>(ex.Result, _errors.ToString());
+        }
+
+        /// <summary>
+        /// Never cleared, so messages from an earlier call on the same instance carry into later
+        /// results.
+        /// </summary>
+        private StringBuilder _errors = new StringBuilder();
+        
+    }
+
+}

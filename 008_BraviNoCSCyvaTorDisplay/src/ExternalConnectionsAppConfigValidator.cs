@@ -1,0 +1,163 @@
+using System.Messaging;
+using System;
+using System.Data.Common;
+using System.IO;      
+using System.Linq;
+using System.Text;
+using System.Xml;
+using BraviNo.CS.CyvaTor.Common;
+
+namespace BraviNo.CS.CyvaTor.Display
+{
+    /// <summary>
+    /// Checks that database connections, message queues and folder paths named in the config can be
+    /// reached from this machine.
+    /// </summary>
+    public class ExternalConnectionsAppConfigValidator : IXmlValidator
+    {
+        private XmlDocument doc;
+
+        private string appSettingsValuesXp = "//appSettings/add/@value";
+
+        public Pair<bool, string> Validate(string xml)
+        {
+            doc = new XmlDocument();
+            doc.XmlResolver = null;
+
+            // A malformed document throws here rather than returning a failed pair.
+            doc.LoadXml(xml);
+            StringBuilder msgs = new StringBuilder();
+            bool passedValidation = false;
+
+            // All three checks always run so every category's message is collected; the flag marks
+            // any failure.
+            if (!TestConnectionString(msgs))
+            {
+                passedValidation = true;
+            }
+
+            if (!TestMSMQPaths(msgs))
+            {
+                passedValidation = true;
+            }
+
+            if (!TestPathsExist(msgs))
+            {
+                passedValidation = true;
+            }
+
+            return new Pair<bool, string>(!passedValidation, msgs.ToString());
+        }
+
+        /// <summary>
+        /// Opens each connection string with its named provider; the first exception stops the loop
+        /// and returns false.
+        /// </summary>
+        private bool TestConnectionString(StringBuilder error)
+        {
+            var connStringXPath = "configuration/connectionStrings/add";
+
+            try
+            {
+                // Entries with empty inner text are skipped; attribute values do not count as
+                // inner text.
+                var connStringAdds = doc.SelectNodes(connStringXPath).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
+
+                foreach (var connStringAdd in connStringAdds)
+                {
+                    // A missing providerName or connectionString attribute throws and is reported
+                    // as an ordinary failure.
+                    var factory = 
+                        DbProviderFactories.GetFactory(connStringAdd.Attributes["providerName"].InnerText);
+
+                    using (var conn = factory.CreateConnection())
+                    {
+                        conn.ConnectionString = connStringAdd.Attributes["connectionString"].InnerText;
+                        conn.Open();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                error.AppendLine("\nERR0R:" + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        private bool TestMSMQPaths(StringBuilder error)
+        {
+            var msmqXPath = appSettingsValuesXp;
+
+            // Only appSettings values that look like queue paths are checked; other values are
+            // ignored.
+            var appSettingAdds = doc.SelectNodes(msmqXPath).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
+
+            foreach (var appsetting in appSettingAdds)
+            {                
+                var appsettingValue = appsetting.InnerText;
+                
+                // Matches direct format names or local private queue paths such as
+                // ".\private$\name".
+                if (appsettingValue.StartsWith("FormatName:DIRECT") || 
+                    (appsettingValue.StartsWith(".") && appsettingValue.ToLowerInvariant().Contains("private$")))
+                {
+                    try
+                    {
+                        // The queue is only constructed and disposed, never opened or sent to.
+                        using (var queue = new MessageQueue(appsettingValue))
+                        {
+                        }                        
+                    }
+                    catch (Exception ex)
+                    {
+                        // The first failing queue ends the check, so later queues are not tested.
+                        error.AppendLine("\nERR0R:" + ex.Message);
+                        return false;
+                    }
+                }                
+            }                                       
+
+            return true;
+        }
+
+        /// <summary>
+        /// Treats any appSetting value starting with a drive root or "\\" as a folder that must
+        /// exist.
+        /// </summary>
+        private bool TestPathsExist(StringBuilder error)
+        {
+            var diskDrivers = Directory.GetLogicalDrives().ToList();
+            // Adds the UNC prefix so network share paths are checked as well.
+            diskDrivers.Add(@"\\");
+            // Lower-casing both sides makes the prefix match case-insensitive, e.g. "C:\Logs"
+            // matches "c:\".
+            diskDrivers = diskDrivers.Select(d => d.ToLowerInvariant()).ToList();
+
+            var appSettingAdds = doc.SelectNodes(appSettingsValuesXp).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
+
+            foreach (var appsetting in appSettingAdds.Select(n3 => n3.InnerText.ToLowerInvariant()))
+            {
+                foreach (string disk in diskDrivers)
+                {
+                    if (appsetting.StartsWith(disk))
+                    {
+                        // Only directories pass; a value naming an existing file is reported as
+                        // missing.
+                        if (!Directory.Exists(appsetting))
+                        {
+                            error.AppendLine("\nERR0R: Path does not exist : " + appsetting);
+                            return false;
+                        }
+                    }
+                }
+
+            }                                           
+
+            return true;
+
+        }
+
+    }
+
+}
