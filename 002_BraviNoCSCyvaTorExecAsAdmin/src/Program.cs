@@ -10,6 +10,7 @@ namespace BraviNo.CS.CyvaTor.ExecAsAdmin
     {
         static void Main(string[] args)
         {
+            Stubs.StandIns.Use();
             // The finally block runs even on early return or exception, so the window always
             // pauses before closing.
             try

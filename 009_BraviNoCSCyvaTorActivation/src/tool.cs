@@ -81,9 +81,7 @@ namespace BraviNo.CS.CyvaTor.Activation
 
                         OnRaiseAction(c, "Backup: " + c.ToString());
 
-                        // Only the file name is kept, so two targets with the same name in
-                        // different folders clash, and the second File.Copy throws.
-                        string bkFile = Path.Combine(backupDir, Path.GetFileName(c.Target));
+                        string bkFile = Path.Combine(backupDir, set.IndexOf(c) + "_" + Path.GetFileName(c.Target));
 
                         if (File.Exists(c.Target))
                         {

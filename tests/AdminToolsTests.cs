@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceProcess;
+using BraviNo.FS.CyvaTor.Common;
+using Xunit;
+
+namespace Tests
+{
+    public class AdminToolsTests
+    {
+        const string ExecAsAdmin = "BraviNo.CS.CyvaTor.ExecAsAdmin.exe";
+        const string Activation = "BraviNo.CS.CyvaTor.Activation.exe";
+
+        [Fact]
+        public void NetShAction_adds_shows_and_deletes_a_url_reservation()
+        {
+            var env = new Dictionary<string, string> { { "XDG_DATA_HOME", Install.TempDir() } };
+            var url = "http://+:8080/svc/";
+            var add = Install.Run(ExecAsAdmin, env, "ActionName=NetShAction", "Argument=netsh", "http", "add", "urlacl", "url=" + url, "user=NAME");
+            Assert.Contains("URL reservation successfully added", add.Item2);
+            var show = Install.Run(ExecAsAdmin, env, "ActionName=NetShAction", "Argument=netsh", "http", "show", "urlacl");
+            Assert.Contains("Reserved URL            : " + url, show.Item2);
+            Assert.Contains("User: NAME", show.Item2);
+            Install.Run(ExecAsAdmin, env, "ActionName=NetShAction", "Argument=netsh", "http", "delete", "urlacl", "url=" + url);
+            show = Install.Run(ExecAsAdmin, env, "ActionName=NetShAction", "Argument=netsh", "http", "show", "urlacl");
+            Assert.DoesNotContain(url, show.Item2);
+        }
+
+        [Fact]
+        public void WinServiceAction_starts_and_stops_a_service()
+        {
+            var name = "CyvaTorTest" + System.Guid.NewGuid().ToString("N");
+            Stubs.ServiceControllerStub.Install(name);
+            try
+            {
+                var start = Install.Run(ExecAsAdmin, null, "ActionName=WinServiceAction", "Argument=start", name);
+                Assert.Contains(name + " started.", start.Item2);
+                Assert.Equal(ServiceControllerStatus.Running, (ServiceControllerStatus)WinServiceOps.getServiceController(name).Status);
+                var stop = Install.Run(ExecAsAdmin, null, "ActionName=WinServiceAction", "Argument=stop", name);
+                Assert.Contains(name + " stopped.", stop.Item2);
+                Assert.Equal(ServiceControllerStatus.Stopped, (ServiceControllerStatus)WinServiceOps.getServiceController(name).Status);
+            }
+            finally { Stubs.ServiceControllerStub.Uninstall(name); }
+        }
+
+        [Fact]
+        public void Activation_backs_up_and_installs_same_named_targets_and_refuses_a_missing_source()
+        {
+            var dir = Install.TempDir();
+            var env = new Dictionary<string, string> { { "XDG_DATA_HOME", dir } };
+            Directory.CreateDirectory(Path.Combine(dir, "a"));
+            Directory.CreateDirectory(Path.Combine(dir, "b"));
+            foreach (var f in new[] { "a", "b" })
+            {
+                File.WriteAllText(Path.Combine(dir, f, "Plugins.xml"), "old " + f);
+                File.WriteAllText(Path.Combine(dir, f + ".new"), "new " + f);
+            }
+            var run = Install.Run(Activation, env, Path.Combine(dir, "a.new"), Path.Combine(dir, "a", "Plugins.xml"),
+                Path.Combine(dir, "b.new"), Path.Combine(dir, "b", "Plugins.xml"));
+            Assert.Equal(0, run.Item1);
+            Assert.Equal("new b", File.ReadAllText(Path.Combine(dir, "b", "Plugins.xml")));
+            var backups = Directory.GetFiles(Path.Combine(dir, "CyvaTor", "Backup"), "*", SearchOption.AllDirectories);
+            Assert.Equal(2, backups.Length);
+
+            var refused = Install.Run(Activation, env, Path.Combine(dir, "missing"), Path.Combine(dir, "a", "Plugins.xml"));
+            Assert.Equal(1, refused.Item1);
+            Assert.Contains("missing does not exist", refused.Item2);
+            Assert.Equal("new a", File.ReadAllText(Path.Combine(dir, "a", "Plugins.xml")));
+        }
+    }
+}
