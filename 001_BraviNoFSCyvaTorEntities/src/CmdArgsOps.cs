@@ -1,5 +1,4 @@
 using System;
-using BraviNo.CS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Common;
 
 namespace BraviNo.FS.CyvaTor.Entities
@@ -30,6 +29,16 @@ namespace BraviNo.FS.CyvaTor.Entities
             }
             // A missing file throws a plain Exception that includes the path.
             throw new Exception("Invalid cmd args file:" + file);
+        }
+
+        /// <summary>
+        /// Writes the arguments to a new temporary file for readFromFile and returns its path.
+        /// </summary>
+        public static string saveToFile(CmdArgs args)
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, BraviNo.FS.CyvaTor.Common.Utils.serialize<CmdArgs>(args));
+            return file;
         }
     }
 }

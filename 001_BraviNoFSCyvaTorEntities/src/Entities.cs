@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BraviNo.FS.CyvaTor.Common;
-using BraviNo.CS.CyvaTor.Common;
 using System.Configuration;
 using System.Xml.Serialization;
 using System.IO;
@@ -305,13 +304,19 @@ namespace BraviNo.FS.CyvaTor.Entities
                 this.repo = Utils.getTableName(this.info["Type"]);
                 this.uid = Utils.computeCrc(this.info["Type"]);
         }
+
+        public string AssemblyQualifiedName { get { return assemblyQualifiedName; } }
+        public string Type { get { return info["Type"]; } }
+        public string Version { get { return info["Version"]; } }
+        public string RepositoryName { get { return repo; } }
+        public string UniqueId { get { return uid; } }
     }
 
     /// <summary>
     /// Service Hosting Context
     /// </summary>
     [Serializable]
-    public class ServiceHostingContext
+    public partial class ServiceHostingContext
     {
         internal Readonly<string> _adminUrl = new Readonly<string>();
         internal Readonly<ServiceContext[]> _svcContexts = new Readonly<ServiceContext[]>();
@@ -426,6 +431,7 @@ namespace BraviNo.FS.CyvaTor.Entities
     /// </summary>
     [Serializable]
     [DataContract]
+    [KnownType(typeof(PluginXmlData))]
     public class PluginListing
     {
         internal string _file = "";

@@ -51,5 +51,29 @@ namespace BraviNo.FS.CyvaTor.Entities
         /// </summary>
         [EnumMember]
         FailedToHost = 0x8,
+        [EnumMember]
+        Open = 0x9,
+        [EnumMember]
+        Invalid = 0xA,
+        [EnumMember]
+        Hosting = 0xB,
+        [EnumMember]
+        Hosted = 0xC,
+        [EnumMember]
+        Started = 0xD,
+        [EnumMember]
+        Deleted = 0xE,
+        [EnumMember]
+        Stopped = 0xF,
+        [EnumMember]
+        Running = 0x10,
+        [EnumMember]
+        Initializing = 0x11,
+        [EnumMember]
+        Uninstalled = 0x12,
+        [EnumMember]
+        NotMonitored = 0x13,
+        [EnumMember]
+        InPendingSync = 0x14,
     }
 }

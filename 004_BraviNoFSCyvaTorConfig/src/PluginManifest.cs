@@ -62,6 +62,21 @@ namespace BraviNo.FS.CyvaTor.Config
             this._excemptionList = new List<Except>();
         }
 
+        public MatchType MatchType
+        {
+            get { return this._matchType; }
+            set { this._matchType = value; }
+        }
+
+        /// <summary>
+        /// The service type name, or the pattern, that the rule matches.
+        /// </summary>
+        public string Value
+        {
+            get { return this._valueToMatch; }
+            set { this._valueToMatch = value; }
+        }
+
         /// <summary>
         /// ExactMatch trims both sides and compares case-sensitively, so " Foo " equals "Foo" but
         /// not "foo". Pattern mode does not trim, and IsMatch finds a match anywhere in the value
@@ -93,6 +108,30 @@ namespace BraviNo.FS.CyvaTor.Config
             this._desc = "";
             this._icon = "";
         }
+
+        public int Priority
+        {
+            get { return this._priority; }
+            set { this._priority = value; }
+        }
+
+        public string Name
+        {
+            get { return this._name; }
+            set { this._name = value; }
+        }
+
+        public string Description
+        {
+            get { return this._desc; }
+            set { this._desc = value; }
+        }
+
+        public string Icon
+        {
+            get { return this._icon; }
+            set { this._icon = value; }
+        }
     }
 
     [Serializable]
@@ -106,6 +145,18 @@ namespace BraviNo.FS.CyvaTor.Config
             this._key = "";
             this._value="";
         }
+
+        public string Key
+        {
+            get { return this._key; }
+            set { this._key = value; }
+        }
+
+        public string Value
+        {
+            get { return this._value; }
+            set { this._value = value; }
+        }
     }
 
     [Serializable]
@@ -116,6 +167,12 @@ namespace BraviNo.FS.CyvaTor.Config
         public ConfigurationSettings()
         {
             this._settings = new List<ConfigSetting>();
+        }
+
+        public List<ConfigSetting> Settings
+        {
+            get { return this._settings; }
+            set { this._settings = value; }
         }
 
         /// <summary>
@@ -218,10 +275,30 @@ namespace BraviNo.FS.CyvaTor.Config
             this._hostPlugins = new List<ServiceHostPlugin>();
             this._nodeUIPlugins = new List<NodeUIPlugin>();
         }
+
+        public List<ServiceHostPlugin> ServiceHostPlugins
+        {
+            get { return this._hostPlugins; }
+            set { this._hostPlugins = value; }
+        }
+
+        public List<NodeUIPlugin> NodeUIPlugins
+        {
+            get { return this._nodeUIPlugins; }
+            set { this._nodeUIPlugins = value; }
+        }
     }
 
     public static class PluginManifestOps
     {
+        /// <summary>
+        /// Creates the plugins folder beside the programs, which getAllPlugins searches.
+        /// </summary>
+        public static void checkPluginsBasePath()
+        {
+            Utils.createDir(Path.Combine(Utils.exePath, "plugins"));
+        }
+
         /// <summary>
         /// Never throws. Each file becomes (ok, path, parsed manifest, error). A read or XML error
         /// gives (false, path, None, Some ex). A null deserialize result gives ok = false.

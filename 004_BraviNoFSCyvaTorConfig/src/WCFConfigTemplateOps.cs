@@ -6,185 +6,185 @@ using BraviNo.FS.CyvaTor.Common;
 namespace BraviNo.FS.CyvaTor.Config
 {
     /// <summary>
-    /// Static facade over Config.Template. Every member reads straight through to it, so values,
-    /// templates and the writer are whatever that type supplies when the member is read.
+    /// Static facade over WCFConfigTemplateStartup. Every member reads straight through to it, so
+    /// values, templates and the writer are whatever that type built when it was initialised.
     /// </summary>
     public static class WCFConfigTemplateOps
     {
         /// <summary>
-        /// Whole REST configuration text, exposed as a string from Config.Template.
+        /// Whole REST configuration text, exposed as a string from WCFConfigTemplateStartup.
         /// </summary>
-        internal static string restCfgTemplate { get { return Config.Template.restCfgTemplate; }}
+        internal static string restCfgTemplate { get { return WCFConfigTemplateStartup.restConfigTemplate; }}
 
         #region Template Fragment Builders
 
         /// <summary>
-        /// Each restFragment property returns the StringBuilder that Config.Template holds under
-        /// the same name. They are numbered 01 to 35 and pass through unchanged. Whether a read
-        /// gets a shared builder or a new one depends on Config.Template. If it is shared,
-        /// appending to it would change what later readers see.
+        /// Each restFragment property returns what WCFConfigTemplateStartup holds: 01 the REST
+        /// builder, 02 to 35 its restLine01 to restLine34. AppendLine returns its own builder, so
+        /// all of them are the one shared builder, and appending to it would change what later
+        /// readers see.
         /// </summary>
-        internal static StringBuilder restFragment01 { get { return Config.Template.restFragment01; } }
-        internal static StringBuilder restFragment02 { get { return Config.Template.restFragment02; } }
-        internal static StringBuilder restFragment03 { get { return Config.Template.restFragment03; } }
-        internal static StringBuilder restFragment04 { get { return Config.Template.restFragment04; } }
-        internal static StringBuilder restFragment05 { get { return Config.Template.restFragment05; } }
-        internal static StringBuilder restFragment06 { get { return Config.Template.restFragment06; } }
-        internal static StringBuilder restFragment07 { get { return Config.Template.restFragment07; } }
-        internal static StringBuilder restFragment08 { get { return Config.Template.restFragment08; } }
-        internal static StringBuilder restFragment09 { get { return Config.Template.restFragment09; } }
-        internal static StringBuilder restFragment10 { get { return Config.Template.restFragment10; } }
-        internal static StringBuilder restFragment11 { get { return Config.Template.restFragment11; } }
-        internal static StringBuilder restFragment12 { get { return Config.Template.restFragment12; } }
-        internal static StringBuilder restFragment13 { get { return Config.Template.restFragment13; } }
-        internal static StringBuilder restFragment14 { get { return Config.Template.restFragment14; } }
-        internal static StringBuilder restFragment15 { get { return Config.Template.restFragment15; } }
-        internal static StringBuilder restFragment16 { get { return Config.Template.restFragment16; } }
-        internal static StringBuilder restFragment17 { get { return Config.Template.restFragment17; } }
-        internal static StringBuilder restFragment18 { get { return Config.Template.restFragment18; } }
-        internal static StringBuilder restFragment19 { get { return Config.Template.restFragment19; } }
-        internal static StringBuilder restFragment20 { get { return Config.Template.restFragment20; } }
-        internal static StringBuilder restFragment21 { get { return Config.Template.restFragment21; } }
-        internal static StringBuilder restFragment22 { get { return Config.Template.restFragment22; } }
-        internal static StringBuilder restFragment23 { get { return Config.Template.restFragment23; } }
-        internal static StringBuilder restFragment24 { get { return Config.Template.restFragment24; } }
-        internal static StringBuilder restFragment25 { get { return Config.Template.restFragment25; } }
-        internal static StringBuilder restFragment26 { get { return Config.Template.restFragment26; } }
-        internal static StringBuilder restFragment27 { get { return Config.Template.restFragment27; } }
-        internal static StringBuilder restFragment28 { get { return Config.Template.restFragment28; } }
-        internal static StringBuilder restFragment29 { get { return Config.Template.restFragment29; } }
-        internal static StringBuilder restFragment30 { get { return Config.Template.restFragment30; } }
-        internal static StringBuilder restFragment31 { get { return Config.Template.restFragment31; } }
-        internal static StringBuilder restFragment32 { get { return Config.Template.restFragment32; } }
-        internal static StringBuilder restFragment33 { get { return Config.Template.restFragment33; } }
-        internal static StringBuilder restFragment34 { get { return Config.Template.restFragment34; } }
-        internal static StringBuilder restFragment35 { get { return Config.Template.restFragment35; } }
+        internal static StringBuilder restFragment01 { get { return WCFConfigTemplateStartup.restConfigBuilder; } }
+        internal static StringBuilder restFragment02 { get { return WCFConfigTemplateStartup.restLine01; } }
+        internal static StringBuilder restFragment03 { get { return WCFConfigTemplateStartup.restLine02; } }
+        internal static StringBuilder restFragment04 { get { return WCFConfigTemplateStartup.restLine03; } }
+        internal static StringBuilder restFragment05 { get { return WCFConfigTemplateStartup.restLine04; } }
+        internal static StringBuilder restFragment06 { get { return WCFConfigTemplateStartup.restLine05; } }
+        internal static StringBuilder restFragment07 { get { return WCFConfigTemplateStartup.restLine06; } }
+        internal static StringBuilder restFragment08 { get { return WCFConfigTemplateStartup.restLine07; } }
+        internal static StringBuilder restFragment09 { get { return WCFConfigTemplateStartup.restLine08; } }
+        internal static StringBuilder restFragment10 { get { return WCFConfigTemplateStartup.restLine09; } }
+        internal static StringBuilder restFragment11 { get { return WCFConfigTemplateStartup.restLine10; } }
+        internal static StringBuilder restFragment12 { get { return WCFConfigTemplateStartup.restLine11; } }
+        internal static StringBuilder restFragment13 { get { return WCFConfigTemplateStartup.restLine12; } }
+        internal static StringBuilder restFragment14 { get { return WCFConfigTemplateStartup.restLine13; } }
+        internal static StringBuilder restFragment15 { get { return WCFConfigTemplateStartup.restLine14; } }
+        internal static StringBuilder restFragment16 { get { return WCFConfigTemplateStartup.restLine15; } }
+        internal static StringBuilder restFragment17 { get { return WCFConfigTemplateStartup.restLine16; } }
+        internal static StringBuilder restFragment18 { get { return WCFConfigTemplateStartup.restLine17; } }
+        internal static StringBuilder restFragment19 { get { return WCFConfigTemplateStartup.restLine18; } }
+        internal static StringBuilder restFragment20 { get { return WCFConfigTemplateStartup.restLine19; } }
+        internal static StringBuilder restFragment21 { get { return WCFConfigTemplateStartup.restLine20; } }
+        internal static StringBuilder restFragment22 { get { return WCFConfigTemplateStartup.restLine21; } }
+        internal static StringBuilder restFragment23 { get { return WCFConfigTemplateStartup.restLine22; } }
+        internal static StringBuilder restFragment24 { get { return WCFConfigTemplateStartup.restLine23; } }
+        internal static StringBuilder restFragment25 { get { return WCFConfigTemplateStartup.restLine24; } }
+        internal static StringBuilder restFragment26 { get { return WCFConfigTemplateStartup.restLine25; } }
+        internal static StringBuilder restFragment27 { get { return WCFConfigTemplateStartup.restLine26; } }
+        internal static StringBuilder restFragment28 { get { return WCFConfigTemplateStartup.restLine27; } }
+        internal static StringBuilder restFragment29 { get { return WCFConfigTemplateStartup.restLine28; } }
+        internal static StringBuilder restFragment30 { get { return WCFConfigTemplateStartup.restLine29; } }
+        internal static StringBuilder restFragment31 { get { return WCFConfigTemplateStartup.restLine30; } }
+        internal static StringBuilder restFragment32 { get { return WCFConfigTemplateStartup.restLine31; } }
+        internal static StringBuilder restFragment33 { get { return WCFConfigTemplateStartup.restLine32; } }
+        internal static StringBuilder restFragment34 { get { return WCFConfigTemplateStartup.restLine33; } }
+        internal static StringBuilder restFragment35 { get { return WCFConfigTemplateStartup.restLine34; } }
         /// <summary>
         /// Whole standard service configuration text, exposed as a string in the same way as the
         /// REST template.
         /// </summary>
-        internal static string wcfCfgTemplate { get { return Config.Template.wcfCfgTemplate; }}
+        internal static string wcfCfgTemplate { get { return WCFConfigTemplateStartup.defaultConfigTemplate; }}
         /// <summary>
-        /// wcfFragment01 to wcfFragment96 follow the same pass-through rule as the REST fragments,
-        /// one property per Config.Template member with the same name.
+        /// wcfFragment01 to wcfFragment96 follow the same pass-through rule as the REST fragments:
+        /// 01 the default builder, 02 to 96 its defaultLine01 to defaultLine95.
         /// </summary>
-        internal static StringBuilder wcfFragment01 { get { return Config.Template.wcfFragment01; } }
-        internal static StringBuilder wcfFragment02 { get { return Config.Template.wcfFragment02; } }
-        internal static StringBuilder wcfFragment03 { get { return Config.Template.wcfFragment03; } }
-        internal static StringBuilder wcfFragment04 { get { return Config.Template.wcfFragment04; } }
-        internal static StringBuilder wcfFragment05 { get { return Config.Template.wcfFragment05; } }
-        internal static StringBuilder wcfFragment06 { get { return Config.Template.wcfFragment06; } }
-        internal static StringBuilder wcfFragment07 { get { return Config.Template.wcfFragment07; } }
-        internal static StringBuilder wcfFragment08 { get { return Config.Template.wcfFragment08; } }
-        internal static StringBuilder wcfFragment09 { get { return Config.Template.wcfFragment09; } }
-        internal static StringBuilder wcfFragment10 { get { return Config.Template.wcfFragment10; } }
-        internal static StringBuilder wcfFragment11 { get { return Config.Template.wcfFragment11; } }
-        internal static StringBuilder wcfFragment12 { get { return Config.Template.wcfFragment12; } }
-        internal static StringBuilder wcfFragment13 { get { return Config.Template.wcfFragment13; } }
-        internal static StringBuilder wcfFragment14 { get { return Config.Template.wcfFragment14; } }
-        internal static StringBuilder wcfFragment15 { get { return Config.Template.wcfFragment15; } }
-        internal static StringBuilder wcfFragment16 { get { return Config.Template.wcfFragment16; } }
-        internal static StringBuilder wcfFragment17 { get { return Config.Template.wcfFragment17; } }
-        internal static StringBuilder wcfFragment18 { get { return Config.Template.wcfFragment18; } }
-        internal static StringBuilder wcfFragment19 { get { return Config.Template.wcfFragment19; } }
-        internal static StringBuilder wcfFragment20 { get { return Config.Template.wcfFragment20; } }
-        internal static StringBuilder wcfFragment21 { get { return Config.Template.wcfFragment21; } }
-        internal static StringBuilder wcfFragment22 { get { return Config.Template.wcfFragment22; } }
-        internal static StringBuilder wcfFragment23 { get { return Config.Template.wcfFragment23; } }
-        internal static StringBuilder wcfFragment24 { get { return Config.Template.wcfFragment24; } }
-        internal static StringBuilder wcfFragment25 { get { return Config.Template.wcfFragment25; } }
-        internal static StringBuilder wcfFragment26 { get { return Config.Template.wcfFragment26; } }
-        internal static StringBuilder wcfFragment27 { get { return Config.Template.wcfFragment27; } }
-        internal static StringBuilder wcfFragment28 { get { return Config.Template.wcfFragment28; } }
-        internal static StringBuilder wcfFragment29 { get { return Config.Template.wcfFragment29; } }
-        internal static StringBuilder wcfFragment30 { get { return Config.Template.wcfFragment30; } }
-        internal static StringBuilder wcfFragment31 { get { return Config.Template.wcfFragment31; } }
-        internal static StringBuilder wcfFragment32 { get { return Config.Template.wcfFragment32; } }
-        internal static StringBuilder wcfFragment33 { get { return Config.Template.wcfFragment33; } }
-        internal static StringBuilder wcfFragment34 { get { return Config.Template.wcfFragment34; } }
-        internal static StringBuilder wcfFragment35 { get { return Config.Template.wcfFragment35; } }
-        internal static StringBuilder wcfFragment36 { get { return Config.Template.wcfFragment36; } }
-        internal static StringBuilder wcfFragment37 { get { return Config.Template.wcfFragment37; } }
-        internal static StringBuilder wcfFragment38 { get { return Config.Template.wcfFragment38; } }
-        internal static StringBuilder wcfFragment39 { get { return Config.Template.wcfFragment39; } }
-        internal static StringBuilder wcfFragment40 { get { return Config.Template.wcfFragment40; } }
-        internal static StringBuilder wcfFragment41 { get { return Config.Template.wcfFragment41; } }
-        internal static StringBuilder wcfFragment42 { get { return Config.Template.wcfFragment42; } }
-        internal static StringBuilder wcfFragment43 { get { return Config.Template.wcfFragment43; } }
-        internal static StringBuilder wcfFragment44 { get { return Config.Template.wcfFragment44; } }
-        internal static StringBuilder wcfFragment45 { get { return Config.Template.wcfFragment45; } }
-        internal static StringBuilder wcfFragment46 { get { return Config.Template.wcfFragment46; } }
-        internal static StringBuilder wcfFragment47 { get { return Config.Template.wcfFragment47; } }
-        internal static StringBuilder wcfFragment48 { get { return Config.Template.wcfFragment48; } }
-        internal static StringBuilder wcfFragment49 { get { return Config.Template.wcfFragment49; } }
-        internal static StringBuilder wcfFragment50 { get { return Config.Template.wcfFragment50; } }
-        internal static StringBuilder wcfFragment51 { get { return Config.Template.wcfFragment51; } }
-        internal static StringBuilder wcfFragment52 { get { return Config.Template.wcfFragment52; } }
-        internal static StringBuilder wcfFragment53 { get { return Config.Template.wcfFragment53; } }
-        internal static StringBuilder wcfFragment54 { get { return Config.Template.wcfFragment54; } }
-        internal static StringBuilder wcfFragment55 { get { return Config.Template.wcfFragment55; } }
-        internal static StringBuilder wcfFragment56 { get { return Config.Template.wcfFragment56; } }
-        internal static StringBuilder wcfFragment57 { get { return Config.Template.wcfFragment57; } }
-        internal static StringBuilder wcfFragment58 { get { return Config.Template.wcfFragment58; } }
-        internal static StringBuilder wcfFragment59 { get { return Config.Template.wcfFragment59; } }
-        internal static StringBuilder wcfFragment60 { get { return Config.Template.wcfFragment60; } }
-        internal static StringBuilder wcfFragment61 { get { return Config.Template.wcfFragment61; } }
-        internal static StringBuilder wcfFragment62 { get { return Config.Template.wcfFragment62; } }
-        internal static StringBuilder wcfFragment63 { get { return Config.Template.wcfFragment63; } }
-        internal static StringBuilder wcfFragment64 { get { return Config.Template.wcfFragment64; } }
-        internal static StringBuilder wcfFragment65 { get { return Config.Template.wcfFragment65; } }
-        internal static StringBuilder wcfFragment66 { get { return Config.Template.wcfFragment66; } }
-        internal static StringBuilder wcfFragment67 { get { return Config.Template.wcfFragment67; } }
-        internal static StringBuilder wcfFragment68 { get { return Config.Template.wcfFragment68; } }
-        internal static StringBuilder wcfFragment69 { get { return Config.Template.wcfFragment69; } }
-        internal static StringBuilder wcfFragment70 { get { return Config.Template.wcfFragment70; } }
-        internal static StringBuilder wcfFragment71 { get { return Config.Template.wcfFragment71; } }
-        internal static StringBuilder wcfFragment72 { get { return Config.Template.wcfFragment72; } }
-        internal static StringBuilder wcfFragment73 { get { return Config.Template.wcfFragment73; } }
-        internal static StringBuilder wcfFragment74 { get { return Config.Template.wcfFragment74; } }
-        internal static StringBuilder wcfFragment75 { get { return Config.Template.wcfFragment75; } }
-        internal static StringBuilder wcfFragment76 { get { return Config.Template.wcfFragment76; } }
-        internal static StringBuilder wcfFragment77 { get { return Config.Template.wcfFragment77; } }
-        internal static StringBuilder wcfFragment78 { get { return Config.Template.wcfFragment78; } }
-        internal static StringBuilder wcfFragment79 { get { return Config.Template.wcfFragment79; } }
-        internal static StringBuilder wcfFragment80 { get { return Config.Template.wcfFragment80; } }
-        internal static StringBuilder wcfFragment81 { get { return Config.Template.wcfFragment81; } }
-        internal static StringBuilder wcfFragment82 { get { return Config.Template.wcfFragment82; } }
-        internal static StringBuilder wcfFragment83 { get { return Config.Template.wcfFragment83; } }
-        internal static StringBuilder wcfFragment84 { get { return Config.Template.wcfFragment84; } }
-        internal static StringBuilder wcfFragment85 { get { return Config.Template.wcfFragment85; } }
-        internal static StringBuilder wcfFragment86 { get { return Config.Template.wcfFragment86; } }
-        internal static StringBuilder wcfFragment87 { get { return Config.Template.wcfFragment87; } }
-        internal static StringBuilder wcfFragment88 { get { return Config.Template.wcfFragment88; } }
-        internal static StringBuilder wcfFragment89 { get { return Config.Template.wcfFragment89; } }
-        internal static StringBuilder wcfFragment90 { get { return Config.Template.wcfFragment90; } }
-        internal static StringBuilder wcfFragment91 { get { return Config.Template.wcfFragment91; } }
-        internal static StringBuilder wcfFragment92 { get { return Config.Template.wcfFragment92; } }
-        internal static StringBuilder wcfFragment93 { get { return Config.Template.wcfFragment93; } }
-        internal static StringBuilder wcfFragment94 { get { return Config.Template.wcfFragment94; } }
-        internal static StringBuilder wcfFragment95 { get { return Config.Template.wcfFragment95; } }
-        internal static StringBuilder wcfFragment96 { get { return Config.Template.wcfFragment96; } }
+        internal static StringBuilder wcfFragment01 { get { return WCFConfigTemplateStartup.defaultConfigBuilder; } }
+        internal static StringBuilder wcfFragment02 { get { return WCFConfigTemplateStartup.defaultLine01; } }
+        internal static StringBuilder wcfFragment03 { get { return WCFConfigTemplateStartup.defaultLine02; } }
+        internal static StringBuilder wcfFragment04 { get { return WCFConfigTemplateStartup.defaultLine03; } }
+        internal static StringBuilder wcfFragment05 { get { return WCFConfigTemplateStartup.defaultLine04; } }
+        internal static StringBuilder wcfFragment06 { get { return WCFConfigTemplateStartup.defaultLine05; } }
+        internal static StringBuilder wcfFragment07 { get { return WCFConfigTemplateStartup.defaultLine06; } }
+        internal static StringBuilder wcfFragment08 { get { return WCFConfigTemplateStartup.defaultLine07; } }
+        internal static StringBuilder wcfFragment09 { get { return WCFConfigTemplateStartup.defaultLine08; } }
+        internal static StringBuilder wcfFragment10 { get { return WCFConfigTemplateStartup.defaultLine09; } }
+        internal static StringBuilder wcfFragment11 { get { return WCFConfigTemplateStartup.defaultLine10; } }
+        internal static StringBuilder wcfFragment12 { get { return WCFConfigTemplateStartup.defaultLine11; } }
+        internal static StringBuilder wcfFragment13 { get { return WCFConfigTemplateStartup.defaultLine12; } }
+        internal static StringBuilder wcfFragment14 { get { return WCFConfigTemplateStartup.defaultLine13; } }
+        internal static StringBuilder wcfFragment15 { get { return WCFConfigTemplateStartup.defaultLine14; } }
+        internal static StringBuilder wcfFragment16 { get { return WCFConfigTemplateStartup.defaultLine15; } }
+        internal static StringBuilder wcfFragment17 { get { return WCFConfigTemplateStartup.defaultLine16; } }
+        internal static StringBuilder wcfFragment18 { get { return WCFConfigTemplateStartup.defaultLine17; } }
+        internal static StringBuilder wcfFragment19 { get { return WCFConfigTemplateStartup.defaultLine18; } }
+        internal static StringBuilder wcfFragment20 { get { return WCFConfigTemplateStartup.defaultLine19; } }
+        internal static StringBuilder wcfFragment21 { get { return WCFConfigTemplateStartup.defaultLine20; } }
+        internal static StringBuilder wcfFragment22 { get { return WCFConfigTemplateStartup.defaultLine21; } }
+        internal static StringBuilder wcfFragment23 { get { return WCFConfigTemplateStartup.defaultLine22; } }
+        internal static StringBuilder wcfFragment24 { get { return WCFConfigTemplateStartup.defaultLine23; } }
+        internal static StringBuilder wcfFragment25 { get { return WCFConfigTemplateStartup.defaultLine24; } }
+        internal static StringBuilder wcfFragment26 { get { return WCFConfigTemplateStartup.defaultLine25; } }
+        internal static StringBuilder wcfFragment27 { get { return WCFConfigTemplateStartup.defaultLine26; } }
+        internal static StringBuilder wcfFragment28 { get { return WCFConfigTemplateStartup.defaultLine27; } }
+        internal static StringBuilder wcfFragment29 { get { return WCFConfigTemplateStartup.defaultLine28; } }
+        internal static StringBuilder wcfFragment30 { get { return WCFConfigTemplateStartup.defaultLine29; } }
+        internal static StringBuilder wcfFragment31 { get { return WCFConfigTemplateStartup.defaultLine30; } }
+        internal static StringBuilder wcfFragment32 { get { return WCFConfigTemplateStartup.defaultLine31; } }
+        internal static StringBuilder wcfFragment33 { get { return WCFConfigTemplateStartup.defaultLine32; } }
+        internal static StringBuilder wcfFragment34 { get { return WCFConfigTemplateStartup.defaultLine33; } }
+        internal static StringBuilder wcfFragment35 { get { return WCFConfigTemplateStartup.defaultLine34; } }
+        internal static StringBuilder wcfFragment36 { get { return WCFConfigTemplateStartup.defaultLine35; } }
+        internal static StringBuilder wcfFragment37 { get { return WCFConfigTemplateStartup.defaultLine36; } }
+        internal static StringBuilder wcfFragment38 { get { return WCFConfigTemplateStartup.defaultLine37; } }
+        internal static StringBuilder wcfFragment39 { get { return WCFConfigTemplateStartup.defaultLine38; } }
+        internal static StringBuilder wcfFragment40 { get { return WCFConfigTemplateStartup.defaultLine39; } }
+        internal static StringBuilder wcfFragment41 { get { return WCFConfigTemplateStartup.defaultLine40; } }
+        internal static StringBuilder wcfFragment42 { get { return WCFConfigTemplateStartup.defaultLine41; } }
+        internal static StringBuilder wcfFragment43 { get { return WCFConfigTemplateStartup.defaultLine42; } }
+        internal static StringBuilder wcfFragment44 { get { return WCFConfigTemplateStartup.defaultLine43; } }
+        internal static StringBuilder wcfFragment45 { get { return WCFConfigTemplateStartup.defaultLine44; } }
+        internal static StringBuilder wcfFragment46 { get { return WCFConfigTemplateStartup.defaultLine45; } }
+        internal static StringBuilder wcfFragment47 { get { return WCFConfigTemplateStartup.defaultLine46; } }
+        internal static StringBuilder wcfFragment48 { get { return WCFConfigTemplateStartup.defaultLine47; } }
+        internal static StringBuilder wcfFragment49 { get { return WCFConfigTemplateStartup.defaultLine48; } }
+        internal static StringBuilder wcfFragment50 { get { return WCFConfigTemplateStartup.defaultLine49; } }
+        internal static StringBuilder wcfFragment51 { get { return WCFConfigTemplateStartup.defaultLine50; } }
+        internal static StringBuilder wcfFragment52 { get { return WCFConfigTemplateStartup.defaultLine51; } }
+        internal static StringBuilder wcfFragment53 { get { return WCFConfigTemplateStartup.defaultLine52; } }
+        internal static StringBuilder wcfFragment54 { get { return WCFConfigTemplateStartup.defaultLine53; } }
+        internal static StringBuilder wcfFragment55 { get { return WCFConfigTemplateStartup.defaultLine54; } }
+        internal static StringBuilder wcfFragment56 { get { return WCFConfigTemplateStartup.defaultLine55; } }
+        internal static StringBuilder wcfFragment57 { get { return WCFConfigTemplateStartup.defaultLine56; } }
+        internal static StringBuilder wcfFragment58 { get { return WCFConfigTemplateStartup.defaultLine57; } }
+        internal static StringBuilder wcfFragment59 { get { return WCFConfigTemplateStartup.defaultLine58; } }
+        internal static StringBuilder wcfFragment60 { get { return WCFConfigTemplateStartup.defaultLine59; } }
+        internal static StringBuilder wcfFragment61 { get { return WCFConfigTemplateStartup.defaultLine60; } }
+        internal static StringBuilder wcfFragment62 { get { return WCFConfigTemplateStartup.defaultLine61; } }
+        internal static StringBuilder wcfFragment63 { get { return WCFConfigTemplateStartup.defaultLine62; } }
+        internal static StringBuilder wcfFragment64 { get { return WCFConfigTemplateStartup.defaultLine63; } }
+        internal static StringBuilder wcfFragment65 { get { return WCFConfigTemplateStartup.defaultLine64; } }
+        internal static StringBuilder wcfFragment66 { get { return WCFConfigTemplateStartup.defaultLine65; } }
+        internal static StringBuilder wcfFragment67 { get { return WCFConfigTemplateStartup.defaultLine66; } }
+        internal static StringBuilder wcfFragment68 { get { return WCFConfigTemplateStartup.defaultLine67; } }
+        internal static StringBuilder wcfFragment69 { get { return WCFConfigTemplateStartup.defaultLine68; } }
+        internal static StringBuilder wcfFragment70 { get { return WCFConfigTemplateStartup.defaultLine69; } }
+        internal static StringBuilder wcfFragment71 { get { return WCFConfigTemplateStartup.defaultLine70; } }
+        internal static StringBuilder wcfFragment72 { get { return WCFConfigTemplateStartup.defaultLine71; } }
+        internal static StringBuilder wcfFragment73 { get { return WCFConfigTemplateStartup.defaultLine72; } }
+        internal static StringBuilder wcfFragment74 { get { return WCFConfigTemplateStartup.defaultLine73; } }
+        internal static StringBuilder wcfFragment75 { get { return WCFConfigTemplateStartup.defaultLine74; } }
+        internal static StringBuilder wcfFragment76 { get { return WCFConfigTemplateStartup.defaultLine75; } }
+        internal static StringBuilder wcfFragment77 { get { return WCFConfigTemplateStartup.defaultLine76; } }
+        internal static StringBuilder wcfFragment78 { get { return WCFConfigTemplateStartup.defaultLine77; } }
+        internal static StringBuilder wcfFragment79 { get { return WCFConfigTemplateStartup.defaultLine78; } }
+        internal static StringBuilder wcfFragment80 { get { return WCFConfigTemplateStartup.defaultLine79; } }
+        internal static StringBuilder wcfFragment81 { get { return WCFConfigTemplateStartup.defaultLine80; } }
+        internal static StringBuilder wcfFragment82 { get { return WCFConfigTemplateStartup.defaultLine81; } }
+        internal static StringBuilder wcfFragment83 { get { return WCFConfigTemplateStartup.defaultLine82; } }
+        internal static StringBuilder wcfFragment84 { get { return WCFConfigTemplateStartup.defaultLine83; } }
+        internal static StringBuilder wcfFragment85 { get { return WCFConfigTemplateStartup.defaultLine84; } }
+        internal static StringBuilder wcfFragment86 { get { return WCFConfigTemplateStartup.defaultLine85; } }
+        internal static StringBuilder wcfFragment87 { get { return WCFConfigTemplateStartup.defaultLine86; } }
+        internal static StringBuilder wcfFragment88 { get { return WCFConfigTemplateStartup.defaultLine87; } }
+        internal static StringBuilder wcfFragment89 { get { return WCFConfigTemplateStartup.defaultLine88; } }
+        internal static StringBuilder wcfFragment90 { get { return WCFConfigTemplateStartup.defaultLine89; } }
+        internal static StringBuilder wcfFragment91 { get { return WCFConfigTemplateStartup.defaultLine90; } }
+        internal static StringBuilder wcfFragment92 { get { return WCFConfigTemplateStartup.defaultLine91; } }
+        internal static StringBuilder wcfFragment93 { get { return WCFConfigTemplateStartup.defaultLine92; } }
+        internal static StringBuilder wcfFragment94 { get { return WCFConfigTemplateStartup.defaultLine93; } }
+        internal static StringBuilder wcfFragment95 { get { return WCFConfigTemplateStartup.defaultLine94; } }
+        internal static StringBuilder wcfFragment96 { get { return WCFConfigTemplateStartup.defaultLine95; } }
         #endregion
 
         #region Port assignment methods
 
         /// <summary>
-        /// The port range comes as a pair from Config.Template. Nothing here checks that it matches
-        /// portMin and portMax.
+        /// The port range comes as a pair from WCFConfigTemplateStartup; portMin and portMax are
+        /// its two items.
         /// </summary>
-        internal static Tuple<int, int> portRange { get { return Config.Template.portRange; }}
+        internal static Tuple<int, int> portRange { get { return WCFConfigTemplateStartup.portRange; }}
         /// <summary>
-        /// Port value as text from Config.Template, kept beside the numeric bounds.
+        /// The portRange app setting as text, kept beside the numeric bounds.
         /// </summary>
-        internal static string portText { get { return Config.Template.portText; }}
+        internal static string portText { get { return WCFConfigTemplateStartup.portRangeSetting; }}
         /// <summary>
         /// Lower bound for port scans. It is public, unlike the range tuple and the port text.
         /// </summary>
-        public static int portMin { get { return Config.Template.portMin; }}
+        public static int portMin { get { return WCFConfigTemplateStartup.minPort; }}
         /// <summary>
         /// Upper bound for port scans. findOpenPort treats its max argument as inclusive.
         /// </summary>
-        public static int portMax { get { return Config.Template.portMax; }}
+        public static int portMax { get { return WCFConfigTemplateStartup.maxPort; }}
 
         /// <summary>
         /// Scans upward from portToCheck one port at a time and returns the first port that
@@ -219,6 +219,22 @@ namespace BraviNo.FS.CyvaTor.Config
         internal sealed class ConfigTemplateWriter : IWCFConfigTemplate
         {
             /// <summary>
+            /// Fills the REST or the SOAP template with the service class and contract, this
+            /// machine's name and free ports of the portRange range: the first for HTTP, the next
+            /// one above it for TCP (SOAP only).
+            /// </summary>
+            public string GetConfig(string contract, string className, bool isREST)
+            {
+                int httpPort = findOpenPort(portMin, portMax);
+                string config = (isREST ? restCfgTemplate : wcfCfgTemplate)
+                    .Replace("{ServiceClass}", className)
+                    .Replace("{ServiceContract}", contract)
+                    .Replace("{MachineName}", Environment.MachineName)
+                    .Replace("{httpPort}", httpPort.ToString());
+                return isREST ? config : config.Replace("{tcpPort}", findOpenPort(httpPort + 1, portMax).ToString());
+            }
+
+            /// <summary>
             /// Writes content to fullPath as indented UTF-8 XML through the shared file helper.
             /// </summary>
             public void WriteToFile(string fullPath, string content)
@@ -231,9 +247,9 @@ namespace BraviNo.FS.CyvaTor.Config
         }
 
         /// <summary>
-        /// Shared IWCFConfigTemplate from Config.Template, used by callers to write configuration
-        /// files.
+        /// Shared IWCFConfigTemplate from WCFConfigTemplateStartup, used by callers to write
+        /// configuration files.
         /// </summary>
-        public static IWCFConfigTemplate template { get { return Config.Template.template; } }
+        public static IWCFConfigTemplate template { get { return WCFConfigTemplateStartup.configTemplate; } }
     }
 }

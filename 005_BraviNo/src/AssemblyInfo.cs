@@ -8,3 +8,4 @@ using System.Runtime.CompilerServices;
 [assembly: AssemblyProduct("BraviNo.FS.CyvaTor.DataAccess")]
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
+[assembly: InternalsVisibleTo("Tests")]

@@ -8,6 +8,7 @@ using Microsoft.FSharp.Core.CompilerServices;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.FS.CyvaTor.Entities;
+using CurrentServicesTable = BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable;
 
 namespace Bootstrap
 {

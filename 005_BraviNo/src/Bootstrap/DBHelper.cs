@@ -78,9 +78,21 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable {
                 return Bootstrap.LogTableSupport.MemoizedInstanceFactory;
             }
         }
+        public static Table getInstanceForCS(string dbProvider, string tsqlConString) {
+            return getInstance.Invoke(new System.Tuple<string, string>(dbProvider, tsqlConString));
+        }
+        /// <summary>
+        /// The Log table of the host database (SQLite) or of the CyvaTorDB database.
+        /// </summary>
+        internal static Table instance(string dbProvider, string tsqlConString) {
+            return DBHelper.getTableInstance<ISqlStatements, Table>(dbProvider, DBHelper.hostDbPath, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(), "Log", new LogTableOps.LogTableInstanceFactory());
+        }
         [System.Serializable]
         internal partial class LogTableInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal LogTableInstanceFactory() {
+            }
+            public override Table Invoke(IDBManager db, string prov, string repo) {
+                return new Table(db, prov);
             }
         }
         [System.Serializable]
@@ -409,6 +421,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
         [System.Serializable]
         internal partial class CurrentServiceInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal CurrentServiceInstanceFactory() {
+            }
+            public override Table Invoke(IDBManager db, string prov, string repo) {
+                return new Table(db, prov);
             }
         }
         [System.Serializable]

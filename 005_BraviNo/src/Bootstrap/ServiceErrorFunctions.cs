@@ -8,6 +8,7 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core.CompilerServices;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.DataAccess;
+using ServiceError = BraviNo.FS.CyvaTor.DataAccess.ServiceError;
 
 namespace Bootstrap
 {

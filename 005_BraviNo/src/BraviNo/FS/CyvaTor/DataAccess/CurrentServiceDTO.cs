@@ -35,5 +35,10 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
             this.uId = uId;
             this.svcAssemblyFile = svcAssemblyFile;
         }
+        public int ID { get { return this.id; } }
+        public string AdminUrl { get { return this.adminUrl; } }
+        public string ServiceName { get { return this.svcFullName; } }
+        public string Path { get { return this.path; } }
+        public int HostProcessID { get { return this.hostProcId; } }
     }
 }

@@ -33,6 +33,11 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             this.licType = licType;
             this.key = key;
         }
+
+        public bool IsRegistered
+        {
+            get { return isRegistered; }
+        }
     }
 
     public static class LicenseDataOps

@@ -23,5 +23,12 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
             this.createdDate = createdDate;
             this.domainName = domainName;
         }
+        public int ID { get { return this.id; } }
+        public string ProcessName { get { return this.procName; } }
+        public int ProcessID { get { return this.procId; } }
+        public global::BraviNo.FS.CyvaTor.Entities.LogLevel LogLevel { get { return this.logLevel; } }
+        public string Message { get { return this.msg; } }
+        public global::System.DateTime CreatedDate { get { return this.createdDate; } }
+        public string DomainName { get { return this.domainName; } }
     }
 }

@@ -67,6 +67,14 @@ namespace BraviNo.FS.CyvaTor.DataAccess
       instance._writers.SetOnce(writers);
     }
 
+    public static void logDebug(string msg) { Logger.AppLogger.Instance.Write(msg, LogLevel.Debug); }
+
+    public static void logInfo(string msg) { Logger.AppLogger.Instance.Write(msg, LogLevel.Info); }
+
+    public static void logWarn(string msg) { Logger.AppLogger.Instance.Write(msg, LogLevel.Warning); }
+
+    public static void logError(string msg) { Logger.AppLogger.Instance.Write(msg, LogLevel.Error); }
+
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     [Serializable]
     public class AppLogger

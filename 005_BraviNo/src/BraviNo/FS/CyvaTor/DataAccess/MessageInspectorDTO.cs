@@ -36,5 +36,13 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             this.methodName = methodName;
             _isFault = isFault;
         }
+
+        public string To { get { return toUrl; } }
+        public string MethodName { get { return methodName; } }
+        public DateTime CreateDate { get { return createdDate; } }
+        public bool IsFault { get { return _isFault; } }
+        public string MessageID { get { return msgId; } }
+        public string Message { get { return msgAsXml; } }
+        public bool IsRequest { get { return isRequest; } }
     }
 }

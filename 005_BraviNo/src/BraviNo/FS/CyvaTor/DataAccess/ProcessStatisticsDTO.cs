@@ -23,6 +23,11 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             this.workingSet = workingSet;
             this.createdDate = createdDate;
         }
+
+        public DateTime CreatedDate { get { return createdDate; } }
+        /// <summary>The working set is stored in KB already.</summary>
+        public double MemoryUsageKB { get { return workingSet; } }
+        public double CpuUsage { get { return processorTime; } }
     }
 
 }

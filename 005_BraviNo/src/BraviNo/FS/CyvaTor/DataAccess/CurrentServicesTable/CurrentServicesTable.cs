@@ -33,7 +33,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
             get {
                 return new Tuple<string, FSharpList<string>>(
                     "UPDATE CurrentServices SET GroupName=@GroupName WHERE ServiceName = @ServiceName AND Path=@path ",
-                    ListModule.OfArray(new[] { "@GroupName", "@ServiceName", "@Path" }));
+                    ListModule.OfArray(new[] { "@GroupName", "@ServiceName", "@path" }));
             }
         }
 
@@ -45,7 +45,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
             get {
                 return new Tuple<string, FSharpList<string>>(
                     "UPDATE CurrentServices SET Status=@Status, AdminEndpointAddress=@AdminEndpointAddress, Message=@Message WHERE ServiceName = @ServiceName AND Path=@path ",
-                    ListModule.OfArray(new[] { "@Status", "@AdminEndpointAddress", "@Message", "@ServiceName", "@Path" }));
+                    ListModule.OfArray(new[] { "@Status", "@AdminEndpointAddress", "@Message", "@ServiceName", "@path" }));
             }
         }
 
@@ -53,7 +53,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
             get {
                 return new Tuple<string, FSharpList<string>>(
                     "SELECT COUNT(*) FROM CurrentServices WHERE ServiceName=@ServiceName AND Path=@path",
-                    ListModule.OfArray(new[] { "@ServiceName", "@Path" }));
+                    ListModule.OfArray(new[] { "@ServiceName", "@path" }));
             }
         }
 

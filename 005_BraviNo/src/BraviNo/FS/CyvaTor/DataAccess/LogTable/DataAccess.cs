@@ -108,7 +108,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
     public class Table
     {
         private readonly IDBManager db;
-        private readonly ISqlStatements sql;
+        internal readonly ISqlStatements sql;
         /// <summary>
         /// Takes (SQLite value, SQL Server value).
         /// </summary>
@@ -180,7 +180,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return dt.Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray();
+                    return SeqModule.ToArray(new Bootstrap.LogTableSupport.RowIdSequence(dt, null, null, 0, 0));
             }
             return new int[0];
         }
@@ -210,8 +210,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
         }
 
         /// <summary>
-        /// Rows are read by column name, so the query must return ID, HostProcessID, LogLevel,
-        /// LogMessage, CreatedDate, ProcessName and DomainName.
+        /// Rows are read by column position (LogTableSupport.LogDtoSequence), so the query must
+        /// return ID, HostProcessID, LogLevel, LogMessage, CreatedDate, ProcessName and DomainName.
         /// </summary>
         internal LogDTO[] getRows(string sqlText, FSharpList<Tuple<string, object>> args)
         {
@@ -220,16 +220,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return dt.Rows.Cast<DataRow>()
-                             .Select(r => new LogDTO(
-                                 (int)r["ID"],
-                                 (int)r["HostProcessID"],
-                                 (string)r["LogLevel"],
-                                 (string)r["LogMessage"],
-                                 (DateTime)r["CreatedDate"],
-                                 (string)r["ProcessName"],
-                                 (string)r["DomainName"]))
-                             .ToArray();
+                    return SeqModule.ToArray(new Bootstrap.LogTableSupport.LogDtoSequence(dt, null, null, 0, null));
             }
             return new LogDTO[0];
         }

@@ -36,6 +36,10 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector
         {
             get { return MessageInspectorTableOps.getInstanceFast; }
         }
+        public static Table getInstanceForCS(string dbProvider, string tsqlConString, string repoName)
+        {
+            return getInstance.Invoke(Tuple.Create(dbProvider, tsqlConString, repoName));
+        }
         /// <summary>
         /// Memoized on all three strings. Each repository therefore gets its own cached Table, and
         /// a new repoName triggers a new build.

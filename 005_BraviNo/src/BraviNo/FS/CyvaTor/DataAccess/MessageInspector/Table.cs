@@ -58,10 +58,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
             DBHelper.execNonQueryAsync(this.db, new Bootstrap.MessageInspectorLoader.FormattedQuery(argNames, sql, maxRows_), FSharpList<object>.Cons((object)hostProcId, FSharpList<object>.Cons((object)msgAsXml, FSharpList<object>.Cons((object)action, FSharpList<object>.Cons((object)msgId, FSharpList<object>.Cons((object)isRequest, FSharpList<object>.Cons((object)toUrl, FSharpList<object>.Cons(usage, FSharpList<object>.Cons((object)methodName, FSharpList<object>.Empty)))))))));
         }
         public MessageInspectorDTO[] GetMessagesByHostProcessId<T>(T id) {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.InsertRow;
+            Tuple<string, FSharpList<string>> it_4 = this.sql.GetMessagesByHostProcessId;
             FSharpList<string> argNames = it_4.Item2;
-            // Only the first parameter name is bound, because Zip pairs the names with the
-            // one-element id list.
             MessageInspectorDTO[] patternInput = this.getRows(it_4.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty)));
             return patternInput;
         }

@@ -95,7 +95,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             {
                 return new Tuple<string, FSharpList<string>>(
                     "SELECT * FROM MessageStatistics WHERE MethodName = @methodName",
-                    FSharpList<string>.Cons("@methodname", FSharpList<string>.Empty));
+                    FSharpList<string>.Cons("@methodName", FSharpList<string>.Empty));
             }
         }
 

@@ -54,7 +54,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             // row count, or 100 when the count query gives no result.
             if (maxRows <= 0)
             {
-                FSharpOption<object> count = DBHelper.execScalar(db, FSharpFunc<Unit, string>.FromConverter(_ => sql.CountRows.Item1), FSharpList<object>.Empty);
+                FSharpOption<object> count = DBHelper.execScalar(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => sql.CountRows), FSharpList<object>.Empty);
                 if (count == null)
                     limit = 100;
                 else
@@ -71,7 +71,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
 
             // The limit is spliced into the SQL with string.Format because it sits in a LIMIT/TOP
             // clause; the value array must keep the order of the statement's parameter names.
-            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, string>.FromConverter(_ => string.Format(SQL, limit)), ListModule.OfArray(new object[] { hostProcId, action, msgId, toUrl, encoder, reqSize, c, 0L, sqlMinDate, null, methodName }));
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => Tuple.Create(string.Format(SQL, limit), saveRequest.Item2)), ListModule.OfArray(new object[] { hostProcId, action, msgId, toUrl, encoder, reqSize, c, 0L, sqlMinDate, null, methodName }));
         }
 
         /// save response
@@ -80,7 +80,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             // Matches the request row by msgId, so a response whose request was never saved, or
             // was trimmed away, updates nothing.
             object b = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
-            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, string>.FromConverter(_ => sql.SaveResponse.Item1), ListModule.OfArray(new object[] { encoder, b, respSize, isFault, msgId }));
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => sql.SaveResponse), ListModule.OfArray(new object[] { encoder, b, respSize, isFault, msgId }));
         }
 
         /// <summary>
@@ -97,24 +97,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                {
-                    var counts = new List<MessageStatisticsCountsDTO>();
-                    foreach (DataRow row in dt.Rows)
-                    {
-                        object v1 = row["RequestsCnt"];
-                        // A count column that is not a long (null or another integer type) becomes
-                        // 0 instead of failing.
-                        long requestsCnt = v1 is long ? (long)v1 : 0L;
-                        object v2 = row["ResponsesCnt"];
-                        long responsesCnt = v2 is long ? (long)v2 : 0L;
-                        object v3 = row["HostProcessID"];
-                        long HostProcessID = v3 is long ? (long)v3 : 0L;
-                        string MethodName = row["MethodName"] as string ?? String.Empty;
-
-                        counts.Add(new MessageStatisticsCountsDTO(requestsCnt: requestsCnt, responsesCnt: responsesCnt, hostProcessID: HostProcessID, methodName: MethodName));
-                    }
-                    return counts.ToArray();
-                }
+                    return Bootstrap.MessageStatisticsFunctions.CountsDtoSequence(dt).ToArray();
             }
             return new MessageStatisticsCountsDTO[0];
         }
@@ -156,9 +139,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
 
             // Sorting by ordinal name makes the dictionary's insertion order, and so its
             // enumeration order, stable.
-            Tuple<string, double>[] dr = getRows(SQL, ListModule.Zip(PARAM, ListModule.OfArray(new object[] { id, f, t })))
-                            .OrderBy(x => x.MethodName, StringComparer.Ordinal)
-                            .Select(x => Tuple.Create(x.MethodName, (double)x.ResponseTime))
+            Tuple<string, double>[] dr = Bootstrap.MessageStatisticsFunctions.GetMessageStatistics(this, id, f, t, SQL, PARAM, null)
+                            .OrderBy(x => x.methodName, StringComparer.Ordinal)
+                            .Select(Bootstrap.MessageStatisticsFunctions.ToMethodDuration)
                             .ToArray();
 
             var es = new Dictionary<string, double>();
@@ -200,8 +183,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         }
 
         /// <summary>
-        /// Maps the result rows to DTOs. A missing or unexpected numeric value becomes -1, a
-        /// missing date becomes DateTime.MinValue, and a missing string becomes empty.
+        /// Maps the result rows to DTOs by column position (MessageStatisticsFunctions.FullStatisticsDtoSequence).
         /// </summary>
         internal MessageStatisticsDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args)
         {
@@ -210,49 +192,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                {
-                    var rows = new List<MessageStatisticsDTO>();
-                    foreach (DataRow row in dt.Rows)
-                    {
-                        object v1 = row["RequestSize"];
-                        // Providers can return an integer column as either int or long, so both
-                        // are widened to long.
-                        long requestSize = v1 is long ? (long)v1 : v1 is int ? (long)(int)v1 : -1L;
-
-                        object v2 = row["ResponseSize"];
-                        long responseSize = v2 is long ? (long)v2 : v2 is int ? (long)(int)v2 : -1L;
-
-                        object v3 = row["ResponseTime"];
-                        long responseTime = v3 is long ? (long)v3 : v3 is int ? (long)(int)v3 : -1L;
-
-                        object v4 = row["HostProcessID"];
-                        long hostID = v4 is long ? (long)v4 : v4 is int ? (long)(int)v4 : -1L;
-
-                        object v5 = row["RequestDT"];
-                        DateTime requestDT = v5 is DateTime ? (DateTime)v5 : DateTime.MinValue;
-
-                        string messageId = row["MessageID"] as string ?? String.Empty;
-                        object v6 = row["IsFault"];
-                        bool isFault = v6 is bool ? (bool)v6 : false;
-                        string methodName = row["MethodName"] as string ?? String.Empty;
-                        object v7 = row["RowData"];
-                        // Unlike the other columns, RowData is read only as a long; an int value
-                        // gives -1.
-                        long rowData = v7 is long ? (long)v7 : -1L;
-
-                        rows.Add(new MessageStatisticsDTO(
-                                        responseSize: responseSize,
-                                        requestSize: requestSize,
-                                        responseTime: responseTime,
-                                        messageId: messageId,
-                                        isFault: isFault,
-                                        requestDT: requestDT,
-                                        hostProcessID: hostID,
-                                        methodName: methodName,
-                                        rowData: rowData));
-                    }
-                    return rows.ToArray();
-                }
+                    return Bootstrap.MessageStatisticsFunctions.FullStatisticsDtoSequence(dt).ToArray();
             }
             return new MessageStatisticsDTO[0];
         }

@@ -283,13 +283,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return (from row in dt.Rows.Cast<DataRow>()
-                            select new ProcessStatisticsDTO(
-                                DBHelper.GetIntOrZero(row["ID"]),
-                                DBHelper.GetIntOrZero(row["HostProcessID"]),
-                                DBHelper.GetDoubleOrZero(row["ProcessorTime"]),
-                                DBHelper.GetDoubleOrZero(row["WorkingSet"]),
-                                DBHelper.GetDateTimeOrMinimum(row["CreatedDate"]))).ToArray();
+                    return SeqModule.ToArray(new Bootstrap.ProcessStatisticsHelpers.ProcessStatisticsSequence(dt, null, null, 0, null));
             }
 
             return new ProcessStatisticsDTO[0];

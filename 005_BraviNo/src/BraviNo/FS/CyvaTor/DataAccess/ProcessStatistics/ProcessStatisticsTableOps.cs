@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.FSharp.Core;
-using BraviNo.FS.CyvaTor.Interfaces.ProcStatistics;
-using BraviNo.FS.CyvaTor.Interfaces.CommonInfra;
 using BraviNo.FS.CyvaTor.Common;
 
 namespace BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics

@@ -36,7 +36,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths
         {
             public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
             {
-                return new Table(dbMgr, dbProv, rp);
+                return new Table(dbMgr, dbProv);
             }
         }
 

@@ -105,11 +105,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return (from row in dt.Rows.Cast<DataRow>()
-                            select new ServiceErrorDTO
-                            {
-                                MethodName = DBHelper.GetStringOrEmpty(row["MethodName"])
-                            }).ToArray();
+                    return SeqModule.ToArray(new Bootstrap.ServiceErrorFunctions.ServiceErrorIdSequence(dt, null, null, 0, null));
             }
             return new ServiceErrorDTO[0];
 
@@ -129,8 +125,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return (from row in dt.Rows.Cast<DataRow>()
-                            select DBHelper.GetStringOrEmpty(row["ExceptionType"])).ToArray();
+                    return SeqModule.ToArray(new Bootstrap.ServiceErrorFunctions.StringSequence(dt, null, null, 0, null));
             }
             return new string[0];
         }
@@ -146,7 +141,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             Tuple<string, FSharpList<string>> statement = sql.GetRowsByDate;
 
             return getRows(statement.Item1
-            , ListModule.Zip(statement.Item2, ListModule.OfArray(new object[] { fromValue, toValue }))).OrderBy(m => m.CreatedDate.Ticks).ToArray();
+            , ListModule.Zip(statement.Item2, ListModule.OfArray(new object[] { fromValue, toValue }))).OrderBy(m => m.createdDate.Ticks).ToArray();
         }
 
         public ServiceErrorDTO[] GetRowsByMethod(string methodName)
@@ -187,8 +182,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
         }
 
         /// <summary>
-        /// Columns that are null or missing their value fall back to 0, empty, false or
-        /// DateTime.MinValue through the DBHelper getters.
+        /// Columns are read by position (ServiceErrorFunctions.ServiceErrorDtoSequence).
         /// </summary>
         internal ServiceErrorDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args)
         {
@@ -197,20 +191,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                {
-                    return (from row in dt.Rows.Cast<DataRow>()
-                            select new ServiceErrorDTO()
-                            {
-                                ID = DBHelper.GetIntOrZero(row["ID"]),
-                                HostProcessID = DBHelper.GetIntOrZero(row["HostProcessID"]),
-                                CreatedDate = DBHelper.GetDateTimeOrMinimum(row["CreatedDate"]),
-                                Details = DBHelper.GetStringOrEmpty(row["Details"]),
-                                ExceptionType = DBHelper.GetStringOrEmpty(row["ExceptionType"]),
-                                IsSync = DBHelper.GetBooleanOrFalse(row["IsSync"]),
-                                Message = DBHelper.GetStringOrEmpty(row["Message"]),
-                                MethodName = DBHelper.GetStringOrEmpty(row["MethodName"])
-                            }).ToArray();
-                }
+                    return SeqModule.ToArray(new Bootstrap.ServiceErrorFunctions.ServiceErrorDtoSequence(dt, null, null, 0, null));
             }
             return new ServiceErrorDTO[0];
         }

@@ -111,33 +111,4 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             return new StoredServiceConfigDTO[0];
         }
     }
-
-    public static partial class StoredServiceConfigTableOps
-    {
-        /// <summary>
-        /// Takes (dbPath, dbProvider) and returns a Table bound to that provider's SQL dialect.
-        /// </summary>
-        public static FSharpFunc<Tuple<string, string>, Table> getInstance
-        {
-            get
-            {
-                return StoredServiceConfigCache.StoredServiceConfigTableFactory;
-            }
-        }
-
-        [Serializable]
-        internal class TableFactoryFunc : FSharpFunc<Tuple<string, string>, Table>
-        {
-            internal TableFactoryFunc()
-            {
-            }
-
-            public override Table Invoke(Tuple<string, string> tupledArg)
-            {
-                string dbPath = tupledArg.Item1;
-                string dbProvider = tupledArg.Item2;
-                return instance(dbPath, dbProvider);
-            }
-        }
-    }
 }

@@ -28,6 +28,10 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
         {
             get { return StoredServiceConfigTableOps.getInstanceFast; }
         }
+        public static Table getInstanceForCS(string dbProvider, string tsqlConString)
+        {
+            return getInstance.Invoke(Tuple.Create(dbProvider, tsqlConString));
+        }
         /// <summary>
         /// Memoized on the (dbProvider, tsqlConString) pair. A second call with equal strings
         /// returns the cached Table instead of building a new one.
@@ -41,10 +45,11 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
         {
             public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
             {
-                return new Table(dbMgr, dbProv, rp);
+                return new Table(dbMgr, dbProv);
             }
         }
 
+        [Serializable]
         internal class TableFactoryFunc : FSharpFunc<Tuple<string, string>, Table>
         {
             public override Table Invoke(Tuple<string, string> tupledArg)

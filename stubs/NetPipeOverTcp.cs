@@ -1,0 +1,103 @@
+// Stand-in for the Windows named-pipe WCF transport (NetNamedPipeBinding), chosen off Windows only:
+// Mono's named-pipe transport has no duplex session channel and refuses a machine name as host.
+// This binding carries net.pipe:// traffic for this machine over loopback TCP with Mono's own net.tcp
+// transport (security None): each net.pipe address gets its own port on 127.0.0.1, derived from its
+// path (host ignored, case-insensitive), so a client in another process finds the server. Messages
+// keep the net.pipe address as their To header, so WCF's address filtering works as before.
+// Mono gives the endpoints of one ServiceHost that share one Binding object a single listener (the first
+// endpoint's port), so give each endpoint its own instance.
+using System;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+
+namespace Stubs
+{
+    public class NetPipeOverTcpBinding : Binding
+    {
+        public override string Scheme => "net.pipe";
+
+        public override BindingElementCollection CreateBindingElements()
+        {
+            var elements = new NetTcpBinding(SecurityMode.None).CreateBindingElements();
+            elements.Remove<TcpTransportBindingElement>();
+            elements.Add(new PipeOverTcpTransportBindingElement());
+            return elements;
+        }
+
+        // net.pipe://anyhost/Some/Path -> net.tcp://127.0.0.1:{port}/some/path, port in 10000..32767 (below
+        // the ephemeral ranges of Linux and macOS) from an FNV-1a hash of the lower-cased path.
+        public static Uri ToTcp(Uri pipeAddress)
+        {
+            var path = pipeAddress.GetComponents(UriComponents.Path, UriFormat.Unescaped).Trim('/').ToLowerInvariant();
+            uint hash = 2166136261;
+            foreach (var c in path) hash = (hash ^ c) * 16777619;
+            return new Uri("net.tcp://127.0.0.1:" + (10000 + hash % 22768) + "/" + Uri.EscapeUriString(path));
+        }
+    }
+
+    class PipeOverTcpTransportBindingElement : TcpTransportBindingElement
+    {
+        public PipeOverTcpTransportBindingElement() { }
+        PipeOverTcpTransportBindingElement(PipeOverTcpTransportBindingElement other) : base(other) { }
+        public override BindingElement Clone() => new PipeOverTcpTransportBindingElement(this);
+
+        public override IChannelListener<TChannel> BuildChannelListener<TChannel>(BindingContext context)
+        {
+            var uri = context.ListenUriBaseAddress;
+            if (!string.IsNullOrEmpty(context.ListenUriRelativeAddress))
+                uri = new Uri(uri.AbsoluteUri.TrimEnd('/') + "/" + context.ListenUriRelativeAddress.TrimStart('/'));
+            context.ListenUriBaseAddress = NetPipeOverTcpBinding.ToTcp(uri);
+            context.ListenUriRelativeAddress = "";
+            return base.BuildChannelListener<TChannel>(context);
+        }
+
+        public override IChannelFactory<TChannel> BuildChannelFactory<TChannel>(BindingContext context)
+            => new Factory<TChannel>(base.BuildChannelFactory<TChannel>(context));
+
+        // Hands each channel to the net.tcp factory with the mapped address as Via; the To stays net.pipe.
+        class Factory<TChannel> : ChannelFactoryBase<TChannel>
+        {
+            readonly IChannelFactory<TChannel> inner;
+            public Factory(IChannelFactory<TChannel> inner) { this.inner = inner; }
+            public override T GetProperty<T>() => inner.GetProperty<T>();
+            protected override TChannel OnCreateChannel(EndpointAddress address, Uri via)
+            {
+                try { return inner.CreateChannel(address, NetPipeOverTcpBinding.ToTcp(via ?? address.Uri)); }
+                catch (SocketException e) { throw new EndpointNotFoundException("There was no endpoint listening at " + address.Uri + ".", e); }
+            }
+            protected override void OnOpen(TimeSpan timeout) => inner.Open(timeout);
+            protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) => inner.BeginOpen(timeout, callback, state);
+            protected override void OnEndOpen(IAsyncResult result) => inner.EndOpen(result);
+            protected override void OnClose(TimeSpan timeout) => inner.Close(timeout);
+            protected override void OnAbort() => inner.Abort();
+        }
+    }
+
+    // The metadata behaviour of a host whose endpoints use the net.pipe scheme: before the host opens it
+    // moves every net.pipe endpoint that is not on the stand-in (the mex endpoint that
+    // MetadataExchangeBindings.CreateMexNamedPipeBinding builds, which Mono refuses on a machine name)
+    // onto NetPipeOverTcpBinding; otherwise it is Mono's ServiceMetadataBehavior.
+    public class NetPipeMetadataBehavior : ServiceMetadataBehavior, IServiceBehavior
+    {
+        static readonly System.Reflection.InterfaceMapping map = typeof(ServiceMetadataBehavior).GetInterfaceMap(typeof(IServiceBehavior));
+
+        void Base(string name, params object[] args)
+            => map.TargetMethods[Array.FindIndex(map.InterfaceMethods, m => m.Name == name)].Invoke(this, args);
+
+        void IServiceBehavior.Validate(ServiceDescription description, ServiceHostBase host)
+        {
+            foreach (var ep in description.Endpoints)
+                if (ep.Binding.Scheme == "net.pipe" && !(ep.Binding is NetPipeOverTcpBinding)) ep.Binding = new NetPipeOverTcpBinding();
+            Base("Validate", description, host);
+        }
+
+        void IServiceBehavior.AddBindingParameters(ServiceDescription description, ServiceHostBase host,
+            System.Collections.ObjectModel.Collection<ServiceEndpoint> endpoints, BindingParameterCollection parameters)
+            => Base("AddBindingParameters", description, host, endpoints, parameters);
+
+        void IServiceBehavior.ApplyDispatchBehavior(ServiceDescription description, ServiceHostBase host)
+            => Base("ApplyDispatchBehavior", description, host);
+    }
+}
