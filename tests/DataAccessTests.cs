@@ -53,11 +53,12 @@ namespace Tests
         [Fact]
         public void Logger_lines_reach_the_Log_table_and_are_read_by_process_and_level_and_deleted()
         {
+            var log = LogTableOps.getInstanceForCS(TestData.Prov, TestData.Con);
+            log.DeleteLogsByHostProcessId(TestData.Pid);
             Logger.logError("e");
             Logger.logWarn("w");
             Logger.logInfo("i");
             Logger.logDebug("d");
-            var log = LogTableOps.getInstanceForCS(TestData.Prov, TestData.Con);
             var all = log.GetLogsByHostProcessId(TestData.Pid);
             Assert.Equal(new[] { "e", "w", "i" }, all.Select(l => l.Message));
             Assert.Equal(new[] { "Error", "Warning", "Info" }, all.Select(l => l.LogLevel.ToString()));

@@ -437,6 +437,10 @@ namespace Bootstrap {
                 this.uri = uri;
             }
 
+            public override bool Invoke(Tuple<Uri, string, string> t) {
+                return Equals(t.Item1, uri);
+            }
+
         }
         [Serializable]
         internal class ProcessLogFetcher : FSharpFunc<Tuple<Uri, string, string>, FSharpOption<LogEntry[]>> {
@@ -591,6 +595,11 @@ namespace Bootstrap {
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll @this;
+
+            internal HostedServiceLookup(System.Collections.Generic.List<int> toBeRemoved, global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll @this) {
+                this.toBeRemoved = toBeRemoved;
+                this.@this = @this;
+            }
 
             /// <summary>
             /// Maps one hosted-service key (admin URI, service type, path) to its live details. It

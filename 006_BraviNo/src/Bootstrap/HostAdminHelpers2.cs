@@ -13,6 +13,7 @@ using BraviNo.FS.CyvaTor.DataAccess.MessageInspector;
 using BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
+using BraviNo.FS.CyvaTor.Plugins;
 using BraviNo.FS.CyvaTor.Interfaces;
 
 namespace Bootstrap
@@ -37,7 +38,7 @@ namespace Bootstrap
             FaultDetailBehavior = HostAdminSvcOps.DebugBehaviorOverride;
         }
 
-        internal static Table GetMessageInspectorTable(ServiceContext ctx)
+        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table GetMessageInspectorTable(ServiceContext ctx)
         {
             var msgInspTblOps = MessageInspectorTableOps.getInstance;
             

@@ -125,17 +125,14 @@ namespace Bootstrap
     }
     /// <summary>
     /// The event handle is set before the lazy collection is created, so a HostCollection built
-    /// later already finds it. The StaticInitLevel values record how far static setup has
-    /// progressed.
+    /// later already finds it.
     /// </summary>
     static HostingOps()
     {
       HostCollection.serviceHostEventHandle = ServiceHostEventHandleOps.instance;
-      HostCollection.StaticInitLevel = 4;
       // Lazy creation: the HostCollection constructor does not run until the instance is first
       // read.
       HostCollection._instance = LazyExtensions.Create<HostCollection>(new HostCollectionFactory());
-      HostCollection.StaticInitLevel = 5;
     }
     [System.Serializable]
     internal sealed class HostCollectionFactory : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, HostCollection>

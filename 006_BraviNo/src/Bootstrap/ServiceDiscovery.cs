@@ -11,7 +11,7 @@ using BraviNo.FS.CyvaTor.DynamicHosting;
 
 namespace Bootstrap
 {
-    internal static class ServiceDiscovery
+    internal static partial class ServiceDiscovery
     {
         internal static readonly string RemoteTypeLoaderFullName = typeof(RemoteTypeLoader).FullName;
         internal static readonly string LoaderAssemblyFileName = Path.GetFileName(typeof(RemoteTypeLoader).Assembly.Location);

@@ -105,8 +105,8 @@ namespace Bootstrap
 
                 // A table instance is obtained for each host, using the current provider and
                 // connection string from the hosting context.
-                CurrentServicesTable.Table curServices =
-                    CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(
+                BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table curServices =
+                    BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(
                         new Tuple<string, string>(
                             ServiceHostingContext.Instance.DbProvider.Value,
                             ServiceHostingContext.Instance.TSqlConstring.Value));

@@ -40,5 +40,6 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
         public string ServiceName { get { return this.svcFullName; } }
         public string Path { get { return this.path; } }
         public int HostProcessID { get { return this.hostProcId; } }
+        public string ServiceAssemblyFile { get { return this.svcAssemblyFile; } }
     }
 }

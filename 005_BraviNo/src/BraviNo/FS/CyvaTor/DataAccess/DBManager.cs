@@ -136,9 +136,16 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             {
             }
 
+            // The native SQLite library beside the programs, also for domains that shadow-copy System.Data.SQLite.
+            static SQLiteDbManager()
+            {
+                Stubs.StandIns.MapNative("SQLite.Interop.dll", BraviNo.FS.CyvaTor.Common.Utils.exePath);
+            }
+
             protected override DbConnection connect()
             {
-                return new SQLiteConnection(conString);
+                // No command joins an ambient transaction: each runs on its own.
+                return new SQLiteConnection(new SQLiteConnectionStringBuilder(conString) { Enlist = false }.ConnectionString);
             }
 
             public override void CompressDb()

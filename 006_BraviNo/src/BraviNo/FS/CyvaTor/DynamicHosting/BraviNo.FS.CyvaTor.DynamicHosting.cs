@@ -17,6 +17,11 @@ using System.Xml;
 
 namespace BraviNo.FS.CyvaTor.DynamicHosting {
   public static partial class HostLoader {
+    /// <summary>An artifact of a discovered service: (name, assembly-qualified name, version, contract, config file, REST, runtime).</summary>
+    internal static IHostArtifact createSvcType(string groupName, string path, string svcName, string svcAqn, string version, string contract, string configFile, bool isRest, string runtime) {
+      return HostArtifactOps.createWithHost(groupName, 0, svcName, svcAqn, version, contract, path, configFile, DateTime.Now, null, "", "", "", isRest, runtime);
+    }
+
     public static Tuple<string, string, string, string, string, bool, string>[] loadTypesToTempDomain(string path, string domainCfgFile, string[] svcCfgFiles) {
       AppDomain appDomain = DomainManager.domainMgr.Create("TempDomain", Utils.exePath, domainCfgFile, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
       Tuple<string, string, string, string, string, bool, string>[] result;
@@ -119,9 +124,9 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         string fo = files[i];
         Logger.logDebug("found file:" + fo);
       }
-      // Only the named config file is searched for services, and the same name also serves as the
-      // temporary domain's config.
-      Tuple<string, string, string, string, string, bool, string>[] svcTypes = loadTypesToTempDomain(path, cfgFilename, new string[1] { cfgFilename });
+      // Only the named config file is searched for services, and it also serves as the temporary
+      // domain's config.
+      Tuple<string, string, string, string, string, bool, string>[] svcTypes = loadTypesToTempDomain(path, Path.Combine(path, cfgFilename), new string[1] { Path.Combine(path, cfgFilename) });
       if (svcTypes.Length > 0) {
         return HostLoader.createLoadResult(groupName, path, svcTypes, new string[1] { Path.Combine(path, cfgFilename) }, files);
       }

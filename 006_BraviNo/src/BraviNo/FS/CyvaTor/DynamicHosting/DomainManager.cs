@@ -8,6 +8,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 {
   public static partial class DomainManager
   {
+    internal static object CreateInstanceInDomain(AppDomain d, string assemblyFile, string typeName)
+    {
+      return d.CreateInstanceFromAndUnwrap(System.IO.Path.Combine(BraviNo.FS.CyvaTor.Common.Utils.exePath, assemblyFile), typeName);
+    }
+
     /// <summary>
     /// Always throws; the type parameter only lets the call stand where a value is expected.
     /// </summary>

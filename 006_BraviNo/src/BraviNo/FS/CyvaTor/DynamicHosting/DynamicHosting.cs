@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
-using BraviNo.CS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.FS.CyvaTor.Plugins;
@@ -15,10 +14,6 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
   [Serializable]
   public class HostProcessInfo {
 
-    /// <summary>
-    /// Reading Instance forces _instance, so _instance must be assigned before the first read or
-    /// this throws a null reference.
-    /// </summary>
     public static HostProcessInfo Instance {
       get { return _instance.Value; }
     }
@@ -40,7 +35,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       tableNames = new List<string>();
     }
 
-    internal static Lazy<HostProcessInfo> _instance;
+    internal static Lazy<HostProcessInfo> _instance = Microsoft.FSharp.Control.LazyExtensions.Create<HostProcessInfo>(new Bootstrap.ProcessMonitor.HostProcessInfoFactory());
 
     public void Monitor(String repoName) {
       // Duplicates are kept, and nothing here guards concurrent adds to the list.

@@ -24,8 +24,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     {
         internal Dictionary<string, string> _groupNames = new Dictionary<string, string>();
         internal Readonly<LogManager> _logMgr = new Readonly<LogManager>();
-        internal Readonly<CurrentServicesTable.Table> _curSvctbl = new Readonly<CurrentServicesTable.Table>();
-        internal Readonly<FSharpList<MessageInspector.Table>> _msgInspTables = new Readonly<FSharpList<MessageInspector.Table>>();
+        internal Readonly<DataAccess.CurrentServicesTable.Table> _curSvctbl = new Readonly<DataAccess.CurrentServicesTable.Table>();
+        internal Readonly<FSharpList<DataAccess.MessageInspector.Table>> _msgInspTables = new Readonly<FSharpList<DataAccess.MessageInspector.Table>>();
         internal HostProcessInfo processStatMon = HostProcessInfo.Instance;
 
         /// <summary>
@@ -74,14 +74,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     _groupNames[svcAssemblyQualfiedName] = groupName;
                 }
 
-                HostAdminOperations.setup(
-                    groupName,
-                    adminUrl,
-                    svcAssemblyQualfiedNames,
-                    path,
-                    dbProvider,
-                    tsqlConString,
-                    null);
+                new HostAdminHelpers2.SetupTask(this, groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString).Invoke(null);
                 return null;
             }));
         }
@@ -110,7 +103,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         {
             withLog<Unit>(FSharpFunc<Unit, Unit>.FromConverter(_ =>
             {
-                HostAdminOperations.stop();
+                new HostAdminHelpers2.StopAllServiceHostsTask().Invoke(null);
                 return null;
             }));
         }

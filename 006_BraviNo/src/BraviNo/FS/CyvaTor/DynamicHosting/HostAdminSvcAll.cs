@@ -22,8 +22,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         internal System.Collections.Generic.List<Tuple<Uri, string, string>> _hostedServices =
             new System.Collections.Generic.List<Tuple<Uri, string, string>>();
 
-        internal CurrentServicesTable.Table getCurSvcTable() => 
-            CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(
+        internal DataAccess.CurrentServicesTable.Table getCurSvcTable() => 
+            DataAccess.CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(
                 new Tuple<string, string>(
                     ServiceHostingContext.Instance.DbProvider.Value,
                     ServiceHostingContext.Instance.TSqlConstring.Value));
@@ -90,7 +90,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             var pids = new System.Collections.Generic.List<int>();
             HostedServiceDetails[] res = HostAdminHelpers.GetHostedServiceDetails(this, pids);
                     
-            foreach (int i in pids)
+            foreach (int i in pids.Distinct().OrderByDescending(x => x))
                 if (_hostedServices.Count > 0 && _hostedServices.Count - 1 >= i)
                     _hostedServices.RemoveAt(i);
             return res;
@@ -138,7 +138,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         void IHostAdminAllOperations.ChangeGroup(Uri uri, string svcAssmQualified, string newGroupName)
         {
-            FSharpOption<Tuple<Uri, string, string>> res = tryGetSvcByUri(uri);
+            FSharpOption<Tuple<Uri, string, string>> res = tryGetSvc(uri, Utils.parseAssemblyQualifiedName(svcAssmQualified)["Type"]);
             if (null == res)
                 return;
             IHostAdmin client = HostAdminSvcOps.client(res.Value.Item1.ToString());
@@ -159,7 +159,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                         uri, svcName, 
                         PluginManifestOps.getValidPlugins(
                             FSharpFunc<Config.Plugins, bool>.FromConverter(
-                                ext => ext.Contains(foundSvc.Value.Item2)))));
+                                ext => PluginManifestOps.serviceMatchedFilter(foundSvc.Value.Item2, ext)))));
         }
 
         void IHostAdminAllOperations.Setup(string dbProvider, string tsqlConString)
@@ -246,7 +246,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     uri, svcFQName,
                     PluginManifestOps.getValidPlugins(
                         FSharpFunc<Config.Plugins, bool>.FromConverter(
-                            ext => ext.Contains(svcFQName)))));
+                            ext => PluginManifestOps.serviceMatchedFilter(svcFQName, ext)))));
 
             IHostAdmin client = HostAdminSvcOps.client(admin.ToString());
             ServiceDetails[] inspected = ArrayModule.Filter(
@@ -271,9 +271,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                         plugins).Select(plugin => plugin.Name);
                 PluginListing[] pluginsToLoad =
                     pluginnames.Select(
-                        plugin => 
-                            plugins.First(p => 
-                                string.Equals(p.Name, plugin))).ToArray();
+                        plugin => new HostAdminHelpers.PluginListingBuilder(plugins).Invoke(plugin)).ToArray();
                 client.Start(
                     new ProcessCredentials("u", "p", "d"), 
                     pluginsToLoad, 
@@ -391,7 +389,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 uri, svcName, 
                 PluginManifestOps.getValidPlugins(
                     FSharpFunc<Config.Plugins, bool>.FromConverter(
-                        ext => ext.Contains(foundSvc.Value.Item2)))));
+                        ext => PluginManifestOps.serviceMatchedFilter(foundSvc.Value.Item2, ext)))));
 
 
             var pluginListings  =
@@ -405,7 +403,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             if (plugins.Length > 0)
             {
                 var client = HostAdminSvcOps.client(uri.ToString());
-                return pluginListings.Select(_ => PluginUtil.loadPlugin(client, _.Item2, new ProcessCredentials("user", "pwd", "domain"))).SelectMany(_ => _).ToArray();
+                return pluginListings.Select(_ => new HostAdminHelpers.PluginLoader(client).Invoke(Tuple.Create(_.Item1, _.Item2))).SelectMany(_ => _).ToArray();
             }
             else
             {
@@ -430,7 +428,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
                 if (null == found)
                 {
-                    IEnumerable<IHostArtifact> hartifacts = artifacts.Select(r => r.createFromHostArtifact());
+                    IEnumerable<IHostArtifact> hartifacts = artifacts.Select(r => new HostAdminHelpers.HostArtifactConverter().Invoke(r));
                     Uri uri = HostLoader.loader.HostService(
                             domainName,
                             path,
@@ -509,12 +507,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             }
             else
             {
-                var detailsInCache = Choose(
-                    FSharpFunc<Tuple<Uri, string, string>, FSharpOption<LogEntry[]>>.FromConverter(
-                        h => h.Item1.ToString().Contains(procID.ToString())
-                            ? FSharpOption<LogEntry[]>.Some(HostLogOps.getAll(h.Item1.ToString()))
-                            : FSharpOption<LogEntry[]>.None),
-                    _hostedServices);
+                var detailsInCache = Choose(new HostAdminHelpers.ProcessLogFetcher(procID), _hostedServices);
                 if (Length(detailsInCache) > 0)
                     return Head(detailsInCache);
                 else

@@ -19,6 +19,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         public static IHostAdmin client(string adminUrl)
         { return new HostAdminClient(adminUrl); }
 
+        internal static string adminSvcName => typeof(HostAdminSvc).AssemblyQualifiedName;
+
         /// <summary>
         /// This exposes the shared fault-detail debug behavior for callers that configure their own
         /// hosts.
@@ -43,7 +45,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // Behaviors must be added before the host is opened, because WCF locks the description
             // at Open. The metadata behavior is what lets the "mex" endpoint serve metadata.
             svcHost.Description.Behaviors.Add(WCFUtils.metadataBehavior(adminUrl));
-            configureDebugBehavior(svcHost, null);
+            svcHost.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             // The name is a relative address, so WCF resolves it against the base address given to
             // the constructor. The returned string rebuilds that same address with a "/"
             // separator.

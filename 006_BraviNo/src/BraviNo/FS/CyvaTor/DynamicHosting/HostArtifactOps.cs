@@ -4,12 +4,13 @@ using System.Runtime.CompilerServices;
 using Microsoft.FSharp.Core;
 using BraviNo.FS.CyvaTor;
 using BraviNo.FS.CyvaTor.Entities;
+using BraviNo.FS.CyvaTor.Plugins;
 using BraviNo.FS.CyvaTor.Interfaces;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 
 namespace BraviNo.FS.CyvaTor.DynamicHosting
 {
-  public static class HostArtifactOps
+  public static partial class HostArtifactOps
   {
     /// <summary>
     /// Always throws; the type parameter only lets the call stand where a value is expected.
@@ -44,6 +45,15 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       return new HostArtifactImpl(groupName, svcId, svcName, svcAssemblyQualifiedName, svcVersion,
         contract, path, configFile, dateHosted, svchost, user, password, 
         domain, isRest, runtimeVer);
+    }
+
+    public static IHostArtifact create(string groupName, int svcId,
+      string svcName, string svcAssemblyQualifiedName, string svcVersion,
+      string contract, string path, string configFile, DateTime dateHosted,
+      string user, string password, string domain, bool isRest, string runtimeVer)
+    {
+      return createWithHost(groupName, svcId, svcName, svcAssemblyQualifiedName, svcVersion,
+        contract, path, configFile, dateHosted, null, user, password, domain, isRest, runtimeVer);
     }
 
     /// <summary>

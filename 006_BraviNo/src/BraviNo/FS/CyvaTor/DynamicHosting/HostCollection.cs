@@ -25,7 +25,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// <summary>
         /// One shared collection per application domain, created on first use.
         /// </summary>
-        internal static readonly Lazy<HostCollection> _instance =
+        internal static Lazy<HostCollection> _instance =
             new Lazy<HostCollection>(() =>
                     new HostCollection());
 
@@ -177,7 +177,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             return vals.Select(it =>
             {
                 var pluginBase = it.Item2;
-                var name = pluginBase.Name;
+                var name = it.Item3;
                 var exc = it.Item4;
                 return new Tuple<string, PluginBase, FSharpOption<Exception>>(name, pluginBase, exc);
             });

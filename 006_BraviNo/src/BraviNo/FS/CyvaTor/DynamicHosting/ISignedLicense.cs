@@ -12,3 +12,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     Tuple<bool, string> Validate(IBraviNoLicense license);
   }
 }
+
+namespace BraviNo.FS.CyvaTor.Config
+{
+  public interface IBraviNoLicense
+  {
+    BraviNo.FS.CyvaTor.DynamicHosting.LicenseMode Mode { get; }
+  }
+}

@@ -83,7 +83,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       public void CheckLicense()
       {
         // Only the call matters here; the license it returns is not used.
-        LicenseDataOps.tbl.GetLicense();
+        LicenseDataOps.LicenseDataSource.GetLicense();
       }
 
       /// <summary>
@@ -138,7 +138,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
       public bool IsRegistered()
       {
-        return LicenseDataOps.tbl.GetLicense().IsRegistered;
+        return LicenseDataOps.LicenseDataSource.GetLicense().IsRegistered;
       }
     }
 

@@ -8,6 +8,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         void ValidateSecret(DateTime p0, DateTime p1, string p2);
     }
 
+    public class ReleaseManifest
+    {
+    }
+
     public interface IUpdateCheck
     {
         bool IsNewVersionAvailable();
@@ -24,6 +28,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         Trial = 0,
         Personal = 1,
         Enterprise = 2,
+        Developer = 4,
+        TimeRestricted = 5,
+        WindowsService = 6,
+        LegacyWindowsService = 7,
+        InstallWindowsService = 8,
         Tester = 3
     }
 

@@ -11,6 +11,17 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 {
   public static partial class LoadResultOps
   {
+    internal static IHostArtifact mapFromHostArtifact(HostArtifact a)
+    {
+      return new Bootstrap.HostAdminHelpers.HostArtifactConverter().Invoke(a);
+    }
+
+    internal static HostArtifact mapToHostArtifact(IHostArtifact a)
+    {
+      return new HostArtifact(a.GroupName, a.ServiceID, a.ServiceName, a.ServiceAssemblyQualifiedName, a.ServiceVersion, a.Contract,
+        a.Path, a.ConfigFullPath, a.HostProcessIdentity.Username, a.HostProcessIdentity.Password, a.HostProcessIdentity.Domain, a.IsREST, a.RuntimeVersion);
+    }
+
     /// <summary>
     /// Builds the interface view of a load result from the given arrays as they are; nothing is
     /// checked or copied.

@@ -14,13 +14,26 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     public class LogManager
     {
         internal string dbProvider;
-        internal LogTable.Table logTable;
+        internal DataAccess.LogTable.Table logTable;
         public LogManager(string dbProvider, string tsqlConstring)
         {
             this.dbProvider = dbProvider;
             // The log table is bound once at construction to the given provider and connection
             // string.
-            logTable = LogTable.LogTableOps.getInstance.Invoke(new System.Tuple<string, string>(this.dbProvider, tsqlConstring));
+            logTable = DataAccess.LogTable.LogTableOps.getInstance.Invoke(new System.Tuple<string, string>(this.dbProvider, tsqlConstring));
+        }
+
+        /// <summary>Removes every log entry.</summary>
+        internal void Cleanup()
+        {
+            logTable.DeletAllLogs();
+        }
+
+        /// <summary>Removes the log entries of this process.</summary>
+        internal void cleanupErrorLogs(string reason)
+        {
+            Logger.logInfo(reason);
+            logTable.DeleteLogsByHostProcessId(System.Diagnostics.Process.GetCurrentProcess().Id);
         }
 
         internal LogEntry[] dtoToLogEntry(LogDTO[] logs)

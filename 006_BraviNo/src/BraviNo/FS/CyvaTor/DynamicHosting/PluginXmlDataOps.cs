@@ -8,12 +8,23 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 {
   public static partial class PluginXmlDataOps
   {
+    /// <summary>One manifest's plugins matched to a service: the manifest file and its plugins' document element.</summary>
+    internal static PluginXmlData mapper(Config.Plugins plugins, string file, string svc)
+    {
+      return new PluginXmlData(file, file, BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(BraviNo.FS.CyvaTor.Common.Utils.serialize(plugins)).Value.DocumentElement);
+    }
+
+    internal static PluginXmlData mapper2(string file, Config.Plugins plugins, string svc)
+    {
+      return mapper(plugins, file, svc);
+    }
+
     /// <summary>
     /// Converts each (plugin, string, string) tuple through mapper, keeping order; a null array
     /// throws and an empty one gives an empty result.
     /// </summary>
     public static PluginXmlData[] createFrom(
-      Tuple<Plugins, string, string>[] instances)
+      Tuple<Config.Plugins, string, string>[] instances)
     {
       if (instances == null) throw new ArgumentNullException("array");
       int lengthTmp = instances.Length;
@@ -30,7 +41,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     /// Same as createFrom but for tuples ordered (string, plugin, string), passed to mapper2.
     /// </summary>
     public static PluginXmlData[] createFrom2(
-      Tuple<string, Plugins, string>[] instances)
+      Tuple<string, Config.Plugins, string>[] instances)
     {
       if (instances == null) throw new ArgumentNullException("array");
       int lengthTmp = instances.Length;

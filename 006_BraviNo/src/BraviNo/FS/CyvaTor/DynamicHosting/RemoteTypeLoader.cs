@@ -141,7 +141,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             var uiPlugin = pluginCheckT.Item1.Value;
             var supportedServiceF = pluginCheckT.Item3;
             return SeqModule.ToArray<Tuple<bool, string, FSharpOption<Config.Plugins>>>(
-                new ServiceDiscovery.PluginCheckSequence(supportedServiceF, uiPlugin.NodeUIPlugins, null, null, 0, null));
+                new ServiceDiscovery.PluginCheckSequence(supportedServiceF, uiPlugin.NodeUIPlugins));
         }
 
         public Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>[] LoadServiceHostPlugins(string pluginElemStr, string svcAssemblyQualifiedName)
@@ -157,7 +157,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             var supportedServiceF = pluginCheckT.Item3;
 
             return SeqModule.ToArray<Tuple<bool, string, FSharpOption<Config.Plugins>>>(
-                new ServiceDiscovery.ServiceHostPluginCheckSequence(plugin1, supportedServiceF, null, null, 0, null));
+                new ServiceDiscovery.ServiceHostPluginCheckSequence(plugin1, supportedServiceF));
         }
 
         public Tuple<string, string, string>[] GetServiceInterfaces(string dbProvider, string tsqlConString, string path, string[] svcCfgFiles)
@@ -179,7 +179,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 Logger.logInfo("Loading assemblies via config. AppDomain:" + AppDomain.CurrentDomain.FriendlyName);
                 // Only hosts recorded in the current services table whose entries match the path
                 // and the class names from config are loaded.
-                var currentServiceTable = CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(new Tuple<string, string>(dbProvider, tsqlConString));
+                var currentServiceTable = DataAccess.CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(new Tuple<string, string>(dbProvider, tsqlConString));
                 var allImpTypes =
                     ArrayModule.Collect<Type[], Type>(new ServiceDiscovery.IdentityTypeArray(),
                         ListModule.ToArray(

@@ -5,6 +5,8 @@ using BraviNo.FS.CyvaTor.Common;
 
 namespace BraviNo.FS.CyvaTor.DynamicHosting
 {
+  public enum PerfCounterState { Off, ServiceOnly, All }
+
   public static partial class WCFConfigTraceOps
   {
     private const string DiagnosticsTemplate =

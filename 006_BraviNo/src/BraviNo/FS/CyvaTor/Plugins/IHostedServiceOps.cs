@@ -1,4 +1,5 @@
 using System;
+using BraviNo.FS.CyvaTor.Entities;
 using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;

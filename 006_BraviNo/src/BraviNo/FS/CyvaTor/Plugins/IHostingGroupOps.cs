@@ -25,40 +25,9 @@ namespace BraviNo.FS.CyvaTor.Plugins
         throw new ArgumentNullException("array");
       IEndPoint[] endPoints = new IEndPoint[epArr.Length];
       for (int i = 0; i < epArr.Length; i++)
-        endPoints[i] = jo(epArr[i]);
+        endPoints[i] = IEndpointOps.create(epArr[i].Name, epArr[i].BindingTypeName, epArr[i].Contract, epArr[i].Address);
       IProcessCredentials credentials = IProcessCredentialsOps.create(svc.ServiceDetails.HostProcessIdentity.Username, svc.ServiceDetails.HostProcessIdentity.Password, svc.ServiceDetails.HostProcessIdentity.Domain);
-      HostState state;
-      // Each admin-side state maps to the state of the same name. Any value not listed throws
-      // instead of being passed through.
-      switch (svc.ServiceDetails.HostState)
-      {
-        case Is2WayHosted.IsFalse:
-          state = HostState.IsFalse;
-          break;
-        case Is2WayHosted.IsTrue:
-          state = HostState.IsTrue;
-          break;
-        case Is2WayHosted.IsNull:
-          state = HostState.IsNull;
-          break;
-        case Is2WayHosted.DoesNotExist:
-          state = HostState.DoesNotExist;
-          break;
-        case Is2WayHosted.NotResponding:
-          state = HostState.NotResponding;
-          break;
-        case Is2WayHosted.AccessDenied:
-          state = HostState.AccessDenied;
-          break;
-        case Is2WayHosted.SecurityError:
-          state = HostState.SecurityError;
-          break;
-        case Is2WayHosted.Error:
-          state = HostState.Error;
-          break;
-        default:
-          throw new Exception("unknown host state");
-      }
+      HostState state = svc.ServiceDetails.HostState;
       // The process id comes from the service's own process environment, not from the admin
       // client.
       return IHostedServiceOps.create(adminClient, new Uri(svc.HostAdminUrl), (IEnumerable<IEndPoint>) endPoints, state, svc.ServiceDetails.Path, svc.ServiceDetails.Contract, svc.ServiceDetails.ServiceName, svc.ServiceDetails.ServiceFullName, svc.ServiceDetails.ServiceVersion, svc.ServiceDetails.ConfigFile, svc.ServiceDetails.DateHosted, svc.ServiceDetails.ProcessEnvironment.ProcessID, credentials, svc.ServiceDetails.Repository, svc.ServiceDetails.UniqueID, svc.ServiceDetails.RuntimeVersion);

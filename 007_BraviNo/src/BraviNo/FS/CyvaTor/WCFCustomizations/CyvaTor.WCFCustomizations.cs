@@ -27,6 +27,13 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     internal BraviNo.FS.CyvaTor.Common.Readonly<BraviNo.FS.CyvaTor.Plugins.IMatchedService> matchedService;
     
     internal BraviNo.FS.CyvaTor.Common.Readonly<System.Collections.Specialized.NameValueCollection> _settings;
+    void IServiceHostPlugin.Setup(IMatchedService matched, NameValueCollection settings) {
+      this.matchedService.SetOnce(matched);
+      this._settings.SetOnce(settings);
+    }
+
+    void IServiceHostPlugin.Close() {
+    }
     /// <summary>
     /// Returns null: this plugin only adds behaviors to a host built elsewhere and never builds one
     /// itself.
@@ -84,6 +91,27 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     public int RemoveXsdImports(XmlSchema schema) {
       return MexSupport.XmlSchemaImportPruner.RemoveSchemaImports(schema, 0);
     }
+
+    void IWsdlExportExtension.ExportEndpoint(WsdlExporter exporter, WsdlEndpointConversionContext context) {
+      foreach (XmlSchema schema in exporter.GeneratedXmlSchemas.Schemas()) {
+        this.RemoveXsdImports(schema);
+      }
+    }
+
+    void IWsdlExportExtension.ExportContract(WsdlExporter exporter, WsdlContractConversionContext context) {
+    }
+
+    void IEndpointBehavior.AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) {
+    }
+
+    void IEndpointBehavior.ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) {
+    }
+
+    void IEndpointBehavior.ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher) {
+    }
+
+    void IEndpointBehavior.Validate(ServiceEndpoint endpoint) {
+    }
   }
   
   
@@ -119,6 +147,19 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     }
     
     internal FSharpFunc<IOperationInvoker, IOperationInvoker> f_createInvoker;
+
+    void IOperationBehavior.ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation d) {
+      d.Invoker = this.f_createInvoker.Invoke(d.Invoker);
+    }
+
+    void IOperationBehavior.AddBindingParameters(OperationDescription operationDescription, BindingParameterCollection bindingParameters) {
+    }
+
+    void IOperationBehavior.ApplyClientBehavior(OperationDescription operationDescription, ClientOperation clientOperation) {
+    }
+
+    void IOperationBehavior.Validate(OperationDescription operationDescription) {
+    }
   }
   
   [Serializable]
@@ -166,7 +207,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
         ListModule.Iterate<Tuple<Uri, FSharpOption<ServiceMetadataBehavior>>>(
           new MexSupport.MetadataEndpointOps.MexEndpointAdder(this),
           SeqModule.ToList<Tuple<Uri, FSharpOption<ServiceMetadataBehavior>>>(
-            new MexSupport.MetadataEndpointOps.BaseAddressEnumerator(this, behavior, null, null, 0, null)));
+            new MexSupport.MetadataEndpointOps.BaseAddressEnumerator(this, behavior)));
         return;
       }
     }
@@ -219,8 +260,29 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     internal BraviNo.FS.CyvaTor.Common.Readonly<BraviNo.FS.CyvaTor.Plugins.IMatchedService> matchedService;
     
     internal BraviNo.FS.CyvaTor.Common.Readonly<System.Collections.Specialized.NameValueCollection> _settings;
+    void IServiceHostPlugin.Setup(IMatchedService matched, NameValueCollection settings) {
+      this.matchedService.SetOnce(matched);
+      this._settings.SetOnce(settings);
+    }
+
+    void IServiceHostPlugin.Close() {
+    }
     ServiceHost IServiceHostPlugin.CreateHost() {
       return new ServiceHost[] {((ServiceHost)null)}[0];
+    }
+
+    /// <summary>
+    /// Adds the message-tracing behaviour to every endpoint, with the map from each operation's action to its name.
+    /// </summary>
+    bool IServiceHostPlugin.AddCustomBehavior(ServiceHost host) {
+      foreach (ServiceEndpoint endpoint in host.Description.Endpoints) {
+        var map = new Dictionary<string, string>();
+        foreach (OperationDescription op in endpoint.Contract.Operations) {
+          map[op.Messages[0].Action] = op.Name;
+        }
+        endpoint.Behaviors.Add(MessageTracerOps.messageBehavior(this.matchedService.Value, this._settings.Value, map));
+      }
+      return true;
     }
   }
   
@@ -237,8 +299,29 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     internal BraviNo.FS.CyvaTor.Common.Readonly<BraviNo.FS.CyvaTor.Plugins.IMatchedService> matchedService;
     
     internal BraviNo.FS.CyvaTor.Common.Readonly<System.Collections.Specialized.NameValueCollection> _settings;
+    void IServiceHostPlugin.Setup(IMatchedService matched, NameValueCollection settings) {
+      this.matchedService.SetOnce(matched);
+      this._settings.SetOnce(settings);
+    }
+
+    void IServiceHostPlugin.Close() {
+    }
     ServiceHost IServiceHostPlugin.CreateHost() {
       return new ServiceHost[] {((ServiceHost)null)}[0];
+    }
+
+    /// <summary>
+    /// Adds the message-statistics behaviour to every endpoint, with the map from each operation's action to its name.
+    /// </summary>
+    bool IServiceHostPlugin.AddCustomBehavior(ServiceHost host) {
+      foreach (ServiceEndpoint endpoint in host.Description.Endpoints) {
+        var map = new Dictionary<string, string>();
+        foreach (OperationDescription op in endpoint.Contract.Operations) {
+          map[op.Messages[0].Action] = op.Name;
+        }
+        endpoint.Behaviors.Add(MessageStatisticsOps.messageBehavior(this.matchedService.Value, this._settings.Value, map));
+      }
+      return true;
     }
   }
   
@@ -248,6 +331,12 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
   [CompilationMapping(SourceConstructFlags.ObjectType)]
   public class MexForAllPlugin : IServiceHostPlugin {
     public MexForAllPlugin() {
+    }
+
+    void IServiceHostPlugin.Setup(IMatchedService matched, NameValueCollection settings) {
+    }
+
+    void IServiceHostPlugin.Close() {
     }
     ServiceHost IServiceHostPlugin.CreateHost() {
       return new ServiceHost[] {((ServiceHost)null)}[0];

@@ -86,6 +86,18 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
           dispatcher.ErrorHandlers.Add(errhandler);
         }
       }
+
+      void global::System.ServiceModel.Description.IServiceBehavior.AddBindingParameters(
+          global::System.ServiceModel.Description.ServiceDescription description,
+          global::System.ServiceModel.ServiceHostBase host,
+          global::System.Collections.ObjectModel.Collection<global::System.ServiceModel.Description.ServiceEndpoint> endpoints,
+          global::System.ServiceModel.Channels.BindingParameterCollection parameters) {
+      }
+
+      void global::System.ServiceModel.Description.IServiceBehavior.Validate(
+          global::System.ServiceModel.Description.ServiceDescription description,
+          global::System.ServiceModel.ServiceHostBase host) {
+      }
     }
   }
 }

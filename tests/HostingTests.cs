@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using BraviNo.FS.CyvaTor.Common;
+using BraviNo.FS.CyvaTor.Config;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.DataAccess.MessageInspector;
+using BraviNo.FS.CyvaTor.DataAccess.MessageStatistics;
+using BraviNo.FS.CyvaTor.DataAccess.ServiceError;
+using BraviNo.FS.CyvaTor.DynamicHosting;
+using BraviNo.FS.CyvaTor.Entities;
+using BraviNo.FS.CyvaTor.Interfaces;
+using Microsoft.FSharp.Core;
+using Xunit;
+
+namespace Tests
+{
+    [ServiceContract(Name = "ICalc")]
+    public interface ICalcClient
+    {
+        [OperationContract] int Add(int a, int b);
+        [OperationContract] string Fail(string message);
+    }
+
+    /// <summary>A folder holding the sample service and its config, on a free port of 127.0.0.1.</summary>
+    class SampleFolder
+    {
+        public const string Aqn = "Sample.Calc, SampleService, Version=1.2.3.4, Culture=neutral, PublicKeyToken=null";
+        public readonly string Dir = Install.TempDir();
+        public readonly string Config;
+        public readonly string Url;
+
+        public SampleFolder()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            Url = "http://127.0.0.1:" + port + "/calc";
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleService", "SampleService.dll"), Path.Combine(Dir, "SampleService.dll"));
+            Config = Path.Combine(Dir, "SampleService.dll.config");
+            File.WriteAllText(Config, @"<?xml version='1.0' encoding='utf-8'?>
+<configuration><system.serviceModel><behaviors><serviceBehaviors><behavior name='' /></serviceBehaviors></behaviors><services>
+  <service name='Sample.Calc'><host><baseAddresses><add baseAddress='" + Url + @"' /></baseAddresses></host>
+    <endpoint address='' binding='basicHttpBinding' contract='Sample.ICalc' /></service>
+</services></system.serviceModel></configuration>");
+        }
+
+        public ICalcClient Client()
+        {
+            return new ChannelFactory<ICalcClient>(new BasicHttpBinding(), Url).CreateChannel();
+        }
+    }
+
+    public class HostingTests
+    {
+        public HostingTests() { TestData.Init(); }
+
+        [Fact]
+        public void LoadDir_finds_the_service_of_a_folder_and_none_in_a_folder_without_services()
+        {
+            var svc = new SampleFolder();
+            var found = HostLoader.loader.LoadDir("Group", svc.Dir, SearchOption.TopDirectoryOnly);
+            var artifact = found.ServiceArtifacts.Single();
+            Assert.Equal(new[] { "Sample.Calc", "Sample.ICalc", "1.2.3", SampleFolder.Aqn },
+                new[] { artifact.ServiceName, artifact.Contract, artifact.ServiceVersion, artifact.ServiceAssemblyQualifiedName });
+            Assert.Contains(svc.Config, found.ConfigFiles);
+
+            var none = Install.TempDir();
+            File.Copy(Path.Combine(Utils.exePath, "Stubs.dll"), Path.Combine(none, "Stubs.dll"));
+            Assert.Throws<ArgumentException>(() => HostLoader.loader.LoadDir("Group", none, SearchOption.TopDirectoryOnly));
+        }
+
+        /// <summary>The service domain, its admin service and a channel to it, as the worker builds them.</summary>
+        static Tuple<AppDomain, IHostAdmin> Host(SampleFolder svc)
+        {
+            DBHelper.setupDbFile("Sample.Calc", "");
+            var domain = DomainManager.domainMgr.Create(svc.Config, svc.Dir, svc.Config, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
+            var remote = DomainManager.domainMgr.CreateTypeInDomain<RemoteServiceHost>(domain, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteServiceHost");
+            var adminUrl = remote.StartAdminHost(string.Format("net.pipe://{0}/{1}/{2}", Environment.MachineName, Utils.computeCrc(svc.Config), Guid.NewGuid().ToString("N")));
+            var admin = HostAdminSvcOps.client(adminUrl);
+            admin.Setup("Group", adminUrl, new[] { SampleFolder.Aqn }, svc.Dir, DBHelper.dbProviderName, DBHelper.tsqlConString);
+            return Tuple.Create(domain, admin);
+        }
+
+        /// <summary>The listings of the manifests that match the sample service, grouped by file as the worker sends them.</summary>
+        static PluginListing[] Listings()
+        {
+            var matched = PluginManifestOps.getValidPlugins(FSharpFunc<Plugins, bool>.FromConverter(p => PluginManifestOps.serviceMatchedFilter("Sample.Calc", p)));
+            var data = PluginXmlDataOps.createFrom2(matched.Select(m => Tuple.Create(m.Item1, m.Item2, "Sample.Calc")).ToArray());
+            return data.GroupBy(d => d.File).Select(g => new PluginListing(g.Key, g.Select(d => d.Content).ToArray(), false)).ToArray();
+        }
+
+        [Fact]
+        public void A_hosted_service_starts_answers_is_listed_and_stops()
+        {
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            var admin = host.Item2;
+            try
+            {
+                admin.Start(new ProcessCredentials("", "", ""), new PluginListing[0], DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(5, svc.Client().Add(2, 3));
+                Assert.True(admin.Ping());
+                var details = admin.GetDetails().Single();
+                Assert.Equal("Sample.Calc", details.ServiceName);
+                Assert.Equal(HostState.Opened, details.HostState);
+                Assert.Contains(details.Endpoints, e => e.Address == svc.Url && e.Contract == "Sample.ICalc");
+                Assert.Contains(admin.GetAll(details.ProcessEnvironment.ProcessID), l => l.Message.StartsWith("WCF Service host started"));
+
+                admin.Stop();
+                Assert.ThrowsAny<CommunicationException>(() => svc.Client().Add(2, 3));
+            }
+            finally { host.Item2.Stop(); }
+        }
+
+        const string Manifest = @"<Plugins><ServiceHostPlugins>{0}</ServiceHostPlugins></Plugins>";
+        const string Plugin = @"<ServiceHostPlugin type='BraviNo.FS.CyvaTor.WCFCustomizations.{0}, BraviNo.FS.CyvaTor.WCFCustomizations' enabled='true'>
+  <Info><Name>{0}</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType><Value>Sample.Calc</Value></MatchingRule>
+  <Configuration><Settings><ConfigSetting><Key>maxRows</Key><Value>100</Value></ConfigSetting></Settings></Configuration>
+</ServiceHostPlugin>";
+
+        [Fact]
+        public void Manifest_plugins_log_errors_record_messages_and_statistics_and_serve_metadata()
+        {
+            PluginManifestOps.checkPluginsBasePath();
+            var manifest = Path.Combine(Utils.exePath, "plugins", "sample", "Plugins.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(manifest));
+            File.WriteAllText(manifest, string.Format(Manifest, string.Concat(new[] { "ErrorLoggerPlugin", "MessageInspectorPlugin", "MessageStatisticsPlugin", "MexForAllPlugin" }.Select(p => string.Format(Plugin, p)))));
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            try
+            {
+                host.Item2.Start(new ProcessCredentials("", "", ""), Listings(), DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(4, svc.Client().Add(2, 2));
+                Assert.ThrowsAny<FaultException>(() => svc.Client().Fail("boom"));
+                Assert.Contains("ICalc", new WebClient().DownloadString(svc.Url + "?wsdl"));
+
+                var repo = Tuple.Create(DBHelper.dbProviderName, DBHelper.tsqlConString, Utils.getTableName("Sample.Calc"));
+                int pid = System.Diagnostics.Process.GetCurrentProcess().Id;
+                Assert.Contains(ServiceErrorTableOps.getInstance.Invoke(repo).GetRows(), e => e.fullError.Contains("boom"));
+                Assert.Contains(MessageInspectorTableOps.getInstance.Invoke(repo).GetMessagesByHostProcessId(pid), m => m.MethodName == "Add");
+                Assert.Contains(MessageStatisticsTableOps.getInstance.Invoke(repo).GetMessageStatByProcId(pid), m => m.methodName == "Add");
+            }
+            finally
+            {
+                host.Item2.Stop();
+                Directory.Delete(Path.GetDirectoryName(manifest), true);
+            }
+        }
+    }
+}
