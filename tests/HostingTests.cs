@@ -26,7 +26,7 @@ namespace Tests
     }
 
     /// <summary>A folder holding the sample service and its config, on a free port of 127.0.0.1.</summary>
-    class SampleFolder
+    public class SampleFolder
     {
         public const string Aqn = "Sample.Calc, SampleService, Version=1.2.3.4, Culture=neutral, PublicKeyToken=null";
         public readonly string Dir = Install.TempDir();
@@ -78,7 +78,7 @@ namespace Tests
         static Tuple<AppDomain, IHostAdmin> Host(SampleFolder svc)
         {
             DBHelper.setupDbFile("Sample.Calc", "");
-            var domain = DomainManager.domainMgr.Create(svc.Config, svc.Dir, svc.Config, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
+            var domain = DomainManager.domainMgr.Create(svc.Config, svc.Dir, svc.Config, "bin;extensions;plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
             var remote = DomainManager.domainMgr.CreateTypeInDomain<RemoteServiceHost>(domain, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteServiceHost");
             var adminUrl = remote.StartAdminHost(string.Format("net.pipe://{0}/{1}/{2}", Environment.MachineName, Utils.computeCrc(svc.Config), Guid.NewGuid().ToString("N")));
             var admin = HostAdminSvcOps.client(adminUrl);

@@ -25,6 +25,23 @@ namespace Tests
             return dir;
         }
 
+        /// <summary>Starts a program (under Mono off Windows), its output read and dropped.</summary>
+        public static Process Start(string path)
+        {
+            var onWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            var psi = new ProcessStartInfo(onWindows ? path : "mono", onWindows ? "" : "\"" + path + "\"")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
+                RedirectStandardInput = true, WorkingDirectory = Path.GetDirectoryName(path)
+            };
+            var p = Process.Start(psi);
+            p.OutputDataReceived += (s, e) => { };
+            p.ErrorDataReceived += (s, e) => { };
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
         /// <summary>Runs a program of the install folder to its end; returns (exit code, output).</summary>
         public static Tuple<int, string> Run(string exe, IDictionary<string, string> env, params string[] args)
         {

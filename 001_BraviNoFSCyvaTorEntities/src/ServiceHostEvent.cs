@@ -7,6 +7,7 @@ namespace BraviNo.FS.CyvaTor.Entities
 {
     public interface IServiceHostEventHandle
     {
+        EventWaitHandle Handle { get; }
         bool TryOpenExisting(ref EventWaitHandle h);
     }
 
@@ -42,9 +43,9 @@ namespace BraviNo.FS.CyvaTor.Entities
 
             #endregion
 
-            public EventWaitHandle get_Handle()
+            public EventWaitHandle Handle
             {
-                return ServiceHostEventHandleOps.SharedWaitHandle;
+                get { return ServiceHostEventHandleOps.SharedWaitHandle; }
             }
 
             public bool TryOpenExisting(ref EventWaitHandle h)

@@ -77,11 +77,11 @@ namespace BraviNo.CS.CyvaTor.Display
             ConfigurationFileViewerControl control = new ConfigurationFileViewerControl();
             control.DisplayDetails(this);
 
-            return new NodeDisplay(node: node, 
-                                    Title: NodeActionName,
-                                    Description: "View/Edit the WCF Service's configuration file",
-                                    Image: Host.paper_content_pencil_48,
-                                    Control: control);
+            return new NodeDisplay(node, 
+                                    NodeActionName,
+                                    "View/Edit the WCF Service's configuration file",
+                                    Host.paper_content_pencil_48,
+                                    control);
         }
         #endregion
     }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.FS.CyvaTor.DataAccess.LogTable;
+using LogTable = BraviNo.FS.CyvaTor.DataAccess.LogTable;
 using BraviNo.FS.CyvaTor.Entities;
 
 namespace BraviNo.CS.CyvaTor.Display

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 
 using BraviNo.FS.CyvaTor.Interfaces;
-using BraviNo.FS.CyvaTor.DynamicHosting.Data;
-using BraviNo.FS.CyvaTor.DynamicHosting.Data.Storage;
 using BraviNo.FS.CyvaTor.Entities;
 using BraviNo.FS.CyvaTor.Plugins;
 
@@ -30,7 +28,7 @@ namespace BraviNo.CS.CyvaTor.Display
         /// Groups have no admin URL, path or service, so those base values are passed as empty
         /// strings.
         /// </summary>
-        public GroupControlNodeFactory(string serverName, string groupName, Action<ControlNode, bool> actionWhenSelected)
+        public GroupControlNodeFactory(string serverName, string groupName, Action<ControlNode, bool> actionWhenSelected = null)
             : base(serverName, groupName, string.Empty, string.Empty, string.Empty)
         {
             Name = groupName;

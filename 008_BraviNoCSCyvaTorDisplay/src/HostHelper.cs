@@ -5,12 +5,10 @@ using System.Threading;
 using BraviNo.FS.CyvaTor.Entities;
 using System.Windows;
 using BraviNo.FS.CyvaTor.DataAccess;
-using BraviNo.FS.CyvaTor.Plugins.ConfigFile;
 using System.IO;
 using System.Windows.Forms;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Interfaces;
-using BraviNo.CS.CyvaTor.Entities;
 
 namespace BraviNo.CS.CyvaTor.Display
 {

@@ -460,7 +460,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
 					var tempSvcName = matchingValues[2];
 
-					var isRegEx = plugin.MatchingRule.MatchType == BraviNo.FS.CyvaTor.Config.MatchType.RegularExpression;
+					var isRegEx = plugin.MatchingRule.MatchType == BraviNo.FS.CyvaTor.Config.MatchType.Regex;
 					// The service part is tested against the formatted node name built from name
 					// and version, not against the bare service name.
 					var fullSvcName = ServiceControlNodeFactory.GetFormattedNodeName(svcName, svcVersion);

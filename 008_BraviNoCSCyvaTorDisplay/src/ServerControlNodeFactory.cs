@@ -27,7 +27,7 @@ namespace BraviNo.CS.CyvaTor.Display
         /// Server nodes belong to the default group and carry empty admin URL, path and service
         /// name.
         /// </summary>
-        public ServerControlNodeFactory(string serverName, string ipAddress, Action<ControlNode, bool> actionWhenSelected)
+        public ServerControlNodeFactory(string serverName, string ipAddress, Action<ControlNode, bool> actionWhenSelected = null)
             : base(serverName, Group.DefaultGroupID, "", "", "")
         {
             MachineName = serverName;

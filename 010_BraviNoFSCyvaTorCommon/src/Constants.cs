@@ -4,5 +4,8 @@ namespace BraviNo.FS.CyvaTor.Common
     {
         public const string execAsAdminExe = "BraviNo.CS.CyvaTor.ExecAsAdmin.exe";
         public const string cyvaTorService = "CyvaTor";
+        public const string perfCounterViewerExe = "BraviNo.CS.CyvaTor.PerfCounterViewer.exe";
+        public const string hostDb = "host.db";
+        public const string svcDb = "cyvator.db";
     }
 }

@@ -31,6 +31,11 @@ namespace Hosting
         /// Timer settings and event wiring are done before runmain so the elapsed handlers are in
         /// place when hosting starts.
         /// </summary>
+        static void Main()
+        {
+            Initialize();
+        }
+
         public static void Initialize()
         {
             QueuedTasks = new Readonly<IQueuedTasks>();
@@ -71,7 +76,7 @@ namespace Hosting
                 host._args.ConfigFullPath,
                 host._args.Path,
                 host._args.ConfigFullPath,
-                "bin;extensions,plugins",
+                "bin;extensions;plugins",
                 DBHelper.dbProviderName,
                 DBHelper.tsqlConString));
             host.StartRemoteProxies();
@@ -96,8 +101,8 @@ namespace Hosting
 
         /// <summary>
         /// This does nothing when the admin service does not list this host's admin URL. It also
-        /// does nothing when the service is neither Hosted nor Started, so a service that never
-        /// came up is not reloaded by file changes.
+        /// does nothing when the service is not Opened, so a service that never came up is not
+        /// reloaded by file changes.
         /// </summary>
         internal static void ReloadAssemblies(SingleSvcHost host, Unit unitVar0)
         {
@@ -111,7 +116,7 @@ namespace Hosting
             }
 
             HostedServiceDetails details = hosted.Value;
-            if (details.ServiceDetails.HostState == HostState.Hosted || details.ServiceDetails.HostState == HostState.Started)
+            if (details.ServiceDetails.HostState == HostState.Opened)
             {
                 // The domain must be recreated before the admin host and loader proxy are used,
                 // because _loaderProxy is only valid for the current domain.
@@ -303,7 +308,7 @@ namespace Hosting
 
             /// <summary>
             /// The check timer is stopped first, so this runs once per start of the timer. If any
-            /// listed service is not Hosted or Started, the host is closed. An empty details list
+            /// listed service is not Opened, the host is closed. An empty details list
             /// counts as started and leaves the host running.
             /// </summary>
             public override Unit Invoke(ElapsedEventArgs e)
@@ -317,7 +322,7 @@ namespace Hosting
                     bool notHosted = false;
                     foreach (ServiceDetails details in allDetails)
                     {
-                        if (details.HostState != HostState.Hosted && details.HostState != HostState.Started)
+                        if (details.HostState != HostState.Opened)
                         {
                             Logger.logError("Host auto-closed by timer. HostServiceTimeout has elapsed but the service has not yet been hosted");
                             notHosted = true;
@@ -369,8 +374,8 @@ namespace Hosting
         }
 
         /// <summary>
-        /// The URLs are compared with ordinal, case-sensitive equality, so the admin service must
-        /// report the exact string this host uses.
+        /// The URLs are compared ignoring case: the admin service reports them through Uri, which
+        /// lower-cases the host name.
         /// </summary>
         internal class AdminUrlMatcher : FSharpFunc<HostedServiceDetails, bool>
         {
@@ -383,7 +388,7 @@ namespace Hosting
 
             public override bool Invoke(HostedServiceDetails details)
             {
-                return string.Equals(details.HostAdminUrl, host._adminUrl);
+                return string.Equals(details.HostAdminUrl, host._adminUrl, StringComparison.OrdinalIgnoreCase);
             }
         }
 

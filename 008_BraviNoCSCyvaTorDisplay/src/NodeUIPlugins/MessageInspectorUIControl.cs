@@ -12,6 +12,7 @@ using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.CS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.DynamicHosting;
+using MessageInspector = BraviNo.FS.CyvaTor.DataAccess.MessageInspector;
 
 namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
 {

@@ -8,6 +8,7 @@ using ZedGraph;
 using BraviNo.CS.CyvaTor.Display.Controls;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.FS.CyvaTor.Plugins;
+using ProcessStatistics = BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics;
 
 namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.MessageStatistics
 {

@@ -207,8 +207,8 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
         /// </summary>
         public override void Setup() {
             // The config file path is passed twice, and the private probing paths are given as
-            // "bin;extensions,plugins".
-            _svcDomain = FSharpOption<AppDomain>.Some(DomainManager.domainMgr.Create(_args.ConfigFullPath, _args.Path, _args.ConfigFullPath, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString));
+            // "bin;extensions;plugins".
+            _svcDomain = FSharpOption<AppDomain>.Some(DomainManager.domainMgr.Create(_args.ConfigFullPath, _args.Path, _args.ConfigFullPath, "bin;extensions;plugins", DBHelper.dbProviderName, DBHelper.tsqlConString));
             Logger.logDebug("wcfhost.Setup() called");
             PluginManifestOps.checkPluginsBasePath();
             StartRemoteProxies();
@@ -246,7 +246,6 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
         /// required or an IndexOutOfRangeException is thrown.
         /// </summary>
         public static CmdArgs parseArgs(string[] args) {
-            HostCmdArgs cmdArgs = HostCmdArgsOps.cmdArgs("", "", "", "", "", "", "", "1");
             return CmdArgsOps.readFromFile(args[1]);
         }
 
@@ -283,9 +282,19 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             }
         }
 
+        /// <summary>The repository of a hosted service and its SQLite file.</summary>
+        public static Tuple<string, string> getApiKeyIPluginPair(CmdArgs hostArgs, string svcAssemblyQualifiedName) {
+            var c = new ServiceContext(svcAssemblyQualifiedName);
+            return Tuple.Create(c.RepositoryName, DBHelper.getSqliteSvcDbFile(c.Type, c.UniqueId));
+        }
+
+        /// <summary>A worker started without its settings file has nothing to host.</summary>
+        public static void execNoArgs(string mmfId) {
+            Logger.logWarn("wcfhost started without a settings file: " + mmfId);
+        }
+
         public static void execWithArgs<a>(string[] args, a dbProv) {
             CmdArgs hostArgs;
-            HostCmdArgs cmdArgs = HostCmdArgsOps.cmdArgs("", "", "", "", "", "", "", "1");
             hostArgs = CmdArgsOps.readFromFile(args[1]);
             setupDb(hostArgs);
             SingleSvcHost host = new SingleSvcHost(hostArgs);
@@ -311,13 +320,14 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
 
         /// <summary>
         /// Blocks until a line reading "exit", after trimming, is entered. If standard input
-        /// closes, ReadLine returns null and the following Trim throws.
+        /// closes, it blocks for good: the parent ends the process.
         /// </summary>
         public static void keepAlive() {
             Console.WriteLine(">> ");
             GC.Collect();
             string input = Console.ReadLine();
             while (true) {
+                if (input == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
                 string input2 = input.Trim();
                 if (string.Equals(input2, "exit")) {
                     break;
@@ -350,6 +360,7 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             // queued task, together with the shared timeout timer.
             if (args.Length == 1) {
                 IQueuedTasks tasks = QueuedTasks.queue(1, true);
+                hostTask.SetOnce(tasks);
                 string mmfId = args[0];
                 tasks.AddTask(FSharpOption<FSharpFunc<Unit, Unit>>.Some(new ExecuteNoArgsTask(mmfId)));
                 tasks.Start();

@@ -23,7 +23,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     }
 
     public static Tuple<string, string, string, string, string, bool, string>[] loadTypesToTempDomain(string path, string domainCfgFile, string[] svcCfgFiles) {
-      AppDomain appDomain = DomainManager.domainMgr.Create("TempDomain", Utils.exePath, domainCfgFile, "bin;extensions,plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
+      AppDomain appDomain = DomainManager.domainMgr.Create("TempDomain", Utils.exePath, domainCfgFile, "bin;extensions;plugins", DBHelper.dbProviderName, DBHelper.tsqlConString);
       Tuple<string, string, string, string, string, bool, string>[] result;
       try {
         RemoteTypeLoader rtl = DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(appDomain, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteTypeLoader");

@@ -299,13 +299,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         void IHostAdminAllOperations.KillByPID(int[] pids)
         {            
-            CurrentServiceDTO[] liveHosts = getLiveHosts();
             foreach (int pid in pids)
             {
                 FSharpOption<int> hostFoundIdx = TryFindIndex(
                     FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(
-                        _ => _.Item1.ToString().Contains(pid.ToString())), _hostedServices);
-                if (liveHosts.Any(h => h.HostProcessID == pid))
+                        _ => { try { return ((IHostAdminAllOperations)this).GetProcessID(_.Item1) == pid; } catch (Exception) { return false; } }), _hostedServices);
+                if (null != hostFoundIdx)
                 {
                     try
                     {

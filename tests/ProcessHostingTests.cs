@@ -1,0 +1,165 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.DynamicHosting;
+using BraviNo.FS.CyvaTor.Entities;
+using BraviNo.FS.CyvaTor.Interfaces;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A copy of the install folder, with the two licence files the hosts check for created by the
+    /// test, and CyvaTor.exe running from it.
+    /// </summary>
+    public class CentralHost : IDisposable
+    {
+        public readonly string Dir = Install.TempDir();
+        public readonly Process Process;
+        public readonly IHostAdminAll Admin;
+
+        public CentralHost()
+        {
+            TestData.Init();
+            foreach (var f in Directory.GetFiles(Install.Dir)) File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
+            var config = Path.Combine(Dir, "CyvaTor.exe.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"hostServiceTimeout\" value=\"120\"", "\"hostServiceTimeout\" value=\"10\""));
+            File.WriteAllText(Path.Combine(Dir, "License.lic"), "test");
+            File.WriteAllText(Path.Combine(Dir, "LicenseAgreement.rtf"), "test");
+            Process = Install.Start(Path.Combine(Dir, "CyvaTor.exe"));
+            Admin = (IHostAdminAll)HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
+            for (int i = 0; i < 60 && !HostAdminSvcAllOps.isAdminSvcAllRunning(); i++) Thread.Sleep(500);
+            Admin.Setup(DBHelper.dbProviderName, DBHelper.tsqlConString);
+        }
+
+        /// <summary>Hosts the sample folder in a worker, as the console does once a config is chosen.</summary>
+        public Uri Host(SampleFolder svc, string group)
+        {
+            var found = Admin.LoadDir(group, svc.Dir, SearchOption.TopDirectoryOnly).ServiceArtifacts.Single();
+            var artifact = new HostArtifact(group, 0, found.ServiceName, found.ServiceFullName, found.ServiceVersion, found.Contract,
+                svc.Dir, svc.Config, "", "", "", found.IsREST, found.RuntimeVersion);
+            DBHelper.setupDbFile(found.ServiceName, "");
+            return Admin.HostService(svc.Config, svc.Dir, new[] { artifact });
+        }
+
+        public void Dispose()
+        {
+            foreach (var h in Admin.GetAllHostedServices())
+                try { Process.GetProcessById(h.ServiceDetails.ProcessEnvironment.ProcessID).Kill(); } catch (ArgumentException) { }
+            Process.Kill();
+        }
+    }
+
+    public class ProcessHostingTests : IClassFixture<CentralHost>
+    {
+        readonly CentralHost central;
+
+        public ProcessHostingTests(CentralHost central) { this.central = central; }
+
+        [Fact]
+        public void A_folder_is_hosted_in_a_worker_and_listed_with_its_group_endpoints_state_and_worker()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            Assert.Equal(5, svc.Client().Add(2, 3));
+            var hosted = central.Admin.GetAllHostedServices().Single(h => h.HostAdminUrl == url.ToString());
+            Assert.Equal("Group1", hosted.ServiceDetails.GroupName);
+            Assert.Equal(HostState.Opened, hosted.ServiceDetails.HostState);
+            Assert.Contains(hosted.ServiceDetails.Endpoints, e => e.Address == svc.Url);
+            Assert.NotEqual(central.Process.Id, hosted.ServiceDetails.ProcessEnvironment.ProcessID);
+        }
+
+        static int WorkerOf(CentralHost central, Uri url)
+        {
+            return central.Admin.GetAllHostedServices().Single(h => h.HostAdminUrl == url.ToString()).ServiceDetails.ProcessEnvironment.ProcessID;
+        }
+
+        /// <summary>Whether a process (not necessarily a child of this one) has ended.</summary>
+        static bool Exited(int pid)
+        {
+            try { return Process.GetProcessById(pid).HasExited; } catch (ArgumentException) { return true; }
+        }
+
+        static void Eventually(Func<bool> done)
+        {
+            for (int i = 0; i < 60 && !done(); i++) Thread.Sleep(500);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void Stop_and_Start_close_and_reopen_the_service_and_Kill_ends_the_worker()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            central.Admin.Stop(url, "Sample.Calc");
+            Assert.ThrowsAny<CommunicationException>(() => svc.Client().Add(1, 1));
+            central.Admin.Start(url, "Sample.Calc");
+            Assert.Equal(2, svc.Client().Add(1, 1));
+            var worker = WorkerOf(central, url);
+            central.Admin.Kill(url);
+            Eventually(() => Exited(worker));
+        }
+
+        [Fact]
+        public void KillByPID_ends_the_worker_and_drops_it_from_the_list()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            var worker = WorkerOf(central, url);
+            central.Admin.KillByPID(new[] { worker });
+            Eventually(() => Exited(worker));
+            Assert.DoesNotContain(central.Admin.GetAllHostedServices(), h => h.HostAdminUrl == url.ToString());
+        }
+
+        [Fact]
+        public void ChangeGroup_moves_the_service_to_another_group()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            central.Admin.ChangeGroup(url, SampleFolder.Aqn, "Group2");
+            Assert.Equal("Group2", central.Admin.GetAllHostedServices().Single(h => h.HostAdminUrl == url.ToString()).ServiceDetails.GroupName);
+        }
+
+        [Fact]
+        public void GetAllLogsByProcessId_returns_the_workers_log()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            var logs = central.Admin.GetAllLogsByProcessId(WorkerOf(central, url));
+            Assert.Contains(logs, l => l.Message.StartsWith("WCF Service host started"));
+        }
+
+        [Fact]
+        public void A_changed_config_reloads_the_domain_and_a_host_that_does_not_open_is_closed_by_the_watchdog()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            var moved = new SampleFolder();
+            File.WriteAllText(svc.Config, File.ReadAllText(moved.Config));
+            Eventually(() => { try { return moved.Client().Add(1, 2) == 3; } catch (Exception) { return false; } });
+
+            var blocked = new SampleFolder();
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, new Uri(blocked.Url).Port);
+            listener.Start();
+            try
+            {
+                var stuck = central.Host(blocked, "Group1");
+                Eventually(() => central.Admin.GetAllLogsByProcessId(WorkerOf(central, stuck)).Any(l => l.Message.StartsWith("Host auto-closed by timer")));
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void CyvaTor_refuses_to_start_without_the_licence_files()
+        {
+            var run = Install.Run("CyvaTor.exe", null);
+            Assert.Equal(1, run.Item1);
+            Assert.Contains("License.lic file is missing.", run.Item2);
+            Assert.Contains("LicenseAgreement.rtf file is missing.", run.Item2);
+        }
+    }
+}
