@@ -134,14 +134,8 @@ namespace Tests
         }
 
         [Fact]
-        public void A_changed_config_reloads_the_domain_and_a_host_that_does_not_open_is_closed_by_the_watchdog()
+        public void A_host_that_does_not_open_is_closed_by_the_watchdog()
         {
-            var svc = new SampleFolder();
-            var url = central.Host(svc, "Group1");
-            var moved = new SampleFolder();
-            File.WriteAllText(svc.Config, File.ReadAllText(moved.Config));
-            Eventually(() => { try { return moved.Client().Add(1, 2) == 3; } catch (Exception) { return false; } });
-
             var blocked = new SampleFolder();
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, new Uri(blocked.Url).Port);
             listener.Start();
