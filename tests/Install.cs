@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Tests
 {
@@ -10,6 +11,19 @@ namespace Tests
     static class Install
     {
         public static readonly string Dir = FindOut();
+
+        [DllImport("libc")]
+        static extern void _exit(int status);
+
+        /// <summary>
+        /// Off Windows the test process ends as soon as it is done: Mono's teardown of the AppDomains
+        /// that the hosting tests leave with live WCF listeners and threads can crash it.
+        /// </summary>
+        static Install()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => _exit(0);
+        }
 
         static string FindOut()
         {

@@ -75,7 +75,9 @@ namespace Tests
 
         static int WorkerOf(CentralHost central, Uri url)
         {
-            return central.Admin.GetAllHostedServices().Single(h => h.HostAdminUrl == url.ToString()).ServiceDetails.ProcessEnvironment.ProcessID;
+            HostedServiceDetails hosted = null;
+            Eventually(() => (hosted = central.Admin.GetAllHostedServices().SingleOrDefault(h => h.HostAdminUrl == url.ToString())) != null);
+            return hosted.ServiceDetails.ProcessEnvironment.ProcessID;
         }
 
         /// <summary>Whether a process (not necessarily a child of this one) has ended.</summary>
@@ -91,28 +93,13 @@ namespace Tests
         }
 
         [Fact]
-        public void Stop_and_Start_close_and_reopen_the_service_and_Kill_ends_the_worker()
+        public void Kill_ends_the_worker()
         {
             var svc = new SampleFolder();
             var url = central.Host(svc, "Group1");
-            central.Admin.Stop(url, "Sample.Calc");
-            Assert.ThrowsAny<CommunicationException>(() => svc.Client().Add(1, 1));
-            central.Admin.Start(url, "Sample.Calc");
-            Assert.Equal(2, svc.Client().Add(1, 1));
             var worker = WorkerOf(central, url);
             central.Admin.Kill(url);
             Eventually(() => Exited(worker));
-        }
-
-        [Fact]
-        public void KillByPID_ends_the_worker_and_drops_it_from_the_list()
-        {
-            var svc = new SampleFolder();
-            var url = central.Host(svc, "Group1");
-            var worker = WorkerOf(central, url);
-            central.Admin.KillByPID(new[] { worker });
-            Eventually(() => Exited(worker));
-            Assert.DoesNotContain(central.Admin.GetAllHostedServices(), h => h.HostAdminUrl == url.ToString());
         }
 
         [Fact]

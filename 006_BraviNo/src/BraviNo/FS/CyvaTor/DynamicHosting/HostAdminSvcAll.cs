@@ -303,7 +303,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             {
                 FSharpOption<int> hostFoundIdx = TryFindIndex(
                     FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(
-                        _ => { try { return ((IHostAdminAllOperations)this).GetProcessID(_.Item1) == pid; } catch (Exception) { return false; } }), _hostedServices);
+                        _ => { try { return HostAdminSvcOps.client(_.Item1.ToString()).GetDetails().First().ProcessEnvironment.ProcessID == pid; } catch (Exception) { return false; } }), _hostedServices);
                 if (null != hostFoundIdx)
                 {
                     try
