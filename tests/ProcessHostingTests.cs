@@ -86,9 +86,11 @@ namespace Tests
             try { return Process.GetProcessById(pid).HasExited; } catch (ArgumentException) { return true; }
         }
 
+        /// <summary>Waits up to 30 s for done, taking a failed admin call (a reset connection) as not yet.</summary>
         static void Eventually(Func<bool> done)
         {
-            for (int i = 0; i < 60 && !done(); i++) Thread.Sleep(500);
+            Func<bool> check = () => { try { return done(); } catch (CommunicationException) { return false; } };
+            for (int i = 0; i < 60 && !check(); i++) Thread.Sleep(500);
             Assert.True(done());
         }
 
