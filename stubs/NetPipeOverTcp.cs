@@ -20,9 +20,12 @@ namespace Stubs
 
         public override BindingElementCollection CreateBindingElements()
         {
-            var elements = new NetTcpBinding(SecurityMode.None).CreateBindingElements();
+            // Admin replies (logs, service details) outgrow WCF's 64 KB default, as on Windows.
+            var tcp = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue };
+            System.Xml.XmlDictionaryReaderQuotas.Max.CopyTo(tcp.ReaderQuotas);
+            var elements = tcp.CreateBindingElements();
             elements.Remove<TcpTransportBindingElement>();
-            elements.Add(new PipeOverTcpTransportBindingElement());
+            elements.Add(new PipeOverTcpTransportBindingElement { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue });
             return elements;
         }
 
