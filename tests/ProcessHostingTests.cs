@@ -95,13 +95,28 @@ namespace Tests
         }
 
         [Fact]
-        public void Kill_ends_the_worker()
+        public void Stop_and_Start_close_and_reopen_the_service_and_Kill_ends_the_worker()
+        {
+            var svc = new SampleFolder();
+            var url = central.Host(svc, "Group1");
+            central.Admin.Stop(url, "Sample.Calc");
+            Assert.ThrowsAny<CommunicationException>(() => svc.Client().Add(1, 1));
+            central.Admin.Start(url, "Sample.Calc");
+            Assert.Equal(2, svc.Client().Add(1, 1));
+            var worker = WorkerOf(central, url);
+            central.Admin.Kill(url);
+            Eventually(() => Exited(worker));
+        }
+
+        [Fact]
+        public void KillByPID_ends_the_worker_and_drops_it_from_the_list()
         {
             var svc = new SampleFolder();
             var url = central.Host(svc, "Group1");
             var worker = WorkerOf(central, url);
-            central.Admin.Kill(url);
+            central.Admin.KillByPID(new[] { worker });
             Eventually(() => Exited(worker));
+            Assert.DoesNotContain(central.Admin.GetAllHostedServices(), h => h.HostAdminUrl == url.ToString());
         }
 
         [Fact]
