@@ -52,7 +52,7 @@ namespace Tests
             });
         }
 
-        static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        internal static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(Descendants(k)));
         }

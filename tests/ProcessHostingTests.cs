@@ -33,7 +33,7 @@ namespace Tests
             Process = Install.Start(Path.Combine(Dir, "CyvaTor.exe"));
             Admin = (IHostAdminAll)HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
             for (int i = 0; i < 60 && !HostAdminSvcAllOps.isAdminSvcAllRunning(); i++) Thread.Sleep(500);
-            Admin.Setup(DBHelper.dbProviderName, DBHelper.tsqlConString);
+            ProcessHostingTests.Eventually(() => { Admin.Setup(DBHelper.dbProviderName, DBHelper.tsqlConString); return true; });
         }
 
         /// <summary>Hosts the sample folder in a worker, as the console does once a config is chosen.</summary>
@@ -50,7 +50,8 @@ namespace Tests
         {
             foreach (var h in Admin.GetAllHostedServices())
                 try { Process.GetProcessById(h.ServiceDetails.ProcessEnvironment.ProcessID).Kill(); } catch (ArgumentException) { }
-            Process.Kill();
+            // The central host reports its process, which may have been restarted by a test.
+            Process.GetProcessById(((IHostAdminAllOperations)Admin).GetAdminEnvironment().ProcessID).Kill();
         }
     }
 
@@ -87,7 +88,7 @@ namespace Tests
         }
 
         /// <summary>Waits up to 30 s for done, taking a failed admin call (a reset connection) as not yet.</summary>
-        static void Eventually(Func<bool> done)
+        internal static void Eventually(Func<bool> done)
         {
             Func<bool> check = () => { try { return done(); } catch (CommunicationException) { return false; } };
             for (int i = 0; i < 60 && !check(); i++) Thread.Sleep(500);

@@ -86,6 +86,7 @@ namespace BraviNo.CS.CyvaTor.Display
             monitor._WcfHostRefresh = s => ReloadHostedServices();
             monitor.Start();
             monitor.ToggleHostScanning(true);
+            hm.LaunchCyvaTorProcess();
             ReloadHostedServices();
         }
 

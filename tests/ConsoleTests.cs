@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using BraviNo.CS.CyvaTor.Display;
+using BraviNo.FS.CyvaTor.Config;
+using BraviNo.FS.CyvaTor.DynamicHosting;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The admin console (MainAdminForm with its message loop on an STA thread of its own) against a
+    /// CyvaTor.exe started by the test from its licensed install copy, which is also the current
+    /// directory the console launches CyvaTor.exe from. The console's licence is set by the test.
+    /// </summary>
+    public class AdminConsole : IDisposable
+    {
+        /// <summary>The licence this test gives the console, by its own call: the product offers none.</summary>
+        class TestLicense : IBraviNoLicense
+        {
+            public LicenseMode Mode { get { return LicenseMode.Trial; } }
+        }
+
+        public readonly CentralHost Central = new CentralHost();
+        public MainAdminForm Form;
+        readonly Thread thread;
+        readonly List<string> errors = new List<string>();
+
+        public AdminConsole()
+        {
+            Environment.CurrentDirectory = Central.Dir;
+            typeof(HostingManager).GetProperty("License").SetValue(HostingManager.Instance, new TestLicense());
+            var shown = new ManualResetEvent(false);
+            thread = new Thread(() =>
+            {
+                Form = new MainAdminForm();
+                Form.Shown += (s, e) => shown.Set();
+                Application.Run(Form);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(shown.WaitOne(TimeSpan.FromMinutes(1)), "the console did not open");
+        }
+
+        public T Ui<T>(Func<T> f) { return (T)Form.Invoke(f); }
+        public void Ui(Action a) { Form.Invoke(a); }
+        /// <summary>Runs a UI action that may open a modal dialog, without waiting for it.</summary>
+        public void UiLater(Action a) { Form.BeginInvoke(a); }
+
+        /// <summary>Waits for an open form of type T (a dialog or a message box) and returns it.</summary>
+        public T WaitForm<T>(Func<T, bool> which = null) where T : Form
+        {
+            T found = null;
+            Eventually(() => (found = Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => which == null || which(f)))) != null);
+            return found;
+        }
+
+        public TreeView Tree { get { return Ui(() => DisplayTests.Descendants(Form).OfType<TreeView>().Single()); } }
+
+        /// <summary>Every node of the tree, depth first.</summary>
+        public ControlNode[] Nodes()
+        {
+            Func<TreeNodeCollection, IEnumerable<ControlNode>> all = null;
+            all = c => c.Cast<ControlNode>().SelectMany(n => new[] { n }.Concat(all(n.Nodes)));
+            return Ui(() => all(Tree.Nodes).ToArray());
+        }
+
+        /// <summary>Clicks the item of a node's context menu, as the user does after a right click.</summary>
+        public void Click(ControlNode node, string item)
+        {
+            UiLater(() =>
+            {
+                var menu = node.ContextMenuStrip;
+                menu.Show(Form, 0, 0);
+                var i = menu.Items.Cast<ToolStripItem>().Single(m => m.Text == item);
+                menu.Close();
+                i.PerformClick();
+            });
+        }
+
+        /// <summary>Waits up to 60 s for done.</summary>
+        public static void Eventually(Func<bool> done)
+        {
+            for (int i = 0; i < 120 && !done(); i++) Thread.Sleep(500);
+            Assert.True(done());
+        }
+
+        public void Dispose()
+        {
+            try { Ui(() => Form.Close()); } catch (Exception) { }
+            thread.Join(TimeSpan.FromSeconds(30));
+            Central.Dispose();
+        }
+    }
+
+    public class ConsoleTests : IClassFixture<AdminConsole>
+    {
+        readonly AdminConsole console;
+
+        public ConsoleTests(AdminConsole console) { this.console = console; }
+
+        ControlNode Server { get { return console.Nodes().Single(n => n.ControlNodeType == ControlNodeType.Server); } }
+
+        [Fact]
+        public void Server_node_stops_and_starts_the_info_service()
+        {
+            console.Click(Server, "Stop Info service");
+            AdminConsole.Eventually(() => !HostAdminSvcAllOps.isAdminSvcAllRunning());
+            console.Click(Server, "Start Info service");
+            AdminConsole.Eventually(() => HostAdminSvcAllOps.isAdminSvcAllRunning());
+            // Once the click is handled the console has sent the new host its database settings.
+            console.Ui(() => { });
+            Assert.Empty(console.Central.Admin.GetAllHostedServices());
+        }
+    }
+}
