@@ -80,6 +80,22 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// Loads a sample folder into a group as the File menu does once the folder is picked, confirms the
+        /// config chooser and waits for the service's node.
+        /// </summary>
+        public ControlNode HostFolder(SampleFolder svc, string group)
+        {
+            var groupNode = Nodes().FirstOrDefault(n => n.ControlNodeType == ControlNodeType.Group && n.GroupName == group);
+            if (groupNode != null) Ui(() => Tree.SelectedNode = groupNode);
+            UiLater(() => Form.LoadServices(svc.Dir));
+            var chooser = WaitForm<BraviNo.CS.CyvaTor.Display.Forms.ConfigChooserForm>();
+            Ui(() => DisplayTests.Descendants(chooser).OfType<Button>().Single(b => b.Text == "OK").PerformClick());
+            ControlNode node = null;
+            Eventually(() => (node = Nodes().FirstOrDefault(n => n.ControlNodeType == ControlNodeType.Service && n.LoadedFromPath == svc.Dir)) != null);
+            return node;
+        }
+
         /// <summary>Waits up to 60 s for done.</summary>
         public static void Eventually(Func<bool> done)
         {
@@ -113,6 +129,19 @@ namespace Tests
             // Once the click is handled the console has sent the new host its database settings.
             console.Ui(() => { });
             Assert.Empty(console.Central.Admin.GetAllHostedServices());
+        }
+    
+
+        [Fact]
+        public void A_loaded_folder_is_hosted_and_shown_under_its_group_with_config_and_endpoints()
+        {
+            var svc = new SampleFolder();
+            var node = console.HostFolder(svc, Group.DefaultGroupID);
+            Assert.Equal(5, svc.Client().Add(2, 3));
+            var kids = console.Ui(() => node.Nodes.Cast<ControlNode>().ToArray());
+            Assert.Contains(kids, k => k.ControlNodeType == ControlNodeType.ConfigFile);
+            var endpoints = kids.Single(k => k.ControlNodeType == ControlNodeType.Endpoints);
+            Assert.Single(console.Ui(() => endpoints.Nodes.Cast<ControlNode>().ToArray()));
         }
     }
 }

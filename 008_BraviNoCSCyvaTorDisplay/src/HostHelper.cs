@@ -118,13 +118,14 @@ namespace BraviNo.CS.CyvaTor.Display
                 var thr = new Thread(() =>
                 {
                     System.Threading.Thread.Sleep(100);
-                    // artifacts is a deferred query, so the hosting call and the database loop
-                    // each create their own copies of the artifacts.
-                    HostService(actionAfterHosting, adminClient, artifacts);
+                    // artifacts is a deferred query, so the database loop and the hosting call
+                    // each create their own copies of the artifacts. The worker opens the
+                    // service's database as it starts, so its folder is made first.
                     foreach (var artifact in artifacts)
                     {
                         DBHelper.setupDbFile(artifact.ServiceName, artifact.Path);
                     }
+                    HostService(actionAfterHosting, adminClient, artifacts);
                 });
                 threads.Add(thr);
                 thr.Start();

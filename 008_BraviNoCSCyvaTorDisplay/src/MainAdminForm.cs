@@ -131,12 +131,12 @@ namespace BraviNo.CS.CyvaTor.Display
         /// <summary>Finds the services of a folder, lets the user pair them with configs, and hosts them.</summary>
         void LoadServices()
         {
-            string path;
             using (var dlg = new FolderBrowserDialog())
-            {
-                if (dlg.ShowDialog(this) != DialogResult.OK) return;
-                path = dlg.SelectedPath;
-            }
+                if (dlg.ShowDialog(this) == DialogResult.OK) LoadServices(dlg.SelectedPath);
+        }
+
+        public void LoadServices(string path)
+        {
             var selected = tvServers.SelectedNode as ControlNode;
             var group = selected != null && selected.ControlNodeType != ControlNodeType.Server ? selected.GroupName : Group.DefaultGroupID;
             var res = hm.LoadDir(group, path, SearchOption.TopDirectoryOnly);
