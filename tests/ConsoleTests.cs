@@ -111,7 +111,12 @@ namespace Tests
         }
     }
 
-    public class ConsoleTests : IClassFixture<AdminConsole>
+    /// <summary>One console and its central host for every console test class.</summary>
+    [CollectionDefinition("Console")]
+    public class ConsoleCollection : ICollectionFixture<AdminConsole> { }
+
+    [Collection("Console"), Trait("Run", "Processes")]
+    public class ConsoleTests
     {
         readonly AdminConsole console;
 

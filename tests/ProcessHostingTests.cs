@@ -55,6 +55,8 @@ namespace Tests
         }
     }
 
+    /// <summary>Tests against running hosts: they run in a test process of their own (Run=Processes).</summary>
+    [Trait("Run", "Processes")]
     public class ProcessHostingTests : IClassFixture<CentralHost>
     {
         readonly CentralHost central;
