@@ -29,6 +29,21 @@ namespace Stubs
             return elements;
         }
 
+        // Mono 6.8 keeps runtime data that the generic code of WCF's hosts needs (generic-sharing templates) from the
+        // first AppDomain that opens a host and frees it when that domain is unloaded; the next host, in another
+        // domain, then crashes the process (SIGSEGV, or "implement me" at class.c:2060). A process that unloads domains
+        // with hosts in them (the worker's reload) opens one host of its own first, in its own domain, on a thread of
+        // its own: Mono's Open leaves a completed TransactionScope on the thread that calls it.
+        public static void OpenHostOnce(Type service, Type contract)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) return;
+            var host = new ServiceHost(service, new Uri("net.pipe://localhost/" + Guid.NewGuid()));
+            host.AddServiceEndpoint(contract, new NetPipeOverTcpBinding(), "");
+            var t = new System.Threading.Thread(() => { host.Open(); host.Close(); });
+            t.Start();
+            t.Join();
+        }
+
         // net.pipe://anyhost/Some/Path -> net.tcp://127.0.0.1:{port}/some/path, port in 10000..32767 (below
         // the ephemeral ranges of Linux and macOS) from an FNV-1a hash of the lower-cased path.
         public static Uri ToTcp(Uri pipeAddress)

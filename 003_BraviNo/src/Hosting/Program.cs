@@ -33,6 +33,7 @@ namespace Hosting
         /// </summary>
         static void Main()
         {
+            Stubs.NetPipeOverTcpBinding.OpenHostOnce(typeof(HostAdminSvc), typeof(IHostAdmin));
             Initialize();
         }
 
