@@ -68,7 +68,64 @@ namespace Stubs
                 uri = new Uri(uri.AbsoluteUri.TrimEnd('/') + "/" + context.ListenUriRelativeAddress.TrimStart('/'));
             context.ListenUriBaseAddress = NetPipeOverTcpBinding.ToTcp(uri);
             context.ListenUriRelativeAddress = "";
-            return base.BuildChannelListener<TChannel>(context);
+            return new Listener<TChannel>(base.BuildChannelListener<TChannel>(context));
+        }
+
+        // Mono's net.tcp listener can miss the wake-up for a client that connects while its accept loop
+        // starts to wait (the client then waits for an answer until the next one connects). This listener
+        // accepts on its own socket and hands each connection to Mono's server channel of the inner one.
+        class Listener<TChannel> : ChannelListenerBase<TChannel> where TChannel : class, IChannel
+        {
+            readonly IChannelListener<TChannel> inner;
+            readonly System.Collections.Concurrent.BlockingCollection<TcpClient> accepted = new System.Collections.Concurrent.BlockingCollection<TcpClient>();
+            readonly Func<TimeSpan, TChannel> accept;
+            TcpListener socket;
+
+            public Listener(IChannelListener<TChannel> inner) { this.inner = inner; accept = OnAcceptChannel; }
+            public override Uri Uri => inner.Uri;
+            public override T GetProperty<T>() => inner.GetProperty<T>();
+
+            protected override void OnOpen(TimeSpan timeout)
+            {
+                socket = new TcpListener(System.Net.IPAddress.Loopback, inner.Uri.Port);
+                socket.Start();
+                var s = socket;
+                new System.Threading.Thread(() =>
+                {
+                    try { while (true) accepted.Add(s.AcceptTcpClient()); }
+                    catch (SocketException) { } catch (ObjectDisposedException) { } catch (InvalidOperationException) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            protected override TChannel OnAcceptChannel(TimeSpan timeout)
+            {
+                TcpClient client;
+                if (!accepted.TryTake(out client, timeout > TimeSpan.FromDays(1) ? System.Threading.Timeout.InfiniteTimeSpan : timeout)) return null;
+                var type = inner.GetType().Assembly.GetType("System.ServiceModel.Channels.NetTcp.TcpDuplexSessionChannel");
+                var info = inner.GetType().GetField("info", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inner);
+                return (TChannel)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { this, info, client }, null);
+            }
+
+            protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state) => accept.BeginInvoke(timeout, callback, state);
+            protected override TChannel OnEndAcceptChannel(IAsyncResult result) => accept.EndInvoke(result);
+            protected override bool OnWaitForChannel(TimeSpan timeout) => throw new NotSupportedException();
+            protected override IAsyncResult OnBeginWaitForChannel(TimeSpan timeout, AsyncCallback callback, object state) => throw new NotSupportedException();
+            protected override bool OnEndWaitForChannel(IAsyncResult result) => throw new NotSupportedException();
+            protected override void OnClose(TimeSpan timeout) => OnAbort();
+            protected override void OnAbort() { if (socket != null) socket.Stop(); accepted.CompleteAdding(); }
+            protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { OnOpen(timeout); return new Done(state, callback); }
+            protected override void OnEndOpen(IAsyncResult result) { }
+            protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { OnClose(timeout); return new Done(state, callback); }
+            protected override void OnEndClose(IAsyncResult result) { }
+        }
+
+        class Done : IAsyncResult
+        {
+            public Done(object state, AsyncCallback callback) { AsyncState = state; if (callback != null) callback(this); }
+            public object AsyncState { get; }
+            public System.Threading.WaitHandle AsyncWaitHandle => new System.Threading.ManualResetEvent(true);
+            public bool CompletedSynchronously => true;
+            public bool IsCompleted => true;
         }
 
         public override IChannelFactory<TChannel> BuildChannelFactory<TChannel>(BindingContext context)

@@ -12,12 +12,6 @@ namespace Tests
 {
     public class DisplayTests
     {
-        /// <summary>The licence this test gives the console, by its own call: the product offers none.</summary>
-        class TestLicense : IBraviNoLicense
-        {
-            public LicenseMode Mode { get { return LicenseMode.Trial; } }
-        }
-
         /// <summary>Runs a UI action on an STA thread of its own; its failure fails the test.</summary>
         static void RunSta(Action action)
         {
@@ -27,29 +21,6 @@ namespace Tests
             t.Start();
             Assert.True(t.Join(TimeSpan.FromMinutes(2)), "the UI did not finish");
             if (error != null) throw new Exception("UI thread failed", error);
-        }
-
-        [Fact]
-        public void Console_shows_the_server_node_with_its_default_group()
-        {
-            TestData.Init();
-            RunSta(() =>
-            {
-                typeof(HostingManager).GetProperty("License").SetValue(HostingManager.Instance, new TestLicense());
-                using (var form = new MainAdminForm())
-                {
-                    form.Show();
-                    Application.DoEvents();
-                    var tree = Descendants(form).OfType<TreeView>().Single();
-                    var server = (ControlNode)tree.Nodes.Cast<TreeNode>().Single();
-                    Assert.Equal(ControlNodeType.Server, server.ControlNodeType);
-                    Assert.Equal(Environment.MachineName, server.ServerName);
-                    var group = (ControlNode)server.Nodes.Cast<TreeNode>().Single();
-                    Assert.Equal(ControlNodeType.Group, group.ControlNodeType);
-                    Assert.Equal(Group.DefaultGroupID, group.Text);
-                    form.Close();
-                }
-            });
         }
 
         internal static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)

@@ -141,6 +141,16 @@ namespace Tests
         }
 
         [Fact]
+        public void A_changed_config_reloads_the_domain()
+        {
+            var svc = new SampleFolder();
+            central.Host(svc, "Group1");
+            var moved = new SampleFolder();
+            File.WriteAllText(svc.Config, File.ReadAllText(moved.Config));
+            Eventually(() => { try { return moved.Client().Add(1, 2) == 3; } catch (Exception) { return false; } });
+        }
+
+        [Fact]
         public void A_host_that_does_not_open_is_closed_by_the_watchdog()
         {
             var blocked = new SampleFolder();

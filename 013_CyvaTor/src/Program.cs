@@ -29,6 +29,9 @@ namespace CyvaTor
         [STAThread]
         static int Main()
         {
+            // Mono 6.8 frees the data of shared generic code with the AppDomain that first ran it, and a
+            // worker's reload unloads its service domain: off Windows the workers run without generic sharing.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", "-O=-gshared");
             try
             {
                 Application.Run(new CentralHost());
