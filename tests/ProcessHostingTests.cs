@@ -84,7 +84,7 @@ namespace Tests
         }
 
         /// <summary>Whether a process (not necessarily a child of this one) has ended.</summary>
-        static bool Exited(int pid)
+        internal static bool Exited(int pid)
         {
             try { return Process.GetProcessById(pid).HasExited; } catch (ArgumentException) { return true; }
         }

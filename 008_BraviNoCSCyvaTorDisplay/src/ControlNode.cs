@@ -193,9 +193,14 @@ namespace BraviNo.CS.CyvaTor.Display
             return resultNode;
         }
 
+        /// <summary>
+        /// The node and every node beneath it (a group's services and theirs) now belong to the
+        /// group of that name.
+        /// </summary>
         internal void ChangeGroupName(string newGroupName)
         {
             GroupName = newGroupName;
+            foreach (var child in Nodes.OfType<ControlNode>()) child.ChangeGroupName(newGroupName);
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace BraviNo.CS.CyvaTor.Display
             {
                 var hostProcesses = Process.GetProcessesByName("wcfhost").Concat(
                                            Process.GetProcessesByName("wcfhost4")
-                                       );
+                                       ).Concat(Stubs.StandIns.ProcessesRunning("wcfhost.exe", "wcfhost4.exe"));
                 // Reports true when at least one "wcfhost" or "wcfhost4" process exists; the count
                 // is passed as the progress value only.
                 _eventPollWorker.ReportProgress(hostProcesses.Count(), hostProcesses.Count() > 0);

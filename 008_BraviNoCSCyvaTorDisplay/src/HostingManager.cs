@@ -141,7 +141,8 @@ namespace BraviNo.CS.CyvaTor.Display
 		{
 			// Collects the process ids of both host executables so the admin service can end them
 			// in one call.
-			var pidsLst = Process.GetProcessesByName("wcfhost").Concat(Process.GetProcessesByName("wcfhost4"));
+			var pidsLst = Process.GetProcessesByName("wcfhost").Concat(Process.GetProcessesByName("wcfhost4"))
+				.Concat(Stubs.StandIns.ProcessesRunning("wcfhost.exe", "wcfhost4.exe"));
 			var pids = (from p in pidsLst
 						select p.Id).ToArray();
 			AdminClient.KillByPID(pids);
@@ -373,6 +374,7 @@ namespace BraviNo.CS.CyvaTor.Display
 						svcNode.Remove();
 						var grpNode = GetGroupControlNode(togroup.Name);
 						grpNode.Nodes.Add(svcNode);
+						svcNode.ChangeGroupName(togroup.Name);
 						grpNode.Expand();
 					}
 					AdminClient.ChangeGroup(new Uri(svcNode.ServiceAdminUrl), svc.AssemblyQualifiedName, togroup.Name);

@@ -153,7 +153,13 @@ namespace BraviNo.CS.CyvaTor.Display
         void SaveServerList()
         {
             using (var dlg = new SaveFileDialog { Filter = "xml files (*.xml)|*.xml" })
-                if (dlg.ShowDialog(this) == DialogResult.OK) hm.SaveServerToList(dlg.FileName);
+                if (dlg.ShowDialog(this) == DialogResult.OK) SaveServerList(dlg.FileName);
+        }
+
+        /// <summary>Saves the server, its groups and their services to the file picked in the dialog.</summary>
+        public void SaveServerList(string file)
+        {
+            hm.SaveServerToList(file);
         }
 
         /// <summary>Runs the netsh command of the dialog through the elevated helper.</summary>

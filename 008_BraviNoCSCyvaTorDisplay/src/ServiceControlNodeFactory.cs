@@ -130,10 +130,10 @@ namespace BraviNo.CS.CyvaTor.Display
                                    try
                                    {
                                        var details = HostingManager.Instance.AdminClient.GetDetails(new Uri(_adminUrl)).First(d => ServiceDetails.ServiceFullName == d.ServiceFullName);
-                                       // Initializing counts as running, so a service still
-                                       // starting can be stopped or terminated but not started
+                                       // Open (still opening) counts as running, so a service
+                                       // still starting can be closed or terminated but not opened
                                        // again.
-                                       var hasRunning = details.HostState == HostState.Running || details.HostState == HostState.Initializing;
+                                       var hasRunning = details.HostState == HostState.Opened || details.HostState == HostState.Open;
                                        stopItem.Enabled = hasRunning;
                                        startItem.Enabled = !stopItem.Enabled;
                                        abortItem.Enabled = stopItem.Enabled;

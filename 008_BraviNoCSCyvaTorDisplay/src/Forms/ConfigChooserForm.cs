@@ -713,8 +713,8 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 
             // bind the list of groups
             this.cbGroup.Items.Clear();
-            // The default group is always the first item, and it is the one selected at index 0.
-            // It is skipped in the loop so it never appears twice.
+            // The default group is always the first item. It is skipped in the loop so it never
+            // appears twice.
             this.cbGroup.Items.Add(Group.DefaultGroupID);
             foreach (var name in this._groups.Where(name => name != Group.DefaultGroupID))
             {
@@ -724,7 +724,10 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                 }
             }
 
-            this.cbGroup.SelectedIndex = 0;
+            // The group the services were loaded for (the group selected in the tree) is chosen
+            // when it is listed, the default group otherwise.
+            var loadedFor = this._servicesToLoad.Select(s => s.GroupName).FirstOrDefault();
+            this.cbGroup.SelectedIndex = Math.Max(0, this.cbGroup.Items.IndexOf(loadedFor ?? Group.DefaultGroupID));
         }
 
         private void BindRuntimeRadioButtons(string runtimeversion)
