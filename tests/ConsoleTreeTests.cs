@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,11 +16,22 @@ namespace Tests
 {
     /// <summary>The tree's menus: a service node's, the server and group nodes' for groups, File's save and Tools' terminate.</summary>
     [Collection("Console"), Trait("Run", "Processes")]
-    public class ConsoleTreeTests
+    public class ConsoleTreeTests : IDisposable
     {
         readonly AdminConsole console;
+        readonly List<SampleFolder> folders = new List<SampleFolder>();
 
         public ConsoleTreeTests(AdminConsole console) { this.console = console; }
+
+        SampleFolder Folder() { var f = new SampleFolder(); folders.Add(f); return f; }
+
+        /// <summary>Ends the workers the test left, which a central host started later would list again.</summary>
+        public void Dispose()
+        {
+            foreach (var h in folders.Select(Hosted).Where(h => h != null))
+                try { using (var p = Process.GetProcessById(h.ServiceDetails.ProcessEnvironment.ProcessID)) { p.Kill(); p.WaitForExit(10000); } }
+                catch (ArgumentException) { }
+        }
 
         ControlNode Server { get { return console.Nodes().Single(n => n.ControlNodeType == ControlNodeType.Server); } }
         ControlNode GroupNode(string name) { return console.Nodes().SingleOrDefault(n => n.ControlNodeType == ControlNodeType.Group && n.GroupName == name); }
@@ -66,7 +80,7 @@ namespace Tests
         [Fact]
         public void Service_node_menu_closes_opens_and_terminates_the_service()
         {
-            var svc = new SampleFolder();
+            var svc = Folder();
             var node = console.HostFolder(svc, Group.DefaultGroupID);
             Assert.False(Enabled(node, "Open"));
             Choose(node, "Close");
@@ -84,7 +98,7 @@ namespace Tests
         [Fact]
         public void Move_to_group_moves_the_service_whose_information_shows_its_details_and_its_workers_log()
         {
-            var svc = new SampleFolder();
+            var svc = Folder();
             NewGroup("Tree moved");
             var node = console.HostFolder(svc, Group.DefaultGroupID);
             Choose(node, "Move to group", "Tree moved");
@@ -107,7 +121,7 @@ namespace Tests
         {
             NewGroup("Tree A");
             var groupA = GroupNode("Tree A");
-            var svc = new SampleFolder();
+            var svc = Folder();
             var node = console.HostFolder(svc, "Tree A");
             Assert.Equal("Tree A", GroupOf(node));
 
@@ -144,14 +158,14 @@ namespace Tests
             Assert.Equal(before, Groups());
             var create = typeof(HostingManager).GetMethod("CreateGroup", BindingFlags.Instance | BindingFlags.NonPublic);
             var e = Assert.Throws<TargetInvocationException>(() => create.Invoke(HostingManager.Instance, new object[] { Server.ServerName, " " }));
-            Assert.IsType<System.ArgumentException>(e.InnerException);
+            Assert.IsType<ArgumentException>(e.InnerException);
         }
 
         [Fact]
         public void The_saved_server_list_holds_the_hosted_services_by_group()
         {
             NewGroup("Tree saved");
-            var svc = new SampleFolder();
+            var svc = Folder();
             console.HostFolder(svc, "Tree saved");
             var file = Path.Combine(Install.TempDir(), "servers.xml");
             console.Ui(() => console.Form.SaveServerList(file));
@@ -162,7 +176,7 @@ namespace Tests
         [Fact]
         public void Terminate_service_hosts_ends_every_worker_and_the_services_leave_the_list()
         {
-            var svcs = new[] { new SampleFolder(), new SampleFolder() };
+            var svcs = new[] { Folder(), Folder() };
             foreach (var s in svcs) console.HostFolder(s, Group.DefaultGroupID);
             var workers = svcs.Select(s => Hosted(s).ServiceDetails.ProcessEnvironment.ProcessID).ToArray();
             var hosts = console.Ui(() => DisplayTests.Descendants(console.Form).OfType<StatusStrip>().Single().Items[1]);
