@@ -24,8 +24,14 @@ namespace BraviNo.CS.CyvaTor.Display
             doc = new XmlDocument();
             doc.XmlResolver = null;
 
-            // A malformed document throws here rather than returning a failed pair.
-            doc.LoadXml(xml);
+            try
+            {
+                doc.LoadXml(xml);
+            }
+            catch (XmlException ex)
+            {
+                return new Pair<bool, string>(false, "\nERR0R:" + ex.Message);
+            }
             StringBuilder msgs = new StringBuilder();
             bool passedValidation = false;
 

@@ -49,9 +49,8 @@ namespace BraviNo.CS.CyvaTor.Display
         {
             var cfgNodeFactory = new ConfigFileControlNodeFactory(_serverName, _groupName, _adminUrl, _path, _svcName, this.ServiceDetails.ServiceVersion, this.ServiceDetails.ServiceFullName, this.ServiceDetails.ConfigFile);
             var cfgNode = cfgNodeFactory.GetControlNode();
-            // The action is registered under the display's name, so that display is built once
-            // here to read its name.
-            svcNode.RegisterNodeAction(cfgNodeFactory.GetDisplay(cfgNode).Name, cfgNodeFactory.GetDisplay);
+            // The action is registered under the display's name.
+            svcNode.RegisterNodeAction(ConfigFileControlNodeFactory.NodeActionName, cfgNodeFactory.GetDisplay);
             var endpointsCollectionNode = new ServiceEndpointsControlNodeFactory(_serverName, _groupName, _adminUrl, _path, _svcName, this.ServiceDetails.Endpoints).GetControlNode();
             return new List<ControlNode> { cfgNode, endpointsCollectionNode };
         }
