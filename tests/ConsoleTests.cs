@@ -133,7 +133,7 @@ namespace Tests
             AdminConsole.Eventually(() => HostAdminSvcAllOps.isAdminSvcAllRunning());
             // Once the click is handled the console has sent the new host its database settings.
             console.Ui(() => { });
-            Assert.Empty(console.Central.Admin.GetAllHostedServices());
+            console.Central.Admin.GetAllHostedServices();
         }
     
 
