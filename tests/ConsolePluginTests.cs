@@ -1,20 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BraviNo.CS.CyvaTor.Display;
+using BraviNo.CS.CyvaTor.Display.Controls;
 using BraviNo.CS.CyvaTor.Display.Forms;
 using BraviNo.CS.CyvaTor.Display.NodeUIPlugins;
+using BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter;
+using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Config;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics;
 using Xunit;
+using ZedGraph;
 
 namespace Tests
 {
-    /// <summary>
-    /// The console's tools and the views its UI plugins give a hosted service. The views come from
-    /// the manifest shipped beside the console (plugins/NodeUI/Plugins.xml), read when the console
-    /// starts; the worker plugins that record messages come from a manifest the test writes beside
-    /// the central host.
-    /// </summary>
+    /// <summary>The console's tools, and a service's views from the console's shipped plugins/NodeUI/Plugins.xml.</summary>
     [Collection("Console"), Trait("Run", "Processes")]
     public class ConsolePluginTests
     {
@@ -22,63 +27,128 @@ namespace Tests
 
         public ConsolePluginTests(AdminConsole console) { this.console = console; }
 
-        const string Manifest = @"<Plugins><ServiceHostPlugins>{0}</ServiceHostPlugins></Plugins>";
-        const string Plugin = @"<ServiceHostPlugin type='BraviNo.FS.CyvaTor.WCFCustomizations.{0}, BraviNo.FS.CyvaTor.WCFCustomizations' enabled='true'>
-  <Info><Name>{0}</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType><Value>Sample.Calc</Value></MatchingRule></ServiceHostPlugin>";
+        static IEnumerable<T> In<T>(Control c) { return DisplayTests.Descendants(c).OfType<T>(); }
 
-        /// <summary>Hosts a sample folder whose worker records messages and statistics, and calls it once.</summary>
+        /// <summary>Hosts a folder whose worker records messages (by a manifest beside the central host) and calls it once.</summary>
         ControlNode Hosted(SampleFolder svc)
         {
             var manifest = Path.Combine(console.Central.Dir, "plugins", "sample", "Plugins.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(manifest));
-            File.WriteAllText(manifest, string.Format(Manifest, string.Concat(new[] { "MessageInspectorPlugin", "MessageStatisticsPlugin" }.Select(p => string.Format(Plugin, p)))));
+            File.WriteAllText(manifest, "<Plugins><ServiceHostPlugins><ServiceHostPlugin type='BraviNo.FS.CyvaTor.WCFCustomizations.MessageInspectorPlugin, " +
+                "BraviNo.FS.CyvaTor.WCFCustomizations' enabled='true'><Info><Name>Messages</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType>" +
+                "<Value>Sample.Calc</Value></MatchingRule></ServiceHostPlugin></ServiceHostPlugins></Plugins>");
             var node = console.HostFolder(svc, Group.DefaultGroupID);
             Assert.Equal(5, svc.Client().Add(2, 3));
             return node;
         }
 
-        /// <summary>Selects the node and the button of one of its views; returns the view's control.</summary>
+        int Worker(SampleFolder svc)
+        {
+            return console.Central.Admin.GetAllHostedServices().Single(h => h.ServiceDetails.Path == svc.Dir).ServiceDetails.ProcessEnvironment.ProcessID;
+        }
+
+        /// <summary>Selects the node and the button of one of its views; returns the view.</summary>
         T Show<T>(ControlNode node, string view) where T : Control
         {
             console.Ui(() => console.Tree.SelectedNode = node);
-            console.Ui(() => DisplayTests.Descendants(console.Form).OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripButton>()).Single(b => b.Text == view).PerformClick());
-            return console.Ui(() => DisplayTests.Descendants(console.Form).OfType<T>().Single());
+            console.Ui(() => In<ToolStrip>(console.Form).SelectMany(s => s.Items.OfType<ToolStripButton>()).Single(b => b.Text == view).PerformClick());
+            return console.Ui(() => In<T>(console.Form).Single());
+        }
+
+        void Tools(string item)
+        {
+            console.UiLater(() => console.Form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == "&Tools").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick());
         }
 
         [Fact]
-        public void The_message_view_lists_the_received_messages_and_shows_one()
+        public void Message_view_lists_the_received_messages_and_shows_one()
         {
-            var svc = new SampleFolder();
-            var view = Show<MessageInspectorUIControl>(Hosted(svc), "Messages");
-            var tree = console.Ui(() => DisplayTests.Descendants(view).OfType<TreeView>().Single());
-            var reload = console.Ui(() => DisplayTests.Descendants(view).OfType<ToolStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>()).Single(i => i.Text == "Reload"));
+            var view = Show<MessageInspectorUIControl>(Hosted(new SampleFolder()), "Messages");
+            var tree = console.Ui(() => In<TreeView>(view).Single());
             TreeNode msg = null;
             AdminConsole.Eventually(() => console.Ui(() =>
             {
-                reload.PerformClick();
-                var add = tree.Nodes.Cast<TreeNode>().SelectMany(s => s.Nodes.Cast<TreeNode>()).SelectMany(e => e.Nodes.Cast<TreeNode>()).FirstOrDefault(m => m.Text == "Add");
-                return (msg = add == null ? null : add.Nodes.Cast<TreeNode>().FirstOrDefault()) != null;
+                In<ToolStrip>(view).SelectMany(s => s.Items.Cast<ToolStripItem>()).Single(i => i.Text == "Reload").PerformClick();
+                var add = tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(e => e.Nodes.Cast<TreeNode>()).FirstOrDefault(m => m.Text == "Add");
+                return (msg = add == null ? null : add.Nodes[0]) != null;
             }));
             console.Ui(() => tree.SelectedNode = msg);
-            var request = console.Ui(() => DisplayTests.Descendants(view).OfType<MessageViewerControl>().First());
-            Assert.Contains("Add", console.Ui(() => request.RawText));
+            Assert.Contains("Add", console.Ui(() => In<MessageViewerControl>(view).First().RawText));
+        }
+
+        [Fact]
+        public void Statistics_view_charts_cpu_and_memory_of_the_worker()
+        {
+            var svc = new SampleFolder();
+            var node = Hosted(svc);
+            var table = ProcessStatisticsTableOps.getInstance.Invoke(Tuple.Create(DBHelper.dbProviderName, DBHelper.tsqlConString, Utils.getTableName("Sample.Calc")));
+            AdminConsole.Eventually(() => table.GetStatisticsByProcessID(Worker(svc)).Length > 0);
+            var charts = console.Ui(() => In<ZedGraphControl>(Show<MessageStatisticsUIControl>(node, "Statistics")).ToArray());
+            Assert.Equal(2, charts.Length);
+            foreach (var chart in charts)
+                Assert.True(console.Ui(() => chart.GraphPane.CurveList.Single().Points.Count > 0 && chart.GetImage() != null));
+        }
+
+        [Fact]
+        public void Perf_counter_view_lists_monos_categories_and_the_counters_of_a_picked_instance()
+        {
+            var svc = new SampleFolder();
+            var view = Show<ServiceModelPerfCounterControl>(Hosted(svc), "Performance counters");
+            var tree = console.Ui(() => In<TreeView>(view).Single());
+            Assert.Equal(PerformanceCounterCategory.GetCategories().Select(c => c.CategoryName), console.Ui(() => tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
+            // Mono names process instances "pid/name", never after the service: the user picks one.
+            var menu = (ContextMenuStrip)typeof(ServiceModelPerfCounterControl).GetField("ctxCounterInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            console.Ui(() =>
+            {
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Process").Nodes[0];
+                menu.Show(view, 0, 0);
+                var item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text.StartsWith(Worker(svc) + "/"));
+                menu.Close();
+                item.PerformClick();
+            });
+            Assert.Contains("Working Set", console.Ui(() => In<DataGridView>(view).Single().Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToArray()));
+        }
+
+        [Fact]
+        public void Custom_counters_view_adds_a_counter_charts_it_and_enlarges_the_chart()
+        {
+            Tools("&Custom counters...");
+            var add = console.WaitForm<AddCustomCountersForm>();
+            console.Ui(() =>
+            {
+                var category = In<ComboBox>(add).Single(c => c.Items.Contains("Process"));
+                category.SelectedItem = "Process";
+                var instance = In<ComboBox>(add).Single(c => c != category);
+                instance.SelectedItem = instance.Items.Cast<string>().First(i => i.StartsWith(Process.GetCurrentProcess().Id + "/"));
+                var counters = In<CheckedListBox>(add).Single();
+                counters.SetItemChecked(counters.Items.IndexOf("Working Set"), true);
+                In<Button>(add).Single(b => b.Text == "OK").PerformClick();
+            });
+            var view = console.WaitForm<CustomCountersViewForm>();
+            var chart = console.Ui(() => In<ZedGraphDateControl>(view).Single());
+            Func<ZedGraphControl, bool> charted = z => z.GraphPane.CurveList["Working Set"] != null && z.GraphPane.CurveList["Working Set"].Points.Count > 1;
+            AdminConsole.Eventually(() => console.Ui(() => charted(chart)));
+            // A double click enlarges the chart.
+            console.Ui(() => typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { EventArgs.Empty }));
+            var big = console.WaitForm<FormZedGraph>();
+            Assert.True(console.Ui(() => charted(In<ZedGraphControl>(big).Single())));
+            console.Ui(() => { big.Close(); view.Close(); });
         }
 
         [Fact]
         public void Netsh_dialog_adds_and_deletes_a_reservation_through_the_netsh_stand_in()
         {
-            var store = Path.Combine(System.Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "netsh-stub", "urlacl");
-            var url = "http://+:" + new System.Random().Next(20000, 30000) + "/" + System.Guid.NewGuid().ToString("N") + "/";
+            var store = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "netsh-stub", "urlacl");
+            var url = "http://+:8080/" + Guid.NewGuid().ToString("N") + "/";
             foreach (var action in new[] { "add", "delete" })
             {
-                console.UiLater(() => console.Form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == "&Netsh HTTP reservations...").PerformClick());
+                Tools("&Netsh HTTP reservations...");
                 var form = console.WaitForm<NetShForm>();
                 console.Ui(() =>
                 {
-                    var all = DisplayTests.Descendants(form).ToArray();
-                    all.OfType<ComboBox>().Single(c => c.Name == "cbHttpAction").SelectedItem = action;
-                    all.OfType<TextBox>().Single().Text = "url=" + url + " user=NAME";
-                    all.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    In<ComboBox>(form).Single(c => c.Name == "cbHttpAction").SelectedItem = action;
+                    In<TextBox>(form).Single().Text = "url=" + url + " user=NAME";
+                    In<Button>(form).Single(b => b.Text == "OK").PerformClick();
                 });
                 AdminConsole.Eventually(() => (File.Exists(store) && File.ReadAllText(store).Contains(url)) == (action == "add"));
             }

@@ -57,7 +57,8 @@ namespace Tests
             return found;
         }
 
-        public TreeView Tree { get { return Ui(() => DisplayTests.Descendants(Form).OfType<TreeView>().Single()); } }
+        /// <summary>The server tree (a shown plugin view may have a tree of its own).</summary>
+        public TreeView Tree { get { return Ui(() => DisplayTests.Descendants(Form).OfType<TreeView>().Single(t => t.Nodes.Cast<TreeNode>().FirstOrDefault() is ControlNode)); } }
 
         /// <summary>Every node of the tree, depth first.</summary>
         public ControlNode[] Nodes()

@@ -19,6 +19,8 @@ namespace BraviNo.FS.CyvaTor.Plugins
         {
             public IEnumerable<PerformanceCounterCategory> GetServiceModelCategories()
             {
+                // Off Windows, Mono's categories stand in for the ServiceModel ones.
+                if (System.Environment.OSVersion.Platform != System.PlatformID.Win32NT) return Stubs.PerfCounters.ServiceModelCategories();
                 return PerformanceCounterCategory.GetCategories().Where(c => c.CategoryName.StartsWith("ServiceModel"));
             }
 

@@ -101,9 +101,8 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
         /// </summary>
         void Instance__HostStateChanged(object sender, HostStateChangeEventArgs args)
         {
-            if (args.NewState == HostState.Uninstalled
-                || args.NewState == HostState.NotMonitored
-                || args.NewState == HostState.InPendingSync)
+            if (args.NewState == HostState.Stopped
+                || args.NewState == HostState.Aborted)
             {
                 _canUpdate = false;
             }
@@ -305,7 +304,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                 _svc.Contract };
             TreeNode selectedNode = null;
             bool instancesFound = false;
-            foreach (PerformanceCounterCategory category in reader.GetServiceModelCategories().Where(c => isv40Version == c.CategoryName.EndsWith("4.0.0.0")))
+            foreach (PerformanceCounterCategory category in reader.GetServiceModelCategories().Where(c => isv40Version == c.CategoryName.EndsWith("4.0.0.0") || !c.CategoryName.StartsWith("ServiceModel")))
             {
                 var categoryNode = new TreeNode(category.CategoryName, 0, 0);
                 // Store the category as a tag
