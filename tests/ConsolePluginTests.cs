@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BraviNo.CS.CyvaTor.Display;
+using BraviNo.CS.CyvaTor.Display.Controls;
+using BraviNo.CS.CyvaTor.Display.Forms;
+using BraviNo.CS.CyvaTor.Display.NodeUIPlugins;
+using BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter;
+using BraviNo.FS.CyvaTor.Common;
+using BraviNo.FS.CyvaTor.Config;
+using BraviNo.FS.CyvaTor.DataAccess;
+using BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics;
+using Xunit;
+using ZedGraph;
+
+namespace Tests
+{
+    /// <summary>The console's tools, and a service's views from the console's shipped plugins/NodeUI/Plugins.xml.</summary>
+    [Collection("Console"), Trait("Run", "Processes")]
+    public class ConsolePluginTests
+    {
+        readonly AdminConsole console;
+
+        public ConsolePluginTests(AdminConsole console) { this.console = console; }
+
+        static IEnumerable<T> In<T>(Control c) { return DisplayTests.Descendants(c).OfType<T>(); }
+
+        /// <summary>Hosts a folder whose worker records messages (by a manifest beside the central host) and calls it once.</summary>
+        ControlNode Hosted(SampleFolder svc)
+        {
+            var manifest = Path.Combine(console.Central.Dir, "plugins", "sample", "Plugins.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(manifest));
+            File.WriteAllText(manifest, "<Plugins><ServiceHostPlugins><ServiceHostPlugin type='BraviNo.FS.CyvaTor.WCFCustomizations.MessageInspectorPlugin, " +
+                "BraviNo.FS.CyvaTor.WCFCustomizations' enabled='true'><Info><Name>Messages</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType>" +
+                "<Value>Sample.Calc</Value></MatchingRule></ServiceHostPlugin></ServiceHostPlugins></Plugins>");
+            var node = console.HostFolder(svc, Group.DefaultGroupID);
+            Assert.Equal(5, svc.Client().Add(2, 3));
+            return node;
+        }
+
+        int Worker(SampleFolder svc)
+        {
+            return console.Central.Admin.GetAllHostedServices().Single(h => h.ServiceDetails.Path == svc.Dir).ServiceDetails.ProcessEnvironment.ProcessID;
+        }
+
+        /// <summary>Selects the node and the button of one of its views; returns the view.</summary>
+        T Show<T>(ControlNode node, string view) where T : Control
+        {
+            console.Ui(() => console.Tree.SelectedNode = node);
+            console.Ui(() => In<ToolStrip>(console.Form).SelectMany(s => s.Items.OfType<ToolStripButton>()).Single(b => b.Text == view).PerformClick());
+            return console.Ui(() => In<T>(console.Form).Single());
+        }
+
+        void Tools(string item)
+        {
+            console.UiLater(() => console.Form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == "&Tools").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick());
+        }
+
+        [Fact]
+        public void Message_view_lists_the_received_messages_and_shows_one()
+        {
+            var view = Show<MessageInspectorUIControl>(Hosted(new SampleFolder()), "Messages");
+            var tree = console.Ui(() => In<TreeView>(view).Single());
+            TreeNode msg = null;
+            AdminConsole.Eventually(() => console.Ui(() =>
+            {
+                In<ToolStrip>(view).SelectMany(s => s.Items.Cast<ToolStripItem>()).Single(i => i.Text == "Reload").PerformClick();
+                var add = tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(e => e.Nodes.Cast<TreeNode>()).FirstOrDefault(m => m.Text == "Add");
+                return (msg = add == null ? null : add.Nodes[0]) != null;
+            }));
+            console.Ui(() => tree.SelectedNode = msg);
+            Assert.Contains("Add", console.Ui(() => In<MessageViewerControl>(view).First().RawText));
+        }
+
+        [Fact]
+        public void Statistics_view_charts_cpu_and_memory_of_the_worker()
+        {
+            var svc = new SampleFolder();
+            var node = Hosted(svc);
+            var table = ProcessStatisticsTableOps.getInstance.Invoke(Tuple.Create(DBHelper.dbProviderName, DBHelper.tsqlConString, Utils.getTableName("Sample.Calc")));
+            AdminConsole.Eventually(() => table.GetStatisticsByProcessID(Worker(svc)).Length > 0);
+            var charts = console.Ui(() => In<ZedGraphControl>(Show<MessageStatisticsUIControl>(node, "Statistics")).ToArray());
+            Assert.Equal(2, charts.Length);
+            foreach (var chart in charts)
+                Assert.True(console.Ui(() => chart.GraphPane.CurveList.Single().Points.Count > 0 && chart.GetImage() != null));
+        }
+
+        [Fact]
+        public void Perf_counter_view_lists_monos_categories_and_the_counters_of_a_picked_instance()
+        {
+            var svc = new SampleFolder();
+            var view = Show<ServiceModelPerfCounterControl>(Hosted(svc), "Performance counters");
+            var tree = console.Ui(() => In<TreeView>(view).Single());
+            Assert.Equal(PerformanceCounterCategory.GetCategories().Select(c => c.CategoryName), console.Ui(() => tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
+            // Mono names process instances "pid/name", never after the service: the user picks one.
+            var menu = (ContextMenuStrip)typeof(ServiceModelPerfCounterControl).GetField("ctxCounterInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            console.Ui(() =>
+            {
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Process").Nodes[0];
+                menu.Show(view, 0, 0);
+                var item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text.StartsWith(Worker(svc) + "/"));
+                menu.Close();
+                item.PerformClick();
+            });
+            Assert.Contains("Working Set", console.Ui(() => In<DataGridView>(view).Single().Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToArray()));
+        }
+
+        [Fact]
+        public void Custom_counters_view_adds_a_counter_charts_it_and_enlarges_the_chart()
+        {
+            Tools("&Custom counters...");
+            var add = console.WaitForm<AddCustomCountersForm>();
+            console.Ui(() =>
+            {
+                var category = In<ComboBox>(add).Single(c => c.Items.Contains("Process"));
+                category.SelectedItem = "Process";
+                var instance = In<ComboBox>(add).Single(c => c != category);
+                instance.SelectedItem = instance.Items.Cast<string>().First(i => i.StartsWith(Process.GetCurrentProcess().Id + "/"));
+                var counters = In<CheckedListBox>(add).Single();
+                counters.SetItemChecked(counters.Items.IndexOf("Working Set"), true);
+                In<Button>(add).Single(b => b.Text == "OK").PerformClick();
+            });
+            var view = console.WaitForm<CustomCountersViewForm>();
+            var chart = console.Ui(() => In<ZedGraphDateControl>(view).Single());
+            Func<ZedGraphControl, bool> charted = z => z.GraphPane.CurveList["Working Set"] != null && z.GraphPane.CurveList["Working Set"].Points.Count > 1;
+            AdminConsole.Eventually(() => console.Ui(() => charted(chart)));
+            // A double click enlarges the chart.
+            console.Ui(() => typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { EventArgs.Empty }));
+            var big = console.WaitForm<FormZedGraph>();
+            Assert.True(console.Ui(() => charted(In<ZedGraphControl>(big).Single())));
+            console.Ui(() => { big.Close(); view.Close(); });
+        }
+
+        [Fact]
+        public void Netsh_dialog_adds_and_deletes_a_reservation_through_the_netsh_stand_in()
+        {
+            var store = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "netsh-stub", "urlacl");
+            var url = "http://+:8080/" + Guid.NewGuid().ToString("N") + "/";
+            foreach (var action in new[] { "add", "delete" })
+            {
+                Tools("&Netsh HTTP reservations...");
+                var form = console.WaitForm<NetShForm>();
+                console.Ui(() =>
+                {
+                    In<ComboBox>(form).Single(c => c.Name == "cbHttpAction").SelectedItem = action;
+                    In<TextBox>(form).Single().Text = "url=" + url + " user=NAME";
+                    In<Button>(form).Single(b => b.Text == "OK").PerformClick();
+                });
+                AdminConsole.Eventually(() => (File.Exists(store) && File.ReadAllText(store).Contains(url)) == (action == "add"));
+            }
+        }
+    }
+}
