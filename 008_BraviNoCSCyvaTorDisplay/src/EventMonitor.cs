@@ -85,8 +85,7 @@ namespace BraviNo.CS.CyvaTor.Display
                 Thread.Sleep(15000);
 
                 var w = s as BackgroundWorker;
-                // Stays 0 when the table had no errors at startup, and MonitorLogTable skips all
-                // reads while it is 0.
+                // Stays 0 when the table had no errors at startup; later errors are read after it.
                 int lastErrorId = 0;
                 var logTable = LogTableOps.getInstanceForCS(DBHelper.dbProviderName, DBHelper.tsqlConString);
 
@@ -142,7 +141,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
         private static int MonitorLogTable(int lastErrorId, LogTable.Table logTable, BackgroundWorker w)
         {
-            if (lastErrorId > 0)
+            if (lastErrorId >= 0)
             {
                 var errors = logTable.GetErrorsAfter(lastErrorId);
                 if (errors.Length > 0)

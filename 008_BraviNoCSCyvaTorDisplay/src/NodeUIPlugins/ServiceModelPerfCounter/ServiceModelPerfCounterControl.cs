@@ -222,12 +222,11 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
         {
             while (true)
             {
+                // The rate is read again each cycle, so a new value applies from the next
+                // wait; a paused view waits too.
+                Thread.Sleep(_refreshRateSec * 1000);
                 if (_canUpdate)
                 {
-                    // The rate is read again each cycle, so a new value applies from the next
-                    // wait.
-                    Thread.Sleep(_refreshRateSec * 1000);
-
                     if (!string.IsNullOrEmpty(_selectedPerfInstance))
                     {
                         // ToArray takes a snapshot, so the UI thread can change selections while
