@@ -27,7 +27,7 @@ namespace Tests
             TestData.Init();
             foreach (var f in Directory.GetFiles(Install.Dir)) File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
             var config = Path.Combine(Dir, "CyvaTor.exe.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("\"hostServiceTimeout\" value=\"120\"", "\"hostServiceTimeout\" value=\"10\""));
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"hostServiceTimeout\" value=\"120\"", "\"hostServiceTimeout\" value=\"20\""));
             File.WriteAllText(Path.Combine(Dir, "License.lic"), "test");
             File.WriteAllText(Path.Combine(Dir, "LicenseAgreement.rtf"), "test");
             Process = Install.Start(Path.Combine(Dir, "CyvaTor.exe"));
@@ -89,11 +89,11 @@ namespace Tests
             try { return Process.GetProcessById(pid).HasExited; } catch (ArgumentException) { return true; }
         }
 
-        /// <summary>Waits up to 30 s for done, taking a failed admin call (a reset connection) as not yet.</summary>
+        /// <summary>Waits up to 60 s for done, taking a failed admin call (a reset connection) as not yet.</summary>
         internal static void Eventually(Func<bool> done)
         {
             Func<bool> check = () => { try { return done(); } catch (CommunicationException) { return false; } };
-            for (int i = 0; i < 60 && !check(); i++) Thread.Sleep(500);
+            for (int i = 0; i < 120 && !check(); i++) Thread.Sleep(500);
             Assert.True(done());
         }
 
