@@ -79,9 +79,18 @@ namespace Stubs
             readonly IChannelListener<TChannel> inner;
             readonly System.Collections.Concurrent.BlockingCollection<TcpClient> accepted = new System.Collections.Concurrent.BlockingCollection<TcpClient>();
             readonly Func<TimeSpan, TChannel> accept;
+            // Mono's server channel type and the channel settings of the inner listener, found once.
+            readonly Type channelType;
+            readonly object info;
             TcpListener socket;
 
-            public Listener(IChannelListener<TChannel> inner) { this.inner = inner; accept = OnAcceptChannel; }
+            public Listener(IChannelListener<TChannel> inner)
+            {
+                this.inner = inner;
+                accept = OnAcceptChannel;
+                channelType = inner.GetType().Assembly.GetType("System.ServiceModel.Channels.NetTcp.TcpDuplexSessionChannel");
+                info = inner.GetType().GetField("info", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inner);
+            }
             public override Uri Uri => inner.Uri;
             public override T GetProperty<T>() => inner.GetProperty<T>();
 
@@ -101,9 +110,7 @@ namespace Stubs
             {
                 TcpClient client;
                 if (!accepted.TryTake(out client, timeout > TimeSpan.FromDays(1) ? System.Threading.Timeout.InfiniteTimeSpan : timeout)) return null;
-                var type = inner.GetType().Assembly.GetType("System.ServiceModel.Channels.NetTcp.TcpDuplexSessionChannel");
-                var info = inner.GetType().GetField("info", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inner);
-                return (TChannel)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { this, info, client }, null);
+                return (TChannel)Activator.CreateInstance(channelType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { this, info, client }, null);
             }
 
             protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state) => accept.BeginInvoke(timeout, callback, state);
