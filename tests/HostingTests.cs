@@ -33,15 +33,15 @@ namespace Tests
         public readonly string Config;
         public readonly string Url;
 
-        public SampleFolder()
+        public SampleFolder(string assembly = "SampleService")
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             Url = "http://127.0.0.1:" + port + "/calc";
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleService", "SampleService.dll"), Path.Combine(Dir, "SampleService.dll"));
-            Config = Path.Combine(Dir, "SampleService.dll.config");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assembly, assembly + ".dll"), Path.Combine(Dir, assembly + ".dll"));
+            Config = Path.Combine(Dir, assembly + ".dll.config");
             File.WriteAllText(Config, @"<?xml version='1.0' encoding='utf-8'?>
 <configuration><system.serviceModel><behaviors><serviceBehaviors><behavior name='' /></serviceBehaviors></behaviors><services>
   <service name='Sample.Calc'><host><baseAddresses><add baseAddress='" + Url + @"' /></baseAddresses></host>

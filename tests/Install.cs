@@ -40,7 +40,7 @@ namespace Tests
         }
 
         /// <summary>Starts a program (under Mono off Windows), its output read and dropped.</summary>
-        public static Process Start(string path)
+        public static Process Start(string path, IDictionary<string, string> env = null)
         {
             var onWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
             var psi = new ProcessStartInfo(onWindows ? path : "mono", onWindows ? "" : "\"" + path + "\"")
@@ -48,6 +48,7 @@ namespace Tests
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
                 RedirectStandardInput = true, WorkingDirectory = Path.GetDirectoryName(path)
             };
+            foreach (var kv in env ?? new Dictionary<string, string>()) psi.EnvironmentVariables[kv.Key] = kv.Value;
             var p = Process.Start(psi);
             p.OutputDataReceived += (s, e) => { };
             p.ErrorDataReceived += (s, e) => { };

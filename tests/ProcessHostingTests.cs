@@ -1,9 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
+using System.Xml.Linq;
+using BraviNo.FS.CyvaTor.Common;
+using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DataAccess;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
@@ -22,7 +28,10 @@ namespace Tests
         public readonly Process Process;
         public readonly IHostAdminAll Admin;
 
-        public CentralHost()
+        public CentralHost() : this(null) { }
+
+        /// <summary>With dataHome, CyvaTor.exe keeps its data there (XDG_DATA_HOME) instead of the tests' folder.</summary>
+        internal CentralHost(string dataHome)
         {
             TestData.Init();
             foreach (var f in Directory.GetFiles(Install.Dir)) File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
@@ -30,7 +39,7 @@ namespace Tests
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"hostServiceTimeout\" value=\"120\"", "\"hostServiceTimeout\" value=\"20\""));
             File.WriteAllText(Path.Combine(Dir, "License.lic"), "test");
             File.WriteAllText(Path.Combine(Dir, "LicenseAgreement.rtf"), "test");
-            Process = Install.Start(Path.Combine(Dir, "CyvaTor.exe"));
+            Process = Install.Start(Path.Combine(Dir, "CyvaTor.exe"), dataHome == null ? null : new Dictionary<string, string> { { "XDG_DATA_HOME", dataHome } });
             Admin = (IHostAdminAll)HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
             for (int i = 0; i < 60 && !HostAdminSvcAllOps.isAdminSvcAllRunning(); i++) Thread.Sleep(500);
             ProcessHostingTests.Eventually(() => { Admin.Setup(DBHelper.dbProviderName, DBHelper.tsqlConString); return true; });
@@ -164,6 +173,37 @@ namespace Tests
             finally { listener.Stop(); }
         }
 
+        /// <summary>Hosts the folder with the config that the product generates from its template; gives a base address by scheme.</summary>
+        Func<string, string> HostWithTemplate(SampleFolder svc, string contract, string service, bool isREST)
+        {
+            WCFConfigTemplateOps.template.WriteToFile(svc.Config, WCFConfigTemplateOps.template.GetConfig(contract, service, isREST));
+            central.Host(svc, "Group1");
+            var bases = XDocument.Load(svc.Config).Descendants("add").Select(a => a.Attribute("baseAddress").Value).ToArray();
+            return scheme => bases.Single(b => b.StartsWith(scheme + "://"));
+        }
+
+        [Fact]
+        public void A_service_with_the_SOAP_template_config_answers_over_basic_ws_tcp_and_pipe()
+        {
+            var at = HostWithTemplate(new SampleFolder(), "Sample.ICalc", "Sample.Calc", false);
+            var calls = new Dictionary<Binding, string>
+            {
+                { new BasicHttpBinding(), at("http") + "/basic" },
+                { new WSHttpBinding(SecurityMode.None), at("http") + "/ws" },
+                { new NetTcpBinding(SecurityMode.None), at("net.tcp") + "/tcp" },
+                { WCFUtils.netnamedPipeBinding, at("net.pipe") + "/pipe" },
+            };
+            foreach (var call in calls)
+                Assert.Equal(5, new ChannelFactory<ICalcClient>(call.Key, call.Value).CreateChannel().Add(2, 3));
+        }
+
+        [Fact]
+        public void A_REST_service_with_the_REST_template_config_answers_over_HTTP()
+        {
+            var at = HostWithTemplate(new SampleFolder("RestService"), "Sample.IRestCalc", "Sample.RestCalc", true);
+            Assert.Contains(">5<", new WebClient().DownloadString(at("http") + "/add?a=2&b=3"));
+        }
+
         [Fact]
         public void CyvaTor_refuses_to_start_without_the_licence_files()
         {
@@ -171,6 +211,18 @@ namespace Tests
             Assert.Equal(1, run.Item1);
             Assert.Contains("License.lic file is missing.", run.Item2);
             Assert.Contains("LicenseAgreement.rtf file is missing.", run.Item2);
+        }
+    }
+
+    [Trait("Run", "Processes")]
+    public class FirstRunTests
+    {
+        [Fact]
+        public void CyvaTor_starts_for_a_new_user_without_a_data_folder_and_answers()
+        {
+            var dataHome = Install.TempDir();
+            new CentralHost(dataHome).Dispose();
+            Assert.True(File.Exists(Path.Combine(dataHome, "CyvaTor", "host.db")));
         }
     }
 }

@@ -159,6 +159,8 @@ namespace BraviNo.FS
  
   public static ServiceHost createWcfHost(Type svcTypeToHost) 
   { 
+    // Off Windows, the stand-in completes what Mono lacks to apply the service's config (stubs/).
+    Stubs.ServiceModelConfig.Use();
     // REST services get a WebServiceHost and all others a standard ServiceHost. Both paths reject
     // types without a service contract interface.
     if (WCFUtils.isRESTService(svcTypeToHost))

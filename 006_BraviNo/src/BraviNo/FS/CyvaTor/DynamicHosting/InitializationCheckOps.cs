@@ -123,6 +123,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         var hostDbPathOrig = Path.Combine(Utils.exePath, "host.db");
         // An existing working database is never overwritten. File.Copy throws if the seed file is
         // absent.
+        Utils.createDir(Utils.appDataPath);
         if (!File.Exists(hostDbPath))
           File.Copy(hostDbPathOrig, hostDbPath);
 
