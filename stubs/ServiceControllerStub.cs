@@ -1,10 +1,14 @@
 // Stand-in for the Windows service control manager, which this machine does not have
 // (Mono's ServiceController throws NotImplementedException). It keeps each installed service's
 // state in a file, so that install, start, stop and the status read by another process agree.
+// InstallHelper stands in for ManagedInstallerClass.InstallHelper (installutil), which Mono lacks.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceProcess;
 
 namespace Stubs
@@ -46,6 +50,18 @@ namespace Stubs
             var all = Load();
             all.Remove(name);
             Save(all);
+        }
+
+        /// <summary>
+        /// As installutil with args "[/u] PATH": each ServiceInstaller of the [RunInstaller(true)] installers
+        /// of the assembly at PATH installs its service as Stopped (or with /u removes it).
+        /// </summary>
+        public static void InstallHelper(string[] args)
+        {
+            foreach (var type in Assembly.LoadFrom(Path.GetFullPath(args.Last())).GetTypes())
+                if (typeof(Installer).IsAssignableFrom(type) && type.GetCustomAttributes(typeof(RunInstallerAttribute), false).Cast<RunInstallerAttribute>().Any(a => a.RunInstaller))
+                    foreach (var s in ((Installer)Activator.CreateInstance(type)).Installers.OfType<ServiceInstaller>())
+                        if (args.Contains("/u")) Uninstall(s.ServiceName); else Install(s.ServiceName);
         }
 
         void Change(ServiceControllerStatus from, ServiceControllerStatus to, string verb)

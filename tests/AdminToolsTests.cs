@@ -1,7 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
-using System.ServiceProcess;
-using BraviNo.FS.CyvaTor.Common;
 using Xunit;
 
 namespace Tests
@@ -27,20 +26,15 @@ namespace Tests
         }
 
         [Fact]
-        public void WinServiceAction_starts_and_stops_a_service()
+        public void WinServiceAction_installs_starts_stops_and_uninstalls_a_service()
         {
-            var name = "CyvaTorTest" + System.Guid.NewGuid().ToString("N");
-            Stubs.ServiceControllerStub.Install(name);
-            try
-            {
-                var start = Install.Run(ExecAsAdmin, null, "ActionName=WinServiceAction", "Argument=start", name);
-                Assert.Contains(name + " started.", start.Item2);
-                Assert.Equal(ServiceControllerStatus.Running, (ServiceControllerStatus)WinServiceOps.getServiceController(name).Status);
-                var stop = Install.Run(ExecAsAdmin, null, "ActionName=WinServiceAction", "Argument=stop", name);
-                Assert.Contains(name + " stopped.", stop.Item2);
-                Assert.Equal(ServiceControllerStatus.Stopped, (ServiceControllerStatus)WinServiceOps.getServiceController(name).Status);
-            }
-            finally { Stubs.ServiceControllerStub.Uninstall(name); }
+            var env = new Dictionary<string, string> { { "XDG_DATA_HOME", Install.TempDir() } };
+            var assembly = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WinService", "WinService.dll");
+            Assert.Equal(0, Install.Run(ExecAsAdmin, env, "ActionName=WinServiceAction", "Argument=install", assembly).Item1);
+            Assert.Contains("CyvaTorSample started.", Install.Run(ExecAsAdmin, env, "ActionName=WinServiceAction", "Argument=start", "CyvaTorSample").Item2);
+            Assert.Contains("CyvaTorSample stopped.", Install.Run(ExecAsAdmin, env, "ActionName=WinServiceAction", "Argument=stop", "CyvaTorSample").Item2);
+            Assert.Equal(0, Install.Run(ExecAsAdmin, env, "ActionName=WinServiceAction", "Argument=uninstall", assembly).Item1);
+            Assert.Contains("Service CyvaTorSample was not found", Install.Run(ExecAsAdmin, env, "ActionName=WinServiceAction", "Argument=start", "CyvaTorSample").Item2);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration.Install;
 using System.Linq;
 using System.ServiceProcess;
 using Stubs;
@@ -7,7 +8,8 @@ namespace BraviNo.FS.CyvaTor.Common
 {
     /// <summary>
     /// The Windows service manager; off Windows it hands on to the service-manager stand-in.
-    /// getServiceController answers the ServiceController (or the stand-in's twin), whose Status callers read.
+    /// getServiceController answers the ServiceController (or the stand-in's twin), whose Status callers read;
+    /// installHelper installs or uninstalls the services of an assembly, as ManagedInstallerClass.InstallHelper does.
     /// </summary>
     public static class WinServiceOps
     {
@@ -26,6 +28,12 @@ namespace BraviNo.FS.CyvaTor.Common
         {
             if (onWindows) return ServiceController.GetServices().Any(s => s.ServiceName == name);
             return ServiceControllerStub.IsInstalled(name);
+        }
+
+        public static void installHelper(string[] args)
+        {
+            if (onWindows) ManagedInstallerClass.InstallHelper(args);
+            else ServiceControllerStub.InstallHelper(args);
         }
 
         public static void startService(string name)

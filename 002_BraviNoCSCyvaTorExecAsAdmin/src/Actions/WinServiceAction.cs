@@ -28,13 +28,13 @@ namespace BraviNo.CS.CyvaTor.ExecAsAdmin.Actions
             {
                 Console.WriteLine("Installing CyvaTor as a window service.");
                 // parts[1] is passed as the assembly path to install.
-                ManagedInstallerClass.InstallHelper(new string[] { parts[1] });                
+                WinServiceOps.installHelper(new string[] { parts[1] });                
             }
 
             if (parts[0].ToLowerInvariant() == "uninstall")
             {
                 Console.WriteLine("Uninstalling CyvaTor window service.");
-                ManagedInstallerClass.InstallHelper(new string[] { "/u", parts[1] });
+                WinServiceOps.installHelper(new string[] { "/u", parts[1] });
             }
             if (parts[0].ToLowerInvariant() == "stop")
             {
