@@ -107,32 +107,11 @@ namespace Tests
                 item.PerformClick();
             });
             Assert.Contains("Working Set", console.Ui(() => In<DataGridView>(view).Single().Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToArray()));
-        }
-
-        [Fact]
-        public void Custom_counters_view_adds_a_counter_charts_it_and_enlarges_the_chart()
-        {
-            Tools("&Custom counters...");
-            var add = console.WaitForm<AddCustomCountersForm>();
-            console.Ui(() =>
-            {
-                var category = In<ComboBox>(add).Single(c => c.Items.Contains("Process"));
-                category.SelectedItem = "Process";
-                var instance = In<ComboBox>(add).Single(c => c != category);
-                instance.SelectedItem = instance.Items.Cast<string>().First(i => i.StartsWith(Process.GetCurrentProcess().Id + "/"));
-                var counters = In<CheckedListBox>(add).Single();
-                counters.SetItemChecked(counters.Items.IndexOf("Working Set"), true);
-                In<Button>(add).Single(b => b.Text == "OK").PerformClick();
-            });
-            var view = console.WaitForm<CustomCountersViewForm>();
-            var chart = console.Ui(() => In<ZedGraphDateControl>(view).Single());
-            Func<ZedGraphControl, bool> charted = z => z.GraphPane.CurveList["Working Set"] != null && z.GraphPane.CurveList["Working Set"].Points.Count > 1;
-            AdminConsole.Eventually(() => console.Ui(() => charted(chart)));
-            // A double click enlarges the chart.
-            console.Ui(() => typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { EventArgs.Empty }));
-            var big = console.WaitForm<FormZedGraph>();
-            Assert.True(console.Ui(() => charted(In<ZedGraphControl>(big).Single())));
-            console.Ui(() => { big.Close(); view.Close(); });
+            // Its Custom View starts the custom counters viewer.
+            console.Ui(() => view.tsbCustomView.PerformClick());
+            Process viewer = null;
+            AdminConsole.Eventually(() => (viewer = Stubs.StandIns.ProcessesRunning(Constants.perfCounterViewerExe).FirstOrDefault(p => File.ReadAllText("/proc/" + p.Id + "/status").Contains("PPid:\t" + Process.GetCurrentProcess().Id + "\n"))) != null);
+            viewer.Kill();
         }
 
         [Fact]

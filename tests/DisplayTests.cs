@@ -4,9 +4,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BraviNo.CS.CyvaTor.Display;
+using BraviNo.CS.CyvaTor.Display.Forms;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using Xunit;
+using ZedGraph;
 
 namespace Tests
 {
@@ -29,24 +31,29 @@ namespace Tests
         }
 
         [Fact]
-        public void PerfCounter_viewer_opens_its_form()
+        public void PerfCounter_viewer_charts_a_picked_counter()
         {
-            string[] opened = null;
+            var charted = false;
             RunSta(() =>
             {
-                // The viewer opens its counter picker at once; the timer notes the open forms, then closes them, the last first.
-                var timer = new System.Windows.Forms.Timer { Interval = 3000 };
+                // The viewer, which the perf-counter view's Custom View starts, opens its counter picker; the timer picks a counter, then closes the viewer once charted.
+                var timer = new System.Windows.Forms.Timer { Interval = 1000 };
                 timer.Tick += (s, e) =>
                 {
-                    var forms = Application.OpenForms.Cast<Form>().ToArray();
-                    if (opened == null) opened = forms.Select(f => f.GetType().Name).ToArray();
-                    if (forms.Length > 0) forms.Last().Close();
+                    var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                    if (form is AddCustomCountersForm)
+                    {
+                        Descendants(form).OfType<ComboBox>().Last().SelectedItem = "Process"; // and its first instance
+                        var counters = Descendants(form).OfType<CheckedListBox>().Single();
+                        counters.SetItemChecked(counters.Items.IndexOf("Working Set"), true);
+                        Descendants(form).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    }
+                    else if (form != null && (charted = Descendants(form).OfType<ZedGraphControl>().Single().GraphPane.CurveList["Working Set"]?.Points.Count > 1)) form.Close();
                 };
                 timer.Start();
                 Assembly.Load("BraviNo.CS.CyvaTor.PerfCounterViewer").EntryPoint.Invoke(null, null);
             });
-            Assert.Contains("CustomCountersViewForm", opened);
-            Assert.Contains("AddCustomCountersForm", opened);
+            Assert.True(charted);
         }
     }
 }

@@ -58,22 +58,10 @@ namespace BraviNo.FS.CyvaTor.Entities
         [EnumMember]
         Hosting = 0xB,
         [EnumMember]
-        Hosted = 0xC,
-        [EnumMember]
-        Started = 0xD,
-        [EnumMember]
         Deleted = 0xE,
         [EnumMember]
         Stopped = 0xF,
         [EnumMember]
         Running = 0x10,
-        [EnumMember]
-        Initializing = 0x11,
-        [EnumMember]
-        Uninstalled = 0x12,
-        [EnumMember]
-        NotMonitored = 0x13,
-        [EnumMember]
-        InPendingSync = 0x14,
     }
 }

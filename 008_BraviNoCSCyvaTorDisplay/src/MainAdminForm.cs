@@ -56,7 +56,6 @@ namespace BraviNo.CS.CyvaTor.Display
                 new ToolStripMenuItem("E&xit", null, (s, e) => Close())));
             menu.Items.Add(new ToolStripMenuItem("&Tools", null,
                 new ToolStripMenuItem("&Netsh HTTP reservations...", Host.globe_green, (s, e) => RunNetSh()),
-                new ToolStripMenuItem("&Custom counters...", Host.chart_up_color, (s, e) => new CustomCountersViewForm().Show()),
                 new ToolStripMenuItem("&Terminate service hosts", Host.control_power, (s, e) => { hm.TerminateServiceHostsByPID(); ReloadHostedServices(); })));
             var status = new StatusStrip();
             status.Items.AddRange(new ToolStripItem[] { lblStatus, lblHosts });

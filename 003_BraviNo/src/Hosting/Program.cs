@@ -27,16 +27,16 @@ namespace Hosting
         internal static IEvent<ElapsedEventHandler, ElapsedEventArgs> HostElapsedEvent;
         internal static int RetryCount;
 
-        /// <summary>
-        /// Timer settings and event wiring are done before runmain so the elapsed handlers are in
-        /// place when hosting starts.
-        /// </summary>
         static void Main()
         {
             Stubs.NetPipeOverTcpBinding.OpenHostOnce(typeof(HostAdminSvc), typeof(IHostAdmin));
             Initialize();
         }
 
+        /// <summary>
+        /// Timer settings and event wiring are done before runmain so the elapsed handlers are in
+        /// place when hosting starts.
+        /// </summary>
         public static void Initialize()
         {
             QueuedTasks = new Readonly<IQueuedTasks>();
