@@ -33,13 +33,15 @@ namespace Stubs
         // first AppDomain that opens a host and frees it when that domain is unloaded; the next host, in another
         // domain, then crashes the process (SIGSEGV, or "implement me" at class.c:2060). A process that unloads domains
         // with hosts in them (the worker's reload) opens one host of its own first, in its own domain, on a thread of
-        // its own: Mono's Open leaves a completed TransactionScope on the thread that calls it.
+        // its own: Mono's Open leaves a completed TransactionScope on the thread that calls it. Mono's dispatcher loop
+        // misses a Close that comes before the loop has started and then waits the whole close timeout (a minute),
+        // so the host is closed within a second; past it Mono aborts the listener.
         public static void OpenHostOnce(Type service, Type contract)
         {
             if (Environment.OSVersion.Platform == PlatformID.Win32NT) return;
             var host = new ServiceHost(service, new Uri("net.pipe://localhost/" + Guid.NewGuid()));
             host.AddServiceEndpoint(contract, new NetPipeOverTcpBinding(), "");
-            var t = new System.Threading.Thread(() => { host.Open(); host.Close(); });
+            var t = new System.Threading.Thread(() => { host.Open(); host.Close(TimeSpan.FromSeconds(1)); });
             t.Start();
             t.Join();
         }
