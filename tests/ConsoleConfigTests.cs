@@ -51,8 +51,15 @@ namespace Tests
             var editor = Editor(viewer);
             Assert.Equal(File.ReadAllText(svc.Config), console.Ui(() => editor.Text));
 
-            console.Ui(() => DisplayTests.Descendants(viewer).OfType<ToolStrip>().First().Items.OfType<ToolStripTextBox>().Single().Text = "basicHttpBinding");
-            console.Ui(() => Item(viewer, "Search").PerformClick());
+            // The search box (150 px) and its button show at the strip's right end, clear of the overflow button.
+            var strip = console.Ui(() => DisplayTests.Descendants(viewer).OfType<ToolStrip>().First());
+            var box = console.Ui(() => strip.Items.OfType<ToolStripTextBox>().Single());
+            var search = Item(viewer, "Search");
+            Assert.Equal(150, console.Ui(() => box.Width));
+            Assert.True(console.Ui(() => search.Placement == ToolStripItemPlacement.Main && box.Bounds.Right <= search.Bounds.Left
+                && search.Bounds.Right <= (strip.OverflowButton.Visible ? strip.OverflowButton.Bounds.Left : strip.Width)));
+            console.Ui(() => box.Text = "basicHttpBinding");
+            console.Ui(() => search.PerformClick());
             Assert.Equal("basicHttpBinding", console.Ui(() => editor.SelectedText));
 
             console.Ui(() => editor.Text = editor.Text.Replace("<behavior name='' />", "<behavior name='edited' />"));

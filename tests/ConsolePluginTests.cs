@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -87,6 +88,13 @@ namespace Tests
             Assert.Equal(2, charts.Length);
             foreach (var chart in charts)
                 Assert.True(console.Ui(() => chart.GraphPane.CurveList.Single().Points.Count > 0 && chart.GetImage() != null));
+            // Shown, the Memory tab holds its chart, even when its page got its window while hidden (here
+            // by asking for its place on the screen).
+            var memory = charts.Single(c => c.Name == "zgControlMemory");
+            var page = console.Ui(() => (TabPage)memory.Parent);
+            console.Ui(() => page.PointToScreen(Point.Empty));
+            console.Ui(() => ((TabControl)page.Parent).SelectedTab = page);
+            Assert.Equal(console.Ui(() => page.PointToScreen(memory.Location)), console.Ui(() => memory.PointToScreen(Point.Empty)));
         }
 
         [Fact]

@@ -65,6 +65,11 @@ namespace BraviNo.CS.CyvaTor.Display
     public ConfigurationFileViewerControl()
     {
       this.InitializeComponent();
+      // Mono sizes a ToolStripTextBox to its text, so the empty search box got no width: it keeps its 150 px.
+      tsTextToSearch.TextBox.MinimumSize = new Size(150, 0);
+      // Mono lays right-aligned items from the strip's right end, under the overflow button (16 px)
+      // when that shows: off Windows its room is kept free.
+      if (Environment.OSVersion.Platform != PlatformID.Win32NT) toolStrip1.Padding += new Padding(0, 0, 16, 0);
       xmlEditorControl1._XmlDocumentHasChanged += (object sender, IDocument args) => {
       };
 

@@ -29,6 +29,10 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.MessageStatistics
         {
             InitializeComponent();
             SetupCharts();
+            // ZedGraph makes a chart's window in its constructor, before the chart is on its page. Mono
+            // moves it onto the page only if the page's window is made while shown; a hidden page's
+            // window left it off the page (a blank Memory tab). Windows does this move itself.
+            tabPageMem.HandleCreated += (s, e) => { tabPageMem.Controls.Remove(zgControlMemory); tabPageMem.Controls.Add(zgControlMemory); };
         }
 
         #region Component Designer generated code
