@@ -94,6 +94,7 @@ namespace Tests
             console.Ui(() => Item(viewer, "Validate").PerformClick());
             var report = console.WaitForm<TextBoxForm>();
             Assert.Contains("Configuration failed validation!", console.Ui(() => report.Text));
+            Assert.Contains("does not match the end tag", console.Ui(() => DisplayTests.Descendants(report).OfType<TextBox>().Single().Text));
             console.Ui(() => report.Close());
         }
 

@@ -29,14 +29,9 @@ namespace Tests
 
         static IEnumerable<T> In<T>(Control c) { return DisplayTests.Descendants(c).OfType<T>(); }
 
-        /// <summary>Hosts a folder whose worker records messages (by a manifest beside the central host) and calls it once.</summary>
+        /// <summary>Hosts a folder, whose worker records messages by the shipped plugins/ServiceHost/Plugins.xml, and calls it once.</summary>
         ControlNode Hosted(SampleFolder svc)
         {
-            var manifest = Path.Combine(console.Central.Dir, "plugins", "sample", "Plugins.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(manifest));
-            File.WriteAllText(manifest, "<Plugins><ServiceHostPlugins><ServiceHostPlugin type='BraviNo.FS.CyvaTor.WCFCustomizations.MessageInspectorPlugin, " +
-                "BraviNo.FS.CyvaTor.WCFCustomizations' enabled='true'><Info><Name>Messages</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType>" +
-                "<Value>Sample.Calc</Value></MatchingRule></ServiceHostPlugin></ServiceHostPlugins></Plugins>");
             var node = console.HostFolder(svc, Group.DefaultGroupID);
             Assert.Equal(5, svc.Client().Add(2, 3));
             return node;

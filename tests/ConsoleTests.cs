@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BraviNo.CS.CyvaTor.Display;
+using BraviNo.CS.CyvaTor.Display.Forms;
+using BraviNo.CS.CyvaTor.Display.Forms.EditDialogs;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using Xunit;
@@ -148,6 +152,26 @@ namespace Tests
             Assert.Contains(kids, k => k.ControlNodeType == ControlNodeType.ConfigFile);
             var endpoints = kids.Single(k => k.ControlNodeType == ControlNodeType.Endpoints);
             Assert.Single(console.Ui(() => endpoints.Nodes.Cast<ControlNode>().ToArray()));
+        }
+
+        [Fact]
+        public void A_folder_without_config_is_shown_in_the_chooser_which_offers_the_template_config()
+        {
+            var svc = new SampleFolder();
+            File.Delete(svc.Config);
+            console.UiLater(() => console.Form.LoadServices(svc.Dir));
+            var chooser = console.WaitForm<ConfigChooserForm>();
+            Assert.Contains(svc.Dir, console.Ui(() => DisplayTests.Descendants(chooser).OfType<Label>().Select(l => l.Text).ToArray()));
+            // The service's "Create/Edit config?" cell, as a click on it.
+            var grid = console.Ui(() => DisplayTests.Descendants(chooser).OfType<DataGridView>().Single());
+            console.UiLater(() => typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(3, 0) }));
+            var edit = console.WaitForm<XmlTextEditDialog>();
+            Assert.Equal(svc.Dir, Path.GetDirectoryName(console.Ui(() => edit.Text)));
+            Assert.Contains("contract=\"Sample.ICalc\"", console.Ui(() => edit.DocumentText));
+            console.Ui(() => edit.Close());
+            console.Ui(() => chooser.Close());
+            AdminConsole.Eventually(() => console.Ui(() => Application.OpenForms.Count) == 1);
         }
     }
 }

@@ -84,10 +84,10 @@ namespace Tests
             var node = console.HostFolder(svc, Group.DefaultGroupID);
             Assert.False(Enabled(node, "Open"));
             Choose(node, "Close");
-            Eventually(() => Hosted(svc).ServiceDetails.HostState == HostState.Closed);
+            Eventually(() => Hosted(svc)?.ServiceDetails.HostState == HostState.Closed);
             Assert.False(Enabled(node, "Close") || Enabled(node, "Terminate"));
             Choose(node, "Open");
-            Eventually(() => Hosted(svc).ServiceDetails.HostState == HostState.Opened);
+            Eventually(() => Hosted(svc)?.ServiceDetails.HostState == HostState.Opened);
             Assert.Equal(2, svc.Client().Add(1, 1));
             var worker = Hosted(svc).ServiceDetails.ProcessEnvironment.ProcessID;
             Choose(node, "Terminate");

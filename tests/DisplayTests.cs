@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -47,6 +48,20 @@ namespace Tests
             });
             Assert.Contains("CustomCountersViewForm", opened);
             Assert.Contains("AddCustomCountersForm", opened);
+        }
+
+        /// <summary>
+        /// The check that the console's Validate runs on a thread of its own, in a Mono process of its own (csharp):
+        /// there, unlike in this test host (legacy policy), a thread's exception ends the process.
+        /// </summary>
+        [Fact]
+        public void Schema_validation_of_malformed_xml_fails_and_its_process_lives_on()
+        {
+            var script = Path.Combine(Install.TempDir(), "validate.csx");
+            File.WriteAllText(script, "print(new BraviNo.CS.CyvaTor.Display.DotNetConfigXsdValidator().Validate(\"<a></b>\").First);");
+            var csharp = Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "csharp.exe");
+            var run = Install.Run(csharp, null, "-r:" + Path.Combine(Install.Dir, "BraviNo.CS.CyvaTor.Display.exe"), "-r:" + Path.Combine(Install.Dir, "BraviNo.CS.CyvaTor.Common.dll"), script);
+            Assert.Equal(Tuple.Create(0, "False"), Tuple.Create(run.Item1, run.Item2.Trim()));
         }
     }
 }

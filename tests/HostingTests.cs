@@ -123,13 +123,13 @@ namespace Tests
   <Configuration><Settings><ConfigSetting><Key>maxRows</Key><Value>100</Value></ConfigSetting></Settings></Configuration>
 </ServiceHostPlugin>";
 
+        /// <summary>The shipped plugins/ServiceHost/Plugins.xml, and a manifest of the test's that enables MexForAllPlugin, which it ships off.</summary>
         [Fact]
         public void Manifest_plugins_log_errors_record_messages_and_statistics_and_serve_metadata()
         {
-            PluginManifestOps.checkPluginsBasePath();
             var manifest = Path.Combine(Utils.exePath, "plugins", "sample", "Plugins.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(manifest));
-            File.WriteAllText(manifest, string.Format(Manifest, string.Concat(new[] { "ErrorLoggerPlugin", "MessageInspectorPlugin", "MessageStatisticsPlugin", "MexForAllPlugin" }.Select(p => string.Format(Plugin, p)))));
+            File.WriteAllText(manifest, string.Format(Manifest, string.Format(Plugin, "MexForAllPlugin")));
             var svc = new SampleFolder();
             var host = Host(svc);
             try

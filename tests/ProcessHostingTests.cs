@@ -25,7 +25,12 @@ namespace Tests
         public CentralHost()
         {
             TestData.Init();
-            foreach (var f in Directory.GetFiles(Install.Dir)) File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
+            foreach (var f in Directory.GetFiles(Install.Dir, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(Dir, f.Substring(Install.Dir.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
             var config = Path.Combine(Dir, "CyvaTor.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"hostServiceTimeout\" value=\"120\"", "\"hostServiceTimeout\" value=\"20\""));
             File.WriteAllText(Path.Combine(Dir, "License.lic"), "test");

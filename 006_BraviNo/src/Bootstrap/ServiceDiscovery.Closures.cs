@@ -161,10 +161,11 @@ namespace Bootstrap
             public override Tuple<string, string, string, string, string, bool, string> Invoke(Tuple<Type, Type> pair)
             {
                 var id = GetTypeIdentity(pair.Item2);
-                // The domain's config is the service's when discovery was given one (Mono names the folder otherwise).
+                // The domain's config is the service's when discovery was given one (Mono names the folder otherwise);
+                // without one, the config the service's assembly would have beside it, in the service's folder.
                 var cfg = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 return Tuple.Create(id.Item1, id.Item2, id.Item3, pair.Item1.FullName,
-                    File.Exists(cfg) ? cfg : "", WCFUtils.isRESTService(pair.Item2),
+                    File.Exists(cfg) ? cfg : new Uri(pair.Item2.Assembly.CodeBase).LocalPath + ".config", WCFUtils.isRESTService(pair.Item2),
                     pair.Item2.Assembly.ImageRuntimeVersion);
             }
         }
