@@ -129,6 +129,10 @@ namespace Tests
             Assert.Equal(new[] { "InvalidOperationException" }, t.GetDistinctExceptionTypes());
             t.DeleteAllRows();
             Assert.Empty(t.GetRows());
+            // A thrown exception's trace without a SyncInvoke frame gives no method name.
+            try { throw new InvalidOperationException("boom"); } catch (Exception x) { t.InsertRow(10, Host, x); }
+            Assert.Equal("", t.GetRows().Single().methodName);
+            t.DeleteAllRows();
         }
 
         [Fact]
@@ -148,9 +152,13 @@ namespace Tests
         {
             var t = StoredServiceConfigTableOps.getInstanceForCS(TestData.Prov, TestData.Con);
             int id = t.InsertRow("Echo.Service", "1.0.0", "Echo.Service, Echo", "<configuration />", "first", "me");
-            Assert.Equal("<configuration />", t.GetConfigByID(id).content);
+            var created = t.GetConfigByID(id);
+            Assert.Equal("<configuration />", created.content);
+            System.Threading.Thread.Sleep(20);
             t.UpdateRow(id, "<configuration><appSettings /></configuration>", "second", "me");
-            Assert.Equal("second", t.GetConfigByID(id).desc);
+            var updated = t.GetConfigByID(id);
+            Assert.Equal(new object[] { "second", created.createdDate }, new object[] { updated.desc, updated.createdDate });
+            Assert.True(updated.updatedDate > created.updatedDate);
             Assert.Contains(id, t.GetStoredConfigIds());
             t.DeleteByID(id);
             Assert.Throws<ArgumentException>(() => t.GetConfigByID(id));

@@ -94,7 +94,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         {
             get
             {
-                FSharpList<string> parameters = FSharpList<string>.Cons("@methodname", FSharpList<string>.Empty);
+                FSharpList<string> parameters = FSharpList<string>.Cons("@methodName", FSharpList<string>.Empty);
                 return new Tuple<string, FSharpList<string>>(
                     string.Format("SELECT * FROM {0} WHERE MethodName = @methodName", tableName),
                     parameters);

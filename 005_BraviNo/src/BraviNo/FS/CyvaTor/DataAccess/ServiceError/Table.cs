@@ -63,10 +63,10 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             {
                 try
                 {
-                    // IndexOf returns -1 when the marker is absent; Substring then starts at index
-                    // 9, so methodName comes from unrelated text while isSyncMehod stays false.
+                    // IndexOf returns -1 when the marker is absent; methodName then stays empty
+                    // and isSyncMehod false.
                     int startIndex = exc.StackTrace.IndexOf("SyncInvoke");
-                    string extract = exc.StackTrace.Substring(startIndex + "SyncInvoke".Length);
+                    string extract = startIndex < 0 ? "" : exc.StackTrace.Substring(startIndex + "SyncInvoke".Length);
                     isSyncMehod = startIndex > 0;
                     methodName = extract.Split('(')[0];
                     // Restores the "Sys" prefix when the text following the marker begins with
@@ -76,8 +76,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
                 }
                 catch (Exception)
                 {
-                    // Any parsing failure, such as a trace shorter than the marker offset, stores
-                    // an empty name and a false sync flag.
+                    // Any parsing failure stores an empty name and a false sync flag.
                     isSyncMehod = false;
                     methodName = "";
                 }

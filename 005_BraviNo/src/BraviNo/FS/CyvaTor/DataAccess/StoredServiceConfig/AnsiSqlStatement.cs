@@ -45,9 +45,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig {
         }
         Tuple<string, FSharpList<string>> ISqlStatements.UpdateRow {
             get {
-                // The service name, version and qualified name are left unchanged. The parameters
-                // are listed in the order the values must be supplied, with @id last.
-                return new Tuple<string, FSharpList<string>>("UPDATE StoredServiceConfig SET ConfigContent=@content, Description=@desc, SavedBy=@savedBy, CreatedDate=@dtNow, UpdatedDate=@updatedDate WHERE ID = @id", FSharpList<string>.Cons("@content", FSharpList<string>.Cons("@desc", FSharpList<string>.Cons("@savedBy", FSharpList<string>.Cons("@dtNow", FSharpList<string>.Cons("@updatedDate", FSharpList<string>.Cons("@id", FSharpList<string>.Empty)))))));
+                // The service name, version, qualified name and creation date are left unchanged. The
+                // parameters are listed in the order the values must be supplied, with @id last.
+                return new Tuple<string, FSharpList<string>>("UPDATE StoredServiceConfig SET ConfigContent=@content, Description=@desc, SavedBy=@savedBy, UpdatedDate=@updatedDate WHERE ID = @id", FSharpList<string>.Cons("@content", FSharpList<string>.Cons("@desc", FSharpList<string>.Cons("@savedBy", FSharpList<string>.Cons("@updatedDate", FSharpList<string>.Cons("@id", FSharpList<string>.Empty))))));
             }
         }
         string ITableCheckSqlStatement.CreateTable {

@@ -88,7 +88,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
         {
             object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
             // rowId is last. The order must match the update statement's placeholders.
-            FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, svr_datetime, svr_datetime, rowId });
+            FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, svr_datetime, rowId });
             return DBHelper.execNonQuery(DbManager, new StoredServiceConfigCache.UpdateRowQuery(this), args);
         }
 

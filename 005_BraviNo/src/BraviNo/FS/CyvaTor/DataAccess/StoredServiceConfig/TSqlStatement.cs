@@ -44,7 +44,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig {
             get {
                 // OUTPUT INSERTED.ID returns the new identity as a one-row result, standing in for
                 // the SQLite last_insert_rowid() call.
-                return new Tuple<string, FSharpList<string>>("INSERT INTO StoredServiceConfig OUTPUT INSERTED.ID VALUES(NULL,@svcName,@svcVersion,@svcQualifed, @content, @desc, @savedBy, @dtNow, @updatedDate)", FSharpList<string>.Cons("@svcName", FSharpList<string>.Cons("@svcVersion", FSharpList<string>.Cons("@svcQualifed", FSharpList<string>.Cons("@content", FSharpList<string>.Cons("@desc", FSharpList<string>.Cons("@savedBy", FSharpList<string>.Cons("@dtNow", FSharpList<string>.Cons("@updatedDate", FSharpList<string>.Empty)))))))));
+                return new Tuple<string, FSharpList<string>>("INSERT INTO StoredServiceConfig OUTPUT INSERTED.ID VALUES(@svcName,@svcVersion,@svcQualifed, @content, @desc, @savedBy, @dtNow, @updatedDate)", FSharpList<string>.Cons("@svcName", FSharpList<string>.Cons("@svcVersion", FSharpList<string>.Cons("@svcQualifed", FSharpList<string>.Cons("@content", FSharpList<string>.Cons("@desc", FSharpList<string>.Cons("@savedBy", FSharpList<string>.Cons("@dtNow", FSharpList<string>.Cons("@updatedDate", FSharpList<string>.Empty)))))))));
             }
         }
         Tuple<string, FSharpList<string>> ISqlStatements.UpdateRow {
@@ -57,9 +57,14 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig {
                 return @"            
                     CREATE TABLE [dbo].[StoredServiceConfig](
 	                    [ID] [int] IDENTITY(1,1) NOT NULL,
-	                    [Path] [ntext] NULL,
-	                    [MachineName] [varchar](500) NULL,
+	                    [ServiceName] [varchar](100) NULL,
+	                    [ServiceVersion] [varchar](30) NULL,
+	                    [ServiceAssemblyQualifiedName] [ntext] NULL,
+	                    [ConfigContent] [ntext] NULL,
+	                    [Description] [ntext] NULL,
+	                    [SavedBy] [ntext] NULL,
 	                    [CreatedDate] [datetime] NULL,
+	                    [UpdatedDate] [datetime] NULL,
                      CONSTRAINT [PK_StoredServiceConfig] PRIMARY KEY CLUSTERED 
                     (
 	                    [ID] ASC
