@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Collections.Specialized;
 using System.ServiceModel;
+using System.Xml;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DataAccess;
@@ -13,6 +15,8 @@ using BraviNo.FS.CyvaTor.DataAccess.ServiceError;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
 using BraviNo.FS.CyvaTor.Interfaces;
+using BraviNo.FS.CyvaTor.Plugins;
+using BraviNo.FS.CyvaTor.WCFCustomizations;
 using Microsoft.FSharp.Core;
 using Xunit;
 
@@ -53,6 +57,20 @@ namespace Tests
         {
             return new ChannelFactory<ICalcClient>(new BasicHttpBinding(), Url).CreateChannel();
         }
+    }
+
+    /// <summary>A plugin that builds the sample service's host itself, with one more endpoint at "/own" on its base address's port.</summary>
+    public class OwnHostPlugin : IServiceHostPlugin
+    {
+        public void Setup(IMatchedService matchedSvc, NameValueCollection cfg) { }
+        public ServiceHost CreateHost()
+        {
+            var host = BraviNoServiceHostOps.createWcfHost(Type.GetType(SampleFolder.Aqn));
+            host.AddServiceEndpoint("Sample.ICalc", new BasicHttpBinding(), new Uri(host.BaseAddresses[0], "/own"));
+            return host;
+        }
+        public bool AddCustomBehavior(ServiceHost host) { return true; }
+        public void Close() { }
     }
 
     public class HostingTests
@@ -122,6 +140,35 @@ namespace Tests
   <Info><Name>{0}</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType><Value>Sample.Calc</Value></MatchingRule>
   <Configuration><Settings><ConfigSetting><Key>maxRows</Key><Value>100</Value></ConfigSetting></Settings></Configuration>
 </ServiceHostPlugin>";
+
+        /// <summary>Two manifests' entries: the host that the first one's plugin builds is the one that the second one's plugin customises and that opens.</summary>
+        [Fact]
+        public void Plugin_entries_chain_the_host_that_an_earlier_entry_built()
+        {
+            Func<string, string, PluginListing> listing = (dir, plugin) =>
+            {
+                var doc = new XmlDocument();
+                doc.LoadXml(string.Format(Manifest, plugin));
+                return new PluginListing(Path.Combine(Utils.exePath, "plugins", dir, "Plugins.xml"), new[] { doc.DocumentElement }, false);
+            };
+            var own = string.Format(Plugin, "X").Replace("BraviNo.FS.CyvaTor.WCFCustomizations.X, BraviNo.FS.CyvaTor.WCFCustomizations", "Tests.OwnHostPlugin, Tests");
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            try
+            {
+                host.Item2.Start(new ProcessCredentials("", "", ""), new[] { listing("own", own), listing("stat", string.Format(Plugin, "MessageStatisticsPlugin")) },
+                    DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(3, new ChannelFactory<ICalcClient>(new BasicHttpBinding(), svc.Url.Replace("/calc", "/own")).CreateChannel().Add(1, 2));
+            }
+            finally { host.Item2.Stop(); }
+        }
+
+        [Fact]
+        public void A_plugin_manifest_that_is_not_XML_gives_an_invalid_manifest_entry()
+        {
+            Assert.StartsWith("Invalid manifest.", new RemoteTypeLoader().LoadUIPlugin("<Plugins>", "Sample.Calc").Single().Item2);
+            Assert.StartsWith("Invalid manifest.", new RemoteTypeLoader().LoadServiceHostPlugins("<Plugins>", SampleFolder.Aqn).Single().Item2);
+        }
 
         /// <summary>The shipped plugins/ServiceHost/Plugins.xml, and a manifest of the test's that enables MexForAllPlugin, which it ships off.</summary>
         [Fact]

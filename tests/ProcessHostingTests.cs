@@ -137,6 +137,14 @@ namespace Tests
         }
 
         [Fact]
+        public void A_group_served_by_two_workers_is_listed_once_with_both_services()
+        {
+            central.Host(new SampleFolder(), "Shared");
+            central.Host(new SampleFolder(), "Shared");
+            Eventually(() => BraviNo.FS.CyvaTor.Plugins.IHostServerOps.create(central.Admin).GetHostedServices().Single(g => g.Name == "Shared").Members.Count() == 2);
+        }
+
+        [Fact]
         public void ChangeGroup_moves_the_service_to_another_group()
         {
             var svc = new SampleFolder();

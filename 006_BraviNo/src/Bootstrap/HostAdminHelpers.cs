@@ -41,13 +41,15 @@ namespace Bootstrap {
         /// </summary>
         internal static void StopHostedService(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll x, Uri uri, Uri url, string svc, string path, Unit unitVar0) {
             IHostAdmin iHostAdmin = HostAdminSvcOps.client(url.ToString());
-            // If the host returns no details, First throws before Stop is ever called. If the
-            // process has already exited, GetProcessById throws before the entry is removed from
-            // _hostedServices.
+            // If the host returns no details, First throws before Stop is ever called. A process
+            // that has already exited, such as one that Stop ended, is not killed.
             ServiceDetails[] details = iHostAdmin.GetDetails();
             iHostAdmin.Stop();
-            Process process = Process.GetProcessById(Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID);
-            process.Kill();
+            int pid = Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID;
+            if (ProcessExists(pid)) {
+                Process process = Process.GetProcessById(pid);
+                process.Kill();
+            }
             // The removal key must match the stored tuple by value (Tuple equality) for uri, svc
             // and path. If it does not match exactly, Remove does nothing and returns false.
             var tuple = new Tuple<Uri, string, string>(uri, svc, path);

@@ -21,21 +21,21 @@ namespace Bootstrap
     internal static class HostAdminHelpers2
     {
         /// <summary>
-        /// Both fields are set in the static constructor. FaultDetailBehavior is the same object as
-        /// HostAdminSvcOps.DebugBehaviorOverride, not a copy.
+        /// Both fields are set in the static constructor. FaultDetailBehavior is an object of its
+        /// own, apart from HostAdminSvcOps.DebugBehaviorOverride.
         /// </summary>
         internal static readonly ServiceDebugBehavior FaultDetailBehavior;
         internal static ServiceDebugBehavior DefaultDebugBehavior;
 
         /// <summary>
-        /// IncludeExceptionDetailInFaults is set on the shared override object itself. Anything
-        /// else that holds HostAdminSvcOps.DebugBehaviorOverride sees the flag turned on as well.
+        /// IncludeExceptionDetailInFaults is set on FaultDetailBehavior only; the default behavior
+        /// that HostAdminSvcOps.DebugBehaviorOverride holds keeps the flag off.
         /// </summary>
         static HostAdminHelpers2()
         {
             DefaultDebugBehavior = new ServiceDebugBehavior();
-            HostAdminSvcOps.DebugBehaviorOverride.IncludeExceptionDetailInFaults = true;
-            FaultDetailBehavior = HostAdminSvcOps.DebugBehaviorOverride;
+            FaultDetailBehavior = new ServiceDebugBehavior();
+            FaultDetailBehavior.IncludeExceptionDetailInFaults = true;
         }
 
         internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table GetMessageInspectorTable(ServiceContext ctx)

@@ -98,10 +98,10 @@ namespace Bootstrap
                                                    svcType.FullName,
                                                    ctx.Version,
                                                    path,
-                                                   defaultHost,
+                                                   result,
                                                    plug);
-          // Each plugin entry is run against defaultHost, not against the previous result, so only
-          // the last entry's host is returned. A host built by an earlier entry is discarded.
+          // Each plugin entry is run against the host returned by the entry before it, starting
+          // from defaultHost, so the entries chain as the plugins within one entry do.
           // GetValue throws when ExecutePlugin returns None, so a None from any entry aborts host
           // creation. With an empty plugins array the loop never runs and defaultHost is returned
           // unchanged.

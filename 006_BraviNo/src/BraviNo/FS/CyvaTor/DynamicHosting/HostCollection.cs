@@ -219,8 +219,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             string adminHostUrl,
             Tuple<string, XmlElement[]>[] plugins)
         {
-            // The loop runs again only after a closed or closing host has been removed, so the
-            // second pass creates a fresh host under the same key.
+            // The loop runs again only after a closed, closing or faulted host has been removed, so
+            // the second pass creates a fresh host under the same key.
             while (true)
             {
                 var hostwrapperMaybe = Instance.GetHostOf(ctx.AssemblyQualifiedName, path);
@@ -291,12 +291,15 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 else
                 {
                     var hostwrapper = hostwrapperMaybe.Value;
-                    // Only a closing or closed host is replaced; a host in any other state is left
-                    // as it is and the call returns.
+                    // Only a closing, closed or faulted host is replaced (a faulted one is aborted
+                    // first); a host in any other state is left as it is and the call returns.
                     switch (hostwrapper.ServiceHost.Value.State)
                     {
                     case CommunicationState.Closing:
                     case CommunicationState.Closed:
+                    break;
+                    case CommunicationState.Faulted:
+                    hostwrapper.ServiceHost.Value.Abort();
                     break;
                     default:
                     return;

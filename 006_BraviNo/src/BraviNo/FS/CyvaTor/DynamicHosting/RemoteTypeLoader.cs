@@ -228,10 +228,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// </summary>
         internal Tuple<Microsoft.FSharp.Core.FSharpOption<Config.Plugins>, Microsoft.FSharp.Core.FSharpOption<Exception>, Microsoft.FSharp.Core.FSharpFunc<TPlugin, Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.PluginBase>>>> doPluginCheck<TPlugin>(Type interfaceType, string pluginElemStr) where TPlugin : Config.PluginBase
         {
-            // The manifest string must parse as XML; calling Value on a failed parse throws rather
-            // than returning an error entry.
-            XmlElement pluginElem = BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(pluginElemStr).Value.DocumentElement;
-            var dt = ServiceDiscovery.TryDeserializePlugins(pluginElem);
+            // A manifest string that does not parse as XML gives the parse error, as a failed
+            // deserialization does.
+            FSharpOption<XmlDocument> pluginDoc = BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(pluginElemStr);
+            var dt = pluginDoc == null
+                ? new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>>(null, FSharpOption<Exception>.Some(new XmlException("The manifest is not well-formed XML.")))
+                : ServiceDiscovery.TryDeserializePlugins(pluginDoc.Value.DocumentElement);
             var uiPlugin = dt.Item1;
             var exOption = dt.Item2;
             // The parse error is returned alongside the plugins so callers can report it instead

@@ -161,10 +161,10 @@ namespace BraviNo.FS.CyvaTor.Plugins
         Tuple<string, string>[] groups = new Tuple<string, string>[hosted.Length];
         for (int i = 0; i < hosted.Length; i++)
           groups[i] = new Tuple<string, string>(hosted[i].ServiceDetails.GroupName, hosted[i].HostAdminUrl);
-        // Distinct works on (group name, admin URL) pairs. If A runs at u1 and u2 and B at u1,
-        // three groups result, and both A groups hold both A services. The result is lazy, so the
-        // mapper runs again on each enumeration.
-        return SeqModule.Map<Tuple<string, string>, IHostingGroup>(mapper, SeqModule.Distinct<Tuple<string, string>>(SeqModule.OfArray<Tuple<string, string>>(groups)));
+        // Distinct works on the group name, as the mapper picks members by name. If A runs at u1
+        // and u2 and B at u1, two groups result, and the A group holds both A services. The result
+        // is lazy, so the mapper runs again on each enumeration.
+        return SeqModule.Map<Tuple<string, string>, IHostingGroup>(mapper, SeqModule.DistinctBy<Tuple<string, string>, string>(FSharpFunc<Tuple<string, string>, string>.FromConverter(g => g.Item1), SeqModule.OfArray<Tuple<string, string>>(groups)));
       }
     }
   }
