@@ -63,7 +63,7 @@ namespace Tests
     public class OwnHostPlugin : IServiceHostPlugin
     {
         public void Setup(IMatchedService matchedSvc, NameValueCollection cfg) { }
-        public ServiceHost CreateHost()
+        public virtual ServiceHost CreateHost()
         {
             var host = BraviNoServiceHostOps.createWcfHost(Type.GetType(SampleFolder.Aqn));
             host.AddServiceEndpoint("Sample.ICalc", new BasicHttpBinding(), new Uri(host.BaseAddresses[0], "/own"));
@@ -71,6 +71,18 @@ namespace Tests
         }
         public bool AddCustomBehavior(ServiceHost host) { return true; }
         public void Close() { }
+    }
+
+    /// <summary>A plugin whose host faults a moment after it first opens in the service's domain.</summary>
+    public class FaultOnceHostPlugin : OwnHostPlugin
+    {
+        static bool faulted;
+        class Host : ServiceHost
+        {
+            public Host() : base(Type.GetType(SampleFolder.Aqn)) { }
+            protected override void OnOpened() { base.OnOpened(); if (!faulted) System.Threading.ThreadPool.QueueUserWorkItem(_ => { faulted = true; Fault(); }); }
+        }
+        public override ServiceHost CreateHost() { return new Host(); }
     }
 
     public class HostingTests
@@ -141,24 +153,42 @@ namespace Tests
   <Configuration><Settings><ConfigSetting><Key>maxRows</Key><Value>100</Value></ConfigSetting></Settings></Configuration>
 </ServiceHostPlugin>";
 
+        /// <summary>The listing of a manifest file under plugins/DIR holding one plugin, or one of the tests' plugin types.</summary>
+        static PluginListing Listing(string dir, string plugin, Type type = null)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(string.Format(Manifest, string.Format(Plugin, plugin)));
+            if (type != null) doc.DocumentElement.FirstChild.FirstChild.Attributes["type"].Value = type.FullName + ", Tests";
+            return new PluginListing(Path.Combine(Utils.exePath, "plugins", dir, "Plugins.xml"), new[] { doc.DocumentElement }, false);
+        }
+
         /// <summary>Two manifests' entries: the host that the first one's plugin builds is the one that the second one's plugin customises and that opens.</summary>
         [Fact]
         public void Plugin_entries_chain_the_host_that_an_earlier_entry_built()
         {
-            Func<string, string, PluginListing> listing = (dir, plugin) =>
-            {
-                var doc = new XmlDocument();
-                doc.LoadXml(string.Format(Manifest, plugin));
-                return new PluginListing(Path.Combine(Utils.exePath, "plugins", dir, "Plugins.xml"), new[] { doc.DocumentElement }, false);
-            };
-            var own = string.Format(Plugin, "X").Replace("BraviNo.FS.CyvaTor.WCFCustomizations.X, BraviNo.FS.CyvaTor.WCFCustomizations", "Tests.OwnHostPlugin, Tests");
             var svc = new SampleFolder();
             var host = Host(svc);
             try
             {
-                host.Item2.Start(new ProcessCredentials("", "", ""), new[] { listing("own", own), listing("stat", string.Format(Plugin, "MessageStatisticsPlugin")) },
+                host.Item2.Start(new ProcessCredentials("", "", ""), new[] { Listing("own", "Own", typeof(OwnHostPlugin)), Listing("stat", "MessageStatisticsPlugin") },
                     DBHelper.dbProviderName, DBHelper.tsqlConString);
                 Assert.Equal(3, new ChannelFactory<ICalcClient>(new BasicHttpBinding(), svc.Url.Replace("/calc", "/own")).CreateChannel().Add(1, 2));
+            }
+            finally { host.Item2.Stop(); }
+        }
+
+        [Fact]
+        public void Starting_a_service_whose_host_faulted_replaces_the_host()
+        {
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            var plugins = new[] { Listing("fault", "FaultOnce", typeof(FaultOnceHostPlugin)) };
+            try
+            {
+                host.Item2.Start(new ProcessCredentials("", "", ""), plugins, DBHelper.dbProviderName, DBHelper.tsqlConString);
+                ProcessHostingTests.Eventually(() => host.Item2.GetDetails().Single().HostState == HostState.Faulted);
+                host.Item2.Start(new ProcessCredentials("", "", ""), plugins, DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(HostState.Opened, host.Item2.GetDetails().Single().HostState);
             }
             finally { host.Item2.Stop(); }
         }

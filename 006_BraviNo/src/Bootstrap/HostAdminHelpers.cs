@@ -631,11 +631,11 @@ namespace Bootstrap {
                     object obj = (ex is RuntimeWrappedException) ? ((RuntimeWrappedException)ex).WrappedException : ex;
                     Exception item4 = (Exception)obj;
                     FSharpOption<int> indexById;
-                    // Only the first entry whose admin URI matches is recorded, by its position in
-                    // _hostedServices. The caller must remove these indices after enumeration
-                    // finishes, because changing the collection while Choose walks it would break
-                    // the walk. The indices are only valid until _hostedServices changes.
-                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(new UriEqualityMatcher(item), this.@this._hostedServices);
+                    // This entry itself is recorded, by its position in _hostedServices. The
+                    // caller must remove these indices after enumeration finishes, because
+                    // changing the collection while Choose walks it would break the walk. The
+                    // indices are only valid until _hostedServices changes.
+                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(t => t.Equals(tupledArg)), this.@this._hostedServices);
                     if (indexById != null) {
                         toBeRemoved.Add(indexById.Value);
                     }

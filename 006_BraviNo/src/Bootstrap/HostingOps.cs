@@ -44,6 +44,7 @@ namespace Bootstrap
       if (HostCollection.serviceHostEventHandle.TryOpenExisting(ref event_wait_handle))
         {
           event_wait_handle.Set();
+          event_wait_handle.Close();
         }
     }
     /// <summary>
