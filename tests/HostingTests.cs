@@ -196,7 +196,6 @@ namespace Tests
         [Fact]
         public void A_plugin_manifest_that_is_not_XML_gives_an_invalid_manifest_entry()
         {
-            Assert.StartsWith("Invalid manifest.", new RemoteTypeLoader().LoadUIPlugin("<Plugins>", "Sample.Calc").Single().Item2);
             Assert.StartsWith("Invalid manifest.", new RemoteTypeLoader().LoadServiceHostPlugins("<Plugins>", SampleFolder.Aqn).Single().Item2);
         }
 

@@ -228,8 +228,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// </summary>
         internal Tuple<Microsoft.FSharp.Core.FSharpOption<Config.Plugins>, Microsoft.FSharp.Core.FSharpOption<Exception>, Microsoft.FSharp.Core.FSharpFunc<TPlugin, Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.PluginBase>>>> doPluginCheck<TPlugin>(Type interfaceType, string pluginElemStr) where TPlugin : Config.PluginBase
         {
-            // A manifest string that does not parse as XML gives the parse error, as a failed
-            // deserialization does.
+            // A manifest string that does not parse as XML gives an error, as a failed
+            // deserialization does, so the caller returns an invalid-manifest entry.
             FSharpOption<XmlDocument> pluginDoc = BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(pluginElemStr);
             var dt = pluginDoc == null
                 ? new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>>(null, FSharpOption<Exception>.Some(new XmlException("The manifest is not well-formed XML.")))
