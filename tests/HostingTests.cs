@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Collections.Specialized;
 using System.ServiceModel;
+using System.Xml;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DataAccess;
@@ -13,6 +15,8 @@ using BraviNo.FS.CyvaTor.DataAccess.ServiceError;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
 using BraviNo.FS.CyvaTor.Interfaces;
+using BraviNo.FS.CyvaTor.Plugins;
+using BraviNo.FS.CyvaTor.WCFCustomizations;
 using Microsoft.FSharp.Core;
 using Xunit;
 
@@ -53,6 +57,32 @@ namespace Tests
         {
             return new ChannelFactory<ICalcClient>(new BasicHttpBinding(), Url).CreateChannel();
         }
+    }
+
+    /// <summary>A plugin that builds the sample service's host itself, with one more endpoint at "/own" on its base address's port.</summary>
+    public class OwnHostPlugin : IServiceHostPlugin
+    {
+        public void Setup(IMatchedService matchedSvc, NameValueCollection cfg) { }
+        public virtual ServiceHost CreateHost()
+        {
+            var host = BraviNoServiceHostOps.createWcfHost(Type.GetType(SampleFolder.Aqn));
+            host.AddServiceEndpoint("Sample.ICalc", new BasicHttpBinding(), new Uri(host.BaseAddresses[0], "/own"));
+            return host;
+        }
+        public bool AddCustomBehavior(ServiceHost host) { return true; }
+        public void Close() { }
+    }
+
+    /// <summary>A plugin whose host faults a moment after it first opens in the service's domain.</summary>
+    public class FaultOnceHostPlugin : OwnHostPlugin
+    {
+        static bool faulted;
+        class Host : ServiceHost
+        {
+            public Host() : base(Type.GetType(SampleFolder.Aqn)) { }
+            protected override void OnOpened() { base.OnOpened(); if (!faulted) System.Threading.ThreadPool.QueueUserWorkItem(_ => { faulted = true; Fault(); }); }
+        }
+        public override ServiceHost CreateHost() { return new Host(); }
     }
 
     public class HostingTests
@@ -122,6 +152,52 @@ namespace Tests
   <Info><Name>{0}</Name></Info><MatchingRule><MatchType>ExactMatch</MatchType><Value>Sample.Calc</Value></MatchingRule>
   <Configuration><Settings><ConfigSetting><Key>maxRows</Key><Value>100</Value></ConfigSetting></Settings></Configuration>
 </ServiceHostPlugin>";
+
+        /// <summary>The listing of a manifest file under plugins/DIR holding one plugin, or one of the tests' plugin types.</summary>
+        static PluginListing Listing(string dir, string plugin, Type type = null)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(string.Format(Manifest, string.Format(Plugin, plugin)));
+            if (type != null) doc.DocumentElement.FirstChild.FirstChild.Attributes["type"].Value = type.FullName + ", Tests";
+            return new PluginListing(Path.Combine(Utils.exePath, "plugins", dir, "Plugins.xml"), new[] { doc.DocumentElement }, false);
+        }
+
+        /// <summary>Two manifests' entries: the host that the first one's plugin builds is the one that the second one's plugin customises and that opens.</summary>
+        [Fact]
+        public void Plugin_entries_chain_the_host_that_an_earlier_entry_built()
+        {
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            try
+            {
+                host.Item2.Start(new ProcessCredentials("", "", ""), new[] { Listing("own", "Own", typeof(OwnHostPlugin)), Listing("stat", "MessageStatisticsPlugin") },
+                    DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(3, new ChannelFactory<ICalcClient>(new BasicHttpBinding(), svc.Url.Replace("/calc", "/own")).CreateChannel().Add(1, 2));
+            }
+            finally { host.Item2.Stop(); }
+        }
+
+        [Fact]
+        public void Starting_a_service_whose_host_faulted_replaces_the_host()
+        {
+            var svc = new SampleFolder();
+            var host = Host(svc);
+            var plugins = new[] { Listing("fault", "FaultOnce", typeof(FaultOnceHostPlugin)) };
+            try
+            {
+                host.Item2.Start(new ProcessCredentials("", "", ""), plugins, DBHelper.dbProviderName, DBHelper.tsqlConString);
+                ProcessHostingTests.Eventually(() => host.Item2.GetDetails().Single().HostState == HostState.Faulted);
+                host.Item2.Start(new ProcessCredentials("", "", ""), plugins, DBHelper.dbProviderName, DBHelper.tsqlConString);
+                Assert.Equal(HostState.Opened, host.Item2.GetDetails().Single().HostState);
+            }
+            finally { host.Item2.Stop(); }
+        }
+
+        [Fact]
+        public void A_plugin_manifest_that_is_not_XML_gives_an_invalid_manifest_entry()
+        {
+            Assert.StartsWith("Invalid manifest.", new RemoteTypeLoader().LoadServiceHostPlugins("<Plugins>", SampleFolder.Aqn).Single().Item2);
+        }
 
         /// <summary>The shipped plugins/ServiceHost/Plugins.xml, and a manifest of the test's that enables MexForAllPlugin, which it ships off.</summary>
         [Fact]

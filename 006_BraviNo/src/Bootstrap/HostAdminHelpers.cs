@@ -41,13 +41,15 @@ namespace Bootstrap {
         /// </summary>
         internal static void StopHostedService(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll x, Uri uri, Uri url, string svc, string path, Unit unitVar0) {
             IHostAdmin iHostAdmin = HostAdminSvcOps.client(url.ToString());
-            // If the host returns no details, First throws before Stop is ever called. If the
-            // process has already exited, GetProcessById throws before the entry is removed from
-            // _hostedServices.
+            // If the host returns no details, First throws before Stop is ever called. A process
+            // that has already exited, such as one that Stop ended, is not killed.
             ServiceDetails[] details = iHostAdmin.GetDetails();
             iHostAdmin.Stop();
-            Process process = Process.GetProcessById(Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID);
-            process.Kill();
+            int pid = Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID;
+            if (ProcessExists(pid)) {
+                Process process = Process.GetProcessById(pid);
+                process.Kill();
+            }
             // The removal key must match the stored tuple by value (Tuple equality) for uri, svc
             // and path. If it does not match exactly, Remove does nothing and returns false.
             var tuple = new Tuple<Uri, string, string>(uri, svc, path);
@@ -629,11 +631,11 @@ namespace Bootstrap {
                     object obj = (ex is RuntimeWrappedException) ? ((RuntimeWrappedException)ex).WrappedException : ex;
                     Exception item4 = (Exception)obj;
                     FSharpOption<int> indexById;
-                    // Only the first entry whose admin URI matches is recorded, by its position in
-                    // _hostedServices. The caller must remove these indices after enumeration
-                    // finishes, because changing the collection while Choose walks it would break
-                    // the walk. The indices are only valid until _hostedServices changes.
-                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(new UriEqualityMatcher(item), this.@this._hostedServices);
+                    // This entry itself is recorded, by its position in _hostedServices. The
+                    // caller must remove these indices after enumeration finishes, because
+                    // changing the collection while Choose walks it would break the walk. The
+                    // indices are only valid until _hostedServices changes.
+                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(t => t.Equals(tupledArg)), this.@this._hostedServices);
                     if (indexById != null) {
                         toBeRemoved.Add(indexById.Value);
                     }
