@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Dispatcher;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DataAccess;
@@ -13,6 +17,7 @@ using BraviNo.FS.CyvaTor.DataAccess.ServiceError;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
 using BraviNo.FS.CyvaTor.Interfaces;
+using BraviNo.FS.CyvaTor.WCFCustomizations;
 using Microsoft.FSharp.Core;
 using Xunit;
 
@@ -150,6 +155,56 @@ namespace Tests
                 host.Item2.Stop();
                 Directory.Delete(Path.GetDirectoryName(manifest), true);
             }
+        }
+
+        [ServiceContract]
+        public class Echo { [OperationContract] public string Say(string s) { return s; } }
+
+        /// <summary>In a domain of its own, kept: under Mono a host opened in the tests' domain upsets the config of later tests, and an unload can crash.</summary>
+        [Fact]
+        public void A_host_that_creates_its_metadata_endpoint_serves_metadata()
+        {
+            AppDomain.CreateDomain("mex", null, AppDomain.CurrentDomain.SetupInformation).DoCallBack(ServeMetadata);
+        }
+
+        static void ServeMetadata()
+        {
+            var svc = new SampleFolder();
+            var host = new BraviNoServiceHost(true, typeof(Echo), new[] { new Uri(svc.Url) });
+            host.AddServiceEndpoint(typeof(Echo), new BasicHttpBinding(), "");
+            host.Open();
+            try { Assert.Contains("Echo", new WebClient().DownloadString(svc.Url + "?wsdl")); }
+            finally { host.Close(); }
+        }
+
+        [Fact]
+        public void The_message_plugins_pass_the_missing_reply_of_a_one_way_operation()
+        {
+            Message reply = null;
+            MessageStatisticsOps.messageStat(null, new NameValueCollection(), new Dictionary<string, string>()).BeforeSendReply(ref reply, new CorrelationState("id", "Add"));
+            MessageTracerOps.messageInspector(null, new NameValueCollection(), new Dictionary<string, string>()).BeforeSendReply(ref reply, new CorrelationState("id", "Add"));
+        }
+
+        class FailingInvoker : IOperationInvoker
+        {
+            public object[] AllocateInputs() { return new object[0]; }
+            public object Invoke(object instance, object[] inputs, out object[] outputs) { throw new InvalidOperationException("boom"); }
+            public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state) { return null; }
+            public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result) { throw new InvalidOperationException("boom"); }
+            public bool IsSynchronous { get { return true; } }
+        }
+
+        /// <summary>A failing operation, called synchronously and then ended asynchronously: its fault reaches the caller, and the trace records it once.</summary>
+        [Fact]
+        public void A_traced_operation_that_fails_throws_and_is_traced_once_as_failed()
+        {
+            var traced = new List<FSharpOption<Exception>>();
+            var invoker = TracingInvokerOps.createTraceInvoker(FuncConvert.FromAction<object, object[]>((i, a) => { }),
+                FuncConvert.FromAction<object, object, object[], FSharpOption<Exception>, long>((i, r, a, e, ms) => traced.Add(e)), new FailingInvoker());
+            Assert.Throws<InvalidOperationException>(() => invoker.Invoke(null, new object[0], out _));
+            Assert.Throws<InvalidOperationException>(() => invoker.InvokeEnd(null, out _, null));
+            Assert.Equal(2, traced.Count);
+            Assert.All(traced, e => Assert.Equal("boom", e.Value.Message));
         }
     }
 }

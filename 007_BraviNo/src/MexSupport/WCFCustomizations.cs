@@ -40,26 +40,38 @@ namespace MexSupport
                 {
                     Uri uri = uriAndBhv.Item1;
                     string scheme = uri.Scheme;
-                    ServiceMetadataBehavior smb = new ServiceMetadataBehavior();
+                    // The first base address adds the behavior; the later ones set their GET flag on it.
+                    ServiceMetadataBehavior smb = Host.Description.Behaviors.Find<ServiceMetadataBehavior>();
+                    if (smb == null)
+                    {
+                        smb = new ServiceMetadataBehavior();
+                        Host.Description.Behaviors.Add(smb);
+                    }
+                    ServiceEndpoint mex = null;
                     // Only HTTP and HTTPS enable GET metadata. TCP and named pipe get only a mex
-                    // endpoint. Any other scheme adds nothing.
+                    // endpoint. Any other scheme adds no endpoint.
                     if (string.Equals(scheme, Uri.UriSchemeHttp))
                     {
                         smb.HttpGetEnabled = true;
-                        Host.Description.Endpoints.Add(WCFUtils.mexHttpEndpoint);
+                        Host.Description.Endpoints.Add(mex = WCFUtils.mexHttpEndpoint);
                     }
                     else if (string.Equals(scheme, Uri.UriSchemeHttps))
                     {
                         smb.HttpsGetEnabled = true;
-                        Host.Description.Endpoints.Add(WCFUtils.mexHttpsEndpoint);
+                        Host.Description.Endpoints.Add(mex = WCFUtils.mexHttpsEndpoint);
                     }
                     else if (string.Equals(scheme, Uri.UriSchemeNetTcp))
                     {
-                        Host.Description.Endpoints.Add(WCFUtils.mexTcpEndpoint);
+                        Host.Description.Endpoints.Add(mex = WCFUtils.mexTcpEndpoint);
                     }
                     else if (string.Equals(scheme, Uri.UriSchemeNetPipe))
                     {
-                        Host.Description.Endpoints.Add(WCFUtils.mexNamedPipeEndpoint);
+                        Host.Description.Endpoints.Add(mex = WCFUtils.mexNamedPipeEndpoint);
+                    }
+                    // The mex endpoint comes without an address; it listens at "mex" under its base address.
+                    if (mex != null)
+                    {
+                        mex.Address = new EndpointAddress(uri.AbsoluteUri.TrimEnd('/') + "/mex");
                     }
                 }
                 return null;
@@ -289,6 +301,11 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
 
             public void BeforeSendReply(ref Message reply, object correlationState)
             {
+                // A one-way operation has no reply, so there is nothing to measure.
+                if (reply == null)
+                {
+                    return;
+                }
                 CorrelationState cs = (CorrelationState)correlationState;
                 string methodName = cs.methodName;
                 // RelatesTo on the reply takes precedence over the id stored at request time.

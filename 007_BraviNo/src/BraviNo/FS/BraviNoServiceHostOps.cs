@@ -387,15 +387,16 @@ namespace BraviNo.FS
       { this.host = theHost;
       }
       /// <summary>
-      /// Restarts the host when a fault is raised. Abort is needed first because a faulted
-      /// communication object cannot be opened again. If Open throws, the exception propagates to
-      /// whoever raised the event.
+      /// Restarts the host when a fault is raised. The faulted host is aborted, and as an aborted
+      /// communication object cannot be opened again, a new host of the same service type is
+      /// built and opened. If Open throws, the exception propagates to whoever raised the event.
       /// </summary>
       internal void Invoke(object sender, EventArgs e)
       { 
         IChannelListener channel;
         channel = (IChannelListener)sender;
         { host.Abort();
+          host = createWcfHost(host.Description.ServiceType);
           host.Open();
         }
       }
@@ -462,12 +463,12 @@ namespace BraviNo.FS
       { host = theHost;
       }
       /// <summary>
-      /// Abort then Open, as in ServiceHostRecycler. This only succeeds if the ServiceHost allows
-      /// Open after Abort. Otherwise Open throws an ObjectDisposedException-style error to the
-      /// event raiser.
+      /// Abort, then a new host of the same service type is opened, as in ServiceHostRecycler. If
+      /// Open throws, the exception goes to the event raiser.
       /// </summary>
       public override Unit Invoke(EventArgs eventArg )
       { host.Abort();
+        host = createWcfHost(host.Description.ServiceType);
         host.Open();
         return null;
       }

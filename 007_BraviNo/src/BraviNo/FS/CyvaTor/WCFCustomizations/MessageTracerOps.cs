@@ -104,6 +104,10 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
       public void BeforeSendReply(
         ref global::System.ServiceModel.Channels.Message reply,
         object correlationState) {
+        // A one-way operation has no reply to record.
+        if (reply == null) {
+          return;
+        }
         // This cast assumes the state always comes from AfterReceiveRequest, which only ever
         // returns a CorrelationState.
         var tmp7 = ((CorrelationState)correlationState);

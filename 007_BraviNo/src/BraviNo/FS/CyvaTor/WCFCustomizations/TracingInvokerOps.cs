@@ -52,6 +52,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
             public object Invoke(object instance, object[] inputs, out object[] outputs)
             {
                 object returnVal = null;
+                bool failed = false;
                 Stopwatch sw = new Stopwatch();
                 outputs = null;
                 try
@@ -79,14 +80,17 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
                     catch (Exception ex)
                     {
                         sw.Stop();
+                        failed = true;
                         // Elapsed milliseconds here run up to the point the wrapped invoker threw.
                         FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, inputs, FSharpOption<Exception>.Some(ex), sw.ElapsedMilliseconds);
+                        throw;
                     }
                     return returnVal;
                 }
                 finally
                 {
-                    FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, inputs, FSharpOption<Exception>.None, sw.ElapsedMilliseconds);
+                    if (!failed)
+                        FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, inputs, FSharpOption<Exception>.None, sw.ElapsedMilliseconds);
                 }
             }
 
@@ -121,6 +125,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
             public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
             {
                 object returnVal = null;
+                bool failed = false;
                 outputs = null;
                 try
                 {
@@ -130,13 +135,16 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
                     }
                     catch (Exception ex)
                     {
+                        failed = true;
                         FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, new object[0], FSharpOption<Exception>.Some(ex), 0L);
+                        throw;
                     }
                     return returnVal;
                 }
                 finally
                 {
-                    FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, new object[0], FSharpOption<Exception>.None, 0L);
+                    if (!failed)
+                        FSharpFunc<object, object>.InvokeFast(f_afterInvoke, instance, returnVal, new object[0], FSharpOption<Exception>.None, 0L);
                 }
             }
         }
