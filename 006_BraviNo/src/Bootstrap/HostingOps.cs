@@ -234,8 +234,8 @@ namespace Bootstrap
                      MatchedServiceOps.create(this.group, this.svcType, this.svcVersion, this.path);
                   obj.Setup(matched, plugbase.ConfigurationSettings.ToNameValueCollection());
                   // The plugin is recorded as loaded before CreateHost and AddCustomBehavior run.
-                  // If either of them throws, the catch records the same plugin a second time with
-                  // the exception. The status list can then hold two entries for one plugin.
+                  // If either of them throws, the catch records the same plugin again with the
+                  // exception, which replaces the loaded entry (one entry per plugin type).
                   this.Collection.AddPluginInstance(plugbase, Microsoft.FSharp.Core.FSharpOption<BraviNo.FS.CyvaTor.Plugins.IServiceHostPlugin>.Some(obj), this.file, this.svcType, null);
                   System.ServiceModel.ServiceHost host = obj.CreateHost();
                   if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.ServiceModel.ServiceHost>(host, (System.ServiceModel.ServiceHost) null))
