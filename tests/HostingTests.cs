@@ -5,14 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Collections.Specialized;
 using System.ServiceModel;
-<<<<<<< HEAD
-using System.Xml;
-=======
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
->>>>>>> h007
+using System.Xml;
 using BraviNo.FS.CyvaTor.Common;
 using BraviNo.FS.CyvaTor.Config;
 using BraviNo.FS.CyvaTor.DataAccess;
@@ -22,10 +18,7 @@ using BraviNo.FS.CyvaTor.DataAccess.ServiceError;
 using BraviNo.FS.CyvaTor.DynamicHosting;
 using BraviNo.FS.CyvaTor.Entities;
 using BraviNo.FS.CyvaTor.Interfaces;
-<<<<<<< HEAD
 using BraviNo.FS.CyvaTor.Plugins;
-=======
->>>>>>> h007
 using BraviNo.FS.CyvaTor.WCFCustomizations;
 using Microsoft.FSharp.Core;
 using Xunit;
