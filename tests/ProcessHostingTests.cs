@@ -155,11 +155,13 @@ namespace Tests
         }
 
         [Fact]
-        public void A_changed_config_reloads_the_domain()
+        public void A_changed_config_reloads_the_domain_which_probes_the_plugins_folder()
         {
             var svc = new SampleFolder();
             central.Host(svc, "Group1");
             var moved = new SampleFolder();
+            Directory.CreateDirectory(Path.Combine(svc.Dir, "plugins"));
+            File.Move(Path.Combine(svc.Dir, "SampleService.dll"), Path.Combine(svc.Dir, "plugins", "SampleService.dll"));
             File.WriteAllText(svc.Config, File.ReadAllText(moved.Config));
             Eventually(() => { try { return moved.Client().Add(1, 2) == 3; } catch (Exception) { return false; } });
         }

@@ -39,6 +39,7 @@ namespace BraviNo.CS.CyvaTor.ExecAsAdmin.Actions
                 // Called after stderr reaches end of stream, so the child has closed it before
                 // this wait.
                 process.WaitForExit();
+                process.Dispose();
                 Console.WriteLine(error);
             }
 

@@ -317,10 +317,10 @@ namespace Hosting
                 host._timerChecker.Stop();
                 IHostAdmin adminClient = HostAdminSvcOps.client(adminUrl);
                 Logger.logDebug(string.Format("In Timer Auto Check:{0}", adminUrl));
+                bool notHosted = false;
                 try
                 {
                     ServiceDetails[] allDetails = adminClient.GetDetails();
-                    bool notHosted = false;
                     foreach (ServiceDetails details in allDetails)
                     {
                         if (details.HostState != HostState.Opened)
@@ -336,7 +336,7 @@ namespace Hosting
                         throw new Exception("Host did not start within the configured timeout");
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!notHosted)
                 {
                     Logger.logError("Host auto-closed by timer. HostServiceTimeout has elapsed but the service has not yet been hosted." + ex.ToString());
                     host.Close();

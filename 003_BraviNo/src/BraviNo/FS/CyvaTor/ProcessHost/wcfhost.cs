@@ -298,9 +298,8 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             hostArgs = CmdArgsOps.readFromFile(args[1]);
             setupDb(hostArgs);
             SingleSvcHost host = new SingleSvcHost(hostArgs);
-            // Startup runs at High process priority and is set back to Normal afterwards. If
-            // startup throws, the priority remains High, because the catch block only closes the
-            // watchers and logs the error.
+            // Startup runs at High process priority and is set back to Normal afterwards, also
+            // when startup throws: the catch block then closes the watchers and logs the error.
             try {
                 Stopwatch sw = Stopwatch.StartNew();
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.High;
@@ -313,6 +312,7 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             }
             catch (Exception exn) {
                 Exception exn2 = exn;
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Normal;
                 host.Close();
                 Logger.logError(exn2.ToString());
             }
