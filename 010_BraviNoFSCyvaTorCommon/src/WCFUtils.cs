@@ -12,12 +12,18 @@ namespace BraviNo.FS.CyvaTor.Common
 {
     public static class WCFUtils
     {
-        /// <summary>Runs op on a fresh client channel, then closes the channel (aborts it when the call failed).</summary>
-        public static TResult execProxy<TChannel, TResult>(FSharpFunc<TChannel, TResult> op, TChannel channel)
+        /// <summary>
+        /// Runs op on a fresh channel of factory, then closes the channel (aborts it when the call failed) and
+        /// releases the factory. The factory is aborted, not closed: under Mono its Close leaves a completed
+        /// TransactionScope on the calling thread, which then fails the thread's next SQLite connection.
+        /// </summary>
+        public static TResult execProxy<TChannel, TResult>(FSharpFunc<TChannel, TResult> op, ChannelFactory<TChannel> factory)
         {
-            var comm = channel as ICommunicationObject;
+            ICommunicationObject comm = null;
             try
             {
+                TChannel channel = factory.CreateChannel();
+                comm = channel as ICommunicationObject;
                 TResult result = op.Invoke(channel);
                 if (comm != null) comm.Close();
                 return result;
@@ -26,6 +32,10 @@ namespace BraviNo.FS.CyvaTor.Common
             {
                 if (comm != null) comm.Abort();
                 throw;
+            }
+            finally
+            {
+                factory.Abort();
             }
         }
 

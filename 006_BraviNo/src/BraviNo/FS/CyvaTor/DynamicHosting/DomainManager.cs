@@ -96,14 +96,21 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         domainSetup.ShadowCopyDirectories = rootDir;
         domainSetup.PrivateBinPathProbe = null;
         var domain = AppDomain.CreateDomain(domainName, null, domainSetup);
+        try
+        {
+          // execute in domain the dynamic assembly setup routine to configure the logger
+          var initializer = ((IAppDomainManager)this).CreateTypeInDomain<DomainInitializer>(domain,
+            "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.DomainInitializer");
 
-        // execute in domain the dynamic assembly setup routine to configure the logger
-        var initializer = ((IAppDomainManager)this).CreateTypeInDomain<DomainInitializer>(domain,
-          "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.DomainInitializer");
-
-        // Logging to the database is configured inside the new domain, so failures here happen
-        // before the caller gets the domain.
-        initializer.Setup(dbProv, tsqlConString);
+          // Logging to the database is configured inside the new domain, so failures here happen
+          // before the caller gets the domain; the domain is then unloaded.
+          initializer.Setup(dbProv, tsqlConString);
+        }
+        catch
+        {
+          AppDomain.Unload(domain);
+          throw;
+        }
         return domain;
       }
 

@@ -86,12 +86,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         ServiceDetails[] IHostAdminOperations.GetDetails()
         {
-            // The details are built before withLog is entered, so withLog only wraps returning the
-            // finished array.
-            ServiceDetails[] svcDetails = ArrayModule.Choose<ServiceContext, ServiceDetails>(
+            // The details are built inside withLog, so a failure while building them is logged and
+            // returned as a fault.
+            return withLog<ServiceDetails[]>(FSharpFunc<Unit, ServiceDetails[]>.FromConverter(_ => ArrayModule.Choose<ServiceContext, ServiceDetails>(
                 new HostAdminHelpers2.ServiceDetailsBuilder(this),
-                ServiceHostingContext.Instance.ServiceContexts.Value);
-            return withLog<ServiceDetails[]>(FSharpFunc<Unit, ServiceDetails[]>.FromConverter(_ => svcDetails));
+                ServiceHostingContext.Instance.ServiceContexts.Value)));
         }
 
         bool IHostAdminOperations.Ping()
@@ -197,60 +196,69 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 ServiceHostingContext.Instance.DbProvider.Value,
                 ServiceHostingContext.Instance.TSqlConstring.Value);
 
-            RemoteTypeLoader remoteTypeLoader = DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(tempDomain, RemoteTypeLoaderOps.typeAssembly, RemoteTypeLoaderOps.typeFullName);
-
-            if (newPlugins != null)
+            try
             {
-                var loadedPlugins = plugins
-                    .SelectMany(p => HostAdminHelpers2.LoadPluginsForAllContexts(remoteTypeLoader, p))
-                    .ToArray();
-                var partitionedLoads = loadedPlugins
-                    .Select(l => HostAdminHelpers2.PartitionPluginResults(l.Item1, l.Item2))
-                    .ToArray();
-                // Each partitioned result holds the key in Item1, the loaded elements in Item2 and
-                // the failed ones in Item3.
-                var loadResults = partitionedLoads.Select(r => Tuple.Create(r.Item1, r.Item2)).ToArray();
-                var failedLoads = partitionedLoads.Select(r => Tuple.Create(r.Item1, r.Item3)).ToArray();
+                RemoteTypeLoader remoteTypeLoader = DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(tempDomain, RemoteTypeLoaderOps.typeAssembly, RemoteTypeLoaderOps.typeFullName);
 
-                var newlyLoadedPlugins = loadResults
-                    .Select(r => HostAdminHelpers2.GetPluginElements(r.Item1, r.Item2))
-                    .ToArray();
-
-                // Without a default host, nothing is executed, but statuses are still reported.
-                if (defaultHost != null)
+                if (newPlugins != null)
                 {
-                    foreach (ServiceContext svc in ServiceHostingContext.Instance.ServiceContexts.Value)
-                    {
-                        string svcKey = svc.AssemblyQualifiedName;
-                        // Only the elements whose key equals this service's assembly-qualified
-                        // name are passed to it.
-                        XmlElement[] remainingPlugins = newlyLoadedPlugins
-                            .Where(pluginSet => pluginSet.Item1 == svcKey)
-                            .SelectMany(pluginSet => pluginSet.Item2)
-                            .ToArray();
+                    var loadedPlugins = plugins
+                        .SelectMany(p => HostAdminHelpers2.LoadPluginsForAllContexts(remoteTypeLoader, p))
+                        .ToArray();
+                    var partitionedLoads = loadedPlugins
+                        .Select(l => HostAdminHelpers2.PartitionPluginResults(l.Item1, l.Item2))
+                        .ToArray();
+                    // Each partitioned result holds the key in Item1, the loaded elements in Item2 and
+                    // the failed ones in Item3.
+                    var loadResults = partitionedLoads.Select(r => Tuple.Create(r.Item1, r.Item2)).ToArray();
+                    var failedLoads = partitionedLoads.Select(r => Tuple.Create(r.Item1, r.Item3)).ToArray();
 
-                        HostCollection.Instance.ExecutePlugin(
-                            _groupNames[svc.Type],
-                            svc.Type,
-                            svc.Version,
-                            ServiceHostingContext.Instance.Path.Value,
-                            defaultHost.Value,
-                            Tuple.Create(file, remainingPlugins));
+                    var newlyLoadedPlugins = loadResults
+                        .Select(r => HostAdminHelpers2.GetPluginElements(r.Item1, r.Item2))
+                        .ToArray();
+
+                    // Without a default host, nothing is executed, but statuses are still reported.
+                    if (defaultHost != null)
+                    {
+                        foreach (ServiceContext svc in ServiceHostingContext.Instance.ServiceContexts.Value)
+                        {
+                            string svcKey = svc.AssemblyQualifiedName;
+                            // Only the elements whose key equals this service's assembly-qualified
+                            // name are passed to it.
+                            XmlElement[] remainingPlugins = newlyLoadedPlugins
+                                .Where(pluginSet => pluginSet.Item1 == svcKey)
+                                .SelectMany(pluginSet => pluginSet.Item2)
+                                .ToArray();
+
+                            HostCollection.Instance.ExecutePlugin(
+                                _groupNames[svc.Type],
+                                svc.Type,
+                                svc.Version,
+                                ServiceHostingContext.Instance.Path.Value,
+                                defaultHost.Value,
+                                Tuple.Create(file, remainingPlugins));
+                        }
                     }
+
+                    // This covers every plugin loaded in the host, not just this call's, followed by
+                    // this call's failures.
+                    PluginStatus[] allPluginStatuses = getAllLoadedPlugins();
+
+                    PluginStatus[] pluginStatuses = allPluginStatuses
+                        .Concat(failedLoads.SelectMany(failed => HostAdminHelpers2.CreatePluginStatuses(file, failed.Item1, failed.Item2)))
+                        .ToArray();
+
+                    return Tuple.Create(pluginStatuses, newlyLoadedPlugins);
                 }
 
-                // This covers every plugin loaded in the host, not just this call's, followed by
-                // this call's failures.
-                PluginStatus[] allPluginStatuses = getAllLoadedPlugins();
-
-                PluginStatus[] pluginStatuses = allPluginStatuses
-                    .Concat(failedLoads.SelectMany(failed => HostAdminHelpers2.CreatePluginStatuses(file, failed.Item1, failed.Item2)))
-                    .ToArray();
-
-                return Tuple.Create(pluginStatuses, newlyLoadedPlugins);
+                return Tuple.Create(new PluginStatus[0], new Tuple<string, XmlElement[]>[0]);
             }
-
-            return Tuple.Create(new PluginStatus[0], new Tuple<string, XmlElement[]>[0]);
+            finally
+            {
+                // Only serialized results leave the temporary domain, so it is unloaded once the
+                // plugins are loaded or the load fails.
+                DomainManager.domainMgr.Unload(tempDomain);
+            }
         }
 
         internal void doCleanupTask()

@@ -354,7 +354,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             }
             catch (Exception ex)
             {
-                throw new Exception($"The service {svcType} at url {adminUrl} does not exist");                                
+                throw new Exception($"The service {svcType} at url {adminUrl} does not exist", ex);                                
             }
         }
 

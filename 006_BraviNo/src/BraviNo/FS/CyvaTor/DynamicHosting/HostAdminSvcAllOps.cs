@@ -104,9 +104,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     
     /// <summary>
     /// Returns the admin url whether or not this call started the host. The caller therefore cannot
-    /// tell whether it now owns a ServiceHost. The check and the start are not atomic, so two
-    /// callers can both see the service as not running and both try to open it.
+    /// tell whether it now owns a ServiceHost. Callers in one process run the check and the start
+    /// one at a time, so a second caller sees the service the first one opened.
     /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static Uri startAdminSvcAllHost() {
       Uri uri;
       uri = new Uri(HostAdminSvcAllOps.url);
@@ -500,7 +501,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// <summary>
     /// Implements the admin contract by forwarding each method over a named-pipe channel to
     /// adminUrl. It holds no connection state between calls. Each method builds a new
-    /// ChannelFactory, and the factory itself is not closed here.
+    /// ChannelFactory, which execProxy closes after the call.
     /// </summary>
     [Serializable()]
     internal sealed class AdminClient : IHostAdminAll {
@@ -513,19 +514,19 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       public void Cleanup(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.CleanupCall(uri), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.CleanupCall(uri), factory);
       }
       
       public void ChangeGroup(Uri uri, string svcAssmQualified, string newGroupName) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.ChangeGroupCall(uri, svcAssmQualified, newGroupName), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.ChangeGroupCall(uri, svcAssmQualified, newGroupName), factory);
       }
       
       public void Setup(string provName, string tsqlConString) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupCall(provName, tsqlConString), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupCall(provName, tsqlConString), factory);
       }
       
       /// <summary>
@@ -534,17 +535,17 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// </summary>
       public void SetupService(string groupName, string adminUrl, string[] svcAssemblyQualifedNames, string path, string provName, string tsqlConString) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupServiceCall(groupName, adminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupServiceCall(groupName, adminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString), factory);
       }
       
       public PluginXmlData[] GetPluginsOfService(Uri uri, string svcName) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, PluginXmlData[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetPluginsOfServiceCall(uri, svcName), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, PluginXmlData[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetPluginsOfServiceCall(uri, svcName), factory);
       }
       
       public ProcessEnvironment GetAdminEnvironment() {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, ProcessEnvironment>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAdminEnvironmentCall(), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, ProcessEnvironment>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAdminEnvironmentCall(), factory);
       }
       
       /// <summary>
@@ -553,37 +554,37 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// </summary>
       public ServiceDetails[] GetDetails(Uri uri) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, ServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetDetailsCall(uri), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, ServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetDetailsCall(uri), factory);
       }
       
       public void Stop(Uri uri, string svcName) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StopCall(uri, svcName), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StopCall(uri, svcName), factory);
       }
       
       public void Start(Uri uri, string svcName) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StartCall(uri, svcName), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StartCall(uri, svcName), factory);
       }
       
       public PluginStatus[] LoadPlugins(Uri uri, string svcName) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, PluginStatus[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadPluginsCall(uri, svcName), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, PluginStatus[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadPluginsCall(uri, svcName), factory);
       }
       
       public void Kill(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillCall(uri), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillCall(uri), factory);
       }
       
       public void KillByPID(int[] pids) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillByPidCall(pids), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillByPidCall(pids), factory);
       }
       
       /// <summary>
@@ -593,7 +594,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       public void AddService(string adminUrl, string svcType, string path) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.AddServiceCall(adminUrl, svcType, path), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.AddServiceCall(adminUrl, svcType, path), factory);
       }
       
       /// <summary>
@@ -603,67 +604,67 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       public int Ping() {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.PingCall(), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.PingCall(), factory);
       }
       
       public LoadResult LoadDirWithConfig(string groupName, string path, string cfgFileName) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirWithConfigCall(groupName, path, cfgFileName), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirWithConfigCall(groupName, path, cfgFileName), factory);
       }
       
       public LoadResult LoadDir(string groupName, string path, SearchOption searchOption) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirCall(groupName, path, searchOption), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirCall(groupName, path, searchOption), factory);
       }
       
       public HostedServiceDetails[] GetAllHostedServices() {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, HostedServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllHostedServicesCall(), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, HostedServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllHostedServicesCall(), factory);
       }
       
       public Uri HostService(string domainName, string path, HostArtifact[] artifact) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, Uri>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.HostServiceCall(domainName, path, artifact), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, Uri>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.HostServiceCall(domainName, path, artifact), factory);
       }
       
       public int GetProcessID(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetProcessIdCall(uri), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetProcessIdCall(uri), factory);
       }
       
       public void DeleteAll(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.DeleteAllCall(uri), factory.CreateChannel());
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.DeleteAllCall(uri), factory);
       }
       
       public LogEntry[] GetAllLogs(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsCall(uri), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsCall(uri), factory);
       }
       
       public LogEntry[] GetAllLogsByProcessId(int procId) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsByProcessIdCall(procId), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsByProcessIdCall(procId), factory);
       }
       
       public LogEntry[] GetErrors(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetErrorsCall(uri), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetErrorsCall(uri), factory);
       }
       
       public LogEntry[] GetWarnings(Uri uri) {
         ChannelFactory<IHostAdminAll> factory;
         factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetWarningsCall(uri), factory.CreateChannel());
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetWarningsCall(uri), factory);
       }
     }
   }

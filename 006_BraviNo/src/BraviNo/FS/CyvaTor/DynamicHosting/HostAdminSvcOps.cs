@@ -275,29 +275,29 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
             /// <summary>
             /// All methods share one shape: take the shared named-pipe binding, create a factory
-            /// for the target URL, then hand the matching operation and a fresh channel to
-            /// execProxy. A new admin call should follow the same pattern and have its own
-            /// operation class.
+            /// for the target URL, then hand the matching operation and the factory to execProxy,
+            /// which closes both the channel and the factory. A new admin call should follow the
+            /// same pattern and have its own operation class.
             /// </summary>
             public void Cleanup()
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                WCFUtils.execProxy<IHostAdmin, Unit>(new CleanupOperation(), factory.CreateChannel());
+                WCFUtils.execProxy<IHostAdmin, Unit>(new CleanupOperation(), factory);
             }
 
             public void ChangeGroup(string newGroupName, string svcName)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                WCFUtils.execProxy<IHostAdmin, Unit>(new ChangeGroupOperation(newGroupName, svcName), factory.CreateChannel());
+                WCFUtils.execProxy<IHostAdmin, Unit>(new ChangeGroupOperation(newGroupName, svcName), factory);
             }
 
             public PluginStatus[] LoadPlugins(string file, System.Xml.XmlElement[] plugins)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, PluginStatus[]>(new LoadPluginsOperation(file, plugins), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, PluginStatus[]>(new LoadPluginsOperation(file, plugins), factory);
             }
 
             public void Setup(string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
@@ -308,14 +308,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 // the one this client was built for.
                 var factory = new ChannelFactory<IHostAdmin>(binding, adminUrl);
                 WCFUtils.execProxy<IHostAdmin, Unit>(
-                    new SetupOperation(groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString), factory.CreateChannel());
+                    new SetupOperation(groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString), factory);
             }
 
             public ServiceDetails[] GetDetails()
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, ServiceDetails[]>(new GetDetailsOperation(), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, ServiceDetails[]>(new GetDetailsOperation(), factory);
             }
 
             /// <summary>
@@ -326,14 +326,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, bool>(new PingOperation(), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, bool>(new PingOperation(), factory);
             }
 
             public void Stop()
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                WCFUtils.execProxy<IHostAdmin, Unit>(new StopOperation(), factory.CreateChannel());
+                WCFUtils.execProxy<IHostAdmin, Unit>(new StopOperation(), factory);
             }
 
             /// <summary>
@@ -344,35 +344,35 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
                 WCFUtils.execProxy<IHostAdmin, Unit>(
-                    new StartOperation(cred, allPlugins, dbProvider, tsqlConString), factory.CreateChannel());
+                    new StartOperation(cred, allPlugins, dbProvider, tsqlConString), factory);
             }
 
             public void DeleteAll(int pid)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                WCFUtils.execProxy<IHostAdmin, Unit>(new DeleteAllOperation(pid), factory.CreateChannel());
+                WCFUtils.execProxy<IHostAdmin, Unit>(new DeleteAllOperation(pid), factory);
             }
 
             public LogEntry[] GetAll(int pid)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetAllOperation(pid), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetAllOperation(pid), factory);
             }
 
             public LogEntry[] GetErrors(int pid)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetErrorsOperation(pid), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetErrorsOperation(pid), factory);
             }
 
             public LogEntry[] GetWarnings(int pid)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 var factory = new ChannelFactory<IHostAdmin>(binding, this.adminUrl);
-                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetWarningsOperation(pid), factory.CreateChannel());
+                return WCFUtils.execProxy<IHostAdmin, LogEntry[]>(new GetWarningsOperation(pid), factory);
             }
         }
     }
