@@ -501,7 +501,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// <summary>
     /// Implements the admin contract by forwarding each method over a named-pipe channel to
     /// adminUrl. It holds no connection state between calls. Each method builds a new
-    /// ChannelFactory, which execProxy closes after the call.
+    /// ChannelFactory, which execProxy releases after the call.
     /// </summary>
     [Serializable()]
     internal sealed class AdminClient : IHostAdminAll {

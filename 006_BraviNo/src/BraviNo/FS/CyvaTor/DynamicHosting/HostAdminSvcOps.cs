@@ -276,8 +276,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             /// <summary>
             /// All methods share one shape: take the shared named-pipe binding, create a factory
             /// for the target URL, then hand the matching operation and the factory to execProxy,
-            /// which closes both the channel and the factory. A new admin call should follow the
-            /// same pattern and have its own operation class.
+            /// which closes the channel and releases the factory. A new admin call should follow
+            /// the same pattern and have its own operation class.
             /// </summary>
             public void Cleanup()
             {
