@@ -73,6 +73,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Views_are_built_for_enabled_plugins_and_once_per_shown_service()
+        {
+            var stats = HostingManager.Instance.UIPlugins.Values.SelectMany(v => v).Single(p => p.PluginInfo.Name == "Statistics");
+            stats.IsEnabled = false;
+            try
+            {
+                var node = console.HostFolder(new SampleFolder(), Group.DefaultGroupID);
+                console.Ui(() => console.Tree.SelectedNode = node);
+                var views = console.Ui(() => In<ToolStrip>(console.Form).SelectMany(s => s.Items.OfType<ToolStripButton>()).Select(b => b.Text).ToArray());
+                Assert.Contains("Messages", views);
+                Assert.DoesNotContain("Statistics", views);
+            }
+            finally { stats.IsEnabled = true; }
+            // A reload of the hosted services, as on each signal of a host, builds no views (each perf
+            // counter view listens to host state changes) for the services already shown.
+            var listeners = typeof(HostingManager).GetField("_HostStateChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<int> count = () => ((Delegate)listeners.GetValue(HostingManager.Instance)).GetInvocationList().Length;
+            var reload = typeof(MainAdminForm).GetMethod("ReloadHostedServices", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(0, console.Ui(() => { var before = count(); reload.Invoke(console.Form, null); return count() - before; }));
+        }
+
+        [Fact]
         public void Statistics_view_charts_cpu_and_memory_of_the_worker()
         {
             var svc = new SampleFolder();

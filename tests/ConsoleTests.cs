@@ -143,6 +143,15 @@ namespace Tests
     
 
         [Fact]
+        public void Loading_a_folder_with_its_subfolders_offers_the_config_of_a_subfolder()
+        {
+            var svc = new SampleFolder();
+            var config = Path.Combine(Directory.CreateDirectory(Path.Combine(svc.Dir, "config")).FullName, Path.GetFileName(svc.Config));
+            File.Move(svc.Config, config);
+            Assert.Equal(new[] { config }, HostingManager.Instance.LoadDir(Group.DefaultGroupID, svc.Dir, SearchOption.AllDirectories).ConfigFiles);
+        }
+
+        [Fact]
         public void A_loaded_folder_is_hosted_and_shown_under_its_group_with_config_and_endpoints()
         {
             var svc = new SampleFolder();

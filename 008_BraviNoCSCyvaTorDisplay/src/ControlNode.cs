@@ -247,6 +247,7 @@ namespace BraviNo.CS.CyvaTor.Display
                 if(_nodeDisplayBuilders.ContainsKey(nodeActionName))
                 {
                     _nodeDisplayBuilders.Remove(nodeActionName);
+                    _nodeDisplayCache.Remove(nodeActionName);
                 }
                 _nodeDisplayBuilders.Add(nodeActionName, nodeBuilder);
             }

@@ -68,10 +68,11 @@ namespace BraviNo.CS.CyvaTor.Display
                         // Cancelling the chooser means nothing is hosted.
                         serviceArtifacts = new List<HostArtifact>();
                     }
+                    configChooserForm.Dispose();
                 }
             }
-            // Without the chooser only services whose config file exists on disk are kept.
-            if (!canShowConfigChooser)
+            // Where no chooser is shown only services whose config file exists on disk are kept.
+            if (!canShowConfigChooser || owner == null)
             {
                 serviceArtifacts = serviceArtifacts.
                     Where(s => File.Exists(s.ConfigFullPath));

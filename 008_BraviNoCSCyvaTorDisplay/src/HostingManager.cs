@@ -97,8 +97,8 @@ namespace BraviNo.CS.CyvaTor.Display
                 foreach (var plc in UIPlugins)
                 {
                     // A manifest counts as enabled when at least one of its plugins is enabled,
-                    // and then all its plugins, enabled or not, are kept.
-                    if (plc.Value.FirstOrDefault(i => i.IsEnabled) != null) plugins.Add(plc.Key, plc.Value);
+                    // and then only its enabled plugins are kept.
+                    if (plc.Value.FirstOrDefault(i => i.IsEnabled) != null) plugins.Add(plc.Key, plc.Value.Where(i => i.IsEnabled).ToList());
                 }
                 return plugins;
             }
@@ -150,7 +150,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
 		public LoadResult LoadDir(string groupName, string path, SearchOption option)
 		{
-			return (AdminClient.LoadDir(groupName, path, SearchOption.TopDirectoryOnly));
+			return (AdminClient.LoadDir(groupName, path, option));
 		}
 
 		public void CreateLocalMachineServerNode()
@@ -245,7 +245,7 @@ namespace BraviNo.CS.CyvaTor.Display
 			return (lst);
 		}
 
-                /// <returns>null if the service could not be added, 
+                /// <returns>null if the service could not be added or is already shown, 
                 /// and the newly created node representing the service otherwise.</returns>
 		internal ControlNode AddService(string groupName, string svcAdminUrl, string path, string svcName, ServiceDetails details, Action<ControlNode,bool> nodeSelectedAction, bool isEnabled)
 		{
@@ -257,9 +257,8 @@ namespace BraviNo.CS.CyvaTor.Display
 					CreateGroup(ServerProject.Server.Name, groupName);
 					groupNode = GetGroupControlNode(groupName);
 				}
-				// The group name is trimmed here but the argument is not, so a groupName with
-				// surrounding spaces finds no match and adds a further group.
-				var group = ServerProject.Server.Groups.FirstOrDefault(g2 => g2.Name.Trim() == groupName);
+				// The name is matched as given, as the group's tree node is found above.
+				var group = ServerProject.Server.Groups.FirstOrDefault(g2 => g2.Name == groupName);
 				if (group == null)
 				{
 					var tmp = new Group(groupName);
@@ -270,6 +269,7 @@ namespace BraviNo.CS.CyvaTor.Display
 				if (groupNode != null && group != null)
 				{
 					var svcNode = new ServiceControlNodeFactory(ServerProject.Server.Name, groupName, svcAdminUrl, path, svcName, details, nodeSelectedAction).GetControlNode();
+					ControlNode addedNode = null;
 					// Send blocks until the UI thread has run the callback, so the tree and the
 					// group's service list are updated before the new node is returned.
 					UIContext.Value.Send(new SendOrPostCallback((objSvcNode) =>
@@ -281,6 +281,7 @@ namespace BraviNo.CS.CyvaTor.Display
 						if (matchingNode == null)
 						{
 							groupNode.Nodes.Add(sNode);
+							addedNode = sNode;
 						}
                         var matchService = group.Services.FirstOrDefault(s => s.Path == details.Path && s.Name == details.ServiceName);
 						if (matchService == null)
@@ -289,7 +290,7 @@ namespace BraviNo.CS.CyvaTor.Display
 						}
 					}), svcNode);
 
-					return (svcNode);
+					return (addedNode);
 				}
 			}
 			return (null);
@@ -365,7 +366,7 @@ namespace BraviNo.CS.CyvaTor.Display
 				if (svc != null)
 				{
 					// The model is moved first, then the tree node, and last the hosting service
-					// is told of the new group.
+					// found through that node is told of the new group.
 					fromgroup.RemoveGroupServiceItem(svc);
 					togroup.AddGroupServiceItem(svc);
 					var svcNode = GetServiceControlNode(fromgroup.Name, svc.Name, svc.Path);
@@ -377,7 +378,8 @@ namespace BraviNo.CS.CyvaTor.Display
 						svcNode.ChangeGroupName(togroup.Name);
 						grpNode.Expand();
 					}
-					AdminClient.ChangeGroup(new Uri(svcNode.ServiceAdminUrl), svc.AssemblyQualifiedName, togroup.Name);
+					if (svcNode != null)
+						AdminClient.ChangeGroup(new Uri(svcNode.ServiceAdminUrl), svc.AssemblyQualifiedName, togroup.Name);
 				}
 			}
 		}
@@ -498,7 +500,7 @@ namespace BraviNo.CS.CyvaTor.Display
 							icon = Image.FromFile(iconPath) as Bitmap;
 							// Larger icons are scaled to 32x32, so a 64x48 image becomes 32x32
 							// while a 16x16 one is kept as is.
-							if (icon.Width > 32 || icon.Height > 32) icon = Utils.reizeImage(icon, new Size(32, 32)) as Bitmap;
+							if (icon.Width > 32 || icon.Height > 32) using (var original = icon) icon = Utils.reizeImage(original, new Size(32, 32)) as Bitmap;
 						}
 						catch
 						{
@@ -532,7 +534,7 @@ namespace BraviNo.CS.CyvaTor.Display
 					foreach (var svc in group.Services)
 					{
 						var temp = svc;
-						var matchHost = AdminClient.GetAllHostedServices().FirstOrDefault(h=>h.ServiceDetails.ServiceName==temp.Name && h.ServiceDetails.Path == temp.Path);
+						var matchHost = AdminClient.GetAllHostedServices().FirstOrDefault(h=>h.ServiceDetails!=null && h.ServiceDetails.ServiceName==temp.Name && h.ServiceDetails.Path == temp.Path);
 						if(matchHost!=null)
 						{
 							AdminClient.ChangeGroup(new Uri(matchHost.HostAdminUrl), svc.AssemblyQualifiedName, newGroupName);

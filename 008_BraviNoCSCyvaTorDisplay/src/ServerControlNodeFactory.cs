@@ -74,6 +74,7 @@ namespace BraviNo.CS.CyvaTor.Display
                                            {
                                                HostingManager.Instance.CreateGroup(_serverName, createGroupForm.GroupName);
                                            }
+                                           createGroupForm.Dispose();
                                        });
 
             ToolStripMenuItem StartInfoServiceStripMenuItem = new ToolStripMenuItem("Start Info service",
@@ -132,8 +133,8 @@ namespace BraviNo.CS.CyvaTor.Display
                     Logger.logInfo("Executing : " + actionParameter.FormattedCommand);
                     // The elevated helper runs the service stop; waiting keeps the menu handler
                     // from returning before the stop command has finished.
-                    Process p = Process.Start(execAsAdminExe, actionParameter.FormattedCommand);
-                    p.WaitForExit();
+                    using (Process p = Process.Start(execAsAdminExe, actionParameter.FormattedCommand))
+                        p.WaitForExit();
                     // Returning here skips the process kill below, so an installed service is only
                     // ever stopped through the service controller.
                     return;
@@ -151,7 +152,7 @@ namespace BraviNo.CS.CyvaTor.Display
                 // only meaningful locally, so it is killed only when the machine names match.
                 if (adminEnv.MachineName == machineName)
                 {
-                    Process.GetProcessById(adminEnv.ProcessID).Kill();
+                    using (Process p = Process.GetProcessById(adminEnv.ProcessID)) p.Kill();
                 }
             }
         }

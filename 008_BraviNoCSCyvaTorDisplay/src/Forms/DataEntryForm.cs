@@ -91,6 +91,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             // Removes the designer-created control so only the configured entry control fills the
             // form.
             Controls.Clear();
+            dataEntryControl1.Dispose();
             this.Text = text;
             var entry = new DataEntryControl(id, fields, save, delete);
             entry.Dock = DockStyle.Fill;

@@ -13,10 +13,10 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
         {
             InitializeComponent();
             cbHttpAction.SelectedIndex = 0;
-            textBox1.Text = String.Format("url=\"http://+:54321/MyService\" user=\"{0}\"", UIHelper.GetServiceHostUser());
             // Remembers the default text so textBox1_TextChanged can show it in gray as a
             // placeholder.
-            _dummy = textBox1.Text;
+            _dummy = String.Format("url=\"http://+:54321/MyService\" user=\"{0}\"", UIHelper.GetServiceHostUser());
+            textBox1.Text = _dummy;
         }
 
         public NetShForm(String url, String user)

@@ -105,6 +105,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                 || args.NewState == HostState.Aborted)
             {
                 _canUpdate = false;
+                SetPauseOrUpdateButton();
             }
         }
 
@@ -214,13 +215,13 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
 
 
         /// <summary>
-        /// Runs on the worker thread and never exits. Each cycle waits the current refresh rate,
-        /// then hands every selected counter of the shown instance to ProgressChanged, which runs
-        /// on the UI thread where the plot can be touched.
+        /// Runs on the worker thread until the control is disposed. Each cycle waits the current
+        /// refresh rate, then hands every selected counter of the shown instance to ProgressChanged,
+        /// which runs on the UI thread where the plot can be touched.
         /// </summary>
         void _uiWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            while (true)
+            while (!IsDisposed)
             {
                 // The rate is read again each cycle, so a new value applies from the next
                 // wait; a paused view waits too.
@@ -340,6 +341,8 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                     spcMain.Panel1Collapsed = false;
                     eventNotifierControl1.SetMessage(null, "No counter instances were found for this service! Is performance counter enabled in the config?");
                 }
+                else
+                    spcMain.Panel1Collapsed = true;
 
                 tvPerfCounters.Nodes.Add(categoryNode);
                 tvPerfCounters.ExpandAll();
@@ -458,6 +461,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                     tbForm.Width = tbForm.Width / 2;
                     tbForm.Height = tbForm.Height / 2;
                     tbForm.ShowDialog();
+                    tbForm.Dispose();
                 }
             }
         }
