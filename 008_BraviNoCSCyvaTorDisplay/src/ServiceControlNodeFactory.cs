@@ -81,7 +81,9 @@ namespace BraviNo.CS.CyvaTor.Display
                 var uri = new Uri(_adminUrl);
                 var details = client.GetDetails(uri).First(d => d.ServiceFullName == this.ServiceDetails.ServiceFullName);
                 client.Stop(uri, details.ServiceName);
-                node.ShowAsEnabled(false);
+                // The node stays shown as enabled after a stop; only Terminate shows it as
+                // disabled.
+                node.ShowAsEnabled(true);
                 HostingManager.Instance.OnHostStateChanged(sender, details, details.HostState, HostState.Stopped);
             });
             var abortItem = new ToolStripMenuItem("Terminate", Host.control_power, (sender, args) =>
