@@ -18,10 +18,11 @@ namespace Tests
 
         public ConsoleConfigTests(AdminConsole console) { this.console = console; }
 
-        /// <summary>Hosts a sample folder in the group, selects its config node and returns the viewer shown.</summary>
-        ConfigurationFileViewerControl Viewer(SampleFolder svc, string group)
+        /// <summary>Hosts a sample folder in the group, selects its config node (after its service node, whose config tab is a viewer too) and returns the viewer shown.</summary>
+        ConfigurationFileViewerControl Viewer(SampleFolder svc, string group, bool serviceFirst = false)
         {
             var node = console.HostFolder(svc, group);
+            if (serviceFirst) console.Ui(() => console.Tree.SelectedNode = node);
             var cfg = console.Ui(() => node.Nodes.Cast<ControlNode>().Single(k => k.ControlNodeType == ControlNodeType.ConfigFile));
             console.Ui(() => console.Tree.SelectedNode = cfg);
             return console.Ui(() => DisplayTests.Descendants(console.Form).OfType<ConfigurationFileViewerControl>().Single());
@@ -78,7 +79,7 @@ namespace Tests
         public void A_change_on_disk_asks_to_reload_and_yes_shows_the_new_text()
         {
             var svc = new SampleFolder();
-            var viewer = Viewer(svc, "CfgReload");
+            var viewer = Viewer(svc, "CfgReload", true);
             var changed = File.ReadAllText(svc.Config).Replace("<behavior name='' />", "<behavior name='' /><!-- changed -->");
             File.WriteAllText(svc.Config, changed);
             // One write may raise several changes, each asking.

@@ -35,6 +35,7 @@ namespace Tests
         public void PerfCounter_viewer_charts_a_picked_counter()
         {
             var charted = false;
+            Form viewer = null;
             RunSta(() =>
             {
                 // The viewer, which the perf-counter view's Custom View starts, opens its counter picker; the timer picks a counter, then closes the viewer once charted.
@@ -49,12 +50,50 @@ namespace Tests
                         counters.SetItemChecked(counters.Items.IndexOf("Working Set"), true);
                         Descendants(form).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
                     }
-                    else if (form != null && (charted = Descendants(form).OfType<ZedGraphControl>().Single().GraphPane.CurveList["Working Set"]?.Points.Count > 1)) form.Close();
+                    else if ((viewer = form) != null && (charted = Descendants(form).OfType<ZedGraphControl>().Single().GraphPane.CurveList["Working Set"]?.Points.Count > 1)) form.Close();
                 };
                 timer.Start();
                 Assembly.Load("BraviNo.CS.CyvaTor.PerfCounterViewer").EntryPoint.Invoke(null, null);
+                // The closed viewer's sampling worker ends.
+                var worker = (System.ComponentModel.BackgroundWorker)typeof(CustomCountersViewForm).GetField("_uiWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+                for (int i = 0; i < 100 && worker.IsBusy; i++) { Application.DoEvents(); Thread.Sleep(100); }
+                Assert.False(worker.IsBusy);
             });
             Assert.True(charted);
+        }
+
+        [Fact]
+        public void Counters_differing_only_by_instance_are_both_kept()
+        {
+            var type = typeof(EventMonitor).Assembly.GetType("BraviNo.CS.CyvaTor.Display.Lib.PerfCounterStateCollection");
+            var counters = Activator.CreateInstance(type, true);
+            foreach (var instance in new[] { "a", "b" })
+                type.GetMethod("AddOrInsert").Invoke(counters, new object[] { "node", new[] { new System.Diagnostics.PerformanceCounter("Process", "Working Set", instance, true) } });
+            Assert.NotNull(type.GetMethod("GetCounter").Invoke(counters, new object[] { "node", "Working Set", "b" }));
+        }
+
+        [Fact]
+        public void Event_monitor_starts_again_right_after_a_stop()
+        {
+            RunSta(() =>
+            {
+                var monitor = new EventMonitor();
+                monitor.Start();
+                monitor.Stop();
+                monitor.Start();
+                monitor.Stop();
+            });
+        }
+
+        [Fact]
+        public void Config_validators_report_each_document_on_its_own_and_an_unreachable_database()
+        {
+            var xsd = new DotNetConfigXsdValidator();
+            Assert.False(xsd.Validate("<notconfig/>").First);
+            Assert.Equal(Tuple.Create(true, ""), Tuple.Create(xsd.Validate("<configuration />").First, xsd.Validate("<configuration />").Second));
+            var external = new ExternalConnectionsAppConfigValidator().Validate("<configuration><connectionStrings><add name='db' providerName='System.Data.SqlClient'"
+                + " connectionString='Data Source=127.0.0.1,1;Connect Timeout=1' /></connectionStrings></configuration>");
+            Assert.False(external.First);
         }
 
         /// <summary>

@@ -29,9 +29,9 @@ namespace BraviNo.CS.CyvaTor.Display
   public class ConfigurationFileViewerControl : UserControl, IControlNodeDisplay<ConfigFileControlNodeFactory>
   {
     /// <summary>
-    /// Keeps the track of the watchers of the opened config files, one per config file.
+    /// Keeps the track of the watchers of the config files this control opened, one per config file.
     /// </summary>
-    static Dictionary<string, IDirectoryWatcher> CfgWatchers = new Dictionary<string, IDirectoryWatcher>();
+    Dictionary<string, IDirectoryWatcher> CfgWatchers = new Dictionary<string, IDirectoryWatcher>();
 
     private Table _table;
 
@@ -121,7 +121,7 @@ namespace BraviNo.CS.CyvaTor.Display
       var cfgDir = System.IO.Path.GetDirectoryName(cfgFullPath).ToLowerInvariant();
       var cfgFile = System.IO.Path.GetFileName(cfgFullPath).ToLowerInvariant();
       // Both parts are lower-cased, so "Web.Config" under "...\BIN" matches as well.
-      bool ret = cfgFile == "web.config" && cfgDir.EndsWith("bin");
+      bool ret = cfgFile == "web.config" && System.IO.Path.GetFileName(cfgDir) == "bin";
       return ret;
     }
 
@@ -151,8 +151,8 @@ namespace BraviNo.CS.CyvaTor.Display
       // This is set only after the read and load succeed. If the file can't be read, the previous
       // item stays on display.
       ItemOnDisplay = item;
-      // Watchers are static and keyed by path, so only the first display of a file creates one.
-      // Later displays, from any instance, reuse it.
+      // Watchers are keyed by path, so only the first display of a file in this control creates
+      // one. Later displays of it reuse it.
       if (!CfgWatchers.ContainsKey(item.ConfigFile))
       {
         var w = CreateConfigWatcher(item);
@@ -164,10 +164,11 @@ namespace BraviNo.CS.CyvaTor.Display
     {
       string cfgFilename = System.IO.Path.GetFileName(item.ConfigFile);
       var w = Watcher.watcherForFile(System.IO.Path.GetDirectoryName(item.ConfigFile), cfgFilename);
-      // The prompt shows the watched file's name, but a reload reads ItemOnDisplay at the time the
-      // event fires. That is whichever file this control shows then.
+      // Only a change of the file this control shows then asks; another file is read afresh when
+      // it is displayed again.
       w.FileChangedEvent += (obj, args) =>
       {
+        if (ItemOnDisplay.ConfigFile != item.ConfigFile) return;
         // ask if the user wants to reload !
         var caption = "Please confirm";
         string question = string.Format("The config file {0} was modified.  Reload?", cfgFilename);
@@ -219,11 +220,14 @@ namespace BraviNo.CS.CyvaTor.Display
         // indentation. The editor text is therefore reformatted after any trace or counter change.
         xmlEditorControl1.LoadXml(doc.OuterXml);
       }
-      catch (Exception)
+      catch (XmlException)
       {
-        // Any exception is reported as invalid XML, including one thrown by the action itself. The
-        // editor keeps its text whenever the failure comes before the reload.
+        // The editor keeps its text whenever the failure comes before the reload.
         MessageBox.Show(string.Format("{0}. Configuration is not a valid xml.", actionDescription));
+      }
+      catch (Exception ex)
+      {
+        MessageBox.Show(string.Format("{0}. {1}", actionDescription, ex.Message));
       }
     }
 
@@ -415,6 +419,10 @@ namespace BraviNo.CS.CyvaTor.Display
       if (disposing && components != null)
       {
         components.Dispose();
+      }
+      if (disposing)
+      {
+        foreach (var w in CfgWatchers.Values) w.StopWatch();
       }
       base.Dispose(disposing);
     }

@@ -17,6 +17,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
         public Pair<bool, string> Validate(string xml)
         {
+            _errors.Clear();
             MemoryStream xmlStream = new MemoryStream(Encoding.UTF8.GetBytes(xml));
 
             ValidationEventHandler handler = (_, args) =>
@@ -48,8 +49,7 @@ namespace BraviNo.CS.CyvaTor.Display
         }
 
         /// <summary>
-        /// Never cleared, so messages from an earlier call on the same instance carry into later
-        /// results.
+        /// Cleared at the start of each call, so a result holds only its own call's messages.
         /// </summary>
         private StringBuilder _errors = new StringBuilder();
         

@@ -25,6 +25,7 @@ namespace BraviNo.CS.CyvaTor.Display
 	
 	    private bool _canRun = false;
         private bool _canScanHosts = false;
+        private bool _initialized = false;
 	    private Thread _signalThread;
 	    private IServiceHostEventHandle _eventHandleCrossProcess;
 
@@ -158,11 +159,14 @@ namespace BraviNo.CS.CyvaTor.Display
 
 	    public void Start()
 	    {
-            // Handlers are attached on every call, so calling Start twice would attach them twice
-            // and RunWorkerAsync would throw while the worker is busy.
-            this.Initialize();
+            // Handlers are attached on the first call only; a Start while the worker still runs
+            // (a Stop ends its loop only after the current sleep) lets that loop go on.
+            if (!_initialized)
+                this.Initialize();
+            _initialized = true;
 		    _canRun = true;
-		    _eventPollWorker.RunWorkerAsync();
+            if (!_eventPollWorker.IsBusy)
+		        _eventPollWorker.RunWorkerAsync();
 	    }
 
 	    public void Stop()

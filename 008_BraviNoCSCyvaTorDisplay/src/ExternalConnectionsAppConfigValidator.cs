@@ -65,9 +65,8 @@ namespace BraviNo.CS.CyvaTor.Display
 
             try
             {
-                // Entries with empty inner text are skipped; attribute values do not count as
-                // inner text.
-                var connStringAdds = doc.SelectNodes(connStringXPath).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
+                // Entries with an empty or missing connectionString attribute are skipped.
+                var connStringAdds = doc.SelectNodes(connStringXPath).Cast<XmlNode>().Where(n => n != null && n.Attributes["connectionString"] != null && !string.IsNullOrEmpty(n.Attributes["connectionString"].InnerText));
 
                 foreach (var connStringAdd in connStringAdds)
                 {

@@ -618,10 +618,10 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 
         void _uiWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            while (true)
+            while (!IsDisposed)
             {
-                // There is no exit condition; while _canUpdate is false the loop idles in the 100
-                // ms branch instead of sampling.
+                // The loop ends once the form is disposed; while _canUpdate is false the loop idles
+                // in the 100 ms branch instead of sampling.
                 if (_canUpdate)
                 {
                     // The interval is re-read on every cycle, so a new refresh rate applies from
@@ -757,6 +757,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                     counterForm.Width = (counterForm.Width / 4) * 3;
                     counterForm.Height = (counterForm.Height / 4) * 3;
                     counterForm.ShowDialog();
+                    counterForm.Dispose();
                 }
             }
 
@@ -781,6 +782,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                 InitUI();
                 _haveCounters = true;
             }
+            newCounters.Dispose();
         }
 
         private void tsTextTitle_TextChanged(object sender, EventArgs e)

@@ -45,16 +45,15 @@ namespace BraviNo.CS.CyvaTor.Display.Lib {
 			if (_displayedCounters.ContainsKey(treeNodeName)) {
 
 				// Snapshot taken before the loop, so counters added below are not checked against
-				// each other; two input counters with the same name and type are both added.
+				// each other; two input counters with the same name, type and instance are both added.
 				PerfCounterState[] currentCounters = _displayedCounters[treeNodeName].ToArray();
 				// Loop through input array, add each entry if it does not exist in the list already, and
 				// then add it to the newly added list to return.
                 PerfCounterState newEntry;
                 foreach (PerformanceCounter counter in counters) {
-                    // An existing entry matches on counter name and counter type only. Instance
-                    // name is not compared, so a counter differing only by instance is treated as
-                    // present and skipped.
-                    if (currentCounters.FirstOrDefault(c => (c.Counter.CounterName == counter.CounterName) && (c.Counter.CounterType == counter.CounterType)) == null) {
+                    // An existing entry matches on counter name, counter type and instance name, so
+                    // a counter differing only by instance is added.
+                    if (currentCounters.FirstOrDefault(c => (c.Counter.CounterName == counter.CounterName) && (c.Counter.CounterType == counter.CounterType) && (c.Counter.InstanceName == counter.InstanceName)) == null) {
 						newEntry = new PerfCounterState { Counter = counter, IsSelected = false };
 						_displayedCounters[treeNodeName].Add(newEntry);
 						newList.Add(newEntry);
