@@ -50,14 +50,20 @@ namespace Tests
             ProcessHostingTests.Eventually(() => { Admin.Setup(DBHelper.dbProviderName, DBHelper.tsqlConString); return true; });
         }
 
-        /// <summary>Hosts the sample folder in a worker, as the console does once a config is chosen.</summary>
-        public Uri Host(SampleFolder svc, string group)
+        /// <summary>
+        /// Hosts the sample folder in a worker, as the console does once a config is chosen; with opened, waits
+        /// until the service is open (the worker's admin service answers before its services open).
+        /// </summary>
+        public Uri Host(SampleFolder svc, string group, bool opened = true)
         {
             var found = Admin.LoadDir(group, svc.Dir, SearchOption.TopDirectoryOnly).ServiceArtifacts.Single();
             var artifact = new HostArtifact(group, 0, found.ServiceName, found.ServiceFullName, found.ServiceVersion, found.Contract,
                 svc.Dir, svc.Config, "", "", "", found.IsREST, found.RuntimeVersion);
             DBHelper.setupDbFile(found.ServiceName, "");
-            return Admin.HostService(svc.Config, svc.Dir, new[] { artifact });
+            var url = Admin.HostService(svc.Config, svc.Dir, new[] { artifact });
+            if (opened)
+                ProcessHostingTests.Eventually(() => Admin.GetAllHostedServices().Any(h => h.HostAdminUrl == url.ToString() && h.ServiceDetails.HostState == HostState.Opened));
+            return url;
         }
 
         public void Dispose()
@@ -182,7 +188,7 @@ namespace Tests
             listener.Start();
             try
             {
-                var stuck = central.Host(blocked, "Group1");
+                var stuck = central.Host(blocked, "Group1", false);
                 Eventually(() => central.Admin.GetAllLogsByProcessId(WorkerOf(central, stuck)).Any(l => l.Message.StartsWith("Host auto-closed by timer")));
             }
             finally { listener.Stop(); }

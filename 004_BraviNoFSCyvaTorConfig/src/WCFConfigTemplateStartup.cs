@@ -558,7 +558,7 @@ namespace BraviNo.FS.CyvaTor.Config {
       defaultLine95 = defaultConfigBuilder.AppendLine("</configuration>");
       defaultConfigTemplate = defaultConfigBuilder.ToString();
       portRangeSetting = (ConfigurationManager.AppSettings.Get("portRange") ?? "").Replace(" ", "");
-      portRange = string.IsNullOrEmpty(portRangeSetting) == true ? new Tuple<int,int>(1000, 9999) : (new Func<Tuple<int,int>>(delegate () {
+      portRange = System.Text.RegularExpressions.Regex.IsMatch(portRangeSetting, "^[0-9]+-[0-9]+$") == false ? new Tuple<int,int>(1000, 9999) : (new Func<Tuple<int,int>>(delegate () {
         int[] i3 = (new Func<int[]>(delegate () {
           string[] ss = portRangeSetting.Split("-".ToCharArray());
           Func<string,int> convFunc = (string s) => Convert.ToInt32(s);
