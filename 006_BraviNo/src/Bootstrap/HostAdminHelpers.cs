@@ -486,8 +486,7 @@ namespace Bootstrap {
                 Uri item = tupledArg.Item1;
                 string item2 = tupledArg.Item2;
                 string item3 = tupledArg.Item3;
-                // URIs are compared ignoring case through ToString, unlike UriEqualityMatcher,
-                // which compares them case-sensitively.
+                // URIs are compared ignoring case through ToString.
                 if (string.Equals(item.ToString().ToLowerInvariant(), uri.ToString().ToLowerInvariant())) {
                     return svcfilter.Invoke(item2);
                 }
@@ -568,25 +567,6 @@ namespace Bootstrap {
                     return string.Equals(details.Path, path);
                 }
                 return false;
-            }
-
-        }
-        [Serializable]
-        internal class UriEqualityMatcher : FSharpFunc<Tuple<Uri, string, string>, bool> {
-
-            public Uri uri;
-
-            internal UriEqualityMatcher(Uri uri) {
-                this.uri = uri;
-            }
-
-            override public bool Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
-                // This compares ToString forms case-sensitively, so two URIs that differ only in
-                // case are treated as different.
-                return string.Equals(item.ToString(), uri.ToString());
             }
 
         }
