@@ -8,9 +8,6 @@ namespace BraviNo.FS.CyvaTor.Entities
 
         static ServiceHostingContext()
         {
-            // The default Lazy mode builds exactly one instance, on first use, even across
-            // threads.
-            _instance = new Lazy<ServiceHostingContext>(() => new ServiceHostingContext());
             maxThreads = 10;
         }
     }
