@@ -65,9 +65,9 @@ namespace BraviNo.CS.CyvaTor.ExecAsAdmin.Actions
                     return (c.Status == ServiceControllerStatus.StartPending ||
                         c.Status == ServiceControllerStatus.Running);
                 };
-                bool isResumed = Try3Times(WinServiceOps.startService, oktest, parts[1]);
+                bool isStarted = Try3Times(WinServiceOps.startService, oktest, parts[1]);
 
-                if (isResumed) Console.WriteLine(parts[1] + " started.");
+                if (isStarted) Console.WriteLine(parts[1] + " started.");
                 else Console.WriteLine(parts[1] + ": failed to start.");
             }
         }
