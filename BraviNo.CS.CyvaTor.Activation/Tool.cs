@@ -203,11 +203,11 @@ namespace BraviNo.CS.CyvaTor.Activation
         public string BackupFile { get; set; }
         public string Description { get; private set; }
 
-        public ChangeSet(string s, string t, string d)
+        public ChangeSet(string source, string target, string description)
         {
-            Source      = s;
-            Target      = t;
-            Description = d;
+            Source      = source;
+            Target      = target;
+            Description = description;
         }
 
         public override string ToString()
