@@ -130,8 +130,6 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             if (this._loaderProxy == null) {
                 this._loaderProxy = FSharpOption<RemoteTypeLoader>.Some(DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(this._svcDomain.Value, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteTypeLoader"));
             }
-            else {
-            }
             if (this._remoteSvcHostProxy == null) {
                 this._remoteSvcHostProxy = FSharpOption<RemoteServiceHost>.Some(DomainManager.domainMgr.CreateTypeInDomain<RemoteServiceHost>(this._svcDomain.Value, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteServiceHost"));
             }
@@ -154,24 +152,22 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
         public void StartService() {
             string adminUrl = this._adminUrl;
             IHostAdmin client = HostAdminSvcOps.client(adminUrl);
-            ((IHostAdminOperations)client).Setup(_args.GroupName, adminUrl, _args.ServiceAssemblyQualifiedNames, _args.Path, DBHelper.dbProviderName, DBHelper.tsqlConString);
+            client.Setup(_args.GroupName, adminUrl, _args.ServiceAssemblyQualifiedNames, _args.Path, DBHelper.dbProviderName, DBHelper.tsqlConString);
             // The user name comes from StartInfo, which is filled in only for processes launched
             // through Process.Start. For the current process it is normally empty.
             string user = Process.GetCurrentProcess().StartInfo.UserName;
-            ServiceHostHelpers.PluginListingBuilder plgListingBuilder = new ServiceHostHelpers.PluginListingBuilder();
             PluginListing[] plgList = 
-                SeqModule.ToArray<PluginListing>(  SeqModule.Map<Tuple<string, IEnumerable<PluginXmlData>>, PluginListing>(  plgListingBuilder, 
+                SeqModule.ToArray<PluginListing>(  SeqModule.Map<Tuple<string, IEnumerable<PluginXmlData>>, PluginListing>(  new ServiceHostHelpers.PluginListingBuilder(), 
                                                     SeqModule.GroupBy<PluginXmlData, string>(  new ServiceHostHelpers.PluginFileSelector(),
                                                                         _plugins
                                                                     )
                                                  )
                                  ); 
-            ((IHostAdminOperations)client).Start(new ProcessCredentials(user, "p", "d"), plgList, DBHelper.dbProviderName, DBHelper.tsqlConString);
+            client.Start(new ProcessCredentials(user, "p", "d"), plgList, DBHelper.dbProviderName, DBHelper.tsqlConString);
         }
 
         public void StopService() {
-            string adminUrl = _adminUrl;
-            IHostAdminOperations client = HostAdminSvcOps.client(adminUrl);
+            IHostAdminOperations client = HostAdminSvcOps.client(_adminUrl);
             client.Stop();
         }
 
@@ -181,11 +177,9 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
         /// </summary>
         public void StartAdminHostService() {
             _adminUrl = _remoteSvcHostProxy.Value.StartAdminHost(_args.AdminUrl);
-            ServiceHostHelpers.TypeKeyAccumulator accumulator = new ServiceHostHelpers.TypeKeyAccumulator();
-            string init = "";
             // Folds the parsed assembly-qualified names into one string. An empty array of names
             // gives the empty initial value.
-            string svcNames = ArrayModule.Fold<Dictionary<string, string>, string>(accumulator, init, Array.ConvertAll(_args.ServiceAssemblyQualifiedNames, a => Utils.parseAssemblyQualifiedName(a)));
+            string svcNames = ArrayModule.Fold<Dictionary<string, string>, string>(new ServiceHostHelpers.TypeKeyAccumulator(), "", Array.ConvertAll(_args.ServiceAssemblyQualifiedNames, a => Utils.parseAssemblyQualifiedName(a)));
             string adminUrl = _adminUrl;
             Timer timer = _timerChecker;
             // Turns the timer's Elapsed event into an F# event so that an F# handler can subscribe
@@ -274,16 +268,16 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
         /// </summary>
         public static void setupDb(CmdArgs hostArgs) {
             if (SqlTypeProvider.isUsingSQLite(DBHelper.dbProviderName)) {
-                Tuple<string, string>[] pluginAryWithDest = 
+                Tuple<string, string>[] repoIdsAndDbFiles = 
                     Array.ConvertAll( hostArgs.ServiceAssemblyQualifiedNames,
-                                        a => getApiKeyIPluginPair(hostArgs, a) 
+                                        a => getRepoIdAndDbFile(hostArgs, a) 
                                     );
-                SQLiteDBList.Instance.Setup(pluginAryWithDest);
+                SQLiteDBList.Instance.Setup(repoIdsAndDbFiles);
             }
         }
 
         /// <summary>The repository of a hosted service and its SQLite file.</summary>
-        public static Tuple<string, string> getApiKeyIPluginPair(CmdArgs hostArgs, string svcAssemblyQualifiedName) {
+        public static Tuple<string, string> getRepoIdAndDbFile(CmdArgs hostArgs, string svcAssemblyQualifiedName) {
             var c = new ServiceContext(svcAssemblyQualifiedName);
             return Tuple.Create(c.RepositoryName, DBHelper.getSqliteSvcDbFile(c.Type, c.UniqueId));
         }
@@ -293,9 +287,8 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             Logger.logWarn("wcfhost started without a settings file: " + mmfId);
         }
 
-        public static void execWithArgs<a>(string[] args, a dbProv) {
-            CmdArgs hostArgs;
-            hostArgs = CmdArgsOps.readFromFile(args[1]);
+        public static void execWithArgs<TDbProvider>(string[] args, TDbProvider dbProv) {
+            CmdArgs hostArgs = CmdArgsOps.readFromFile(args[1]);
             setupDb(hostArgs);
             SingleSvcHost host = new SingleSvcHost(hostArgs);
             // Startup runs at High process priority and is set back to Normal afterwards, also
@@ -307,14 +300,12 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
                 host.Initialize();
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Normal;
                 sw.Stop();
-                long hostElapsed = sw.ElapsedMilliseconds;
                 Logger.logInfo(string.Format("Host startup time: {0} msec", sw.ElapsedMilliseconds));
             }
             catch (Exception exn) {
-                Exception exn2 = exn;
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Normal;
                 host.Close();
-                Logger.logError(exn2.ToString());
+                Logger.logError(exn.ToString());
             }
         }
 
@@ -328,8 +319,7 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
             string input = Console.ReadLine();
             while (true) {
                 if (input == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
-                string input2 = input.Trim();
-                if (string.Equals(input2, "exit")) {
+                if (string.Equals(input.Trim(), "exit")) {
                     break;
                 }
                 input = Console.ReadLine();
@@ -355,7 +345,6 @@ namespace BraviNo.FS.CyvaTor.ProcessHost {
                 execWithArgs<string>(args, DBHelper.dbProviderName);
                 keepAlive();
             }
-            else { }
             // One argument is treated as an identifier that is handed to execNoArgs on a single
             // queued task, together with the shared timeout timer.
             if (args.Length == 1) {
