@@ -312,7 +312,7 @@ namespace BraviNo.FS.CyvaTor.Config
 
                 // Item3 is Some in this branch, so every entry with Item1 true carries a manifest.
                 // The .Value calls in ToPathAndPlugins and ToPathAndUIPlugins depend on that.
-                return new Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>(inst == null ? false : true, file, FSharpOption<Plugins>.Some(inst), null);
+                return new Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>(inst != null, file, FSharpOption<Plugins>.Some(inst), null);
             }
             catch (Exception ex)
             {
@@ -326,10 +326,9 @@ namespace BraviNo.FS.CyvaTor.Config
             for (int index = 0; index < validPlugins.Length; index++)
             {
                 var x = validPlugins[index];
-                Plugins value;
                 if (x.Item3 != null)
                 {
-                    value = x.Item3.Value;
+                    Plugins value = x.Item3.Value;
                     var uiPatterns = SeqModule.Choose(new NodeUIRegexPattern(), value._nodeUIPlugins);
                     var hostPatterns = SeqModule.Choose(new HostRegexPattern(), value._hostPlugins);
                     SeqModule.Iterate(new PrecompileRegex(), SeqModule.Append(uiPatterns, hostPatterns));
@@ -347,12 +346,12 @@ namespace BraviNo.FS.CyvaTor.Config
 
             // Item1 holds manifests whose ok flag is true. Item2 holds the rest, including those
             // that failed to read or parse.
-            var validPlugins = ArrayModule.Partition(new IsValidManifest(), Array.ConvertAll(files, x => parseManifest(x)));
+            var validAndInvalid = ArrayModule.Partition(new IsValidManifest(), Array.ConvertAll(files, x => parseManifest(x)));
 
             // Only valid manifests reach here, so a pattern from a broken file is never compiled.
-            precompileRegexes(validPlugins.Item1, null);
+            precompileRegexes(validAndInvalid.Item1, null);
 
-            return new Tuple<Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>[], Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>[]>(validPlugins.Item1, validPlugins.Item2);
+            return new Tuple<Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>[], Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>>[]>(validAndInvalid.Item1, validAndInvalid.Item2);
         }
 
         public static Tuple<string, Plugins>[] getValidPlugins(FSharpFunc<Plugins, bool> fFilter)
@@ -374,14 +373,14 @@ namespace BraviNo.FS.CyvaTor.Config
             // Keeps one entry per manifest path before the Add below. Dictionary.Add throws on a
             // duplicate key.
             var distinctValid = SeqModule.DistinctBy(new PathOfUIManifest(), valid);
-            var xxx = SeqModule.ToArray(SeqModule.Map(new ToPathAndUIPlugins(), distinctValid));
-            var yyy = new Dictionary<string, List<NodeUIPlugin>>();
-            for (int index = 0; index < xxx.Length; index++)
+            var pathsAndUIPlugins = SeqModule.ToArray(SeqModule.Map(new ToPathAndUIPlugins(), distinctValid));
+            var uiPluginsByPath = new Dictionary<string, List<NodeUIPlugin>>();
+            for (int index = 0; index < pathsAndUIPlugins.Length; index++)
             {
-                var x = xxx[index];
-                yyy.Add(x.Item1, x.Item2);
+                var x = pathsAndUIPlugins[index];
+                uiPluginsByPath.Add(x.Item1, x.Item2);
             }
-            return yyy;
+            return uiPluginsByPath;
         }
 
         /// <summary>
@@ -390,10 +389,10 @@ namespace BraviNo.FS.CyvaTor.Config
         /// </summary>
         public static bool serviceMatchedFilter(string svcType, Plugins pl)
         {
-            FSharpOption<ServiceHostPlugin> fSharpOption = SeqModule.TryFind<ServiceHostPlugin>((FSharpFunc<ServiceHostPlugin, bool>)new PluginManifestOps.MatchesService(svcType), (IEnumerable<ServiceHostPlugin>)pl._hostPlugins);
-            bool flag = fSharpOption != null;
-            Logger.logDebug(string.Format("Plugin match? ServiceToMatch:{0}, Matched?:{1}", (object)svcType, (object)flag));
-            return flag;
+            FSharpOption<ServiceHostPlugin> matchingPlugin = SeqModule.TryFind<ServiceHostPlugin>(new PluginManifestOps.MatchesService(svcType), pl._hostPlugins);
+            bool matched = matchingPlugin != null;
+            Logger.logDebug(string.Format("Plugin match? ServiceToMatch:{0}, Matched?:{1}", svcType, matched));
+            return matched;
         }
 
         [Serializable]
@@ -408,11 +407,7 @@ namespace BraviNo.FS.CyvaTor.Config
             /// </summary>
             public override bool Invoke(Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>> tupledArg)
             {
-                bool item1 = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                FSharpOption<Plugins> item3 = tupledArg.Item3;
-                FSharpOption<Exception> item4 = tupledArg.Item4;
-                return item1;
+                return tupledArg.Item1;
             }
         }
 
@@ -423,13 +418,13 @@ namespace BraviNo.FS.CyvaTor.Config
             {
             }
 
-            public override FSharpOption<string> Invoke(NodeUIPlugin nNodeUI)
+            public override FSharpOption<string> Invoke(NodeUIPlugin plugin)
             {
                 // Needs a MatchingRule element on every UI plugin. Without one, _matchingRule
                 // stays null and reading it throws, which aborts getAllPlugins. Only Regex rules
                 // yield a pattern; ExactMatch rules are skipped.
-                if (nNodeUI._matchingRule._matchType == MatchType.Regex)
-                    return FSharpOption<string>.Some(nNodeUI._matchingRule._valueToMatch);
+                if (plugin._matchingRule._matchType == MatchType.Regex)
+                    return FSharpOption<string>.Some(plugin._matchingRule._valueToMatch);
                 else
                     return null;
             }
@@ -442,10 +437,10 @@ namespace BraviNo.FS.CyvaTor.Config
             {
             }
 
-            public override Unit Invoke(string p)
+            public override Unit Invoke(string pattern)
             {
                 // The returned Regex is dropped. Only the call's effect inside RegexCache matters.
-                Regex regex = RegexCache.getRegex.Invoke(p);
+                RegexCache.getRegex.Invoke(pattern);
                 return null;
             }
         }
@@ -457,12 +452,12 @@ namespace BraviNo.FS.CyvaTor.Config
             {
             }
 
-            public override FSharpOption<string> Invoke(ServiceHostPlugin sPlugin)
+            public override FSharpOption<string> Invoke(ServiceHostPlugin plugin)
             {
                 // Same precondition as the UI pattern: every host plugin needs a MatchingRule
                 // element.
-                if (sPlugin._matchingRule._matchType == MatchType.Regex)
-                    return FSharpOption<string>.Some(sPlugin._matchingRule._valueToMatch);
+                if (plugin._matchingRule._matchType == MatchType.Regex)
+                    return FSharpOption<string>.Some(plugin._matchingRule._valueToMatch);
                 else
                     return null;
             }
@@ -480,9 +475,7 @@ namespace BraviNo.FS.CyvaTor.Config
 
             public override bool Invoke(Tuple<string, Plugins> tupledArg)
             {
-                string item1 = tupledArg.Item1;
-                Plugins Item2 = tupledArg.Item2;
-                return fFilter.Invoke(Item2);
+                return fFilter.Invoke(tupledArg.Item2);
             }
         }
 
@@ -495,11 +488,7 @@ namespace BraviNo.FS.CyvaTor.Config
 
             public override Tuple<string, Plugins> Invoke(Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>> tupledArg)
             {
-                bool Item1 = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                FSharpOption<Plugins> item3 = tupledArg.Item3;
-                FSharpOption<Exception> item4 = tupledArg.Item4;
-                return new Tuple<string, Plugins>(item2, item3.Value);
+                return new Tuple<string, Plugins>(tupledArg.Item2, tupledArg.Item3.Value);
             }
         }
 
@@ -512,11 +501,7 @@ namespace BraviNo.FS.CyvaTor.Config
 
             public override string Invoke(Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>> tupledArg)
             {
-                bool Item1 = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                FSharpOption<Plugins> item3 = tupledArg.Item3;
-                FSharpOption<Exception> item4 = tupledArg.Item4;
-                return item2;
+                return tupledArg.Item2;
             }
         }
 
@@ -529,11 +514,7 @@ namespace BraviNo.FS.CyvaTor.Config
 
             public override string Invoke(Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>> tupledArg)
             {
-                bool item1 = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                FSharpOption<Plugins> item3 = tupledArg.Item3;
-                FSharpOption<Exception> item4 = tupledArg.Item4;
-                return item2;
+                return tupledArg.Item2;
             }
         }
 
@@ -546,12 +527,8 @@ namespace BraviNo.FS.CyvaTor.Config
 
             public override Tuple<string, List<NodeUIPlugin>> Invoke(Tuple<bool, string, FSharpOption<Plugins>, FSharpOption<Exception>> tupledArg)
             {
-                bool item1 = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                FSharpOption<Plugins> item3 = tupledArg.Item3;
-                FSharpOption<Exception> item4 = tupledArg.Item4;
                 // Returns the parsed manifest's own UI plugin list, not a new list.
-                return new Tuple<string, List<NodeUIPlugin>>(item2, item3.Value._nodeUIPlugins);
+                return new Tuple<string, List<NodeUIPlugin>>(tupledArg.Item2, tupledArg.Item3.Value._nodeUIPlugins);
             }
         }
 
@@ -565,9 +542,9 @@ namespace BraviNo.FS.CyvaTor.Config
                 this.svcType = svcType;
             }
 
-            public override bool Invoke(ServiceHostPlugin b)
+            public override bool Invoke(ServiceHostPlugin plugin)
             {
-                MatchingRule mRule = b._matchingRule;
+                MatchingRule mRule = plugin._matchingRule;
                 // The rule's own value is the pattern. The requested service type is the value
                 // being tested.
                 return mRule.DoMatch(this.svcType, mRule._valueToMatch);
