@@ -14,156 +14,156 @@ namespace BraviNo.FS.CyvaTor.Config
         /// <summary>
         /// Whole REST configuration text, exposed as a string from WCFConfigTemplateStartup.
         /// </summary>
-        internal static string restCfgTemplate { get { return WCFConfigTemplateStartup.restConfigTemplate; }}
+        internal static string restConfigTemplate { get { return WCFConfigTemplateStartup.restConfigTemplate; }}
 
         #region Template Fragment Builders
 
         /// <summary>
-        /// Each restFragment property returns what WCFConfigTemplateStartup holds: 01 the REST
-        /// builder, 02 to 35 its restLine01 to restLine34. AppendLine returns its own builder, so
+        /// Each of these properties returns what WCFConfigTemplateStartup holds under its name: the
+        /// REST builder, then restLine01 to restLine34. AppendLine returns its own builder, so
         /// all of them are the one shared builder, and appending to it would change what later
         /// readers see.
         /// </summary>
-        internal static StringBuilder restFragment01 { get { return WCFConfigTemplateStartup.restConfigBuilder; } }
-        internal static StringBuilder restFragment02 { get { return WCFConfigTemplateStartup.restLine01; } }
-        internal static StringBuilder restFragment03 { get { return WCFConfigTemplateStartup.restLine02; } }
-        internal static StringBuilder restFragment04 { get { return WCFConfigTemplateStartup.restLine03; } }
-        internal static StringBuilder restFragment05 { get { return WCFConfigTemplateStartup.restLine04; } }
-        internal static StringBuilder restFragment06 { get { return WCFConfigTemplateStartup.restLine05; } }
-        internal static StringBuilder restFragment07 { get { return WCFConfigTemplateStartup.restLine06; } }
-        internal static StringBuilder restFragment08 { get { return WCFConfigTemplateStartup.restLine07; } }
-        internal static StringBuilder restFragment09 { get { return WCFConfigTemplateStartup.restLine08; } }
-        internal static StringBuilder restFragment10 { get { return WCFConfigTemplateStartup.restLine09; } }
-        internal static StringBuilder restFragment11 { get { return WCFConfigTemplateStartup.restLine10; } }
-        internal static StringBuilder restFragment12 { get { return WCFConfigTemplateStartup.restLine11; } }
-        internal static StringBuilder restFragment13 { get { return WCFConfigTemplateStartup.restLine12; } }
-        internal static StringBuilder restFragment14 { get { return WCFConfigTemplateStartup.restLine13; } }
-        internal static StringBuilder restFragment15 { get { return WCFConfigTemplateStartup.restLine14; } }
-        internal static StringBuilder restFragment16 { get { return WCFConfigTemplateStartup.restLine15; } }
-        internal static StringBuilder restFragment17 { get { return WCFConfigTemplateStartup.restLine16; } }
-        internal static StringBuilder restFragment18 { get { return WCFConfigTemplateStartup.restLine17; } }
-        internal static StringBuilder restFragment19 { get { return WCFConfigTemplateStartup.restLine18; } }
-        internal static StringBuilder restFragment20 { get { return WCFConfigTemplateStartup.restLine19; } }
-        internal static StringBuilder restFragment21 { get { return WCFConfigTemplateStartup.restLine20; } }
-        internal static StringBuilder restFragment22 { get { return WCFConfigTemplateStartup.restLine21; } }
-        internal static StringBuilder restFragment23 { get { return WCFConfigTemplateStartup.restLine22; } }
-        internal static StringBuilder restFragment24 { get { return WCFConfigTemplateStartup.restLine23; } }
-        internal static StringBuilder restFragment25 { get { return WCFConfigTemplateStartup.restLine24; } }
-        internal static StringBuilder restFragment26 { get { return WCFConfigTemplateStartup.restLine25; } }
-        internal static StringBuilder restFragment27 { get { return WCFConfigTemplateStartup.restLine26; } }
-        internal static StringBuilder restFragment28 { get { return WCFConfigTemplateStartup.restLine27; } }
-        internal static StringBuilder restFragment29 { get { return WCFConfigTemplateStartup.restLine28; } }
-        internal static StringBuilder restFragment30 { get { return WCFConfigTemplateStartup.restLine29; } }
-        internal static StringBuilder restFragment31 { get { return WCFConfigTemplateStartup.restLine30; } }
-        internal static StringBuilder restFragment32 { get { return WCFConfigTemplateStartup.restLine31; } }
-        internal static StringBuilder restFragment33 { get { return WCFConfigTemplateStartup.restLine32; } }
-        internal static StringBuilder restFragment34 { get { return WCFConfigTemplateStartup.restLine33; } }
-        internal static StringBuilder restFragment35 { get { return WCFConfigTemplateStartup.restLine34; } }
+        internal static StringBuilder restConfigBuilder { get { return WCFConfigTemplateStartup.restConfigBuilder; } }
+        internal static StringBuilder restLine01 { get { return WCFConfigTemplateStartup.restLine01; } }
+        internal static StringBuilder restLine02 { get { return WCFConfigTemplateStartup.restLine02; } }
+        internal static StringBuilder restLine03 { get { return WCFConfigTemplateStartup.restLine03; } }
+        internal static StringBuilder restLine04 { get { return WCFConfigTemplateStartup.restLine04; } }
+        internal static StringBuilder restLine05 { get { return WCFConfigTemplateStartup.restLine05; } }
+        internal static StringBuilder restLine06 { get { return WCFConfigTemplateStartup.restLine06; } }
+        internal static StringBuilder restLine07 { get { return WCFConfigTemplateStartup.restLine07; } }
+        internal static StringBuilder restLine08 { get { return WCFConfigTemplateStartup.restLine08; } }
+        internal static StringBuilder restLine09 { get { return WCFConfigTemplateStartup.restLine09; } }
+        internal static StringBuilder restLine10 { get { return WCFConfigTemplateStartup.restLine10; } }
+        internal static StringBuilder restLine11 { get { return WCFConfigTemplateStartup.restLine11; } }
+        internal static StringBuilder restLine12 { get { return WCFConfigTemplateStartup.restLine12; } }
+        internal static StringBuilder restLine13 { get { return WCFConfigTemplateStartup.restLine13; } }
+        internal static StringBuilder restLine14 { get { return WCFConfigTemplateStartup.restLine14; } }
+        internal static StringBuilder restLine15 { get { return WCFConfigTemplateStartup.restLine15; } }
+        internal static StringBuilder restLine16 { get { return WCFConfigTemplateStartup.restLine16; } }
+        internal static StringBuilder restLine17 { get { return WCFConfigTemplateStartup.restLine17; } }
+        internal static StringBuilder restLine18 { get { return WCFConfigTemplateStartup.restLine18; } }
+        internal static StringBuilder restLine19 { get { return WCFConfigTemplateStartup.restLine19; } }
+        internal static StringBuilder restLine20 { get { return WCFConfigTemplateStartup.restLine20; } }
+        internal static StringBuilder restLine21 { get { return WCFConfigTemplateStartup.restLine21; } }
+        internal static StringBuilder restLine22 { get { return WCFConfigTemplateStartup.restLine22; } }
+        internal static StringBuilder restLine23 { get { return WCFConfigTemplateStartup.restLine23; } }
+        internal static StringBuilder restLine24 { get { return WCFConfigTemplateStartup.restLine24; } }
+        internal static StringBuilder restLine25 { get { return WCFConfigTemplateStartup.restLine25; } }
+        internal static StringBuilder restLine26 { get { return WCFConfigTemplateStartup.restLine26; } }
+        internal static StringBuilder restLine27 { get { return WCFConfigTemplateStartup.restLine27; } }
+        internal static StringBuilder restLine28 { get { return WCFConfigTemplateStartup.restLine28; } }
+        internal static StringBuilder restLine29 { get { return WCFConfigTemplateStartup.restLine29; } }
+        internal static StringBuilder restLine30 { get { return WCFConfigTemplateStartup.restLine30; } }
+        internal static StringBuilder restLine31 { get { return WCFConfigTemplateStartup.restLine31; } }
+        internal static StringBuilder restLine32 { get { return WCFConfigTemplateStartup.restLine32; } }
+        internal static StringBuilder restLine33 { get { return WCFConfigTemplateStartup.restLine33; } }
+        internal static StringBuilder restLine34 { get { return WCFConfigTemplateStartup.restLine34; } }
         /// <summary>
         /// Whole standard service configuration text, exposed as a string in the same way as the
         /// REST template.
         /// </summary>
-        internal static string wcfCfgTemplate { get { return WCFConfigTemplateStartup.defaultConfigTemplate; }}
+        internal static string defaultConfigTemplate { get { return WCFConfigTemplateStartup.defaultConfigTemplate; }}
         /// <summary>
-        /// wcfFragment01 to wcfFragment96 follow the same pass-through rule as the REST fragments:
-        /// 01 the default builder, 02 to 96 its defaultLine01 to defaultLine95.
+        /// defaultConfigBuilder and defaultLine01 to defaultLine95 follow the same pass-through rule
+        /// as the REST ones.
         /// </summary>
-        internal static StringBuilder wcfFragment01 { get { return WCFConfigTemplateStartup.defaultConfigBuilder; } }
-        internal static StringBuilder wcfFragment02 { get { return WCFConfigTemplateStartup.defaultLine01; } }
-        internal static StringBuilder wcfFragment03 { get { return WCFConfigTemplateStartup.defaultLine02; } }
-        internal static StringBuilder wcfFragment04 { get { return WCFConfigTemplateStartup.defaultLine03; } }
-        internal static StringBuilder wcfFragment05 { get { return WCFConfigTemplateStartup.defaultLine04; } }
-        internal static StringBuilder wcfFragment06 { get { return WCFConfigTemplateStartup.defaultLine05; } }
-        internal static StringBuilder wcfFragment07 { get { return WCFConfigTemplateStartup.defaultLine06; } }
-        internal static StringBuilder wcfFragment08 { get { return WCFConfigTemplateStartup.defaultLine07; } }
-        internal static StringBuilder wcfFragment09 { get { return WCFConfigTemplateStartup.defaultLine08; } }
-        internal static StringBuilder wcfFragment10 { get { return WCFConfigTemplateStartup.defaultLine09; } }
-        internal static StringBuilder wcfFragment11 { get { return WCFConfigTemplateStartup.defaultLine10; } }
-        internal static StringBuilder wcfFragment12 { get { return WCFConfigTemplateStartup.defaultLine11; } }
-        internal static StringBuilder wcfFragment13 { get { return WCFConfigTemplateStartup.defaultLine12; } }
-        internal static StringBuilder wcfFragment14 { get { return WCFConfigTemplateStartup.defaultLine13; } }
-        internal static StringBuilder wcfFragment15 { get { return WCFConfigTemplateStartup.defaultLine14; } }
-        internal static StringBuilder wcfFragment16 { get { return WCFConfigTemplateStartup.defaultLine15; } }
-        internal static StringBuilder wcfFragment17 { get { return WCFConfigTemplateStartup.defaultLine16; } }
-        internal static StringBuilder wcfFragment18 { get { return WCFConfigTemplateStartup.defaultLine17; } }
-        internal static StringBuilder wcfFragment19 { get { return WCFConfigTemplateStartup.defaultLine18; } }
-        internal static StringBuilder wcfFragment20 { get { return WCFConfigTemplateStartup.defaultLine19; } }
-        internal static StringBuilder wcfFragment21 { get { return WCFConfigTemplateStartup.defaultLine20; } }
-        internal static StringBuilder wcfFragment22 { get { return WCFConfigTemplateStartup.defaultLine21; } }
-        internal static StringBuilder wcfFragment23 { get { return WCFConfigTemplateStartup.defaultLine22; } }
-        internal static StringBuilder wcfFragment24 { get { return WCFConfigTemplateStartup.defaultLine23; } }
-        internal static StringBuilder wcfFragment25 { get { return WCFConfigTemplateStartup.defaultLine24; } }
-        internal static StringBuilder wcfFragment26 { get { return WCFConfigTemplateStartup.defaultLine25; } }
-        internal static StringBuilder wcfFragment27 { get { return WCFConfigTemplateStartup.defaultLine26; } }
-        internal static StringBuilder wcfFragment28 { get { return WCFConfigTemplateStartup.defaultLine27; } }
-        internal static StringBuilder wcfFragment29 { get { return WCFConfigTemplateStartup.defaultLine28; } }
-        internal static StringBuilder wcfFragment30 { get { return WCFConfigTemplateStartup.defaultLine29; } }
-        internal static StringBuilder wcfFragment31 { get { return WCFConfigTemplateStartup.defaultLine30; } }
-        internal static StringBuilder wcfFragment32 { get { return WCFConfigTemplateStartup.defaultLine31; } }
-        internal static StringBuilder wcfFragment33 { get { return WCFConfigTemplateStartup.defaultLine32; } }
-        internal static StringBuilder wcfFragment34 { get { return WCFConfigTemplateStartup.defaultLine33; } }
-        internal static StringBuilder wcfFragment35 { get { return WCFConfigTemplateStartup.defaultLine34; } }
-        internal static StringBuilder wcfFragment36 { get { return WCFConfigTemplateStartup.defaultLine35; } }
-        internal static StringBuilder wcfFragment37 { get { return WCFConfigTemplateStartup.defaultLine36; } }
-        internal static StringBuilder wcfFragment38 { get { return WCFConfigTemplateStartup.defaultLine37; } }
-        internal static StringBuilder wcfFragment39 { get { return WCFConfigTemplateStartup.defaultLine38; } }
-        internal static StringBuilder wcfFragment40 { get { return WCFConfigTemplateStartup.defaultLine39; } }
-        internal static StringBuilder wcfFragment41 { get { return WCFConfigTemplateStartup.defaultLine40; } }
-        internal static StringBuilder wcfFragment42 { get { return WCFConfigTemplateStartup.defaultLine41; } }
-        internal static StringBuilder wcfFragment43 { get { return WCFConfigTemplateStartup.defaultLine42; } }
-        internal static StringBuilder wcfFragment44 { get { return WCFConfigTemplateStartup.defaultLine43; } }
-        internal static StringBuilder wcfFragment45 { get { return WCFConfigTemplateStartup.defaultLine44; } }
-        internal static StringBuilder wcfFragment46 { get { return WCFConfigTemplateStartup.defaultLine45; } }
-        internal static StringBuilder wcfFragment47 { get { return WCFConfigTemplateStartup.defaultLine46; } }
-        internal static StringBuilder wcfFragment48 { get { return WCFConfigTemplateStartup.defaultLine47; } }
-        internal static StringBuilder wcfFragment49 { get { return WCFConfigTemplateStartup.defaultLine48; } }
-        internal static StringBuilder wcfFragment50 { get { return WCFConfigTemplateStartup.defaultLine49; } }
-        internal static StringBuilder wcfFragment51 { get { return WCFConfigTemplateStartup.defaultLine50; } }
-        internal static StringBuilder wcfFragment52 { get { return WCFConfigTemplateStartup.defaultLine51; } }
-        internal static StringBuilder wcfFragment53 { get { return WCFConfigTemplateStartup.defaultLine52; } }
-        internal static StringBuilder wcfFragment54 { get { return WCFConfigTemplateStartup.defaultLine53; } }
-        internal static StringBuilder wcfFragment55 { get { return WCFConfigTemplateStartup.defaultLine54; } }
-        internal static StringBuilder wcfFragment56 { get { return WCFConfigTemplateStartup.defaultLine55; } }
-        internal static StringBuilder wcfFragment57 { get { return WCFConfigTemplateStartup.defaultLine56; } }
-        internal static StringBuilder wcfFragment58 { get { return WCFConfigTemplateStartup.defaultLine57; } }
-        internal static StringBuilder wcfFragment59 { get { return WCFConfigTemplateStartup.defaultLine58; } }
-        internal static StringBuilder wcfFragment60 { get { return WCFConfigTemplateStartup.defaultLine59; } }
-        internal static StringBuilder wcfFragment61 { get { return WCFConfigTemplateStartup.defaultLine60; } }
-        internal static StringBuilder wcfFragment62 { get { return WCFConfigTemplateStartup.defaultLine61; } }
-        internal static StringBuilder wcfFragment63 { get { return WCFConfigTemplateStartup.defaultLine62; } }
-        internal static StringBuilder wcfFragment64 { get { return WCFConfigTemplateStartup.defaultLine63; } }
-        internal static StringBuilder wcfFragment65 { get { return WCFConfigTemplateStartup.defaultLine64; } }
-        internal static StringBuilder wcfFragment66 { get { return WCFConfigTemplateStartup.defaultLine65; } }
-        internal static StringBuilder wcfFragment67 { get { return WCFConfigTemplateStartup.defaultLine66; } }
-        internal static StringBuilder wcfFragment68 { get { return WCFConfigTemplateStartup.defaultLine67; } }
-        internal static StringBuilder wcfFragment69 { get { return WCFConfigTemplateStartup.defaultLine68; } }
-        internal static StringBuilder wcfFragment70 { get { return WCFConfigTemplateStartup.defaultLine69; } }
-        internal static StringBuilder wcfFragment71 { get { return WCFConfigTemplateStartup.defaultLine70; } }
-        internal static StringBuilder wcfFragment72 { get { return WCFConfigTemplateStartup.defaultLine71; } }
-        internal static StringBuilder wcfFragment73 { get { return WCFConfigTemplateStartup.defaultLine72; } }
-        internal static StringBuilder wcfFragment74 { get { return WCFConfigTemplateStartup.defaultLine73; } }
-        internal static StringBuilder wcfFragment75 { get { return WCFConfigTemplateStartup.defaultLine74; } }
-        internal static StringBuilder wcfFragment76 { get { return WCFConfigTemplateStartup.defaultLine75; } }
-        internal static StringBuilder wcfFragment77 { get { return WCFConfigTemplateStartup.defaultLine76; } }
-        internal static StringBuilder wcfFragment78 { get { return WCFConfigTemplateStartup.defaultLine77; } }
-        internal static StringBuilder wcfFragment79 { get { return WCFConfigTemplateStartup.defaultLine78; } }
-        internal static StringBuilder wcfFragment80 { get { return WCFConfigTemplateStartup.defaultLine79; } }
-        internal static StringBuilder wcfFragment81 { get { return WCFConfigTemplateStartup.defaultLine80; } }
-        internal static StringBuilder wcfFragment82 { get { return WCFConfigTemplateStartup.defaultLine81; } }
-        internal static StringBuilder wcfFragment83 { get { return WCFConfigTemplateStartup.defaultLine82; } }
-        internal static StringBuilder wcfFragment84 { get { return WCFConfigTemplateStartup.defaultLine83; } }
-        internal static StringBuilder wcfFragment85 { get { return WCFConfigTemplateStartup.defaultLine84; } }
-        internal static StringBuilder wcfFragment86 { get { return WCFConfigTemplateStartup.defaultLine85; } }
-        internal static StringBuilder wcfFragment87 { get { return WCFConfigTemplateStartup.defaultLine86; } }
-        internal static StringBuilder wcfFragment88 { get { return WCFConfigTemplateStartup.defaultLine87; } }
-        internal static StringBuilder wcfFragment89 { get { return WCFConfigTemplateStartup.defaultLine88; } }
-        internal static StringBuilder wcfFragment90 { get { return WCFConfigTemplateStartup.defaultLine89; } }
-        internal static StringBuilder wcfFragment91 { get { return WCFConfigTemplateStartup.defaultLine90; } }
-        internal static StringBuilder wcfFragment92 { get { return WCFConfigTemplateStartup.defaultLine91; } }
-        internal static StringBuilder wcfFragment93 { get { return WCFConfigTemplateStartup.defaultLine92; } }
-        internal static StringBuilder wcfFragment94 { get { return WCFConfigTemplateStartup.defaultLine93; } }
-        internal static StringBuilder wcfFragment95 { get { return WCFConfigTemplateStartup.defaultLine94; } }
-        internal static StringBuilder wcfFragment96 { get { return WCFConfigTemplateStartup.defaultLine95; } }
+        internal static StringBuilder defaultConfigBuilder { get { return WCFConfigTemplateStartup.defaultConfigBuilder; } }
+        internal static StringBuilder defaultLine01 { get { return WCFConfigTemplateStartup.defaultLine01; } }
+        internal static StringBuilder defaultLine02 { get { return WCFConfigTemplateStartup.defaultLine02; } }
+        internal static StringBuilder defaultLine03 { get { return WCFConfigTemplateStartup.defaultLine03; } }
+        internal static StringBuilder defaultLine04 { get { return WCFConfigTemplateStartup.defaultLine04; } }
+        internal static StringBuilder defaultLine05 { get { return WCFConfigTemplateStartup.defaultLine05; } }
+        internal static StringBuilder defaultLine06 { get { return WCFConfigTemplateStartup.defaultLine06; } }
+        internal static StringBuilder defaultLine07 { get { return WCFConfigTemplateStartup.defaultLine07; } }
+        internal static StringBuilder defaultLine08 { get { return WCFConfigTemplateStartup.defaultLine08; } }
+        internal static StringBuilder defaultLine09 { get { return WCFConfigTemplateStartup.defaultLine09; } }
+        internal static StringBuilder defaultLine10 { get { return WCFConfigTemplateStartup.defaultLine10; } }
+        internal static StringBuilder defaultLine11 { get { return WCFConfigTemplateStartup.defaultLine11; } }
+        internal static StringBuilder defaultLine12 { get { return WCFConfigTemplateStartup.defaultLine12; } }
+        internal static StringBuilder defaultLine13 { get { return WCFConfigTemplateStartup.defaultLine13; } }
+        internal static StringBuilder defaultLine14 { get { return WCFConfigTemplateStartup.defaultLine14; } }
+        internal static StringBuilder defaultLine15 { get { return WCFConfigTemplateStartup.defaultLine15; } }
+        internal static StringBuilder defaultLine16 { get { return WCFConfigTemplateStartup.defaultLine16; } }
+        internal static StringBuilder defaultLine17 { get { return WCFConfigTemplateStartup.defaultLine17; } }
+        internal static StringBuilder defaultLine18 { get { return WCFConfigTemplateStartup.defaultLine18; } }
+        internal static StringBuilder defaultLine19 { get { return WCFConfigTemplateStartup.defaultLine19; } }
+        internal static StringBuilder defaultLine20 { get { return WCFConfigTemplateStartup.defaultLine20; } }
+        internal static StringBuilder defaultLine21 { get { return WCFConfigTemplateStartup.defaultLine21; } }
+        internal static StringBuilder defaultLine22 { get { return WCFConfigTemplateStartup.defaultLine22; } }
+        internal static StringBuilder defaultLine23 { get { return WCFConfigTemplateStartup.defaultLine23; } }
+        internal static StringBuilder defaultLine24 { get { return WCFConfigTemplateStartup.defaultLine24; } }
+        internal static StringBuilder defaultLine25 { get { return WCFConfigTemplateStartup.defaultLine25; } }
+        internal static StringBuilder defaultLine26 { get { return WCFConfigTemplateStartup.defaultLine26; } }
+        internal static StringBuilder defaultLine27 { get { return WCFConfigTemplateStartup.defaultLine27; } }
+        internal static StringBuilder defaultLine28 { get { return WCFConfigTemplateStartup.defaultLine28; } }
+        internal static StringBuilder defaultLine29 { get { return WCFConfigTemplateStartup.defaultLine29; } }
+        internal static StringBuilder defaultLine30 { get { return WCFConfigTemplateStartup.defaultLine30; } }
+        internal static StringBuilder defaultLine31 { get { return WCFConfigTemplateStartup.defaultLine31; } }
+        internal static StringBuilder defaultLine32 { get { return WCFConfigTemplateStartup.defaultLine32; } }
+        internal static StringBuilder defaultLine33 { get { return WCFConfigTemplateStartup.defaultLine33; } }
+        internal static StringBuilder defaultLine34 { get { return WCFConfigTemplateStartup.defaultLine34; } }
+        internal static StringBuilder defaultLine35 { get { return WCFConfigTemplateStartup.defaultLine35; } }
+        internal static StringBuilder defaultLine36 { get { return WCFConfigTemplateStartup.defaultLine36; } }
+        internal static StringBuilder defaultLine37 { get { return WCFConfigTemplateStartup.defaultLine37; } }
+        internal static StringBuilder defaultLine38 { get { return WCFConfigTemplateStartup.defaultLine38; } }
+        internal static StringBuilder defaultLine39 { get { return WCFConfigTemplateStartup.defaultLine39; } }
+        internal static StringBuilder defaultLine40 { get { return WCFConfigTemplateStartup.defaultLine40; } }
+        internal static StringBuilder defaultLine41 { get { return WCFConfigTemplateStartup.defaultLine41; } }
+        internal static StringBuilder defaultLine42 { get { return WCFConfigTemplateStartup.defaultLine42; } }
+        internal static StringBuilder defaultLine43 { get { return WCFConfigTemplateStartup.defaultLine43; } }
+        internal static StringBuilder defaultLine44 { get { return WCFConfigTemplateStartup.defaultLine44; } }
+        internal static StringBuilder defaultLine45 { get { return WCFConfigTemplateStartup.defaultLine45; } }
+        internal static StringBuilder defaultLine46 { get { return WCFConfigTemplateStartup.defaultLine46; } }
+        internal static StringBuilder defaultLine47 { get { return WCFConfigTemplateStartup.defaultLine47; } }
+        internal static StringBuilder defaultLine48 { get { return WCFConfigTemplateStartup.defaultLine48; } }
+        internal static StringBuilder defaultLine49 { get { return WCFConfigTemplateStartup.defaultLine49; } }
+        internal static StringBuilder defaultLine50 { get { return WCFConfigTemplateStartup.defaultLine50; } }
+        internal static StringBuilder defaultLine51 { get { return WCFConfigTemplateStartup.defaultLine51; } }
+        internal static StringBuilder defaultLine52 { get { return WCFConfigTemplateStartup.defaultLine52; } }
+        internal static StringBuilder defaultLine53 { get { return WCFConfigTemplateStartup.defaultLine53; } }
+        internal static StringBuilder defaultLine54 { get { return WCFConfigTemplateStartup.defaultLine54; } }
+        internal static StringBuilder defaultLine55 { get { return WCFConfigTemplateStartup.defaultLine55; } }
+        internal static StringBuilder defaultLine56 { get { return WCFConfigTemplateStartup.defaultLine56; } }
+        internal static StringBuilder defaultLine57 { get { return WCFConfigTemplateStartup.defaultLine57; } }
+        internal static StringBuilder defaultLine58 { get { return WCFConfigTemplateStartup.defaultLine58; } }
+        internal static StringBuilder defaultLine59 { get { return WCFConfigTemplateStartup.defaultLine59; } }
+        internal static StringBuilder defaultLine60 { get { return WCFConfigTemplateStartup.defaultLine60; } }
+        internal static StringBuilder defaultLine61 { get { return WCFConfigTemplateStartup.defaultLine61; } }
+        internal static StringBuilder defaultLine62 { get { return WCFConfigTemplateStartup.defaultLine62; } }
+        internal static StringBuilder defaultLine63 { get { return WCFConfigTemplateStartup.defaultLine63; } }
+        internal static StringBuilder defaultLine64 { get { return WCFConfigTemplateStartup.defaultLine64; } }
+        internal static StringBuilder defaultLine65 { get { return WCFConfigTemplateStartup.defaultLine65; } }
+        internal static StringBuilder defaultLine66 { get { return WCFConfigTemplateStartup.defaultLine66; } }
+        internal static StringBuilder defaultLine67 { get { return WCFConfigTemplateStartup.defaultLine67; } }
+        internal static StringBuilder defaultLine68 { get { return WCFConfigTemplateStartup.defaultLine68; } }
+        internal static StringBuilder defaultLine69 { get { return WCFConfigTemplateStartup.defaultLine69; } }
+        internal static StringBuilder defaultLine70 { get { return WCFConfigTemplateStartup.defaultLine70; } }
+        internal static StringBuilder defaultLine71 { get { return WCFConfigTemplateStartup.defaultLine71; } }
+        internal static StringBuilder defaultLine72 { get { return WCFConfigTemplateStartup.defaultLine72; } }
+        internal static StringBuilder defaultLine73 { get { return WCFConfigTemplateStartup.defaultLine73; } }
+        internal static StringBuilder defaultLine74 { get { return WCFConfigTemplateStartup.defaultLine74; } }
+        internal static StringBuilder defaultLine75 { get { return WCFConfigTemplateStartup.defaultLine75; } }
+        internal static StringBuilder defaultLine76 { get { return WCFConfigTemplateStartup.defaultLine76; } }
+        internal static StringBuilder defaultLine77 { get { return WCFConfigTemplateStartup.defaultLine77; } }
+        internal static StringBuilder defaultLine78 { get { return WCFConfigTemplateStartup.defaultLine78; } }
+        internal static StringBuilder defaultLine79 { get { return WCFConfigTemplateStartup.defaultLine79; } }
+        internal static StringBuilder defaultLine80 { get { return WCFConfigTemplateStartup.defaultLine80; } }
+        internal static StringBuilder defaultLine81 { get { return WCFConfigTemplateStartup.defaultLine81; } }
+        internal static StringBuilder defaultLine82 { get { return WCFConfigTemplateStartup.defaultLine82; } }
+        internal static StringBuilder defaultLine83 { get { return WCFConfigTemplateStartup.defaultLine83; } }
+        internal static StringBuilder defaultLine84 { get { return WCFConfigTemplateStartup.defaultLine84; } }
+        internal static StringBuilder defaultLine85 { get { return WCFConfigTemplateStartup.defaultLine85; } }
+        internal static StringBuilder defaultLine86 { get { return WCFConfigTemplateStartup.defaultLine86; } }
+        internal static StringBuilder defaultLine87 { get { return WCFConfigTemplateStartup.defaultLine87; } }
+        internal static StringBuilder defaultLine88 { get { return WCFConfigTemplateStartup.defaultLine88; } }
+        internal static StringBuilder defaultLine89 { get { return WCFConfigTemplateStartup.defaultLine89; } }
+        internal static StringBuilder defaultLine90 { get { return WCFConfigTemplateStartup.defaultLine90; } }
+        internal static StringBuilder defaultLine91 { get { return WCFConfigTemplateStartup.defaultLine91; } }
+        internal static StringBuilder defaultLine92 { get { return WCFConfigTemplateStartup.defaultLine92; } }
+        internal static StringBuilder defaultLine93 { get { return WCFConfigTemplateStartup.defaultLine93; } }
+        internal static StringBuilder defaultLine94 { get { return WCFConfigTemplateStartup.defaultLine94; } }
+        internal static StringBuilder defaultLine95 { get { return WCFConfigTemplateStartup.defaultLine95; } }
         #endregion
 
         #region Port assignment methods
@@ -176,15 +176,15 @@ namespace BraviNo.FS.CyvaTor.Config
         /// <summary>
         /// The portRange app setting as text, kept beside the numeric bounds.
         /// </summary>
-        internal static string portText { get { return WCFConfigTemplateStartup.portRangeSetting; }}
+        internal static string portRangeSetting { get { return WCFConfigTemplateStartup.portRangeSetting; }}
         /// <summary>
         /// Lower bound for port scans. It is public, unlike the range tuple and the port text.
         /// </summary>
-        public static int portMin { get { return WCFConfigTemplateStartup.minPort; }}
+        public static int portMin { get { return WCFConfigTemplateStartup.portMin; }}
         /// <summary>
         /// Upper bound for port scans. findOpenPort treats its max argument as inclusive.
         /// </summary>
-        public static int portMax { get { return WCFConfigTemplateStartup.maxPort; }}
+        public static int portMax { get { return WCFConfigTemplateStartup.portMax; }}
 
         /// <summary>
         /// Scans upward from portToCheck one port at a time and returns the first port that
@@ -226,7 +226,7 @@ namespace BraviNo.FS.CyvaTor.Config
             public string GetConfig(string contract, string className, bool isREST)
             {
                 int httpPort = findOpenPort(portMin, portMax);
-                string config = (isREST ? restCfgTemplate : wcfCfgTemplate)
+                string config = (isREST ? restConfigTemplate : defaultConfigTemplate)
                     .Replace("{ServiceClass}", className)
                     .Replace("{ServiceContract}", contract)
                     .Replace("{MachineName}", Environment.MachineName)
@@ -250,6 +250,6 @@ namespace BraviNo.FS.CyvaTor.Config
         /// Shared IWCFConfigTemplate from WCFConfigTemplateStartup, used by callers to write
         /// configuration files.
         /// </summary>
-        public static IWCFConfigTemplate template { get { return WCFConfigTemplateStartup.configTemplate; } }
+        public static IWCFConfigTemplate template { get { return WCFConfigTemplateStartup.template; } }
     }
 }

@@ -411,20 +411,20 @@ namespace BraviNo.FS.CyvaTor.Config {
     internal static readonly string portRangeSetting;
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly int minPort;
+    internal static readonly int portMin;
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly int maxPort;
+    internal static readonly int portMax;
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly IWCFConfigTemplate configTemplate;
+    internal static readonly IWCFConfigTemplate template;
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal static int initState;
     
     static WCFConfigTemplateStartup() {
-      string s1 = "";
-      restConfigBuilder = new StringBuilder(s1);
+      string emptyText = "";
+      restConfigBuilder = new StringBuilder(emptyText);
       restLine01 = restConfigBuilder.AppendLine("<?xml version=\"1.0\"?>");
       restLine02 = restConfigBuilder.AppendLine("<configuration>");
       restLine03 = restConfigBuilder.AppendLine("  <system.web>");
@@ -460,7 +460,7 @@ namespace BraviNo.FS.CyvaTor.Config {
       restLine33 = restConfigBuilder.AppendLine("  </system.serviceModel>");
       restLine34 = restConfigBuilder.AppendLine("</configuration>");
       restConfigTemplate = restConfigBuilder.ToString();
-      defaultConfigBuilder = new StringBuilder(s1);
+      defaultConfigBuilder = new StringBuilder(emptyText);
       defaultLine01 = defaultConfigBuilder.AppendLine("<?xml version=\"1.0\"?>");
       defaultLine02 = defaultConfigBuilder.AppendLine("<configuration>  ");
       defaultLine03 = defaultConfigBuilder.AppendLine("  <system.serviceModel>   ");
@@ -559,27 +559,26 @@ namespace BraviNo.FS.CyvaTor.Config {
       defaultConfigTemplate = defaultConfigBuilder.ToString();
       portRangeSetting = (ConfigurationManager.AppSettings.Get("portRange") ?? "").Replace(" ", "");
       portRange = System.Text.RegularExpressions.Regex.IsMatch(portRangeSetting, "^[0-9]+-[0-9]+$") == false ? new Tuple<int,int>(1000, 9999) : (new Func<Tuple<int,int>>(delegate () {
-        int[] i3 = (new Func<int[]>(delegate () {
-          string[] ss = portRangeSetting.Split("-".ToCharArray());
+        int[] bounds = (new Func<int[]>(delegate () {
+          string[] parts = portRangeSetting.Split("-".ToCharArray());
           Func<string,int> convFunc = (string s) => Convert.ToInt32(s);
-          if (ss == null) throw new ArgumentNullException("array");
-          int length = ss.Length;
-          int[] n = new int[length];
-          int num = 0;
-          int length2 = ss.Length - 1;
-          if (length2 >= num) {
+          if (parts == null) throw new ArgumentNullException("array");
+          int[] numbers = new int[parts.Length];
+          int index = 0;
+          int lastIndex = parts.Length - 1;
+          if (lastIndex >= index) {
             do {
-              n[num] = convFunc(ss[num]);
-              num = num + 1;
-            } while (num != length2 + 1);
+              numbers[index] = convFunc(parts[index]);
+              index = index + 1;
+            } while (index != lastIndex + 1);
           }
-          return n;
+          return numbers;
         }))();
-        return new Tuple<int,int>((i3[0]), (i3[1]));
+        return new Tuple<int,int>(bounds[0], bounds[1]);
       }))();
-      minPort = portRange.Item1;
-      maxPort = portRange.Item2;
-      configTemplate = new WCFConfigTemplateOps.ConfigTemplateWriter();
+      portMin = portRange.Item1;
+      portMax = portRange.Item2;
+      template = new WCFConfigTemplateOps.ConfigTemplateWriter();
     }
     
   }
