@@ -35,16 +35,14 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
       base.OnOpening();
       if (_createMexEndpt) {
         FSharpOption<ServiceMetadataBehavior> behavior;
-        ServiceMetadataBehavior behavior1 = this.Description.Behaviors.Find<ServiceMetadataBehavior>();
-        FSharpOption<ServiceMetadataBehavior> option;
+        ServiceMetadataBehavior smb = this.Description.Behaviors.Find<ServiceMetadataBehavior>();
         // The metadata behavior may be absent; it is passed along as an option so the enumerator
         // can tell the two cases apart.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<ServiceMetadataBehavior>(behavior1, null)) {
-          option = null;
+        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<ServiceMetadataBehavior>(smb, null)) {
+          behavior = null;
         } else {
-          option = FSharpOption<ServiceMetadataBehavior>.Some(behavior1);
+          behavior = FSharpOption<ServiceMetadataBehavior>.Some(smb);
         }
-        behavior = option;
         // Materialises the base-address pairs into a list before adding endpoints, so the
         // enumeration is done before the host's description is changed.
         ListModule.Iterate<Tuple<Uri, FSharpOption<ServiceMetadataBehavior>>>(

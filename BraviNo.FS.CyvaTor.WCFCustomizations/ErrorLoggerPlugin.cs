@@ -28,7 +28,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     /// itself.
     /// </summary>
     ServiceHost IServiceHostPlugin.CreateHost() {
-      return new ServiceHost[] {((ServiceHost)null)}[0];
+      return null;
     }
     /// <summary>
     /// Always leaves exactly one error-logger behavior on the host built from this plugin's current
@@ -36,10 +36,9 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     /// at most one instance per type.
     /// </summary>
     bool IServiceHostPlugin.AddCustomBehavior(ServiceHost host) {
-        bool result;
        ErrorLoggerOps.CyvaTorErrorLoggerServiceBehavior behavior;
       if ((host.Description.Behaviors.Find<ErrorLoggerOps.CyvaTorErrorLoggerServiceBehavior>() != null)) {
-        result =  host.Description.Behaviors.Remove(typeof(ErrorLoggerOps.CyvaTorErrorLoggerServiceBehavior));
+        host.Description.Behaviors.Remove(typeof(ErrorLoggerOps.CyvaTorErrorLoggerServiceBehavior));
         behavior = new ErrorLoggerOps.CyvaTorErrorLoggerServiceBehavior(this.matchedService.Value, this._settings.Value);
         host.Description.Behaviors.Add(behavior);
       }

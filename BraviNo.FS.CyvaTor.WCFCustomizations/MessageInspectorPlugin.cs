@@ -26,7 +26,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
     void IServiceHostPlugin.Close() {
     }
     ServiceHost IServiceHostPlugin.CreateHost() {
-      return new ServiceHost[] {((ServiceHost)null)}[0];
+      return null;
     }
 
     /// <summary>
