@@ -20,14 +20,14 @@ namespace MexSupport {
       }
     }
 
-    internal sealed class MetadataEndpointSequence : GeneratedSequenceBase<ServiceEndpoint> {
+    internal sealed class EndpointSequence : GeneratedSequenceBase<ServiceEndpoint> {
       public ServiceHost host;
       public ServiceEndpoint endpoint;
       public IEnumerator<ServiceEndpoint> @enum;
       public int state;
       public ServiceEndpoint current;
 
-      public MetadataEndpointSequence(ServiceHost host, ServiceEndpoint endpoint, IEnumerator<ServiceEndpoint> @enum, int state, ServiceEndpoint current) {
+      public EndpointSequence(ServiceHost host, ServiceEndpoint endpoint, IEnumerator<ServiceEndpoint> @enum, int state, ServiceEndpoint current) {
         this.host = host;
         this.endpoint = endpoint;
         this.@enum = @enum;
@@ -91,7 +91,7 @@ namespace MexSupport {
       /// re-read each time rather than replayed.
       /// </summary>
       public override IEnumerator<ServiceEndpoint> GetFreshEnumerator() {
-        return new MetadataEndpointSequence(host, null, null, 0, null);
+        return new EndpointSequence(host, null, null, 0, null);
       }
     }
 
@@ -107,8 +107,8 @@ namespace MexSupport {
       /// a ServiceMetadataBehavior already on the host; MexForAllPlugin adds one before calling
       /// this.
       /// </summary>
-      public override Unit Invoke(Uri uri2) {
-        string scheme = uri2.Scheme;
+      public override Unit Invoke(Uri uri) {
+        string scheme = uri.Scheme;
         ServiceMetadataBehavior smb = host.Description.Behaviors.Find<ServiceMetadataBehavior>();
         // Http and https also turn on metadata GET for that scheme besides the exchange endpoint.
         if (string.Equals(scheme, Uri.UriSchemeHttp)) {
@@ -152,7 +152,7 @@ namespace MexSupport {
       }
 
       /// <summary>
-      /// Same state machine as MetadataEndpointSequence, walking the host's base addresses instead
+      /// Same state machine as EndpointSequence, walking the host's base addresses instead
       /// of its endpoints.
       /// </summary>
       public override int GenerateNext(ref IEnumerable<Uri> next) {
