@@ -26,8 +26,8 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
       }
 
       public bool HandleError(global::System.Exception error) {
-        var tmp1 = global::BraviNo.FS.CyvaTor.DataAccess.ServiceError.ServiceErrorTableOps.getInstance.Invoke(new Tuple<string, string, string>(global::BraviNo.FS.CyvaTor.Entities.ServiceHostingContext.Instance.DbProvider.Value, global::BraviNo.FS.CyvaTor.Entities.ServiceHostingContext.Instance.TSqlConstring.Value, global::BraviNo.FS.CyvaTor.Common.Utils.getTableName(matchedSvc.ServiceName)));
-        tmp1.InsertRow(this.maxRows, global::System.Diagnostics.Process.GetCurrentProcess().Id, error);
+        var dal = global::BraviNo.FS.CyvaTor.DataAccess.ServiceError.ServiceErrorTableOps.getInstance.Invoke(new Tuple<string, string, string>(global::BraviNo.FS.CyvaTor.Entities.ServiceHostingContext.Instance.DbProvider.Value, global::BraviNo.FS.CyvaTor.Entities.ServiceHostingContext.Instance.TSqlConstring.Value, global::BraviNo.FS.CyvaTor.Common.Utils.getTableName(matchedSvc.ServiceName)));
+        dal.InsertRow(this.maxRows, global::System.Diagnostics.Process.GetCurrentProcess().Id, error);
         // Returning false leaves session and instance handling to the default error behavior, so
         // logging never changes how the fault is handled.
         return false;
@@ -51,13 +51,12 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
       // As with the tracer, a missing "maxRows" yields 0 and a non-numeric value throws
       // FormatException.
       var maxRows = System.Convert.ToInt32(cfg["maxRows"]);
-      var tmp1 = new global::BraviNo.FS.CyvaTor.WCFCustomizations.ErrorLoggerOps.ErrorLogHandler(matchedSvc, maxRows);
-      return tmp1;
+      return new ErrorLogHandler(matchedSvc, maxRows);
     }
 
     [Serializable]
     [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
-    public partial class CyvaTorErrorLoggerServiceBehavior
+    public class CyvaTorErrorLoggerServiceBehavior
       : global::System.ServiceModel.Description.IServiceBehavior {
       internal global::BraviNo.FS.CyvaTor.Plugins.IMatchedService
         matchedSvc;

@@ -215,8 +215,8 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
             /// </summary>
             public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
             {
-                IDispatchMessageInspector personOneInspector = messageStat(matchedSvc, cfg, operationsMap);
-                endpointDispatcher.DispatchRuntime.MessageInspectors.Add(personOneInspector);
+                IDispatchMessageInspector inspector = messageStat(matchedSvc, cfg, operationsMap);
+                endpointDispatcher.DispatchRuntime.MessageInspectors.Add(inspector);
             }
 
             public void Validate(ServiceEndpoint endpoint)

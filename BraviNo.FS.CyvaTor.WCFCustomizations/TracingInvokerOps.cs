@@ -69,13 +69,13 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
                         // The stopwatch starts after the before-callback, so the elapsed time
                         // covers only the wrapped invoker's call.
                         sw.Start();
-                        object[] u;
-                        object x = previousInvoker.Invoke(instance, inputs, out u);
+                        object[] innerOutputs;
+                        object innerResult = previousInvoker.Invoke(instance, inputs, out innerOutputs);
                         sw.Stop();
                         // Outputs and the return value are assigned only after the wrapped call
                         // returns, so they stay null when it throws.
-                        outputs = u;
-                        returnVal = x;
+                        outputs = innerOutputs;
+                        returnVal = innerResult;
                     }
                     catch (Exception ex)
                     {
