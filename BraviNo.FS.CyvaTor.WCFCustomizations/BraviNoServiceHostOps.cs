@@ -53,19 +53,15 @@ namespace BraviNo.FS
 
     internal static THost createServiceHost<THost>(Type svcTypeToHost, FSharpFunc<Type, THost> fHostBuilder)
     { Type[] typeArray;
-      int lengthArray;
-      string mess;
       // Keeps only the interfaces carrying exactly one ServiceContractAttribute (inherited
       // attributes included). A type that implements no such interface is rejected before any host
       // is built, so the builder never sees a non-service type.
       typeArray = ArrayModule.Choose<Type, Type>(new ServiceContractInterfaceChooser(), svcTypeToHost.GetInterfaces());
-      lengthArray = typeArray.Length;
       // An empty array means no contract interface was found. The check runs before fHostBuilder,
       // so the builder's side effects, such as loading assemblies, never happen for a rejected
       // type.
-      if (lengthArray <= 0)
-      { mess = (svcTypeToHost.FullName + " is not a WCF (or REST) Service");
-        throw new Exception(mess);
+      if (typeArray.Length <= 0)
+      { throw new Exception(svcTypeToHost.FullName + " is not a WCF (or REST) Service");
       }
       return fHostBuilder.Invoke(svcTypeToHost);
     }
@@ -79,22 +75,19 @@ namespace BraviNo.FS
        Type[] typeArray;
        XmlNode[] nArray;
        Uri[] baseUriArray;
-       int lengthArray, i;
-       string mess, svcTypeName, baseXp, n;
+       int i;
+       string baseXp;
        typeArray = ArrayModule.Choose<Type, Type>(new ServiceContractInterfaceChooserUntyped(), svcTypeToHost.GetInterfaces());
-       lengthArray = typeArray.Length;
-       if (lengthArray > 0)
+       if (typeArray.Length > 0)
        { doc = Utils.tryGetXml2(File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
          if (doc != null)
-         { svcTypeName = svcTypeToHost.FullName;
-           baseXp = Config.WCFConfig.serviceBaseAddrXpath(svcTypeName);
+         { baseXp = Config.WCFConfig.serviceBaseAddrXpath(svcTypeToHost.FullName);
            // The XPath is built from the service type's full name, so each service looks up its
            // own base-address nodes. Null nodes are dropped before the array is sized.
            nArray = ArrayModule.Filter<XmlNode>(new NonNullXmlNodeFilter(), SeqModule.ToArray(new XmlNodeSequenceGenerator(doc, baseXp)));
            baseUriArray = new Uri[nArray.Length];
            for (i=0; i < nArray.Length; i++)
-              { n = nArray[i].InnerText;
-                baseUriArray[i] = new Uri(n);
+              { baseUriArray[i] = new Uri(nArray[i].InnerText);
               }
            return new BraviNoServiceHost(false, svcTypeToHost);
          }
@@ -102,8 +95,7 @@ namespace BraviNo.FS
            return new BraviNoServiceHost(false, svcTypeToHost);
        }
        else
-       { mess = (svcTypeToHost.FullName + " is not a WCF (or REST) Service");
-         throw new Exception(mess);
+       { throw new Exception(svcTypeToHost.FullName + " is not a WCF (or REST) Service");
        }  
  }
 
@@ -113,30 +105,30 @@ namespace BraviNo.FS
                // Only tries the starter-kit host when every required assembly was found beside the
                // executable. Otherwise the caller falls back to the plain WebServiceHost.
                if (isRestStarterKitPresent)
-              { FSharpOption<WebServiceHost> tmp;
+              { FSharpOption<WebServiceHost> starterKitHost;
                 // Any failure while loading the assembly, resolving the type or constructing the
                 // instance yields None rather than an exception. The caller then uses the standard
                 // host, so a broken starter-kit install never stops REST hosting.
                 try
-                 { var dllAccessAndCtrlPath = Path.Combine(Utils.exePath, "Microsoft.ServiceModel.Web.dll");
-                   var loadedWebAccessAssembly = System.Reflection.Assembly.LoadFrom(dllAccessAndCtrlPath);
-                   Type webAccessType = loadedWebAccessAssembly.GetType("Microsoft.ServiceModel.Web.WebServiceHost2");
+                 { var webDllPath = Path.Combine(Utils.exePath, "Microsoft.ServiceModel.Web.dll");
+                   var webAssembly = System.Reflection.Assembly.LoadFrom(webDllPath);
+                   Type webServiceHost2Type = webAssembly.GetType("Microsoft.ServiceModel.Web.WebServiceHost2");
                    // The constructor is called with (Type, bool). Its signature must match what
                    // the loaded assembly exposes, or CreateInstance throws and the fallback is
                    // used.
-                   object obj = (System.Activator.CreateInstance(webAccessType, svcType, false));
+                   object obj = System.Activator.CreateInstance(webServiceHost2Type, svcType, false);
                    // A direct cast, not 'as', so an instance that is not a WebServiceHost throws
                    // here and is caught below.
-                   WebServiceHost accHost = (WebServiceHost) obj;
-                   if (accHost != null)
-                     tmp = FSharpOption<WebServiceHost>.Some(accHost);
+                   WebServiceHost webServiceHost2 = (WebServiceHost) obj;
+                   if (webServiceHost2 != null)
+                     starterKitHost = FSharpOption<WebServiceHost>.Some(webServiceHost2);
                    else
-                     tmp = null;
+                     starterKitHost = null;
                  }
                  catch (Exception)
-                 {  tmp = null;
+                 {  starterKitHost = null;
                  }
-                return tmp;
+                return starterKitHost;
                }   
               else
                return null;
@@ -145,14 +137,14 @@ namespace BraviNo.FS
  
   public static ServiceHost createRESTHost(Type svcTypeToHost)
   { bool isRestStarterKitPresent;
-    FSharpList<string> transportAssemblyList;
-    transportAssemblyList = FSharpList<string>.Cons("Microsoft.Http.dll",
+    FSharpList<string> starterKitAssemblyList;
+    starterKitAssemblyList = FSharpList<string>.Cons("Microsoft.Http.dll",
                        FSharpList<string>.Cons("Microsoft.Http.Extensions.dll",
                         FSharpList<string>.Cons("Microsoft.ServiceModel.Web.dll", FSharpList<string>.Empty)));
     // Reduce over the three existence checks is true only if all three DLLs exist. Reduce throws
     // on an empty list, so the list must keep at least one entry.
     isRestStarterKitPresent = ListModule.Reduce<bool>(new BoolAndOperator(),
-                             ListModule.Map<string, bool>(new DllExistsCheck(), transportAssemblyList));
+                             ListModule.Map<string, bool>(new DllExistsCheck(), starterKitAssemblyList));
     return createServiceHost<WebServiceHost>(svcTypeToHost, new RestHostFactory(isRestStarterKitPresent));
   }
 
