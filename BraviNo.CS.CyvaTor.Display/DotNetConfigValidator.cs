@@ -19,7 +19,7 @@ namespace BraviNo.CS.CyvaTor.Display
         public Pair<bool, string> Validate(string xml)
         {                                              
             StringBuilder msgs = new StringBuilder();
-            bool passedValidation = false;
+            bool failedValidation = false;
 
             foreach (var validator in Validators)
             {
@@ -28,13 +28,12 @@ namespace BraviNo.CS.CyvaTor.Display
                 if (!result.First)
                 {
                     msgs.AppendLine(result.Second);
-                    // Despite its name, this flag is set when a validator fails; the result
-                    // negates it, so one failure makes the whole check fail.
-                    passedValidation = true;
+                    // The result negates this flag, so one failure makes the whole check fail.
+                    failedValidation = true;
                 }
             }
 
-            return new Pair<bool, string>(!passedValidation, msgs.ToString());
+            return new Pair<bool, string>(!failedValidation, msgs.ToString());
         }
     }
 }

@@ -30,12 +30,12 @@ namespace BraviNo.CS.CyvaTor.Display
 
             // Runtimes starting with "v4." use the newer schema; anything else falls back to the
             // 3.5 schema.
-            string xsd35 = Utils.curDotNetRuntime.StartsWith("v4.") ? Host.DotNetConfig : Host.DotNetConfig35;
-            MemoryStream netXsdStream = new MemoryStream(Encoding.UTF8.GetBytes(xsd35));
+            string xsd = Utils.curDotNetRuntime.StartsWith("v4.") ? Host.DotNetConfig : Host.DotNetConfig35;
+            MemoryStream netXsdStream = new MemoryStream(Encoding.UTF8.GetBytes(xsd));
 
             // Result is true only when the handler recorded no errors or warnings, so a warning
             // alone fails validation.
-            var ex = new ThreadExecute<bool>(() =>
+            var validation = new ThreadExecute<bool>(() =>
             {
                 SchemaCop.validate(netXsdStream, xmlStream, handler, handler, () =>
                 {
@@ -45,7 +45,7 @@ namespace BraviNo.CS.CyvaTor.Display
                 return _errors.Length <= 0;
             });
 
-            return new Pair<bool, string>(ex.Result, _errors.ToString());
+            return new Pair<bool, string>(validation.Result, _errors.ToString());
         }
 
         /// <summary>

@@ -33,26 +33,26 @@ namespace BraviNo.CS.CyvaTor.Display
                 return new Pair<bool, string>(false, "\nERR0R:" + ex.Message);
             }
             StringBuilder msgs = new StringBuilder();
-            bool passedValidation = false;
+            bool failedValidation = false;
 
             // All three checks always run so every category's message is collected; the flag marks
             // any failure.
             if (!TestConnectionString(msgs))
             {
-                passedValidation = true;
+                failedValidation = true;
             }
 
             if (!TestMSMQPaths(msgs))
             {
-                passedValidation = true;
+                failedValidation = true;
             }
 
             if (!TestPathsExist(msgs))
             {
-                passedValidation = true;
+                failedValidation = true;
             }
 
-            return new Pair<bool, string>(!passedValidation, msgs.ToString());
+            return new Pair<bool, string>(!failedValidation, msgs.ToString());
         }
 
         /// <summary>
@@ -92,11 +92,9 @@ namespace BraviNo.CS.CyvaTor.Display
 
         private bool TestMSMQPaths(StringBuilder error)
         {
-            var msmqXPath = appSettingsValuesXp;
-
             // Only appSettings values that look like queue paths are checked; other values are
             // ignored.
-            var appSettingAdds = doc.SelectNodes(msmqXPath).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
+            var appSettingAdds = doc.SelectNodes(appSettingsValuesXp).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
 
             foreach (var appsetting in appSettingAdds)
             {                
@@ -141,7 +139,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
             var appSettingAdds = doc.SelectNodes(appSettingsValuesXp).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
 
-            foreach (var appsetting in appSettingAdds.Select(n3 => n3.InnerText.ToLowerInvariant()))
+            foreach (var appsetting in appSettingAdds.Select(n => n.InnerText.ToLowerInvariant()))
             {
                 foreach (string disk in diskDrivers)
                 {

@@ -12,21 +12,17 @@ namespace BraviNo.CS.CyvaTor.Display
     {
         public Pair<bool, string> Validate(string xml)
         {
-            string el = "";
             try
             {
                 var doc = new XmlDocument();
                 // With no resolver, external entities and DTDs are not fetched while parsing.
                 doc.XmlResolver = null;
                 doc.LoadXml(xml);                        
-                doc = null;
-                el = "";
                 return new Pair<bool, string>(true, "");
             }
             catch (Exception ex)
             {
-                el = ex.Message;
-                return new Pair<bool, string>(false, el);
+                return new Pair<bool, string>(false, ex.Message);
             }
         }
     }
