@@ -44,15 +44,14 @@ namespace BraviNo.CS.CyvaTor.Display
 
         public override ControlNode GetControlNode()
         {
-            ControlNode controlNode = new ControlNode(ControlNodeType.ConfigFile, false, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName, n => GetDisplay(n), _imageKeyNames, null, n => GetContextMenu(n));
-            return controlNode;
+            return new ControlNode(ControlNodeType.ConfigFile, false, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName, n => GetDisplay(n), _imageKeyNames, null, n => GetContextMenu(n));
         }
 
         public override ContextMenuStrip GetContextMenu(ControlNode node)
         {
             ContextMenuStrip menu = new ContextMenuStrip();
 
-            ToolStripMenuItem removeGrp = new ToolStripMenuItem("Open with SvcConfig Editor", null, (sender, args) =>
+            ToolStripMenuItem openWithEditor = new ToolStripMenuItem("Open with SvcConfig Editor", null, (sender, args) =>
             {
                 if (node.IsEnabled)
                 {
@@ -63,9 +62,9 @@ namespace BraviNo.CS.CyvaTor.Display
             });
             // The item is enabled only when an editor path is configured and the file exists on
             // disk.
-            removeGrp.Enabled = !string.IsNullOrEmpty(Utils.svcConfigEditorExe) && File.Exists(Utils.svcConfigEditorExe);
+            openWithEditor.Enabled = !string.IsNullOrEmpty(Utils.svcConfigEditorExe) && File.Exists(Utils.svcConfigEditorExe);
 
-            menu.Items.Add(removeGrp);
+            menu.Items.Add(openWithEditor);
 
             return menu;
         }

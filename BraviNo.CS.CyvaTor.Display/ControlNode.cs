@@ -160,8 +160,7 @@ namespace BraviNo.CS.CyvaTor.Display
         /// </summary>
         public ControlNode FindChildControlNode(ControlNode tn, Func<ControlNode, bool> predicate)
         {
-            ControlNode resultNode = null;
-            if (tn == null) resultNode = null;
+            if (tn == null) return null;
             else if (predicate(tn))
             {
                 return tn;
@@ -190,7 +189,7 @@ namespace BraviNo.CS.CyvaTor.Display
                 }
             }
 
-            return resultNode;
+            return null;
         }
 
         /// <summary>
@@ -226,8 +225,7 @@ namespace BraviNo.CS.CyvaTor.Display
             {
                 var displayItem = NodeDisplayActions.FirstOrDefault();
                 if(displayItem == null) return null;
-                var uc = displayItem.UI;
-                return uc;
+                return displayItem.UI;
             }
 
             return null;

@@ -41,8 +41,7 @@ namespace BraviNo.CS.CyvaTor.Display
         #region Public Methods
         public override ControlNode GetControlNode()
         {
-            ControlNode controlNode = new ControlNode(ControlNodeType.Group, true, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName, n => GetDisplay(n), _imageKeyNames, ActionWhenSelected, n => GetContextMenu(n));
-            return controlNode;
+            return new ControlNode(ControlNodeType.Group, true, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName, n => GetDisplay(n), _imageKeyNames, ActionWhenSelected, n => GetContextMenu(n));
         }
 
         public override ContextMenuStrip GetContextMenu(ControlNode node)
@@ -70,7 +69,7 @@ namespace BraviNo.CS.CyvaTor.Display
                                 foreach (GroupServiceItem gsi in groupToRemove.Services)
                                 {
                                     BraviNo.FS.CyvaTor.Entities.HostedServiceDetails details = HostingManager.Instance.GetHostedService(gsi.Name, gsi.Version, gsi.Path);
-                                    ((IHostAdminAllOperations)HostingManager.Instance.AdminClient).Kill(new Uri(details.HostAdminUrl));
+                                    HostingManager.Instance.AdminClient.Kill(new Uri(details.HostAdminUrl));
                                 }
                             }
                         }

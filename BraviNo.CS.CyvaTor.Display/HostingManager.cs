@@ -133,8 +133,7 @@ namespace BraviNo.CS.CyvaTor.Display
         public Dictionary<string, List<NodeUIPlugin>> GetValidUIPlugins()
 		{
 			PluginManifestOps.checkPluginsBasePath();
-            var plugins = PluginManifestOps.getValidUIPlugins();
-			return (plugins);
+			return (PluginManifestOps.getValidUIPlugins());
 		}
 
 		internal void TerminateServiceHostsByPID()
@@ -239,10 +238,9 @@ namespace BraviNo.CS.CyvaTor.Display
 
 		public HostedServiceDetails[] GetAllHostedServices()
 		{
-			var lst = (from h in AdminClient.GetAllHostedServices()
+			return (from h in AdminClient.GetAllHostedServices()
 					   where h.ServiceDetails != null
 					   select h).ToArray();
-			return (lst);
 		}
 
                 /// <returns>null if the service could not be added or is already shown, 
@@ -352,8 +350,7 @@ namespace BraviNo.CS.CyvaTor.Display
 		private ControlNode GetServiceControlNode(string groupName, string svcName, string svcPath)
 		{
 			var groupNode = GetGroupControlNode(groupName);
-			var serviceNode = ServerNode.FindChildControlNode(groupNode, (cn) => cn.ServiceName == svcName && cn.LoadedFromPath == svcPath);
-			return (serviceNode);
+			return (ServerNode.FindChildControlNode(groupNode, (cn) => cn.ServiceName == svcName && cn.LoadedFromPath == svcPath));
 		}
 
 		internal void MoveServiceToGroup(string toGroup, string fromGroup, string svcName, string svcPath)
@@ -407,12 +404,11 @@ namespace BraviNo.CS.CyvaTor.Display
 
 		internal HostedServiceDetails GetHostedService(string svcname, string svcVersion, string svcPath)
 		{
-			var svcDef = (from h in AdminClient.GetAllHostedServices()
+			return (from h in AdminClient.GetAllHostedServices()
 						  where h.ServiceDetails != null &&
 							  h.ServiceDetails.ServiceName == svcname && h.ServiceDetails.ServiceVersion == svcVersion &&
 							  h.ServiceDetails.Path == svcPath
 						  select h).FirstOrDefault();
-			return (svcDef);
 		}
 
 		internal void Setup(string exe)
@@ -459,10 +455,10 @@ namespace BraviNo.CS.CyvaTor.Display
 					{
 						throw (new ArgumentException("The MatchingRule.Value should be of the form {Server pattern}/{Group pattern}/{Service pattern}"));
 					}
-					var tempSvrName = matchingValues[0];
-					var tempGrp = matchingValues[1];
+					var serverPattern = matchingValues[0];
+					var groupPattern = matchingValues[1];
 
-					var tempSvcName = matchingValues[2];
+					var servicePattern = matchingValues[2];
 
 					var isRegEx = plugin.MatchingRule.MatchType == BraviNo.FS.CyvaTor.Config.MatchType.Regex;
 					// The service part is tested against the formatted node name built from name
@@ -473,23 +469,23 @@ namespace BraviNo.CS.CyvaTor.Display
 					// Only when the rule is a regular expression and all three patterns match is
 					// this a match; otherwise the three parts are compared as plain strings after
 					// trimming both sides.
-					if (isRegEx && Regex.IsMatch(server, tempSvrName) && Regex.IsMatch(grp, tempGrp) && Regex.IsMatch(fullSvcName, tempSvcName))
+					if (isRegEx && Regex.IsMatch(server, serverPattern) && Regex.IsMatch(grp, groupPattern) && Regex.IsMatch(fullSvcName, servicePattern))
 					{
 						isMatch = true;
 					}
 					else
 					{
-						isMatch = server.Trim() == tempSvrName.Trim() && grp.Trim() == tempGrp.Trim() && fullSvcName.Trim() == tempSvcName.Trim();
+						isMatch = server.Trim() == serverPattern.Trim() && grp.Trim() == groupPattern.Trim() && fullSvcName.Trim() == servicePattern.Trim();
 					}
 
 					if (isMatch)
 					{
 						var type = System.Type.GetType(plugin.AssemblyQualifiedName);
-						var ctrl = BraviNo.FS.CyvaTor.Common.ReflectionHelper.createInstance<INodeUIPlugin>(type);
+						var uiPlugin = BraviNo.FS.CyvaTor.Common.ReflectionHelper.createInstance<INodeUIPlugin>(type);
 						var matchedService = BraviNo.FS.CyvaTor.Plugins.MatchedServiceOps.create(grp, svcName, svcVersion, serviceNode.LoadedFromPath);
 						var host = CreatePluginObjectModel();
-						ctrl.Setup(matchedService, plugin.ConfigurationSettings.ToNameValueCollection(), host);
-						var licensedControl = ctrl.GetUI();
+						uiPlugin.Setup(matchedService, plugin.ConfigurationSettings.ToNameValueCollection(), host);
+						var pluginControl = uiPlugin.GetUI();
 
 						Bitmap icon = null;
 						var iconPath = Path.Combine(dir, plugin.PluginInfo.Icon);
@@ -507,13 +503,12 @@ namespace BraviNo.CS.CyvaTor.Display
 							Logger.logWarn(String.Format("Unable to load icon file \"{0}\"", iconPath));
 						}
 
-						var tmpNodeDisplay = new NodeDisplay(serviceNode, plugin.PluginInfo.Name, plugin.PluginInfo.Description, icon, licensedControl);
 						var pluginName = plugin.PluginInfo.Name;
 						var pluginDesc = plugin.PluginInfo.Description;
 						// Name, description, icon and control are captured once here, so every
 						// node display built later by this action shares the same control
 						// instance.
-						Func<ControlNode, NodeDisplay> Create = (n) => { return new NodeDisplay(n, pluginName, pluginDesc, icon, licensedControl); };
+						Func<ControlNode, NodeDisplay> Create = (n) => { return new NodeDisplay(n, pluginName, pluginDesc, icon, pluginControl); };
 						serviceNode.RegisterNodeAction(plugin.PluginInfo.Name, Create);
 					}
 				}

@@ -43,7 +43,7 @@ namespace BraviNo.CS.CyvaTor.Display
 
         public override ControlNode GetControlNode()
         {
-            ControlNode controlNode = new ControlNode(ControlNodeType.Server,
+            return new ControlNode(ControlNodeType.Server,
                                                     false,
                                                     _serverName,
                                                     _groupName, _adminUrl, _path, _svcName,
@@ -52,7 +52,6 @@ namespace BraviNo.CS.CyvaTor.Display
                                                      _imageKeyNames,
                                                      ActionWhenSelected,
                                                      n => GetContextMenu(n));
-            return controlNode;
         }
 
         #region AssociatedActions
@@ -145,7 +144,7 @@ namespace BraviNo.CS.CyvaTor.Display
             string machineName = System.Environment.MachineName;
             if (HostAdminSvcAllOps.isAdminSvcAllRunning())
             {
-                IHostAdminAllOperations operations = (IHostAdminAllOperations)HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
+                IHostAdminAllOperations operations = HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
                 ProcessEnvironment adminEnv = operations.GetAdminEnvironment();
 
                 // The admin environment may report a process on another machine; a process ID is

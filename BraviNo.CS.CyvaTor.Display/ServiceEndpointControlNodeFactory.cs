@@ -24,9 +24,8 @@ namespace BraviNo.CS.CyvaTor.Display
         public override ControlNode GetControlNode()
         {
             // A null selection action is passed, so selecting an endpoint node triggers nothing.
-            var svcNode = new ControlNode(ControlNodeType.Endpoint, false, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName,
+            return new ControlNode(ControlNodeType.Endpoint, false, _serverName, _groupName, _adminUrl, _path, _svcName, _nodeName, _displayTitle, NodeActionName,
                 n => GetDisplay(n), this._imageKeyNames, null, n => this.GetContextMenu(n));
-            return svcNode;
         }
 
         public override ContextMenuStrip GetContextMenu(ControlNode node)
