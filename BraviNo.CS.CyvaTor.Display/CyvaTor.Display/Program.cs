@@ -32,10 +32,10 @@ namespace CyvaTor.Display
             string appId = ConfigurationManager.AppSettings["appId"];
             // Path separators are stripped from the account name so that the name is usable as
             // part of the mutex name.
-            string sid = WindowsIdentity.GetCurrent().Name.Replace(@"\", "").Replace("/", "");
+            string accountName = WindowsIdentity.GetCurrent().Name.Replace(@"\", "").Replace("/", "");
             // The mutex name combines the app id and the account name, which limits the app to one
             // instance per user.
-            System.Threading.Mutex mtxInstance = new System.Threading.Mutex(true, appId + sid, out RunThisInstance);
+            System.Threading.Mutex mtxInstance = new System.Threading.Mutex(true, appId + accountName, out RunThisInstance);
             // The thread already owns the mutex from the constructor when it was created new; the
             // zero timeout tests ownership without blocking.
             if (mtxInstance.WaitOne(TimeSpan.Zero, true))
@@ -47,9 +47,9 @@ namespace CyvaTor.Display
             }
             else
             {
-                // Handle 0xFFFF broadcasts WM_SHOWME to top-level windows so the running instance
+                // HWND_BROADCAST posts WM_SHOWME to top-level windows so the running instance
                 // can bring itself to the front.
-                BraviNo.CS.CyvaTor.Display.NativeMethods.PostMessage((IntPtr)0xFFFF, BraviNo.CS.CyvaTor.Display.NativeMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
+                BraviNo.CS.CyvaTor.Display.NativeMethods.PostMessage((IntPtr)BraviNo.CS.CyvaTor.Display.NativeMethods.HWND_BROADCAST, BraviNo.CS.CyvaTor.Display.NativeMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
             }
 		}
 	}
