@@ -121,8 +121,7 @@ namespace BraviNo.CS.CyvaTor.Display
       var cfgDir = System.IO.Path.GetDirectoryName(cfgFullPath).ToLowerInvariant();
       var cfgFile = System.IO.Path.GetFileName(cfgFullPath).ToLowerInvariant();
       // Both parts are lower-cased, so "Web.Config" under "...\BIN" matches as well.
-      bool ret = cfgFile == "web.config" && System.IO.Path.GetFileName(cfgDir) == "bin";
-      return ret;
+      return cfgFile == "web.config" && System.IO.Path.GetFileName(cfgDir) == "bin";
     }
 
     void tsbSearch_Click(object sender, EventArgs e)
@@ -201,12 +200,12 @@ namespace BraviNo.CS.CyvaTor.Display
 
     void disableToolStripMenuItem_Click(object sender, EventArgs e)
     {
-      Func<XmlDocument, XmlDocument> fnEnableTrace = (doc) =>
+      Func<XmlDocument, XmlDocument> fnDisableTrace = (doc) =>
       {
         WCFConfigTraceOps.disableTracing(doc);
         return doc;
       };
-      OperateOnXml(fnEnableTrace, "Unable to disable tracing");
+      OperateOnXml(fnDisableTrace, "Unable to disable tracing");
     }
 
     private void OperateOnXml(Func<XmlDocument, XmlDocument> action, string actionDescription)
@@ -258,8 +257,8 @@ namespace BraviNo.CS.CyvaTor.Display
           _table.UpdateRow(id, cfgValue, descriptionValue, savedBy);
         }
       };
-      Action<int> onClosed = null;
-      var winForm = new DataEntryForm("Store configuration", 0, fields, fnUpdateDB, onClosed);
+      Action<int> onDelete = null;
+      var winForm = new DataEntryForm("Store configuration", 0, fields, fnUpdateDB, onDelete);
       winForm.StartPosition = FormStartPosition.CenterScreen;
       winForm.Show();
     }

@@ -34,12 +34,11 @@ namespace BraviNo.CS.CyvaTor.Display
             // enumerated unless the chooser turned it into an array.
             var serviceArtifacts = distFullNames.Select(serviceFullName =>
             {
-                GroupServiceItem artifactItem = null;
-                artifactItem = groupedServices.FirstOrDefault(g => g.AssemblyQualifiedName == serviceFullName);
+                GroupServiceItem artifactItem = groupedServices.FirstOrDefault(g => g.AssemblyQualifiedName == serviceFullName);
 
                 var a = res.ServiceArtifacts.First(f => f.ServiceFullName == serviceFullName);
 
-                var artifact = HostArtifactOps.createHostArtifact(
+                return HostArtifactOps.createHostArtifact(
                     a.GroupName,
                     a.ServiceID, a.ServiceName, a.ServiceFullName, a.ServiceVersion,
                     a.Contract, a.Path,
@@ -49,7 +48,6 @@ namespace BraviNo.CS.CyvaTor.Display
                     a.HostProcessIdentity.Domain,
                     a.IsREST,
                     artifactItem != null ? artifactItem.RuntimeVersion : a.RuntimeVersion);
-                return artifact;
             });
 
             if(owner != null)

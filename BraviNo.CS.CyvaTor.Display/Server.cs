@@ -37,8 +37,7 @@ namespace BraviNo.CS.CyvaTor.Display
             Name = System.Environment.MachineName;
             IPAddress = Utils.getmachineIP();
             Groups = new List<Group>();
-            Group def = new Group();
-            Groups.Add(def);
+            Groups.Add(new Group());
         }
 
         /// <summary>
