@@ -252,7 +252,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             this.mainPanel.Controls.Add(this.dgvPairs);
             this.mainPanel.Size = new System.Drawing.Size(689, 520);
 
-            // dataGridView1
+            // dgvPairs
             // 
             this.dgvPairs.AllowUserToAddRows = false;
             this.dgvPairs.AllowUserToDeleteRows = false;
@@ -929,8 +929,8 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                     var ac = dgvPairs.Rows[e.RowIndex].Cells[e.ColumnIndex];
                     var cfgcell = dgvPairs.Rows[e.RowIndex].Cells[e.ColumnIndex - 2];
                     var fileName = cfgcell.Value as string;
-                    var twihmf = !string.IsNullOrEmpty(fileName);
-                    if (twihmf)
+                    var hasConfigFile = !string.IsNullOrEmpty(fileName);
+                    if (hasConfigFile)
                     {
                         ac.ToolTipText = "Click to edit the config file";
                     }

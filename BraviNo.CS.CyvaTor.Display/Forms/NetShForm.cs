@@ -7,7 +7,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 {
     public partial class NetShForm : BaseOKCancelForm
     {
-        private String _dummy = "";
+        private String _defaultText = "";
         public NetShForm()
             : base()
         {
@@ -15,8 +15,8 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             cbHttpAction.SelectedIndex = 0;
             // Remembers the default text so textBox1_TextChanged can show it in gray as a
             // placeholder.
-            _dummy = String.Format("url=\"http://+:54321/MyService\" user=\"{0}\"", UIHelper.GetServiceHostUser());
-            textBox1.Text = _dummy;
+            _defaultText = String.Format("url=\"http://+:54321/MyService\" user=\"{0}\"", UIHelper.GetServiceHostUser());
+            textBox1.Text = _defaultText;
         }
 
         public NetShForm(String url, String user)
@@ -59,15 +59,15 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 
         private void textBox1_TextChanged(object sender, EventArgs e)
         {
-            if (textBox1.Text == _dummy)
+            if (textBox1.Text == _defaultText)
                 textBox1.ForeColor = Color.Gray;
             else
                 textBox1.ForeColor = Color.Black;
 
             // Input that differs from the default only by surrounding whitespace is reset to the
             // exact default.
-            if (textBox1.Text.Trim() == _dummy)
-                textBox1.Text = _dummy;
+            if (textBox1.Text.Trim() == _defaultText)
+                textBox1.Text = _defaultText;
         }
     }
 }

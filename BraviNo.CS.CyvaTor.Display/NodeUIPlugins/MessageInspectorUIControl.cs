@@ -119,7 +119,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
         private void BindToTree(IEnumerable<MessageInspectorDTO> requests)
         {
             // Creates one endpoint node per distinct To value.
-            var _Lookup = requests.DistinctBy(dto => dto.To);
+            var _Endpoints = requests.DistinctBy(dto => dto.To);
             TreeNode serverNode = new TreeNode(_svc.ServiceType + " " + _svc.ServiceVersion);
             serverNode.ImageKey = "Host.folder_web";
             serverNode.SelectedImageKey = serverNode.ImageKey;
@@ -127,9 +127,9 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
             tvMsgs.Nodes.Clear();
             tvMsgs.Nodes.Add(serverNode);
 
-            foreach (MessageInspectorDTO _Lookup2 in _Lookup)
+            foreach (MessageInspectorDTO endpoint in _Endpoints)
             {
-                string url = _Lookup2.To;
+                string url = endpoint.To;
                 TreeNode to = new TreeNode(url);
                 serverNode.Nodes.Add(to);
                 to.ImageKey = "Host.drive_globe";
@@ -147,10 +147,10 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
                     var methodName = method.MethodName;
                     if (!methodSet.Contains(methodName))
                     {
-                        TreeNode femsg = new TreeNode(methodName);
-                        femsg.ImageKey = "Host.bullet_purple";
-                        femsg.SelectedImageKey = femsg.ImageKey;
-                        to.Nodes.Add(femsg);
+                        TreeNode methodNode = new TreeNode(methodName);
+                        methodNode.ImageKey = "Host.bullet_purple";
+                        methodNode.SelectedImageKey = methodNode.ImageKey;
+                        to.Nodes.Add(methodNode);
 
                         var _DTOs = from e in _MethodReqs where e.MethodName == methodName select e;
                         foreach (MessageInspectorDTO dto in _DTOs)
@@ -162,7 +162,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
                             msg.ImageKey = dto.IsFault ? "Host.exclamation_small_red" : "Host.arrow_small";
                             msg.SelectedImageKey = msg.ImageKey;
                             msg.Tag = dto.MessageID;
-                            femsg.Nodes.Add(msg);
+                            methodNode.Nodes.Add(msg);
                         }
                         methodSet.Add(methodName);
                     }

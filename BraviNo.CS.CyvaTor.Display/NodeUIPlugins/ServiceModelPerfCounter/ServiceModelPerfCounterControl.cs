@@ -408,15 +408,15 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                     var perfCounters = (e.Node.Tag as PerformanceCounter[]);
                     _colxn.Add(perfInstanceName, perfCounters);
                     // Populate your counter panel
-                    foreach (PerformanceCounter perfCounterState in perfCounters.OrderBy(c2 => c2.CounterType.ToString()))
+                    foreach (PerformanceCounter perfCounter in perfCounters.OrderBy(c2 => c2.CounterType.ToString()))
                     {
                         dgvCounterSelection.Rows.Add(new object[] {
                             false, 
-                            perfCounterState.CounterName, 
+                            perfCounter.CounterName, 
                             "", 
                             "",
                             "",
-                            perfCounterState.CounterType,
+                            perfCounter.CounterType,
                             Host.information_balloon });
                     }
                 }
@@ -516,10 +516,10 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
         private void ctxCounterInstance_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             ctxCounterInstance.Items.Clear();
-            var parentNode = tvPerfCounters.SelectedNode;
-            if (parentNode != null && parentNode.Text.StartsWith("<No instances"))
+            var selectedNode = tvPerfCounters.SelectedNode;
+            if (selectedNode != null && selectedNode.Text.StartsWith("<No instances"))
             {
-                var category = parentNode.Parent.Tag as PerformanceCounterCategory;
+                var category = selectedNode.Parent.Tag as PerformanceCounterCategory;
 
                 IWCFPerfCounterReader reader = WCFPerfCountersOps.reader(_plugin.MatchedSvc.ServiceName);
                 var instancesToInclude = reader.GetInstanceNames(category)
@@ -529,12 +529,12 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins.ServiceModelPerfCounter
                 {
                     var ctxitem = ctxCounterInstance.Items.Add(instance);
                     // Each click handler keeps its own copy of the instance name.
-                    string temp = instance;
+                    string instanceName = instance;
                     ctxitem.Click += (_, __) =>
                     {
-                        parentNode.Text = temp;
-                        parentNode.Tag = reader.GetCounter(category, temp);
-                        tvPerfCounters_AfterSelect(null, new TreeViewEventArgs(parentNode));
+                        selectedNode.Text = instanceName;
+                        selectedNode.Tag = reader.GetCounter(category, instanceName);
+                        tvPerfCounters_AfterSelect(null, new TreeViewEventArgs(selectedNode));
                     };
                 }
             }
