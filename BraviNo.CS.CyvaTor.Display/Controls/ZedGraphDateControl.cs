@@ -28,8 +28,8 @@ namespace BraviNo.CS.CyvaTor.Display.Controls
 
 		private void ShowGrid()
 		{
-			((MinorGrid)(GraphPane.XAxis.MajorGrid)).IsVisible = true;
-			((MinorGrid)(GraphPane.YAxis.MajorGrid)).IsVisible = true;
+			GraphPane.XAxis.MajorGrid.IsVisible = true;
+			GraphPane.YAxis.MajorGrid.IsVisible = true;
 			Invalidate();
 		}
 

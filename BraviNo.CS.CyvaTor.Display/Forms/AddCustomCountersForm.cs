@@ -9,8 +9,6 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
     /// <summary>Column order of the counter grid of CustomCountersViewForm.</summary>
     public enum DataGridviewColumnIndex { Select, CounterName, LastValue, Max, Min, CounterType, Category, Instance, Info }
 
-    public enum DataGridviewRowIndex { Select }
-
     /// <summary>Picks counters of one category and instance.</summary>
     public class AddCustomCountersForm : BaseOKCancelForm
     {

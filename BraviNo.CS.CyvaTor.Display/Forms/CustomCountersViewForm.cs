@@ -596,20 +596,20 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             {
                 foreach (DataGridViewRow row in this.dgvCounterSelection.Rows)
                 {
-                    // Cell indexes follow the column order in InitializeComponent: 1 name, 2 last,
-                    // 3 max, 4 min, 7 instance. Reordering the columns breaks this.
-                    string cName = row.Cells[1].Value.ToString();
-                    bool isSelected = Convert.ToBoolean(row.Cells[(int)DataGridviewRowIndex.Select].Value);
+                    // Cell indexes follow the column order in InitializeComponent. Reordering the
+                    // columns breaks this.
+                    string cName = row.Cells[(int)DataGridviewColumnIndex.CounterName].Value.ToString();
+                    bool isSelected = Convert.ToBoolean(row.Cells[(int)DataGridviewColumnIndex.Select].Value);
 
-                    string instName = row.Cells[7].Value.ToString();
+                    string instName = row.Cells[(int)DataGridviewColumnIndex.Instance].Value.ToString();
 
                     // Rows are matched by name and instance rather than position because InitUI
                     // sorts them by counter type.
                     if (isSelected && cName == counter.Counter.CounterName && counter.Counter.InstanceName == instName)
                     {
-                        row.Cells[2].Value = counter.LastValue;
-                        row.Cells[3].Value = counter.MaxValue;
-                        row.Cells[4].Value = counter.MinValue;
+                        row.Cells[(int)DataGridviewColumnIndex.LastValue].Value = counter.LastValue;
+                        row.Cells[(int)DataGridviewColumnIndex.Max].Value = counter.MaxValue;
+                        row.Cells[(int)DataGridviewColumnIndex.Min].Value = counter.MinValue;
                         break;
                     }
                 }
@@ -741,7 +741,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                     // removes curves of unselected ones.
                     if (!String.IsNullOrEmpty(_selectedPerfInstance))
                     {
-                        var counters = _colxn.GetCounters(_selectedPerfInstance.ToString()).ToArray();
+                        var counters = _colxn.GetCounters(_selectedPerfInstance).ToArray();
                         foreach (var counter in counters)
                         {
                             UpdateCounterPlot(counter, counter.IsSelected);
