@@ -554,7 +554,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             {
                 // For rate counters, the first NextValue after creating the counter returns 0,
                 // since it needs two samples.
-                var val = (float)counter.Counter.NextValue();
+                var val = counter.Counter.NextValue();
                 counter.LastValue = val;
                 if (myCurve == null)
                 {

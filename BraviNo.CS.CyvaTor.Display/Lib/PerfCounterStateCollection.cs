@@ -145,8 +145,7 @@ namespace BraviNo.CS.CyvaTor.Display.Lib {
 			if (_displayedCounters.TryGetValue(treeNodeName, out states)) {
                 // Matches on name and instance and takes the first hit; counter type is not
                 // compared here, unlike the match in AddOrInsert.
-                PerfCounterState counter = states.FirstOrDefault(c => c.Counter.CounterName == counterName && c.Counter.InstanceName == instanceName);
-				return counter;
+                return states.FirstOrDefault(c => c.Counter.CounterName == counterName && c.Counter.InstanceName == instanceName);
 			}
 			return null;
 		}
