@@ -5,7 +5,7 @@ using System.IO;
 
 namespace BraviNo.FS.CyvaTor.Common
 {
-    /// <summary>What the admin console (008) needs of Utils.</summary>
+    /// <summary>What the admin console needs of Utils.</summary>
     public static partial class Utils
     {
         /// <summary>The WCF configuration editor, optional, beside the programs.</summary>
