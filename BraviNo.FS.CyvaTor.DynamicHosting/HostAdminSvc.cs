@@ -59,7 +59,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // The map is updated before the task runs and outside withLog, so the new group stays
             // recorded even if the update task throws.
             _groupNames[svcName] = newGroupName;
-            withLog<Unit>(new HostAdminHelpers2.UpdateGroupTask(this, newGroupName, svcName));
+            withLog<Unit>(new HostAdminSvcHelpers.UpdateGroupTask(this, newGroupName, svcName));
         }
 
         void IHostAdminOperations.Setup(string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
@@ -74,14 +74,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     _groupNames[svcAssemblyQualfiedName] = groupName;
                 }
 
-                new HostAdminHelpers2.SetupTask(this, groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString).Invoke(null);
+                new HostAdminSvcHelpers.SetupTask(this, groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString).Invoke(null);
                 return null;
             }));
         }
 
         PluginStatus[] IHostAdminOperations.LoadPlugins(string file, XmlElement[] plugins)
         {
-            return withLog<PluginStatus[]>(new HostAdminHelpers2.LoadAllPluginsTask(this, file, plugins));
+            return withLog<PluginStatus[]>(new HostAdminSvcHelpers.LoadAllPluginsTask(this, file, plugins));
         }
 
         ServiceDetails[] IHostAdminOperations.GetDetails()
@@ -89,7 +89,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // The details are built inside withLog, so a failure while building them is logged and
             // returned as a fault.
             return withLog<ServiceDetails[]>(FSharpFunc<Unit, ServiceDetails[]>.FromConverter(_ => ArrayModule.Choose<ServiceContext, ServiceDetails>(
-                new HostAdminHelpers2.ServiceDetailsBuilder(this),
+                new HostAdminSvcHelpers.ServiceDetailsBuilder(this),
                 ServiceHostingContext.Instance.ServiceContexts.Value)));
         }
 
@@ -102,14 +102,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         {
             withLog<Unit>(FSharpFunc<Unit, Unit>.FromConverter(_ =>
             {
-                new HostAdminHelpers2.StopAllServiceHostsTask().Invoke(null);
+                new HostAdminSvcHelpers.StopAllServiceHostsTask().Invoke(null);
                 return null;
             }));
         }
 
         void IHostAdminOperations.Start(ProcessCredentials cred, PluginListing[] allPlugins, string dbProvider, string tsqlConString)
         {
-            FSharpFunc<Unit, Unit> f = new HostAdminHelpers2.LoadPluginsTask(this, cred, allPlugins);
+            FSharpFunc<Unit, Unit> f = new HostAdminSvcHelpers.LoadPluginsTask(this, cred, allPlugins);
             Common.Utils.getCurProcessInfo();
             // If loading throws here, the monitor below is never started.
             withLog<Unit>(f);
@@ -144,7 +144,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         internal PluginStatus[] getAllLoadedPlugins()
         {
-            var mapper = new HostAdminHelpers2.PluginStatusMapper();
+            var mapper = new HostAdminSvcHelpers.PluginStatusMapper();
             return HostCollection.Instance.GetAllLoadedPlugins()
                 .Select(loaded => mapper.Invoke(loaded))
                 .ToArray();
@@ -203,10 +203,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 if (newPlugins != null)
                 {
                     var loadedPlugins = plugins
-                        .SelectMany(p => HostAdminHelpers2.LoadPluginsForAllContexts(remoteTypeLoader, p))
+                        .SelectMany(p => HostAdminSvcHelpers.LoadPluginsForAllContexts(remoteTypeLoader, p))
                         .ToArray();
                     var partitionedLoads = loadedPlugins
-                        .Select(l => HostAdminHelpers2.PartitionPluginResults(l.Item1, l.Item2))
+                        .Select(l => HostAdminSvcHelpers.PartitionPluginResults(l.Item1, l.Item2))
                         .ToArray();
                     // Each partitioned result holds the key in Item1, the loaded elements in Item2 and
                     // the failed ones in Item3.
@@ -214,7 +214,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     var failedLoads = partitionedLoads.Select(r => Tuple.Create(r.Item1, r.Item3)).ToArray();
 
                     var newlyLoadedPlugins = loadResults
-                        .Select(r => HostAdminHelpers2.GetPluginElements(r.Item1, r.Item2))
+                        .Select(r => HostAdminSvcHelpers.GetPluginElements(r.Item1, r.Item2))
                         .ToArray();
 
                     // Without a default host, nothing is executed, but statuses are still reported.
@@ -245,7 +245,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     PluginStatus[] allPluginStatuses = getAllLoadedPlugins();
 
                     PluginStatus[] pluginStatuses = allPluginStatuses
-                        .Concat(failedLoads.SelectMany(failed => HostAdminHelpers2.CreatePluginStatuses(file, failed.Item1, failed.Item2)))
+                        .Concat(failedLoads.SelectMany(failed => HostAdminSvcHelpers.CreatePluginStatuses(file, failed.Item1, failed.Item2)))
                         .ToArray();
 
                     return Tuple.Create(pluginStatuses, newlyLoadedPlugins);

@@ -26,7 +26,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// hosts.
         /// </summary>
         public static ServiceDebugBehavior debugBehavior { get {
-            return HostAdminHelpers2.FaultDetailBehavior; } }
+            return HostAdminSvcHelpers.FaultDetailBehavior; } }
 
         /// <summary>
         /// This is static, so setting it changes the default for every later caller in the process,
@@ -34,8 +34,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// </summary>
         internal static ServiceDebugBehavior DebugBehaviorOverride
         {
-            get { return HostAdminHelpers2.DefaultDebugBehavior; }
-            set { HostAdminHelpers2.DefaultDebugBehavior = value; }
+            get { return HostAdminSvcHelpers.DefaultDebugBehavior; }
+            set { HostAdminSvcHelpers.DefaultDebugBehavior = value; }
         }
 
         public static Tuple<string, ServiceHost> createAdminSvcHost(string adminUrl, string name)

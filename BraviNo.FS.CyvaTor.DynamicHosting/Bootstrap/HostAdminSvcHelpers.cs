@@ -18,7 +18,7 @@ using BraviNo.FS.CyvaTor.Interfaces;
 
 namespace Bootstrap
 {
-    internal static class HostAdminHelpers2
+    internal static class HostAdminSvcHelpers
     {
         /// <summary>
         /// Both fields are set in the static constructor. FaultDetailBehavior is an object of its
@@ -31,7 +31,7 @@ namespace Bootstrap
         /// IncludeExceptionDetailInFaults is set on FaultDetailBehavior only; the default behavior
         /// that HostAdminSvcOps.DebugBehaviorOverride holds keeps the flag off.
         /// </summary>
-        static HostAdminHelpers2()
+        static HostAdminSvcHelpers()
         {
             DefaultDebugBehavior = new ServiceDebugBehavior();
             FaultDetailBehavior = new ServiceDebugBehavior();

@@ -67,7 +67,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     }
 
     public static ILoadResult createLoadResult(string groupName, string path, Tuple<string, string, string, string, string, bool, string>[] svcTypes, string[] cfgFiles, string[] files) {
-      ILoadResult result = new LoadResult2(groupName, path, svcTypes, cfgFiles, files);
+      ILoadResult result = new DiscoveredLoadResult(groupName, path, svcTypes, cfgFiles, files);
       foreach (IHostArtifact artifact in result.ServiceArtifacts) {
         Logger.logDebug(string.Format("found service{0}:{1}", artifact.Contract, artifact.ServiceAssemblyQualifiedName));
       }
@@ -200,13 +200,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       }
     }
 
-    internal sealed class LoadResult2 : ILoadResult {
+    internal sealed class DiscoveredLoadResult : ILoadResult {
       public string groupName;
       public string path;
       public Tuple<string, string, string, string, string, bool, string>[] svcTypes;
       public string[] cfgFiles;
       public string[] files;
-      public LoadResult2(string groupName, string path, Tuple<string, string, string, string, string, bool, string>[] svcTypes, string[] cfgFiles, string[] files) {
+      public DiscoveredLoadResult(string groupName, string path, Tuple<string, string, string, string, string, bool, string>[] svcTypes, string[] cfgFiles, string[] files) {
         this.groupName = groupName;
         this.path = path;
         this.svcTypes = svcTypes;
