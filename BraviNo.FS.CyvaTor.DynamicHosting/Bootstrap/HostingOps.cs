@@ -25,16 +25,16 @@ namespace Bootstrap
 {
   internal static class HostingOps
   {
-    internal static void UpdateHostHeartbeat(System.ServiceModel.ServiceHost host, string path2,
+    internal static void UpdateHostHeartbeat(System.ServiceModel.ServiceHost host, string path,
                               Microsoft.FSharp.Core.Unit unitVar0)
     {
       // The table accessor is obtained again on every heartbeat from the provider and connection
       // string in the shared hosting context.
       var tbl = BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.CurrentServiceTableOps.getInstance.Invoke(new System.Tuple<string, string>(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value));
-      // The row is identified by the service type's full name together with path2, and is stamped
+      // The row is identified by the service type's full name together with path, and is stamped
       // with the local time from DateTime.Now. The host's current CommunicationState is converted
       // into a HostState value. The result is not used.
-      var result = tbl.UpdateServiceHeartbeat<BraviNo.FS.CyvaTor.Entities.HostState>(host.Description.ServiceType.FullName, path2, StateOps.convertCommState(host.State), DateTime.Now);
+      tbl.UpdateServiceHeartbeat<BraviNo.FS.CyvaTor.Entities.HostState>(host.Description.ServiceType.FullName, path, StateOps.convertCommState(host.State), DateTime.Now);
     }
     internal static void SignalServiceHostEvent(Microsoft.FSharp.Core.Unit unitVar0)
     {
@@ -53,33 +53,33 @@ namespace Bootstrap
     /// Opening only update the heartbeat.
     /// </summary>
     internal static System.ServiceModel.ServiceHost WireHostEvents(System.ServiceModel.ServiceHost host,
-                                                         string path2)
+                                                         string path)
     {
       IEvent<EventHandler,EventArgs> closed =
          Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler,EventArgs>(new ClosedSubscriber(host),
                                                                                                    new ClosedUnsubscriber(host),
                                                                                                    new ClosedEventFactory());
-      closed.AddHandler(new System.EventHandler(new ClosedHandler(host, path2).Invoke));
+      closed.AddHandler(new System.EventHandler(new ClosedHandler(host, path).Invoke));
       IEvent<EventHandler,EventArgs> closing =
          Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler,EventArgs>(new ClosingSubscriber(host),
                                                                                                    new ClosingUnsubscriber(host),
                                                                                                    new ClosingEventFactory());
-      closing.AddHandler(new System.EventHandler(new ClosingHandler(host, path2).Invoke));
+      closing.AddHandler(new System.EventHandler(new ClosingHandler(host, path).Invoke));
       IEvent<EventHandler,EventArgs> faulted =
          Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler,EventArgs>(new FaultedSubscriber(host),
                                                                                                    new FaultedUnsubscriber(host),
                                                                                                    new FaultedEventFactory());
-      faulted.AddHandler(new System.EventHandler(new FaultedHandler(host, path2).Invoke));
+      faulted.AddHandler(new System.EventHandler(new FaultedHandler(host, path).Invoke));
       IEvent<EventHandler,EventArgs> opened =
          Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler,EventArgs>(new OpenedSubscriber(host),
                                                                                                    new OpenedUnsubscriber(host),
                                                                                                    new OpenedEventFactory());
-      opened.AddHandler(new System.EventHandler(new OpenedHandler(host, path2).Invoke));
+      opened.AddHandler(new System.EventHandler(new OpenedHandler(host, path).Invoke));
       IEvent<EventHandler,EventArgs> opening =
          Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler,EventArgs>(new OpeningSubscriber(host),
                                                                                                    new OpeningUnsubscriber(host),
                                                                                                    new OpeningEventFactory());
-      opening.AddHandler(new System.EventHandler(new OpeningHandler(host, path2).Invoke));
+      opening.AddHandler(new System.EventHandler(new OpeningHandler(host, path).Invoke));
       return host;
     }
     internal static System.ServiceModel.ServiceHost ExecutePlugins(BraviNo.FS.CyvaTor.Entities.ServiceContext ctx,
@@ -119,9 +119,9 @@ namespace Bootstrap
     {
       // Builds the default WCF host first. Plugins may then replace or customise it, and events
       // are wired only on the final host, so a host that was replaced receives no handlers.
-      System.ServiceModel.ServiceHost host1 = BraviNoServiceHostOps.createWcfHost(svcType);
+      System.ServiceModel.ServiceHost defaultHost = BraviNoServiceHostOps.createWcfHost(svcType);
       // A null Unit argument stands for F#'s unit value.
-      System.ServiceModel.ServiceHost host = ExecutePlugins(ctx, groupName, path, plugins, svcType, host1, null);
+      System.ServiceModel.ServiceHost host = ExecutePlugins(ctx, groupName, path, plugins, svcType, defaultHost, null);
       return WireHostEvents(host, path);
     }
     /// <summary>
@@ -169,7 +169,7 @@ namespace Bootstrap
       public override bool Invoke(System.Type t)
         {
           // Null types are filtered out before IsClass is read, to avoid a null dereference.
-          if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.Type>(t, (System.Type) null))
+          if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.Type>(t, null))
             {
               return t.IsClass;
             }
@@ -238,9 +238,9 @@ namespace Bootstrap
                   // exception, which replaces the loaded entry (one entry per plugin type).
                   this.Collection.AddPluginInstance(plugbase, Microsoft.FSharp.Core.FSharpOption<BraviNo.FS.CyvaTor.Plugins.IServiceHostPlugin>.Some(obj), this.file, this.svcType, null);
                   System.ServiceModel.ServiceHost host = obj.CreateHost();
-                  if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.ServiceModel.ServiceHost>(host, (System.ServiceModel.ServiceHost) null))
+                  if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.ServiceModel.ServiceHost>(host, null))
                     {
-                      bool ignore = obj.AddCustomBehavior(host);
+                      obj.AddCustomBehavior(host);
                       result = Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>.Some(host);
                     }
                   else
@@ -249,11 +249,11 @@ namespace Bootstrap
                       // plugin wants to customise the incoming host instead of replacing it. That
                       // needs an incoming host, so None or a null value is thrown here and handled
                       // by the catch below.
-                      if ((object)theHost == null || Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.ServiceModel.ServiceHost>(theHost.Value, (System.ServiceModel.ServiceHost) null))
+                      if (theHost == null || Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<System.ServiceModel.ServiceHost>(theHost.Value, null))
                         {
                           throw new System.Exception("Service host cannot be null");
                         }
-                      bool ignore = obj.AddCustomBehavior(theHost.Value);
+                      obj.AddCustomBehavior(theHost.Value);
                       result = theHost;
                     }
                 }
@@ -295,13 +295,13 @@ namespace Bootstrap
         {
           // The whole element, including its outer tag, is deserialized as a Plugins document.
           BraviNo.FS.CyvaTor.Config.Plugins plugs = Utils.deserialize<BraviNo.FS.CyvaTor.Config.Plugins>(pluginXml.OuterXml);
-          IEnumerable<BraviNo.FS.CyvaTor.Config.PluginBase> enumerable1 = System.Linq.Enumerable.Cast<BraviNo.FS.CyvaTor.Config.PluginBase>(plugs.ServiceHostPlugins);
-          Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>, Microsoft.FSharp.Core.FSharpFunc<BraviNo.FS.CyvaTor.Config.PluginBase, Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>>> func =
+          IEnumerable<BraviNo.FS.CyvaTor.Config.PluginBase> pluginBases = System.Linq.Enumerable.Cast<BraviNo.FS.CyvaTor.Config.PluginBase>(plugs.ServiceHostPlugins);
+          Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>, Microsoft.FSharp.Core.FSharpFunc<BraviNo.FS.CyvaTor.Config.PluginBase, Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>>> loader =
              new PluginHostLoader(this.Collection, this.group, this.svcType, this.svcVersion, this.path, this.file);
           // Folds the plugins of one XML element in document order. Each enabled plugin receives
           // the host produced by the one before it, so a later plugin can replace or customise an
           // earlier plugin's host.
-          return SeqModule.Fold<BraviNo.FS.CyvaTor.Config.PluginBase, Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>>(func, svcHost, enumerable1);
+          return SeqModule.Fold<BraviNo.FS.CyvaTor.Config.PluginBase, Microsoft.FSharp.Core.FSharpOption<System.ServiceModel.ServiceHost>>(loader, svcHost, pluginBases);
         }
     }
     [System.Serializable]
@@ -328,17 +328,15 @@ namespace Bootstrap
       {
         string file = tupledArg.Item1;
         BraviNo.FS.CyvaTor.Config.PluginBase pbase = tupledArg.Item2;
-        Microsoft.FSharp.Core.FSharpOption<System.Exception> tboxopt = tupledArg.Item3;
+        Microsoft.FSharp.Core.FSharpOption<System.Exception> error = tupledArg.Item3;
         // A null option here is F#'s None, meaning the plugin loaded without an error. The fourth
         // PluginStatus argument is true on both branches, and the two branches differ only in the
         // message text.
-        if ((object)tboxopt == null)
+        if (error == null)
             {
               return new BraviNo.FS.CyvaTor.Entities.PluginStatus(file, pbase.PluginInfo.Name, pbase.IsEnabled, true, "");
             }
-          Microsoft.FSharp.Core.FSharpOption<System.Exception> e = tboxopt;
-          System.Exception x = e.Value;
-          return new BraviNo.FS.CyvaTor.Entities.PluginStatus(file, pbase.PluginInfo.Name, pbase.IsEnabled, true, x.ToString());
+          return new BraviNo.FS.CyvaTor.Entities.PluginStatus(file, pbase.PluginInfo.Name, pbase.IsEnabled, true, error.Value.ToString());
       }
     }
     [System.Serializable]
@@ -355,11 +353,11 @@ namespace Bootstrap
         BraviNo.FS.CyvaTor.Entities.EndPoint[] ends = tupledArg.Item2;
         // Every service's details carry the full list of plugins loaded in this collection, not
         // only the plugins applied to this service.
-        BraviNo.FS.CyvaTor.Entities.PluginStatus[] idesc =
+        BraviNo.FS.CyvaTor.Entities.PluginStatus[] pluginStatuses =
            Microsoft.FSharp.Collections.SeqModule.ToArray<BraviNo.FS.CyvaTor.Entities.PluginStatus>(Microsoft.FSharp.Collections.SeqModule.Map<System.Tuple<string, BraviNo.FS.CyvaTor.Config.PluginBase, Microsoft.FSharp.Core.FSharpOption<System.Exception>>, BraviNo.FS.CyvaTor.Entities.PluginStatus>(new PluginStatusFactory(), this.Collection.GetAllLoadedPlugins()));
         // Reads ServiceHost.Value, which assumes the artifact holds a host. Process id and
         // credentials describe the current hosting process.
-        return new BraviNo.FS.CyvaTor.Entities.ServiceDetails(art.ServiceHost.Value.Description.Namespace, art.GroupName, ends, StateOps.convertCommState(art.ServiceHost.Value.State), art.Path, art.Contract, art.ServiceName, art.ServiceAssemblyQualifiedName, art.ServiceVersion, art.ConfigFullPath, "", "", art.CreatedDate, Process.GetCurrentProcess().Id, new BraviNo.FS.CyvaTor.Entities.ProcessCredentials(art.HostProcessIdentity.Username, art.HostProcessIdentity.Password, art.HostProcessIdentity.Domain), idesc);
+        return new BraviNo.FS.CyvaTor.Entities.ServiceDetails(art.ServiceHost.Value.Description.Namespace, art.GroupName, ends, StateOps.convertCommState(art.ServiceHost.Value.State), art.Path, art.Contract, art.ServiceName, art.ServiceAssemblyQualifiedName, art.ServiceVersion, art.ConfigFullPath, "", "", art.CreatedDate, Process.GetCurrentProcess().Id, new BraviNo.FS.CyvaTor.Entities.ProcessCredentials(art.HostProcessIdentity.Username, art.HostProcessIdentity.Password, art.HostProcessIdentity.Domain), pluginStatuses);
       }
     }
     internal sealed class OperationDescSequence :
@@ -506,18 +504,18 @@ namespace Bootstrap
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.ServiceModel.ServiceHost host;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-      public string path2;
-      public ClosedHandler(System.ServiceModel.ServiceHost host, string path2)
+      public string path;
+      public ClosedHandler(System.ServiceModel.ServiceHost host, string path)
         {
           this.host = host;
-          this.path2 = path2;
+          this.path = path;
         }
       internal void Invoke(object sender, System.EventArgs e)
         {
           // The signal is sent before the database write. A listener woken by it may read the row
           // before this heartbeat lands.
           HostingOps.SignalServiceHostEvent(null);
-          HostingOps.UpdateHostHeartbeat(host, path2, null);
+          HostingOps.UpdateHostHeartbeat(host, path, null);
         }
     }
     internal class ClosingSubscriber : Microsoft.FSharp.Core.FSharpFunc<System.EventHandler, Microsoft.FSharp.Core.Unit>
@@ -578,15 +576,15 @@ namespace Bootstrap
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.ServiceModel.ServiceHost host;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-      public string path2;
-      public ClosingHandler(System.ServiceModel.ServiceHost host, string path2)
+      public string path;
+      public ClosingHandler(System.ServiceModel.ServiceHost host, string path)
         {
           this.host = host;
-          this.path2 = path2;
+          this.path = path;
         }
       internal void Invoke(object sender, System.EventArgs e)
         {
-          HostingOps.UpdateHostHeartbeat(host, path2, null);
+          HostingOps.UpdateHostHeartbeat(host, path, null);
         }
     }
     internal class FaultedSubscriber : Microsoft.FSharp.Core.FSharpFunc<System.EventHandler, Microsoft.FSharp.Core.Unit>
@@ -647,16 +645,16 @@ namespace Bootstrap
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.ServiceModel.ServiceHost host;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-      public string path2;
-      public FaultedHandler(System.ServiceModel.ServiceHost host, string path2)
+      public string path;
+      public FaultedHandler(System.ServiceModel.ServiceHost host, string path)
         {
           this.host = host;
-          this.path2 = path2;
+          this.path = path;
         }
       internal void Invoke(object sender, System.EventArgs e)
         {
           HostingOps.SignalServiceHostEvent(null);
-          HostingOps.UpdateHostHeartbeat(host, path2, null);
+          HostingOps.UpdateHostHeartbeat(host, path, null);
         }
     }
     internal class OpenedSubscriber : Microsoft.FSharp.Core.FSharpFunc<System.EventHandler, Microsoft.FSharp.Core.Unit>
@@ -717,16 +715,16 @@ namespace Bootstrap
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.ServiceModel.ServiceHost host;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-      public string path2;
-      public OpenedHandler(System.ServiceModel.ServiceHost host, string path2)
+      public string path;
+      public OpenedHandler(System.ServiceModel.ServiceHost host, string path)
         {
           this.host = host;
-          this.path2 = path2;
+          this.path = path;
         }
       internal void Invoke(object sender, System.EventArgs e)
         {
           HostingOps.SignalServiceHostEvent(null);
-          HostingOps.UpdateHostHeartbeat(host, path2, null);
+          HostingOps.UpdateHostHeartbeat(host, path, null);
         }
     }
     internal class OpeningSubscriber : Microsoft.FSharp.Core.FSharpFunc<System.EventHandler, Microsoft.FSharp.Core.Unit>
@@ -787,15 +785,15 @@ namespace Bootstrap
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.ServiceModel.ServiceHost host;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-      public string path2;
-      public OpeningHandler(System.ServiceModel.ServiceHost host, string path2)
+      public string path;
+      public OpeningHandler(System.ServiceModel.ServiceHost host, string path)
         {
           this.host = host;
-          this.path2 = path2;
+          this.path = path;
         }
       internal void Invoke(object sender, System.EventArgs e)
         {
-          HostingOps.UpdateHostHeartbeat(host, path2, null);
+          HostingOps.UpdateHostHeartbeat(host, path, null);
         }
     }
     [System.Serializable]
@@ -811,46 +809,46 @@ namespace Bootstrap
         this.ServicesTable = servicesTable;
         this.ServicePath = servicePath;
       }
-      public override int Invoke(string arg40)
+      public override int Invoke(string msg)
         {
           // Marks the service at ServicePath as Opened under the given admin host URL. The string
           // passed to Invoke is the last argument to UpdateService. Returns the result of
           // UpdateService.
-          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>(adminHostUrl, BraviNo.FS.CyvaTor.Entities.HostState.Opened, ServicePath, "Service was hosted", arg40);
+          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>(adminHostUrl, BraviNo.FS.CyvaTor.Entities.HostState.Opened, ServicePath, "Service was hosted", msg);
         }
     }
     [System.Serializable]
-    internal class HostStateFourUpdater : Microsoft.FSharp.Core.FSharpFunc<string, int>
+    internal class ClosedStatusUpdater : Microsoft.FSharp.Core.FSharpFunc<string, int>
     {
       public BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table ServicesTable;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public string ServicePath;
-      internal HostStateFourUpdater(BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table servicesTable, string servicePath)
+      internal ClosedStatusUpdater(BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table servicesTable, string servicePath)
       {
         this.ServicesTable = servicesTable;
         this.ServicePath = servicePath;
       }
-      public override int Invoke(string arg40)
+      public override int Invoke(string msg)
         {
           // Marks the service as Closed with an empty URL and message. It is identical to
-          // HostStateFourRetryUpdater below.
-          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>("", BraviNo.FS.CyvaTor.Entities.HostState.Closed, ServicePath, "", arg40);
+          // ClosedStatusRetryUpdater below.
+          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>("", BraviNo.FS.CyvaTor.Entities.HostState.Closed, ServicePath, "", msg);
         }
     }
     [System.Serializable]
-    internal class HostStateFourRetryUpdater : Microsoft.FSharp.Core.FSharpFunc<string, int>
+    internal class ClosedStatusRetryUpdater : Microsoft.FSharp.Core.FSharpFunc<string, int>
     {
       public BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table ServicesTable;
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public string ServicePath;
-      internal HostStateFourRetryUpdater(BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table servicesTable, string servicePath)
+      internal ClosedStatusRetryUpdater(BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table servicesTable, string servicePath)
       {
         this.ServicesTable = servicesTable;
         this.ServicePath = servicePath;
       }
-      public override int Invoke(string arg40)
+      public override int Invoke(string msg)
         {
-          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>("", BraviNo.FS.CyvaTor.Entities.HostState.Closed, ServicePath, "", arg40);
+          return ServicesTable.UpdateService<BraviNo.FS.CyvaTor.Entities.HostState>("", BraviNo.FS.CyvaTor.Entities.HostState.Closed, ServicePath, "", msg);
         }
     }
   }
