@@ -34,8 +34,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             Logger.logInfo("Admin host started. Url : " + adminHostUrl);
             _adminHost = FSharpOption<ServiceHost>.Some(adminHost);
             _adminHostUrl = adminHostUrl;
-            Heartbeat h = _heartbeat;
-            h.timer.Start();
+            _heartbeat.timer.Start();
 
             return adminHostUrl;
         }

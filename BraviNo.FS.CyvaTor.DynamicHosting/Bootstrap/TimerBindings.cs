@@ -14,16 +14,16 @@ namespace Bootstrap
         /// Attaches an elapsed handler to the timer
         internal class TimerSubscriber : FSharpFunc<ElapsedEventHandler, Unit>
         {
-            public Timer temp;
+            public Timer timer;
 
-            internal TimerSubscriber(Timer temp)
+            internal TimerSubscriber(Timer timer)
             {
-                this.temp = temp;
+                this.timer = timer;
             }
 
             public override Unit Invoke(ElapsedEventHandler eventDelegate)
             {
-                temp.Elapsed += eventDelegate;
+                timer.Elapsed += eventDelegate;
                 // Unit is represented as null on the .NET side.
                 return null;
             }
@@ -32,16 +32,16 @@ namespace Bootstrap
         /// Detaches an elapsed handler from the timer
         internal class TimerUnsubscriber : FSharpFunc<ElapsedEventHandler, Unit>
         {
-            public Timer temp;
+            public Timer timer;
 
-            internal TimerUnsubscriber(Timer temp)
+            internal TimerUnsubscriber(Timer timer)
             {
-                this.temp = temp;
+                this.timer = timer;
             }
 
             public override Unit Invoke(ElapsedEventHandler eventDelegate)
             {
-                temp.Elapsed -= eventDelegate;
+                timer.Elapsed -= eventDelegate;
                 return null;
             }
         }
@@ -85,11 +85,11 @@ namespace Bootstrap
         /// Backs off the timer interval and records the heartbeat of a host
         internal class HostHeartbeatUpdater : FSharpFunc<IHostArtifact, Unit>
         {
-            public Timer temp;
+            public Timer timer;
 
-            internal HostHeartbeatUpdater(Timer temp)
+            internal HostHeartbeatUpdater(Timer timer)
             {
-                this.temp = temp;
+                this.timer = timer;
             }
 
             public override Unit Invoke(IHostArtifact host)
@@ -98,9 +98,9 @@ namespace Bootstrap
                 // From 1000 ms the steps run 6000, 11000 and so on up to 56000, then 61000, which
                 // the next call resets to 60000. The interval grows once per host, not once per
                 // tick.
-                temp.Interval =
-                    temp.Interval < 60000.0
-                        ? temp.Interval + 5000.0
+                timer.Interval =
+                    timer.Interval < 60000.0
+                        ? timer.Interval + 5000.0
                         : 60000.0;
 
                 // A table instance is obtained for each host, using the current provider and
@@ -112,7 +112,7 @@ namespace Bootstrap
                             ServiceHostingContext.Instance.TSqlConstring.Value));
                 // The row is keyed by the service type's full name and the host path. It gets the
                 // converted communication state and local time. The returned count is not checked.
-                int result = curServices.UpdateServiceHeartbeat<HostState>(
+                curServices.UpdateServiceHeartbeat<HostState>(
                     host.ServiceHost.Value.Description.ServiceType.FullName,
                     host.Path,
                     StateOps.convertCommState(host.ServiceHost.Value.State),
@@ -124,16 +124,16 @@ namespace Bootstrap
         /// Updates the heartbeat of every known host on each tick
         internal class HostTickHandler : FSharpFunc<ElapsedEventArgs, Unit>
         {
-            public Timer temp;
+            public Timer timer;
 
-            internal HostTickHandler(Timer temp)
+            internal HostTickHandler(Timer timer)
             {
-                this.temp = temp;
+                this.timer = timer;
             }
 
             public override Unit Invoke(ElapsedEventArgs args)
             {
-                HostHeartbeatUpdater monitorHost = new HostHeartbeatUpdater(temp);
+                HostHeartbeatUpdater monitorHost = new HostHeartbeatUpdater(timer);
                 HostCollection hosts = HostCollection.Instance;
                 // The dictionary values are copied to an F# list before iterating. The heartbeat
                 // updater is built once, so every host in one tick shares the same timer.
