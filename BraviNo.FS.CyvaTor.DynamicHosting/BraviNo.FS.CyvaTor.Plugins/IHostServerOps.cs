@@ -31,14 +31,13 @@ namespace BraviNo.FS.CyvaTor.Plugins
           ProcessEnvironment adminEnvironment = adminClient.GetAdminEnvironment();
           IOSVer osVersion = new IHostServerOps.OSVersionAdapter(adminEnvironment);
           IProcessEnvironment env = IProcessEnvironmentOps.create(adminEnvironment.MachineName, adminEnvironment.ProcessID, osVersion, adminEnvironment.UserName, adminEnvironment.WorkingSet);
-          server = (IHostServer) new IHostServerOps.HostServer(adminClient, env);
+          server = new IHostServerOps.HostServer(adminClient, env);
         }
         else
           server = ArrayModule.ZeroCreate<IHostServer>(1)[0];
       }
-      catch (Exception ex)
+      catch (Exception)
       {
-        Exception exception = ex;
         server = ArrayModule.ZeroCreate<IHostServer>(1)[0];
       }
       return server;
@@ -48,18 +47,18 @@ namespace BraviNo.FS.CyvaTor.Plugins
     [CompilationMapping(SourceConstructFlags.Closure)]
     internal sealed class OSVersionAdapter : IOSVer
     {
-      public ProcessEnvironment temp;
+      public ProcessEnvironment adminEnvironment;
 
-      public OSVersionAdapter(ProcessEnvironment temp)
+      public OSVersionAdapter(ProcessEnvironment adminEnvironment)
       {
-        this.temp=temp;
+        this.adminEnvironment=adminEnvironment;
       }
 
       public int MajorVersion
       {
         get
         {
-          return temp.OSVersion.MajorVersion;
+          return adminEnvironment.OSVersion.MajorVersion;
         }
       }
 
@@ -67,7 +66,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
       {
         get
         {
-          return temp.OSVersion.MinorVersion;
+          return adminEnvironment.OSVersion.MinorVersion;
         }
       }
 
@@ -75,7 +74,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
       {
         get
         {
-          return temp.OSVersion.Name;
+          return adminEnvironment.OSVersion.Name;
         }
       }
     }
@@ -89,9 +88,8 @@ namespace BraviNo.FS.CyvaTor.Plugins
 
       public override bool Invoke(HostedServiceDetails h)
       {
-        object value = (object) h;
         // Drops null entries so the group name can be read safely further on.
-        return !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(value, (object) null);
+        return !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(h, null);
       }
     }
 
@@ -127,7 +125,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
       {
         string groupName = tupledArg.Item1;
         // Members are chosen by group name alone, not by admin URL.
-        HostedServiceDetails[] svcs = ArrayModule.Filter<HostedServiceDetails>((FSharpFunc<HostedServiceDetails, bool>) new IHostServerOps.GroupNameFilter(groupName), hostedAll);
+        HostedServiceDetails[] svcs = ArrayModule.Filter<HostedServiceDetails>(new IHostServerOps.GroupNameFilter(groupName), hostedAll);
         return IHostingGroupOps.create(adminClient, groupName, svcs);
       }
     }
@@ -156,7 +154,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
       public IEnumerable<IHostingGroup> GetHostedServices()
       {
         // Null entries returned by the admin client are removed before grouping.
-        HostedServiceDetails[] hosted = ArrayModule.Filter<HostedServiceDetails>((FSharpFunc<HostedServiceDetails, bool>) new IHostServerOps.NonNullServiceFilter(), this.adminClient.GetAllHostedServices());
+        HostedServiceDetails[] hosted = ArrayModule.Filter<HostedServiceDetails>(new IHostServerOps.NonNullServiceFilter(), this.adminClient.GetAllHostedServices());
         FSharpFunc<Tuple<string, string>, IHostingGroup> mapper = new IHostServerOps.HostingGroupMapper(this.adminClient, hosted);
         Tuple<string, string>[] groups = new Tuple<string, string>[hosted.Length];
         for (int i = 0; i < hosted.Length; i++)

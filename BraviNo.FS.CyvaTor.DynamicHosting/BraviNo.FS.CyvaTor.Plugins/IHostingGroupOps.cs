@@ -21,7 +21,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
     internal static IHostedService CreateHostedService(IHostAdminAll adminClient, HostedServiceDetails svc)
     {
       EndPoint[] epArr = svc.ServiceDetails.Endpoints;
-      if ((object) epArr == null)
+      if (epArr == null)
         throw new ArgumentNullException("array");
       IEndPoint[] endPoints = new IEndPoint[epArr.Length];
       for (int i = 0; i < epArr.Length; i++)
@@ -30,12 +30,12 @@ namespace BraviNo.FS.CyvaTor.Plugins
       HostState state = svc.ServiceDetails.HostState;
       // The process id comes from the service's own process environment, not from the admin
       // client.
-      return IHostedServiceOps.create(adminClient, new Uri(svc.HostAdminUrl), (IEnumerable<IEndPoint>) endPoints, state, svc.ServiceDetails.Path, svc.ServiceDetails.Contract, svc.ServiceDetails.ServiceName, svc.ServiceDetails.ServiceFullName, svc.ServiceDetails.ServiceVersion, svc.ServiceDetails.ConfigFile, svc.ServiceDetails.DateHosted, svc.ServiceDetails.ProcessEnvironment.ProcessID, credentials, svc.ServiceDetails.Repository, svc.ServiceDetails.UniqueID, svc.ServiceDetails.RuntimeVersion);
+      return IHostedServiceOps.create(adminClient, new Uri(svc.HostAdminUrl), endPoints, state, svc.ServiceDetails.Path, svc.ServiceDetails.Contract, svc.ServiceDetails.ServiceName, svc.ServiceDetails.ServiceFullName, svc.ServiceDetails.ServiceVersion, svc.ServiceDetails.ConfigFile, svc.ServiceDetails.DateHosted, svc.ServiceDetails.ProcessEnvironment.ProcessID, credentials, svc.ServiceDetails.Repository, svc.ServiceDetails.UniqueID, svc.ServiceDetails.RuntimeVersion);
     }
 
     public static IHostingGroup create(IHostAdminAll adminClient, string groupName, HostedServiceDetails[] services)
     {
-      return (IHostingGroup) new IHostingGroupOps.HostingGroup(adminClient, groupName, services);
+      return new IHostingGroupOps.HostingGroup(adminClient, groupName, services);
     }
 
     [CompilationMapping(SourceConstructFlags.Closure)]
@@ -70,7 +70,7 @@ namespace BraviNo.FS.CyvaTor.Plugins
         {
           // A null services array throws ArgumentNullException here rather than giving an empty
           // sequence.
-          if ((object) this.services == null)
+          if (this.services == null)
             throw new ArgumentNullException("array");
           IHostedService[] members = new IHostedService[this.services.Length];
           for (int i = 0; i < this.services.Length; i++)
