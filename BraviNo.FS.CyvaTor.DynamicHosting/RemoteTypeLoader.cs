@@ -56,7 +56,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // The second argument makes an unresolvable name throw instead of returning null; the
             // resolved type is not stored, so this only forces the assembly into the current
             // AppDomain.
-            Type t = Type.GetType(asmQualifiedName, true);
+            Type.GetType(asmQualifiedName, true);
         }
 
         /// <summary>
@@ -114,14 +114,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // Types are loaded unfiltered so that _types keeps every loaded type; the caller's
             // filter narrows only the identities returned.
             var loaded = LoadAssembliesAndReturn(path, new ServiceDiscovery.AlwaysTrueTypeFilter());
-            var tuples1 = ArrayModule.Filter(filter, loaded).Select(type => ServiceDiscovery.GetTypeIdentity(type)).ToArray();
+            var identities = ArrayModule.Filter(filter, loaded).Select(type => ServiceDiscovery.GetTypeIdentity(type)).ToArray();
             // The previous contents are replaced, not merged, so LoadedTypes reflects only the
             // most recent folder.
             _types.Clear();
             _types.AddRange(loaded);
             // Identities are deduplicated on the selected name, so a type seen in two files is
             // returned once.
-            return SeqModule.ToArray(SeqModule.DistinctBy<Tuple<string, string, string>, string>(new ServiceDiscovery.AssemblyQualifiedNameSelector(), tuples1));
+            return SeqModule.ToArray(SeqModule.DistinctBy<Tuple<string, string, string>, string>(new ServiceDiscovery.AssemblyQualifiedNameSelector(), identities));
         }
 
         public Tuple<string,string,string>[] LoadAllAssemblies(string path)
@@ -135,13 +135,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // A missing plugin list means the manifest did not deserialize, and the whole answer
             // is a single failed entry carrying the error text.
             if (pluginCheckT.Item1 == null) {
-                var exOption = pluginCheckT.Item2;
-                return new[] { new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>(false, "Invalid manifest." + exOption.Value, null) };
+                return new[] { new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>(false, "Invalid manifest." + pluginCheckT.Item2.Value, null) };
             }
             var uiPlugin = pluginCheckT.Item1.Value;
-            var supportedServiceF = pluginCheckT.Item3;
+            var pluginCheck = pluginCheckT.Item3;
             return SeqModule.ToArray<Tuple<bool, string, FSharpOption<Config.Plugins>>>(
-                new ServiceDiscovery.PluginCheckSequence(supportedServiceF, uiPlugin.NodeUIPlugins));
+                new ServiceDiscovery.PluginCheckSequence(pluginCheck, uiPlugin.NodeUIPlugins));
         }
 
         public Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>[] LoadServiceHostPlugins(string pluginElemStr, string svcAssemblyQualifiedName)
@@ -150,14 +149,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // checked against NodeUIPlugin itself.
             var pluginCheckT = doPluginCheck<PluginBase>(typeof(global::BraviNo.FS.CyvaTor.Plugins.IServiceHostPlugin), pluginElemStr);
             if (pluginCheckT.Item1 == null) {
-                var exOption = pluginCheckT.Item2;
-                return new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>[] { new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>(false, "Invalid manifest." + exOption.Value, null) };
+                return new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>[] { new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>(false, "Invalid manifest." + pluginCheckT.Item2.Value, null) };
             }
-            var plugin1 = pluginCheckT.Item1.Value;
-            var supportedServiceF = pluginCheckT.Item3;
+            var plugins = pluginCheckT.Item1.Value;
+            var pluginCheck = pluginCheckT.Item3;
 
             return SeqModule.ToArray<Tuple<bool, string, FSharpOption<Config.Plugins>>>(
-                new ServiceDiscovery.ServiceHostPluginCheckSequence(plugin1, supportedServiceF));
+                new ServiceDiscovery.ServiceHostPluginCheckSequence(plugins, pluginCheck));
         }
 
         public Tuple<string, string, string>[] GetServiceInterfaces(string dbProvider, string tsqlConString, string path, string[] svcCfgFiles)
@@ -191,8 +189,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 // fallback so the result is not empty.
                 if (allImpTypes.Length > 0) {
                     Logger.logInfo("Found " + allImpTypes.Length.ToString() + " services via config. AppDomain:" + AppDomain.CurrentDomain.FriendlyName);
-                    var uris = allImpTypes.Select(tp => ServiceDiscovery.GetTypeVersionIdentity(tp)).ToArray();
-                    return uris;
+                    return allImpTypes.Select(tp => ServiceDiscovery.GetTypeVersionIdentity(tp)).ToArray();
                 }
                 return ServiceDiscovery.LoadRemoteAssemblies(this, path, null);
             }
@@ -215,12 +212,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // paired with a concrete service class from the same loaded set.
             var hostTypes = SeqModule.Choose<Type, Type>(new ServiceDiscovery.ContractTypeMatcher(contracts),
                 SeqModule.Filter<Type>(new ServiceDiscovery.InterfaceTypeFilter(), LoadedTypes));
-            var crystProxies = ListModule.Filter<Type>(new ServiceDiscovery.ConcreteServiceClassFilter(),
+            var serviceClasses = ListModule.Filter<Type>(new ServiceDiscovery.ConcreteServiceClassFilter(),
                 ListModule.Filter<Type>(new ServiceDiscovery.ClassTypeFilter(), SeqModule.ToList(LoadedTypes)));
 
             return SeqModule.Map<Tuple<Type, Type>, Tuple<string, string, string, string, string, bool, string>>(new ServiceDiscovery.ServiceTypeInfoMapper(),
                 SeqModule.Filter<Tuple<Type, Type>>(new ServiceDiscovery.ServiceDocumentFilter(webAppConfig),
-                    SeqModule.Choose<Type, Tuple<Type, Type>>(new ServiceDiscovery.ContractClassPairFinder(crystProxies), hostTypes))).ToArray();
+                    SeqModule.Choose<Type, Tuple<Type, Type>>(new ServiceDiscovery.ContractClassPairFinder(serviceClasses), hostTypes))).ToArray();
         }
 
         /// <summary>
@@ -231,14 +228,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // A manifest string that does not parse as XML gives an error, as a failed
             // deserialization does, so the caller returns an invalid-manifest entry.
             FSharpOption<XmlDocument> pluginDoc = BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(pluginElemStr);
-            var dt = pluginDoc == null
+            var parsed = pluginDoc == null
                 ? new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>>(null, FSharpOption<Exception>.Some(new XmlException("The manifest is not well-formed XML.")))
                 : ServiceDiscovery.TryDeserializePlugins(pluginDoc.Value.DocumentElement);
-            var uiPlugin = dt.Item1;
-            var exOption = dt.Item2;
             // The parse error is returned alongside the plugins so callers can report it instead
             // of the parse throwing.
-            return new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>, Microsoft.FSharp.Core.FSharpFunc<TPlugin, Tuple<bool, string, FSharpOption<Config.PluginBase>>>>(uiPlugin, exOption, new ServiceDiscovery.PluginInterfaceCheck<TPlugin>(interfaceType));
+            return new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>, Microsoft.FSharp.Core.FSharpFunc<TPlugin, Tuple<bool, string, FSharpOption<Config.PluginBase>>>>(parsed.Item1, parsed.Item2, new ServiceDiscovery.PluginInterfaceCheck<TPlugin>(interfaceType));
         }
     }
 }

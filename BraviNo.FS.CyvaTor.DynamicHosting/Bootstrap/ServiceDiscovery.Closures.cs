@@ -18,10 +18,10 @@ namespace Bootstrap
         [Serializable]
         internal class AssemblyLoader : FSharpFunc<string, Type[]>
         {
-            internal RemoteTypeLoader x;
-            internal FSharpFunc<Type, bool> f;
-            internal AssemblyLoader(RemoteTypeLoader x, FSharpFunc<Type, bool> f) { this.x = x; this.f = f; }
-            public override Type[] Invoke(string file) { return x.LoadAssembly(file, f); }
+            internal RemoteTypeLoader loader;
+            internal FSharpFunc<Type, bool> filter;
+            internal AssemblyLoader(RemoteTypeLoader loader, FSharpFunc<Type, bool> filter) { this.loader = loader; this.filter = filter; }
+            public override Type[] Invoke(string file) { return loader.LoadAssembly(file, filter); }
         }
 
         [Serializable]
@@ -90,13 +90,13 @@ namespace Bootstrap
         [Serializable]
         internal class AssemblyServiceTypes : FSharpFunc<Tuple<string, string>, FSharpOption<Type[]>>
         {
-            internal RemoteTypeLoader x;
-            internal AssemblyServiceTypes(RemoteTypeLoader x) { this.x = x; }
+            internal RemoteTypeLoader loader;
+            internal AssemblyServiceTypes(RemoteTypeLoader loader) { this.loader = loader; }
             public override FSharpOption<Type[]> Invoke(Tuple<string, string> t)
             {
                 if (string.IsNullOrEmpty(t.Item2) || !File.Exists(t.Item2)) return null;
-                var types = x.LoadAssembly(t.Item2, new AlwaysTrueTypeFilter());
-                x._types.AddRange(types.Where(ty => !x._types.Contains(ty)));
+                var types = loader.LoadAssembly(t.Item2, new AlwaysTrueTypeFilter());
+                loader._types.AddRange(types.Where(ty => !loader._types.Contains(ty)));
                 return FSharpOption<Type[]>.Some(types.Where(ty => WCFUtils.wcfServiceFilter(ty)).ToArray());
             }
         }

@@ -46,11 +46,11 @@ namespace Bootstrap
             return cfgDoc.SelectNodes("/configuration/system.serviceModel/services/service/@name").Cast<XmlNode>().ToArray();
         }
 
-        internal static Tuple<string, string, string>[] LoadRemoteAssemblies(RemoteTypeLoader x, string path, Unit unitVar0)
+        internal static Tuple<string, string, string>[] LoadRemoteAssemblies(RemoteTypeLoader loader, string path, Unit unitVar0)
         {
             Logger.logInfo("Loading assemblies (default load all). AppDomain:" + AppDomain.CurrentDomain.FriendlyName);
             // Only types that pass the WCF service filter are reported back from the loader.
-            return x.LoadAssemblies(path, FSharpFunc<Type, bool>.FromConverter(ty => WCFUtils.wcfServiceFilter(ty)));
+            return loader.LoadAssemblies(path, FSharpFunc<Type, bool>.FromConverter(ty => WCFUtils.wcfServiceFilter(ty)));
         }
 
         internal static Tuple<string, string, string> GetTypeVersionIdentity(Type t)
