@@ -29,17 +29,16 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         RemoteTypeLoader rtl = DomainManager.domainMgr.CreateTypeInDomain<RemoteTypeLoader>(appDomain, "BraviNo.FS.CyvaTor.DynamicHosting.dll", "BraviNo.FS.CyvaTor.DynamicHosting.RemoteTypeLoader");
         // The interface names found in the other domain are reduced to their first item before the
         // WCF service lookup.
-        Tuple<string, string, string>[] tempVal = rtl.GetServiceInterfaces(DBHelper.dbProviderName, DBHelper.tsqlConString, path, svcCfgFiles);
-        RemoteTypeLoader rtl2 = rtl;
-        if (tempVal == null) {
+        Tuple<string, string, string>[] interfaces = rtl.GetServiceInterfaces(DBHelper.dbProviderName, DBHelper.tsqlConString, path, svcCfgFiles);
+        if (interfaces == null) {
           throw new ArgumentNullException("array");
         }
-        int numtempVal_lb = tempVal.Length;
-        var tempVal_lb = new string[numtempVal_lb];
-        for (int i = 0; i < numtempVal_lb; i++) {
-          tempVal_lb[i] = tempVal[i].Item1;
+        int numInterfaces = interfaces.Length;
+        var interfaceNames = new string[numInterfaces];
+        for (int i = 0; i < numInterfaces; i++) {
+          interfaceNames[i] = interfaces[i].Item1;
         }
-        result = rtl2.GetWcfServices(tempVal_lb);
+        result = rtl.GetWcfServices(interfaceNames);
       } finally {
         // Unloading the temporary domain in the finally block releases every assembly loaded for
         // inspection, even when discovery throws. Only the string tuples cross back, so the result
@@ -107,16 +106,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       // Validation order: the folder must exist, then the config name must be non-empty, then the
       // config file must exist inside the folder.
       if (!(Directory.Exists(path))) {
-        string msg = "Path does not exist. " + path;
-        throw new ArgumentException(msg, path);
+        throw new ArgumentException("Path does not exist. " + path, path);
       }
       if (string.IsNullOrEmpty(cfgFilename)) {
-        string msg2 = "Config file name is invalid. " + cfgFilename;
-        throw new ArgumentException(msg2, cfgFilename);
+        throw new ArgumentException("Config file name is invalid. " + cfgFilename, cfgFilename);
       }
       if (!(File.Exists(Path.Combine(path, cfgFilename)))) {
-        string msg3 = "Config file name does not exist. " + cfgFilename;
-        throw new ArgumentException(msg3, cfgFilename);
+        throw new ArgumentException("Config file name does not exist. " + cfgFilename, cfgFilename);
       }
       // Only the top level of the folder is scanned here.
       string[] files = ServiceDirectoryLoader.loadDir(path, SearchOption.TopDirectoryOnly);
@@ -130,9 +126,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       if (svcTypes.Length > 0) {
         return HostLoader.createLoadResult(groupName, path, svcTypes, new string[1] { Path.Combine(path, cfgFilename) }, files);
       }
-      string msg4 = "Unable to find wcf service assemblies in " + path;
       // A folder with assemblies but no discovered services is reported as an argument error.
-      throw new ArgumentException(msg4, path);
+      throw new ArgumentException("Unable to find wcf service assemblies in " + path, path);
     }
 
     internal static void SyncWebConfig(string path, DirectoryInfo parentDir, Unit unitVar0) {
@@ -169,11 +164,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     [Serializable]
     internal class ServiceConfigSelector : FSharpFunc<string, FSharpOption<string>> {
       public override FSharpOption<string> Invoke(string file) {
-        FSharpOption<XmlDocument> _arg10 = Utils.tryGetXml(new FileInfo(file));
-        if (_arg10 == null) {
+        FSharpOption<XmlDocument> xml = Utils.tryGetXml(new FileInfo(file));
+        if (xml == null) {
           return null;
         }
-        XmlDocument doc = _arg10.Value;
+        XmlDocument doc = xml.Value;
         // Files that are not readable XML, or that declare no service element, are dropped.
         if (Extensions.SelectNode(doc, "/configuration/system.serviceModel/services/service") == null) {
           return null;
@@ -220,13 +215,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
           if (svcTypes == null) {
             throw new ArgumentNullException("array");
           }
-          int numsvcTypes_lb = svcTypes.Length;
-          var svcTypes_lb = new IHostArtifact[numsvcTypes_lb];
-          for (int i = 0; i < numsvcTypes_lb; i++) {
+          int numSvcTypes = svcTypes.Length;
+          var artifacts = new IHostArtifact[numSvcTypes];
+          for (int i = 0; i < numSvcTypes; i++) {
             Tuple<string, string, string, string, string, bool, string> svcType = svcTypes[i];
-            svcTypes_lb[i] = HostLoader.createSvcType(groupName, path, svcType.Item1, svcType.Item2, svcType.Item3, svcType.Item4, svcType.Item5, svcType.Item6, svcType.Item7);
+            artifacts[i] = HostLoader.createSvcType(groupName, path, svcType.Item1, svcType.Item2, svcType.Item3, svcType.Item4, svcType.Item5, svcType.Item6, svcType.Item7);
           }
-          return svcTypes_lb;
+          return artifacts;
         }
       }
 
@@ -275,31 +270,28 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         // all artifacts in one call are expected to share them. A missing hostServiceTimeout
         // setting converts to 0.
         CmdArgs args = CmdArgsOps.instance(ArrayModule.OfSeq<string>(SeqModule.Map<IHostArtifact, string>(new ServiceNameSelector(), artifact)), rootDir, firstArtifact.ConfigFullPath, url, Convert.ToInt32(ConfigurationManager.AppSettings["hostServiceTimeout"]), firstArtifact.GroupName, firstArtifact.RuntimeVersion);
-        string argsF = CmdArgsOps.saveToFile(args);
-        string hostExe;
+        string argsFile = CmdArgsOps.saveToFile(args);
         IHostArtifact firstArtifact1 = SeqModule.Head<IHostArtifact>(artifact);
         // Runtimes whose version starts with "v4.0" get wcfhost4.exe. Every other runtime gets
         // wcfhost.exe.
-        var tempVal = firstArtifact1.RuntimeVersion.StartsWith("v4.0") ?
+        string hostExe = firstArtifact1.RuntimeVersion.StartsWith("v4.0") ?
           Path.Combine(Utils.exePath, "wcfhost4.exe") :
           Path.Combine(Utils.exePath, "wcfhost.exe");
-        hostExe = tempVal;
-        string u = firstArtifact.HostProcessIdentity.Username;
-        string p = firstArtifact.HostProcessIdentity.Password;
-        string z = firstArtifact.HostProcessIdentity.Domain;
+        string user = firstArtifact.HostProcessIdentity.Username;
+        string plainPassword = firstArtifact.HostProcessIdentity.Password;
+        string domain = firstArtifact.HostProcessIdentity.Domain;
         var password = new SecureString();
-        char[] tempVal1 = p.ToCharArray();
-        if (tempVal1 == null) {
+        char[] passwordChars = plainPassword.ToCharArray();
+        if (passwordChars == null) {
           throw new ArgumentNullException("array");
         }
-        for (int i = 0; i < tempVal1.Length; i++) {
-          password.AppendChar(tempVal1[i]);
+        for (int i = 0; i < passwordChars.Length; i++) {
+          password.AppendChar(passwordChars[i]);
         }
-        Logger.logInfo(String.Format("user:{0}, domain:{1}, pw:*******", u, z));
+        Logger.logInfo(String.Format("user:{0}, domain:{1}, pw:*******", user, domain));
         try {
           Logger.logInfo("Starting host: " + hostExe);
-          string args1 = "\"" + argsF + "\"";
-          var ps = new ProcessStartInfo(hostExe, args1);
+          var ps = new ProcessStartInfo(hostExe, "\"" + argsFile + "\"");
           // UseShellExecute must be false when UserName and Password are set on ProcessStartInfo.
           ps.UseShellExecute = false;
           ps.CreateNoWindow = true;
@@ -307,10 +299,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
           ps.WindowStyle = ProcessWindowStyle.Hidden;
           // Another account is used only when both the user name and the password are non-empty.
           // Otherwise the host runs as the current user.
-          if (!(string.IsNullOrEmpty(u)) && !(string.IsNullOrEmpty(p))) {
-            Logger.logInfo("Starting process as : " + z + "/" + u);
-            ps.UserName = u;
-            ps.Domain = z;
+          if (!(string.IsNullOrEmpty(user)) && !(string.IsNullOrEmpty(plainPassword))) {
+            Logger.logInfo("Starting process as : " + domain + "/" + user);
+            ps.UserName = user;
+            ps.Domain = domain;
             ps.Password = password;
           } else {
             Logger.logInfo("Starting process as CurrentUser");
@@ -330,20 +322,19 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         throw new Exception("Failed to start services defined in " + firstArtifact.ConfigFullPath);
       }
 
-      public ILoadResult LoadDirWithConfig(string a, string path, string cfgFilename) {
+      public ILoadResult LoadDirWithConfig(string groupName, string path, string cfgFilename) {
         if (string.IsNullOrEmpty(path)) {
-          string msg = "Path is invalid. " + path;
-          throw new ArgumentException(msg, path);
+          throw new ArgumentException("Path is invalid. " + path, path);
         }
-        return HostLoader.LoadFromConfig(path, a, cfgFilename, null);
+        return HostLoader.LoadFromConfig(path, groupName, cfgFilename, null);
       }
 
-      public ILoadResult LoadDir(string a, string c, SearchOption d) {
+      public ILoadResult LoadDir(string groupName, string path, SearchOption searchOption) {
         // The parent folder's web.config is synced into the target folder before the target folder
         // is scanned.
-        DirectoryInfo parentDir = Directory.GetParent(c);
-        HostLoader.SyncWebConfig(c, parentDir, null);
-        string[] files = ServiceDirectoryLoader.loadDir(c, d);
+        DirectoryInfo parentDir = Directory.GetParent(path);
+        HostLoader.SyncWebConfig(path, parentDir, null);
+        string[] files = ServiceDirectoryLoader.loadDir(path, searchOption);
         for (int i = 0; i < files.Length; i++) {
           string fo = files[i];
           Logger.logDebug("found file:" + fo);
@@ -351,12 +342,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         string[] configFiles = HostLoader.getWcfConfigs(files);
         // An empty domain config is passed, and every scanned .config file that declares services
         // is searched.
-        Tuple<string, string, string, string, string, bool, string>[] svcTypes = HostLoader.loadTypesToTempDomain(c, "", configFiles);
+        Tuple<string, string, string, string, string, bool, string>[] svcTypes = HostLoader.loadTypesToTempDomain(path, "", configFiles);
         if (svcTypes.Length > 0) {
-          return HostLoader.createLoadResult(a, c, svcTypes, configFiles, files);
+          return HostLoader.createLoadResult(groupName, path, svcTypes, configFiles, files);
         }
-        string msg = "Unable to find wcf service assemblies in " + c;
-        throw new ArgumentException(msg, c);
+        throw new ArgumentException("Unable to find wcf service assemblies in " + path, path);
       }
     }
   }
@@ -386,34 +376,26 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     public static string[] loadDir(string path, SearchOption searchOption) {
       if (!(Directory.Exists(path)))
       {
-        string msg = string.Format("{0} does not exist", path);
-        throw new Exception(msg);
+        throw new Exception(string.Format("{0} does not exist", path));
       }
       string[] binDlls = ArrayModule.Collect<string, string>(new PatternFileFinder(path, searchOption), new string[2] { "*.dll", "*.exe" });
       // A folder without any .dll or .exe is rejected before any config files are searched.
       if (binDlls.Length == 0) {
-        string msg2 = string.Format("{0} does not contain any assemblies", path);
-        throw new Exception(msg2);
+        throw new Exception(string.Format("{0} does not contain any assemblies", path));
       }
       string[] cfgPatterns;
       {
-        string[] patterns;
-        {
-          var tempVal = ConfigurationManager.AppSettings["configFilePattern"].Split(",".ToCharArray());
-          // "*gen.config" is always searched in addition to the comma-separated patterns from
-          // configFilePattern. Each pattern is trimmed, so spaces after commas are allowed.
-          var tempVal2 = ArrayModule.Append<string>(new string[1] { "*gen.config" }, tempVal);
-          if (tempVal2 == null) {
-            throw new ArgumentNullException("array");
-          }
-          int numtempVal2_lb = tempVal2.Length;
-          var tempVal2_lb = new string[numtempVal2_lb];
-          for (int i = 0; i < numtempVal2_lb; i++) {
-            tempVal2_lb[i] = tempVal2[i].Trim();
-          }
-          patterns = tempVal2_lb;
+        var settingPatterns = ConfigurationManager.AppSettings["configFilePattern"].Split(",".ToCharArray());
+        // "*gen.config" is always searched in addition to the comma-separated patterns from
+        // configFilePattern. Each pattern is trimmed, so spaces after commas are allowed.
+        var allPatterns = ArrayModule.Append<string>(new string[1] { "*gen.config" }, settingPatterns);
+        if (allPatterns == null) {
+          throw new ArgumentNullException("array");
         }
-        cfgPatterns = patterns;
+        cfgPatterns = new string[allPatterns.Length];
+        for (int i = 0; i < allPatterns.Length; i++) {
+          cfgPatterns[i] = allPatterns[i].Trim();
+        }
       }
       // The setting is trimmed and compared in lower case, so " True " also enables the filter.
       bool ignoreVsHostConfig = string.Equals(ConfigurationManager.AppSettings["ignoreVsHostConfig"].Trim().ToLower(), "true");
@@ -448,13 +430,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         if (!ignoreVsHostConfig) {
           return true;
         }
-        bool _arg8;
+        bool isVsHostConfig;
         if (ignoreVsHostConfig) {
-          _arg8 = file.ToLower().EndsWith("vshost.exe.config");
+          isVsHostConfig = file.ToLower().EndsWith("vshost.exe.config");
         } else {
-          _arg8 = false;
+          isVsHostConfig = false;
         }
-        return !_arg8;
+        return !isVsHostConfig;
       }
     }
     [Serializable]

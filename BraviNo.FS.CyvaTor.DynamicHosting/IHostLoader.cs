@@ -8,10 +8,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
   public interface IHostLoader
   {
     /// <summary>
-    /// Loads service artifacts from files in dir that match pattern, searching as opt directs.
+    /// Loads the service artifacts of group groupName from the files in path, searching as
+    /// searchOption directs.
     /// </summary>
-    ILoadResult LoadDir(string dir, string pattern, SearchOption opt);
-    ILoadResult LoadDirWithConfig(string dir, string path, string cfgFilename);
+    ILoadResult LoadDir(string groupName, string path, SearchOption searchOption);
+    ILoadResult LoadDirWithConfig(string groupName, string path, string cfgFilename);
     /// <summary>
     /// Hosts the given artifacts in a named domain rooted at rootDir and returns a service address.
     /// </summary>
