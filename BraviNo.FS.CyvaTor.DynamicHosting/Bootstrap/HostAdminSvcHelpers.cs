@@ -40,9 +40,7 @@ namespace Bootstrap
 
         internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table GetMessageInspectorTable(ServiceContext ctx)
         {
-            var msgInspTblOps = MessageInspectorTableOps.getInstance;
-            
-            return msgInspTblOps.Invoke(Tuple.Create(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value, ctx.RepositoryName));
+            return MessageInspectorTableOps.getInstance.Invoke(Tuple.Create(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value, ctx.RepositoryName));
         }
 
         /// <summary>
@@ -50,7 +48,7 @@ namespace Bootstrap
         /// host in any other state are rejected with different messages. A service with no host
         /// always throws.
         /// </summary>
-        internal static PluginStatus[] LoadHostPlugins(HostAdminSvc x, XmlElement[] plugins, string file, ServiceContext ctx)
+        internal static PluginStatus[] LoadHostPlugins(HostAdminSvc adminSvc, XmlElement[] plugins, string file, ServiceContext ctx)
         {
             FSharpOption<IHostArtifact> hostArtifactOpt =
                 HostCollection.Instance.GetHostOf(
@@ -85,7 +83,7 @@ namespace Bootstrap
                 
                 if (hostExist.ServiceHost.Value.State == CommunicationState.Closed)
                 {
-                    return x.loadPlugins(hostExist.ServiceHost, file, plugins).Item1;
+                    return adminSvc.loadPlugins(hostExist.ServiceHost, file, plugins).Item1;
                 }
             }
             
@@ -107,10 +105,10 @@ namespace Bootstrap
         /// applied to any running host. Only Item2 of the result is kept, paired with the listing's
         /// file.
         /// </summary>
-        internal static Tuple<string, Tuple<string, XmlElement[]>[]> LoadPluginListing(HostAdminSvc x,
+        internal static Tuple<string, Tuple<string, XmlElement[]>[]> LoadPluginListing(HostAdminSvc adminSvc,
             PluginListing p)
         {
-            var result = x.loadPlugins(null, p.File, p.Plugins);
+            var result = adminSvc.loadPlugins(null, p.File, p.Plugins);
             return new Tuple<string, Tuple<string, XmlElement[]>[]>(p.File, result.Item2);
         }
 
@@ -184,7 +182,7 @@ namespace Bootstrap
             var plugins = pBase.Value;
             var plugin = plugins.ServiceHostPlugins.FirstOrDefault();
 
-            var ret = plugin != null ? new
+            var reported = plugin != null ? new
             {
                 AssemblyName = plugin.AssemblyQualifiedName,
                 IsEnabled = plugin.IsEnabled
@@ -194,13 +192,8 @@ namespace Bootstrap
                 IsEnabled = false
             };
 
-            bool pluginEnabled = ret.IsEnabled;
-            string fqName = ret.AssemblyName;
-            
-            PluginStatus plStatus = new PluginStatus(file, fqName, pluginEnabled, false,
+            return new PluginStatus(file, reported.AssemblyName, reported.IsEnabled, false,
                 err);
-
-            return plStatus;
         }
 
         /// <summary>
@@ -215,11 +208,11 @@ namespace Bootstrap
 
         internal class CleanupTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
 
-            internal CleanupTask(HostAdminSvc x)
+            internal CleanupTask(HostAdminSvc adminSvc)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
             }
 
             /// <summary>
@@ -228,20 +221,20 @@ namespace Bootstrap
             /// </summary>
             public override Unit Invoke(Unit unitVar)
             {
-                x.doCleanupTask();
+                adminSvc.doCleanupTask();
                 return null;
             }
         }
 
         internal class UpdateGroupTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
             public string newGroupName;
             public string svcName;
 
-            internal UpdateGroupTask(HostAdminSvc x, string newGroupName, string svcName)
+            internal UpdateGroupTask(HostAdminSvc adminSvc, string newGroupName, string svcName)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
                 this.newGroupName = newGroupName;
                 this.svcName = svcName;
             }
@@ -250,14 +243,14 @@ namespace Bootstrap
             {
                 // _curSvctbl is set only when Setup is given a non-empty dbProvider. Without one,
                 // .Value here has nothing to read.
-                x._curSvctbl.Value.UpdateServiceGroup(newGroupName, svcName, ServiceHostingContext.Instance.Path.Value);
+                adminSvc._curSvctbl.Value.UpdateServiceGroup(newGroupName, svcName, ServiceHostingContext.Instance.Path.Value);
                 return null;
             }
         }
 
         internal class SetupTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
             public string groupName;
             public string adminUrl;
             public string[] svcAssemblyQualfiedNames;
@@ -265,9 +258,9 @@ namespace Bootstrap
             public string dbProvider;
             public string tsqlConString;
 
-            internal SetupTask(HostAdminSvc x, string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
+            internal SetupTask(HostAdminSvc adminSvc, string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
                 this.groupName = groupName;
                 this.adminUrl = adminUrl;
                 this.svcAssemblyQualfiedNames = svcAssemblyQualfiedNames;
@@ -287,24 +280,22 @@ namespace Bootstrap
                 {
                     // Every service in this setup call gets the same group name. Later tasks look
                     // it up through ctx.Type, so a type missing from _groupNames fails there.
-                    x._groupNames[ctx.Type] = groupName;
+                    adminSvc._groupNames[ctx.Type] = groupName;
                 }
                     
                 // SetOnce fields are meant to be assigned a single time. A second Setup relies on
                 // SetOnce's own handling of a repeat call.
-                x._logMgr.SetOnce(new LogManager(dbProvider, tsqlConString));
+                adminSvc._logMgr.SetOnce(new LogManager(dbProvider, tsqlConString));
 
                 // With an empty or null provider, no current-services table is created.
                 if(!String.IsNullOrEmpty(dbProvider))
                 {
-                    var currSvsTblOps = CurrentServiceTableOps.getInstance;
-                
-                    x._curSvctbl.SetOnce(currSvsTblOps.Invoke(Tuple.Create(dbProvider, tsqlConString)));
+                    adminSvc._curSvctbl.SetOnce(CurrentServiceTableOps.getInstance.Invoke(Tuple.Create(dbProvider, tsqlConString)));
                 }
                     
                 // One message-inspector table per service context, in the same order as
                 // ServiceContexts.
-                x._msgInspTables.SetOnce(
+                adminSvc._msgInspTables.SetOnce(
                     ArrayModule.ToList(Array.ConvertAll(ServiceHostingContext.Instance.ServiceContexts.Value, ctx => GetMessageInspectorTable(ctx)))
                 );
                 
@@ -315,13 +306,13 @@ namespace Bootstrap
 
         internal class LoadAllPluginsTask : FSharpFunc<Unit, PluginStatus[]>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
             public string file;
             public XmlElement[] plugins;
 
-            internal LoadAllPluginsTask(HostAdminSvc x, string file, XmlElement[] plugins)
+            internal LoadAllPluginsTask(HostAdminSvc adminSvc, string file, XmlElement[] plugins)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
                 this.file = file;
                 this.plugins = plugins;
             }
@@ -334,18 +325,18 @@ namespace Bootstrap
             {
                 PluginStatus[][] statuses = Array.ConvertAll(
                     ServiceHostingContext.Instance.ServiceContexts.Value,
-                    ctx => LoadHostPlugins(x, plugins, file, ctx));
+                    ctx => LoadHostPlugins(adminSvc, plugins, file, ctx));
                 return ArrayModule.Concat(statuses);
             }
         }
 
         internal class ServiceDetailsBuilder : FSharpFunc<ServiceContext, FSharpOption<ServiceDetails>>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
 
-            internal ServiceDetailsBuilder(HostAdminSvc x)
+            internal ServiceDetailsBuilder(HostAdminSvc adminSvc)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
             }
 
             /// <summary>
@@ -366,7 +357,7 @@ namespace Bootstrap
                 // Endpoints are read from the live host description, so they reflect what the host
                 // actually exposes, not the configuration.
                 var endpoints = Array.ConvertAll(host.ServiceHost.Value.Description.Endpoints.ToArray(), ep => CreateEndPoint(ep));
-                var loadedPlugins = x.getAllLoadedPlugins();
+                var loadedPlugins = adminSvc.getAllLoadedPlugins();
                 // The parsed parts are indexed by "Type" and "Version" below, so both keys must be
                 // present.
                 var assemblyParts = Utils.parseAssemblyQualifiedName(ctx.AssemblyQualifiedName);
@@ -376,7 +367,7 @@ namespace Bootstrap
                 return FSharpOption<ServiceDetails>.Some(
                     new ServiceDetails(
                         host.ServiceHost.Value.Description.Namespace, 
-                        x._groupNames[ctx.Type], 
+                        adminSvc._groupNames[ctx.Type], 
                         endpoints, 
                         StateOps.convertCommState(host.ServiceHost.Value.State), 
                         ServiceHostingContext.Instance.Path.Value, 
@@ -421,9 +412,9 @@ namespace Bootstrap
             public override Unit Invoke(Unit unitVar)
             {
                 // Hosts are stopped one at a time, in ServiceContexts order.
-                foreach (var svcCtxTemp in ServiceHostingContext.Instance.ServiceContexts.Value)
+                foreach (var svcCtx in ServiceHostingContext.Instance.ServiceContexts.Value)
                 {
-                    HostCollection.StopServiceHost(svcCtxTemp.AssemblyQualifiedName, ServiceHostingContext.Instance.Path.Value);
+                    HostCollection.StopServiceHost(svcCtx.AssemblyQualifiedName, ServiceHostingContext.Instance.Path.Value);
                 }
                 return null;
             }
@@ -497,17 +488,17 @@ namespace Bootstrap
 
         internal class StartServiceHostTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
             public Tuple<string, Tuple<string, XmlElement[]>[]>[] validPlugins;
             public IProcessCredentials processCredentials;
-            public ServiceContext svcCtxTemp;
+            public ServiceContext svcCtx;
 
-            internal StartServiceHostTask(HostAdminSvc x, Tuple<string, Tuple<string, XmlElement[]>[]>[] validPlugins, IProcessCredentials processCredentials, ServiceContext svcCtxTemp)
+            internal StartServiceHostTask(HostAdminSvc adminSvc, Tuple<string, Tuple<string, XmlElement[]>[]>[] validPlugins, IProcessCredentials processCredentials, ServiceContext svcCtx)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
                 this.validPlugins = validPlugins;
                 this.processCredentials = processCredentials;
-                this.svcCtxTemp = svcCtxTemp;
+                this.svcCtx = svcCtx;
             }
 
             /// <summary>
@@ -516,7 +507,7 @@ namespace Bootstrap
             /// </summary>
             public override Unit Invoke(Unit unitVar)
             {
-                var fqName = svcCtxTemp.AssemblyQualifiedName;
+                var fqName = svcCtx.AssemblyQualifiedName;
 
                 var pluginsPerFile = Array.ConvertAll(validPlugins, plugin => SelectPluginElements(fqName, plugin.Item1, plugin.Item2));
 
@@ -525,9 +516,9 @@ namespace Bootstrap
                 // The group name is looked up by type. It must have been stored by SetupTask
                 // before this runs.
                 HostCollection.StartServiceHost(
-                    svcCtxTemp, 
+                    svcCtx, 
                     processCredentials, 
-                    x._groupNames[svcCtxTemp.Type], 
+                    adminSvc._groupNames[svcCtx.Type], 
                     ServiceHostingContext.Instance.Path.Value, 
                     ServiceHostingContext.Instance.AdminUrl.Value, 
                     pluginsToLoad
@@ -538,34 +529,33 @@ namespace Bootstrap
 
         internal class AddTableNameTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
-            public ServiceContext svcCtxTemp;
+            public HostAdminSvc adminSvc;
+            public ServiceContext svcCtx;
 
-            internal AddTableNameTask(HostAdminSvc x, ServiceContext svcCtxTemp)
+            internal AddTableNameTask(HostAdminSvc adminSvc, ServiceContext svcCtx)
             {
-                this.x = x;
-                this.svcCtxTemp = svcCtxTemp;
+                this.adminSvc = adminSvc;
+                this.svcCtx = svcCtx;
             }
 
             public override Unit Invoke(Unit unitVar)
             {
                 // The repository name is added to processStatMon.tableNames. This task is queued
                 // right after this context's start task.
-                var ht = x.processStatMon;
-                ht.tableNames.Add(svcCtxTemp.RepositoryName);
+                adminSvc.processStatMon.tableNames.Add(svcCtx.RepositoryName);
                 return null;
             }
         }
 
         internal class LoadPluginsTask : FSharpFunc<Unit, Unit>
         {
-            public HostAdminSvc x;
+            public HostAdminSvc adminSvc;
             public ProcessCredentials cred;
             public PluginListing[] allPlugins;
 
-            internal LoadPluginsTask(HostAdminSvc x, ProcessCredentials cred, PluginListing[] allPlugins)
+            internal LoadPluginsTask(HostAdminSvc adminSvc, ProcessCredentials cred, PluginListing[] allPlugins)
             {
-                this.x = x;
+                this.adminSvc = adminSvc;
                 this.cred = cred;
                 this.allPlugins = allPlugins;
             }
@@ -577,25 +567,25 @@ namespace Bootstrap
             public override Unit Invoke(Unit unitVar)
             {
                 var filter = new NonEmptyPluginFilter();
-                var valResults = Array.ConvertAll(allPlugins, plugin => LoadPluginListing(x, plugin));
+                var valResults = Array.ConvertAll(allPlugins, plugin => LoadPluginListing(adminSvc, plugin));
                 var validPlugins = ArrayModule.Choose(filter, valResults);
                 var processCredentials = WrapCredentials(cred);
 
                 // The queue is sized to the number of service contexts and started before any task
                 // is added. Each context then adds two tasks: start its host, then record its
                 // table name.
-                IQueuedTasks t = QueuedTasks.queue(ServiceHostingContext.Instance.ServiceContexts.Value.Length, false);
-                t.Start();
+                IQueuedTasks tasks = QueuedTasks.queue(ServiceHostingContext.Instance.ServiceContexts.Value.Length, false);
+                tasks.Start();
                 
-                foreach (var svcCtxTemp in ServiceHostingContext.Instance.ServiceContexts.Value)
+                foreach (var svcCtx in ServiceHostingContext.Instance.ServiceContexts.Value)
                 {
-                    FSharpFunc<Unit, Unit> hostCall = new StartServiceHostTask(x, validPlugins, processCredentials, svcCtxTemp);
-                    t.AddTask(FSharpOption<FSharpFunc<Unit, Unit>>.Some(hostCall));
-                    FSharpFunc<Unit, Unit> addTableAction = new AddTableNameTask(x, svcCtxTemp);
-                    t.AddTask(FSharpOption<FSharpFunc<Unit, Unit>>.Some(addTableAction));
+                    FSharpFunc<Unit, Unit> hostCall = new StartServiceHostTask(adminSvc, validPlugins, processCredentials, svcCtx);
+                    tasks.AddTask(FSharpOption<FSharpFunc<Unit, Unit>>.Some(hostCall));
+                    FSharpFunc<Unit, Unit> addTableAction = new AddTableNameTask(adminSvc, svcCtx);
+                    tasks.AddTask(FSharpOption<FSharpFunc<Unit, Unit>>.Some(addTableAction));
                 }
                 // Shutdown is called only after every task has been queued.
-                t.Shutdown(true);
+                tasks.Shutdown(true);
                 return null;
             }
         }
@@ -635,12 +625,12 @@ namespace Bootstrap
             public override bool Invoke(Tuple<bool, string, FSharpOption<Plugins>> tupledArg)
             {
                 bool success = tupledArg.Item1;
-                FSharpOption<Plugins> ret = tupledArg.Item3;
+                FSharpOption<Plugins> plugins = tupledArg.Item3;
 
-                var fPugin = ret != null ? ret.Value.ServiceHostPlugins.FirstOrDefault() : null;
+                var firstPlugin = plugins != null ? plugins.Value.ServiceHostPlugins.FirstOrDefault() : null;
                 
-                return success && ret != null 
-                && fPugin != null && fPugin.IsEnabled;
+                return success && plugins != null 
+                && firstPlugin != null && firstPlugin.IsEnabled;
             }
         }
 
