@@ -30,8 +30,8 @@ namespace Bootstrap {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static int SharedCounter;
 
-        internal static void DeleteProcessLogs(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll x, int pid) {
-            x.logMgr.Value.logTable.DeleteLogsByHostProcessId(pid);
+        internal static void DeleteProcessLogs(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll adminSvc, int pid) {
+            adminSvc.logMgr.Value.logTable.DeleteLogsByHostProcessId(pid);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Bootstrap {
         /// from the host itself and may not be reachable after it stops. The kill then makes sure
         /// the process ends even if Stop left it running.
         /// </summary>
-        internal static void StopHostedService(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll x, Uri uri, Uri url, string svc, string path, Unit unitVar0) {
+        internal static void StopHostedService(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll adminSvc, Uri uri, Uri url, string svc, string path, Unit unitVar0) {
             IHostAdmin iHostAdmin = HostAdminSvcOps.client(url.ToString());
             // If the host returns no details, First throws before Stop is ever called. A process
             // that has already exited, such as one that Stop ended, is not killed.
@@ -53,7 +53,7 @@ namespace Bootstrap {
             // The removal key must match the stored tuple by value (Tuple equality) for uri, svc
             // and path. If it does not match exactly, Remove does nothing and returns false.
             var tuple = new Tuple<Uri, string, string>(uri, svc, path);
-            bool flag = x._hostedServices.Remove(tuple);
+            adminSvc._hostedServices.Remove(tuple);
         }
 
         /// <summary>
@@ -70,13 +70,9 @@ namespace Bootstrap {
         internal static bool ProcessExists(int procId) {
             bool flag;
             try {
-                Process process = Process.GetProcessById(procId);
+                Process.GetProcessById(procId);
                 flag = true;
-            } catch (Exception ex) {
-                // Non-CLS exceptions are unwrapped here so that every kind of throw is treated the
-                // same way, as "no such process".
-                object obj = ((ex is RuntimeWrappedException) ? ((RuntimeWrappedException)ex).WrappedException : ex);
-                Exception item = (Exception)obj;
+            } catch (Exception) {
                 flag = false;
             }
             return flag;
@@ -192,16 +188,14 @@ namespace Bootstrap {
             /// </summary>
             override public PluginListing Invoke(string file) {
                 XmlElement[] contents;
-                XmlElement[] array;
-                PluginXmlData[] array2 = ArrayModule.Filter<PluginXmlData>(new PluginFileMatcher(file), plugs);
-                if (array2 == null) {
+                PluginXmlData[] fileEntries = ArrayModule.Filter<PluginXmlData>(new PluginFileMatcher(file), plugs);
+                if (fileEntries == null) {
                     throw new ArgumentNullException("array");
                 }
-                array = new XmlElement[array2.Length];
-                for (int i = 0; i < array2.Length; i++) {
-                    array[i] = array2[i].Content;
+                contents = new XmlElement[fileEntries.Length];
+                for (int i = 0; i < fileEntries.Length; i++) {
+                    contents[i] = fileEntries[i].Content;
                 }
-                contents = array;
                 return new PluginListing(file, contents, false);
             }
 
@@ -221,10 +215,8 @@ namespace Bootstrap {
             /// here and reaches the caller.
             /// </summary>
             override public bool Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
-                IHostAdmin admin = HostAdminSvcOps.client(item.ToString());
+                Uri adminUri = tupledArg.Item1;
+                IHostAdmin admin = HostAdminSvcOps.client(adminUri.ToString());
                 ServiceDetails[] details = admin.GetDetails();
                 ServiceDetails serviceDetails = Enumerable.FirstOrDefault<ServiceDetails>(details);
                 // FirstOrDefault gives null for an empty array, and that is treated as no match.
@@ -256,17 +248,17 @@ namespace Bootstrap {
             /// so a null path on a non-matching entry is never lowercased.
             /// </summary>
             override public bool Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
+                Uri entryUri = tupledArg.Item1;
+                string entrySvcType = tupledArg.Item2;
+                string entryPath = tupledArg.Item3;
                 bool flag;
-                if (string.Equals(item.ToString(), adminUrl)) {
-                    flag = string.Equals(item2, svcType);
+                if (string.Equals(entryUri.ToString(), adminUrl)) {
+                    flag = string.Equals(entrySvcType, svcType);
                 } else {
                     flag = false;
                 }
                 if (flag) {
-                    return string.Equals(item3.ToLowerInvariant(), path.ToLowerInvariant());
+                    return string.Equals(entryPath.ToLowerInvariant(), path.ToLowerInvariant());
                 }
                 return false;
             }
@@ -356,31 +348,29 @@ namespace Bootstrap {
             /// WithFile.
             /// </summary>
             override public PluginStatus[] Invoke(Tuple<string, System.Collections.Generic.IEnumerable<PluginXmlData>> tupledArg) {
-                string item = tupledArg.Item1;
-                System.Collections.Generic.IEnumerable<PluginXmlData> item2 = tupledArg.Item2;
-                IHostAdmin iHostAdmin = client;
-                string file = item;
-                PluginStatus[] array;
-                XmlElement[] array2;
-                PluginXmlData[] array3 = SeqModule.ToArray<PluginXmlData>(item2);
-                if (array3 == null) {
+                string file = tupledArg.Item1;
+                System.Collections.Generic.IEnumerable<PluginXmlData> entries = tupledArg.Item2;
+                PluginStatus[] statuses;
+                XmlElement[] contents;
+                PluginXmlData[] entryArray = SeqModule.ToArray<PluginXmlData>(entries);
+                if (entryArray == null) {
                     throw new ArgumentNullException("array");
                 }
-                array2 = new XmlElement[array3.Length];
-                for (int i = 0; i < array3.Length; i++) {
-                    array2[i] = array3[i].Content;
+                contents = new XmlElement[entryArray.Length];
+                for (int i = 0; i < entryArray.Length; i++) {
+                    contents[i] = entryArray[i].Content;
                 }
-                array = iHostAdmin.LoadPlugins(file, array2);
+                statuses = client.LoadPlugins(file, contents);
                 // A null result from the host is reported as an ArgumentNullException, not as an
                 // empty result.
-                if (array == null) {
+                if (statuses == null) {
                     throw new ArgumentNullException("array");
                 }
-                PluginStatus[] array6 = new PluginStatus[array.Length];
-                for (int i = 0; i < array.Length; i++) {
-                    array6[i] = WithFile(item, array[i]);
+                PluginStatus[] stamped = new PluginStatus[statuses.Length];
+                for (int i = 0; i < statuses.Length; i++) {
+                    stamped[i] = WithFile(file, statuses[i]);
                 }
-                return array6;
+                return stamped;
             }
 
         }
@@ -458,10 +448,8 @@ namespace Bootstrap {
             /// to procID. Otherwise it returns None (null). Empty details make First throw.
             /// </summary>
             override public FSharpOption<LogEntry[]> Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
-                IHostAdmin admin = HostAdminSvcOps.client(item.ToString());
+                Uri adminUri = tupledArg.Item1;
+                IHostAdmin admin = HostAdminSvcOps.client(adminUri.ToString());
                 ServiceDetails[] details = admin.GetDetails();
                 if (Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID == procID) {
                     return FSharpOption<LogEntry[]>.Some(admin.GetAll(Enumerable.First<ServiceDetails>(details).ProcessEnvironment.ProcessID));
@@ -483,12 +471,11 @@ namespace Bootstrap {
             }
 
             override public bool Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
+                Uri entryUri = tupledArg.Item1;
+                string entrySvc = tupledArg.Item2;
                 // URIs are compared ignoring case through ToString.
-                if (string.Equals(item.ToString().ToLowerInvariant(), uri.ToString().ToLowerInvariant())) {
-                    return svcfilter.Invoke(item2);
+                if (string.Equals(entryUri.ToString().ToLowerInvariant(), uri.ToString().ToLowerInvariant())) {
+                    return svcfilter.Invoke(entrySvc);
                 }
                 return false;
             }
@@ -537,11 +524,10 @@ namespace Bootstrap {
             /// after trimming surrounding whitespace, with case kept.
             /// </summary>
             override public bool Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
-                if (string.Equals(item2, svcType)) {
-                    return string.Equals(item3.Trim(), path.Trim());
+                string entrySvcType = tupledArg.Item2;
+                string entryPath = tupledArg.Item3;
+                if (string.Equals(entrySvcType, svcType)) {
+                    return string.Equals(entryPath.Trim(), path.Trim());
                 }
                 return false;
             }
@@ -576,11 +562,11 @@ namespace Bootstrap {
             public System.Collections.Generic.List<int> toBeRemoved;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll @this;
+            public global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll adminSvc;
 
-            internal HostedServiceLookup(System.Collections.Generic.List<int> toBeRemoved, global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll @this) {
+            internal HostedServiceLookup(System.Collections.Generic.List<int> toBeRemoved, global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll adminSvc) {
                 this.toBeRemoved = toBeRemoved;
-                this.@this = @this;
+                this.adminSvc = adminSvc;
             }
 
             /// <summary>
@@ -588,68 +574,60 @@ namespace Bootstrap {
             /// adds to toBeRemoved as a side effect when the host cannot be reached.
             /// </summary>
             override public FSharpOption<HostedServiceDetails> Invoke(Tuple<Uri, string, string> tupledArg) {
-                Uri item = tupledArg.Item1;
-                string item2 = tupledArg.Item2;
-                string item3 = tupledArg.Item3;
-                FSharpOption<HostedServiceDetails> some;
+                Uri adminUri = tupledArg.Item1;
+                string svcType = tupledArg.Item2;
+                string path = tupledArg.Item3;
+                FSharpOption<HostedServiceDetails> found;
                 try {
-                    IHostAdmin admin = HostAdminSvcOps.client(item.ToString());
+                    IHostAdmin admin = HostAdminSvcOps.client(adminUri.ToString());
                     // A host is reported only if one of its details matches both the service name
                     // and the path exactly, case included. A reachable host with no such match
                     // also yields None, but it is not queued for removal.
-                    FSharpOption<ServiceDetails> first = ArrayModule.TryFind<ServiceDetails>(new ServiceDetailsMatcher(item2, item3), admin.GetDetails());
+                    FSharpOption<ServiceDetails> first = ArrayModule.TryFind<ServiceDetails>(new ServiceDetailsMatcher(svcType, path), admin.GetDetails());
                     if (first != null) {
-                        some = FSharpOption<HostedServiceDetails>.Some(new HostedServiceDetails(item.ToString(), first.Value));
+                        found = FSharpOption<HostedServiceDetails>.Some(new HostedServiceDetails(adminUri.ToString(), first.Value));
                     } else {
-                        some = null;
+                        found = null;
                     }
-                } catch (Exception ex) {
+                } catch (Exception) {
                     // A failed call to the host's admin endpoint lands here, and that host is then
-                    // treated as unreachable. Non-CLS throws come wrapped in
-                    // RuntimeWrappedException, so they are unwrapped first; the result is not used
-                    // further.
-                    object obj = (ex is RuntimeWrappedException) ? ((RuntimeWrappedException)ex).WrappedException : ex;
-                    Exception item4 = (Exception)obj;
+                    // treated as unreachable.
                     FSharpOption<int> indexById;
                     // This entry itself is recorded, by its position in _hostedServices. The
                     // caller must remove these indices after enumeration finishes, because
                     // changing the collection while Choose walks it would break the walk. The
                     // indices are only valid until _hostedServices changes.
-                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(t => t.Equals(tupledArg)), this.@this._hostedServices);
+                    indexById = SeqModule.TryFindIndex<Tuple<Uri, string, string>>(FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(t => t.Equals(tupledArg)), this.adminSvc._hostedServices);
                     if (indexById != null) {
                         toBeRemoved.Add(indexById.Value);
                     }
                     // An unreachable host produces no entry, so the output array can be shorter
                     // than _hostedServices.
-                    some = null;
+                    found = null;
                 }
-                return some;
+                return found;
             }
 
         }
         #endregion
 
         static HostAdminHelpers() {
-            string text;
             // The pipe address is built from the machine name and the adminUrlFragment app
             // setting, followed by a fixed identifier. If the setting is absent, Format inserts
             // nothing.
-            text = string.Format("net.pipe://{0}{1}/0D11DDDB-F1C6-45DD-BB22-D8EE0AA05223", (object)Environment.MachineName, (object)ConfigurationManager.AppSettings["adminUrlFragment"]);
-            AdminPipeAddress = text;
-            string text2;
-            text2 = string.Format("{0}/{1}", (object)HostAdminSvcAllOps.baseUrl, (object)"HostAdmin");
-            HostAdminUrl = text2;
+            AdminPipeAddress = string.Format("net.pipe://{0}{1}/0D11DDDB-F1C6-45DD-BB22-D8EE0AA05223", Environment.MachineName, ConfigurationManager.AppSettings["adminUrlFragment"]);
+            HostAdminUrl = string.Format("{0}/{1}", HostAdminSvcAllOps.baseUrl, "HostAdmin");
         }
         /// <summary>
         /// Collects details for every reachable hosted service. Entries that failed are returned
         /// through toBeRemoved as indices into _hostedServices.
         /// </summary>
-        internal static HostedServiceDetails[] GetHostedServiceDetails(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll @this, System.Collections.Generic.List<int> toBeRemoved) {
-            var hostedServices = @this._hostedServices;
+        internal static HostedServiceDetails[] GetHostedServiceDetails(global::BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAll adminSvc, System.Collections.Generic.List<int> toBeRemoved) {
+            var hostedServices = adminSvc._hostedServices;
             // Each hosted service is queried in turn through HostedServiceLookup, which appends
             // unreachable entries to toBeRemoved. The caller owns that list and should act on it
             // only after this returns.
-            return SeqModule.ToArray<HostedServiceDetails>(SeqModule.Choose<Tuple<Uri, string, string>, HostedServiceDetails>(new HostedServiceLookup(toBeRemoved, @this), hostedServices));
+            return SeqModule.ToArray<HostedServiceDetails>(SeqModule.Choose<Tuple<Uri, string, string>, HostedServiceDetails>(new HostedServiceLookup(toBeRemoved, adminSvc), hostedServices));
         }
     }
 }
