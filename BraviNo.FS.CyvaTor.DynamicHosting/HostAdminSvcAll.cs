@@ -102,14 +102,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 string svcName,
                 Tuple<string, Config.Plugins>[] validplugins)
         {
-            FSharpOption<Tuple<Uri, string, string>> tri = tryGetSvc(uriOfSvc, svcName);
-            return tri == null
+            FSharpOption<Tuple<Uri, string, string>> foundSvc = tryGetSvc(uriOfSvc, svcName);
+            return foundSvc == null
                 ? new Tuple<Config.Plugins, string, string>[] { }
                 : validplugins.Select(
                     plugin => new Tuple<Config.Plugins, string, string>(
                         plugin.Item2,
                         plugin.Item1,
-                        tri.Value.Item2)).ToArray();
+                        foundSvc.Value.Item2)).ToArray();
         }
 
         public HostAdminSvcAll()
@@ -202,11 +202,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         
         void IHostAdminAllOperations.Stop(Uri uri, string svcName)
         {
-            FSharpOption<Tuple<Uri, string, string>> tri = tryGetSvc(uri, svcName);
-            if (null == tri)
+            FSharpOption<Tuple<Uri, string, string>> foundSvc = tryGetSvc(uri, svcName);
+            if (null == foundSvc)
                 return;
-            Uri admin = tri.Value.Item1;
-            string svcAssemblyQualifieldName = tri.Value.Item2;
+            Uri admin = foundSvc.Value.Item1;
+            string svcAssemblyQualifieldName = foundSvc.Value.Item2;
             IHostAdmin client = HostAdminSvcOps.client(admin.ToString());
 
             for (int i = 1; i < 31; i++)
@@ -235,11 +235,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         void IHostAdminAllOperations.Start(Uri uri, string svcName)
         {
-            FSharpOption<Tuple<Uri, string, string>> tri = tryGetSvc(uri, svcName);
-            if (null == tri)
+            FSharpOption<Tuple<Uri, string, string>> foundSvc = tryGetSvc(uri, svcName);
+            if (null == foundSvc)
                 return;
-            Uri admin = tri.Value.Item1;
-            string svcFQName= tri.Value.Item2;
+            Uri admin = foundSvc.Value.Item1;
+            string svcFQName= foundSvc.Value.Item2;
             
             PluginXmlData[] plugins = PluginXmlDataOps.createFrom(
                 getPluginsForSvc(
@@ -282,12 +282,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         void IHostAdminAllOperations.Kill(Uri uri)
         {
-            FSharpOption<Tuple<Uri, string, string>> tri = tryGetSvcByUri(uri);
-            if (null == tri)
+            FSharpOption<Tuple<Uri, string, string>> foundSvc = tryGetSvcByUri(uri);
+            if (null == foundSvc)
                 return;
-            Uri admin = tri.Value.Item1;
-            string serviceQualifiedName = tri.Value.Item2;
-            string groupName = tri.Value.Item3;
+            Uri admin = foundSvc.Value.Item1;
+            string serviceQualifiedName = foundSvc.Value.Item2;
+            string groupName = foundSvc.Value.Item3;
             try
             {
                 HostAdminHelpers.StopHostedService(this, uri, admin, serviceQualifiedName, groupName, null);
@@ -303,7 +303,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             {
                 FSharpOption<int> hostFoundIdx = TryFindIndex(
                     FSharpFunc<Tuple<Uri, string, string>, bool>.FromConverter(
-                        _ => { try { return HostAdminSvcOps.client(_.Item1.ToString()).GetDetails().First().ProcessEnvironment.ProcessID == pid; } catch (Exception) { return false; } }), _hostedServices);
+                        entry => { try { return HostAdminSvcOps.client(entry.Item1.ToString()).GetDetails().First().ProcessEnvironment.ProcessID == pid; } catch (Exception) { return false; } }), _hostedServices);
                 if (null != hostFoundIdx)
                 {
                     try
@@ -392,17 +392,17 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
 
             var pluginListings  =
-                plugins.Select(_ => _.Name).Distinct()
+                plugins.Select(plugin => plugin.Name).Distinct()
                 .Select(
-                    __ => new Tuple<string, System.Collections.Generic.IEnumerable<PluginXmlData>>(
-                        __, 
+                    name => new Tuple<string, System.Collections.Generic.IEnumerable<PluginXmlData>>(
+                        name, 
                         plugins.Where(
-                            p => string.Equals(p.Name, __))));
+                            p => string.Equals(p.Name, name))));
 
             if (plugins.Length > 0)
             {
                 var client = HostAdminSvcOps.client(uri.ToString());
-                return pluginListings.Select(_ => new HostAdminHelpers.PluginLoader(client).Invoke(Tuple.Create(_.Item1, _.Item2))).SelectMany(_ => _).ToArray();
+                return pluginListings.Select(listing => new HostAdminHelpers.PluginLoader(client).Invoke(Tuple.Create(listing.Item1, listing.Item2))).SelectMany(statuses => statuses).ToArray();
             }
             else
             {
