@@ -42,7 +42,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// not connect and does not fail on a bad address; errors surface on the first call.
     /// </summary>
     public static IHostAdminAll client(string adminUrl) {
-      return new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.AdminClient(adminUrl);
+      return new AdminClient(adminUrl);
     }
     
     /// <summary>
@@ -51,15 +51,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// </summary>
     public static bool isAdminSvcAllRunning() {
       try {
-        IHostAdminAll proxy;
-        proxy = BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.client(HostAdminSvcAllOps.url);
-        int x;
-        x = proxy.Ping();
+        IHostAdminAll proxy = client(HostAdminSvcAllOps.url);
+        proxy.Ping();
         return true;
-      } catch(Exception _arg5) {
-        Exception exn;
-        exn = _arg5;
-        Logger.logWarn(string.Format("AdminHostSvcAll is not running. {0}", ((object)exn).ToString()));
+      } catch(Exception exn) {
+        Logger.logWarn(string.Format("AdminHostSvcAll is not running. {0}", exn.ToString()));
         return false;
       }
     }
@@ -70,8 +66,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// thread for the whole wait.
     /// </summary>
     public static ServiceDetails[] tryGetSvcDetails(IHostAdminAll proxy, Uri uri) {
-      FSharpRef<FSharpOption<ServiceDetails[]>> found;
-      found = new FSharpRef<FSharpOption<ServiceDetails[]>>(null);
+      FSharpRef<FSharpOption<ServiceDetails[]>> found = new FSharpRef<FSharpOption<ServiceDetails[]>>(null);
       // Up to 60 attempts, each failed one followed by a 2 s sleep, so the wait is about 120 s,
       // not the 60 s the error message says. Once a result is found, the remaining iterations do
       // nothing but test the null check.
@@ -82,13 +77,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
             // A successful call ends the retries even if it returns an empty array. Only an
             // exception counts as failure.
             found.contents = FSharpOption<ServiceDetails[]>.Some(proxy.GetDetails(uri));
-          } catch(Exception _arg6) {
-            Exception exn;
-            exn = _arg6;
+          } catch(Exception exn) {
             // Resetting to None keeps the loop retrying. A partial result never survives a failed
             // call.
             found.contents = null;
-            Logger.logWarn((("tryGetDetailsFailed with " + ((object)exn).ToString())));
+            Logger.logWarn("tryGetDetailsFailed with " + exn.ToString());
             Thread.Sleep(2000);
           }
         }
@@ -109,13 +102,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static Uri startAdminSvcAllHost() {
-      Uri uri;
-      uri = new Uri(HostAdminSvcAllOps.url);
+      Uri uri = new Uri(HostAdminSvcAllOps.url);
       if (HostAdminSvcAllOps.isAdminSvcAllRunning() == false) {
-        ServiceHost host;
         // The base address is the pipe address. The contract endpoint below uses the full admin
         // url, and "mex" is resolved relative to the base.
-        host = new ServiceHost(typeof(HostAdminSvcAll), new Uri[] { new Uri(HostAdminSvcAllOps.baseUrl) });
+        ServiceHost host = new ServiceHost(typeof(HostAdminSvcAll), new Uri[] { new Uri(HostAdminSvcAllOps.baseUrl) });
         host.Description.Behaviors.Add(WCFUtils.metadataBehavior(HostAdminSvcAllOps.baseUrl));
         // Find returns the ServiceDebugBehavior that ServiceHost adds by default. Turning on
         // exception details lets clients see server-side faults.
@@ -124,17 +115,16 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
         // The metadata exchange endpoint uses a named-pipe mex binding to match the service's pipe
         // transport.
         host.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexNamedPipeBinding(), "mex");
-        Tuple<bool, ServiceHost, FSharpOption<Exception>> result;
-        result = BraviNoServiceHostOps.openServiceHost(host);
+        Tuple<bool, ServiceHost, FSharpOption<Exception>> result = BraviNoServiceHostOps.openServiceHost(host);
         // When open fails, Item3 is expected to hold the exception. It is logged and then
         // rethrown, so the caller never receives a half-opened host.
         if (result.Item1 == false) {
-          Logger.logError(((object)result.Item3.Value).ToString());
+          Logger.logError(result.Item3.Value.ToString());
           throw result.Item3.Value;
         }
         // This is reached only after a successful open. The host object is not kept anywhere in
         // this class.
-        Logger.logInfo(("HostAdminSvcAll started: " + HostAdminSvcAllOps.baseUrl));
+        Logger.logInfo("HostAdminSvcAll started: " + HostAdminSvcAllOps.baseUrl);
         return uri;
       }
       return uri;
@@ -512,21 +502,18 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       }
       
       public void Cleanup(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.CleanupCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new CleanupCall(uri), factory);
       }
       
       public void ChangeGroup(Uri uri, string svcAssmQualified, string newGroupName) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.ChangeGroupCall(uri, svcAssmQualified, newGroupName), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new ChangeGroupCall(uri, svcAssmQualified, newGroupName), factory);
       }
       
       public void Setup(string provName, string tsqlConString) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupCall(provName, tsqlConString), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new SetupCall(provName, tsqlConString), factory);
       }
       
       /// <summary>
@@ -535,17 +522,17 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// </summary>
       public void SetupService(string groupName, string adminUrl, string[] svcAssemblyQualifedNames, string path, string provName, string tsqlConString) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.SetupServiceCall(groupName, adminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString), factory);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new SetupServiceCall(groupName, adminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString), factory);
       }
       
       public PluginXmlData[] GetPluginsOfService(Uri uri, string svcName) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, PluginXmlData[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetPluginsOfServiceCall(uri, svcName), factory);
+        return WCFUtils.execProxy<IHostAdminAll, PluginXmlData[]>(new GetPluginsOfServiceCall(uri, svcName), factory);
       }
       
       public ProcessEnvironment GetAdminEnvironment() {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, ProcessEnvironment>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAdminEnvironmentCall(), factory);
+        return WCFUtils.execProxy<IHostAdminAll, ProcessEnvironment>(new GetAdminEnvironmentCall(), factory);
       }
       
       /// <summary>
@@ -554,37 +541,32 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// </summary>
       public ServiceDetails[] GetDetails(Uri uri) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, ServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetDetailsCall(uri), factory);
+        return WCFUtils.execProxy<IHostAdminAll, ServiceDetails[]>(new GetDetailsCall(uri), factory);
       }
       
       public void Stop(Uri uri, string svcName) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StopCall(uri, svcName), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new StopCall(uri, svcName), factory);
       }
       
       public void Start(Uri uri, string svcName) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.StartCall(uri, svcName), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new StartCall(uri, svcName), factory);
       }
       
       public PluginStatus[] LoadPlugins(Uri uri, string svcName) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, PluginStatus[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadPluginsCall(uri, svcName), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, PluginStatus[]>(new LoadPluginsCall(uri, svcName), factory);
       }
       
       public void Kill(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new KillCall(uri), factory);
       }
       
       public void KillByPID(int[] pids) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.KillByPidCall(pids), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new KillByPidCall(pids), factory);
       }
       
       /// <summary>
@@ -592,9 +574,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// travels as data.
       /// </summary>
       public void AddService(string adminUrl, string svcType, string path) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.AddServiceCall(adminUrl, svcType, path), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new AddServiceCall(adminUrl, svcType, path), factory);
       }
       
       /// <summary>
@@ -602,69 +583,58 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// cannot be reached.
       /// </summary>
       public int Ping() {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.PingCall(), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, int>(new PingCall(), factory);
       }
       
       public LoadResult LoadDirWithConfig(string groupName, string path, string cfgFileName) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirWithConfigCall(groupName, path, cfgFileName), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new LoadDirWithConfigCall(groupName, path, cfgFileName), factory);
       }
       
       public LoadResult LoadDir(string groupName, string path, SearchOption searchOption) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.LoadDirCall(groupName, path, searchOption), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LoadResult>(new LoadDirCall(groupName, path, searchOption), factory);
       }
       
       public HostedServiceDetails[] GetAllHostedServices() {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, HostedServiceDetails[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllHostedServicesCall(), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, HostedServiceDetails[]>(new GetAllHostedServicesCall(), factory);
       }
       
       public Uri HostService(string domainName, string path, HostArtifact[] artifact) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, Uri>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.HostServiceCall(domainName, path, artifact), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, Uri>(new HostServiceCall(domainName, path, artifact), factory);
       }
       
       public int GetProcessID(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, int>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetProcessIdCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, int>(new GetProcessIdCall(uri), factory);
       }
       
       public void DeleteAll(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.DeleteAllCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new DeleteAllCall(uri), factory);
       }
       
       public LogEntry[] GetAllLogs(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new GetAllLogsCall(uri), factory);
       }
       
       public LogEntry[] GetAllLogsByProcessId(int procId) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetAllLogsByProcessIdCall(procId), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new GetAllLogsByProcessIdCall(procId), factory);
       }
       
       public LogEntry[] GetErrors(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetErrorsCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new GetErrorsCall(uri), factory);
       }
       
       public LogEntry[] GetWarnings(Uri uri) {
-        ChannelFactory<IHostAdminAll> factory;
-        factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new BraviNo.FS.CyvaTor.DynamicHosting.HostAdminSvcAllOps.GetWarningsCall(uri), factory);
+        ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
+        return WCFUtils.execProxy<IHostAdminAll, LogEntry[]>(new GetWarningsCall(uri), factory);
       }
     }
   }

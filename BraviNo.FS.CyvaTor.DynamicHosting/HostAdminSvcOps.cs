@@ -49,14 +49,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // The name is a relative address, so WCF resolves it against the base address given to
             // the constructor. The returned string rebuilds that same address with a "/"
             // separator.
-            var endpoint = svcHost.AddServiceEndpoint(typeof(CyvaTor.Interfaces.IHostAdmin), WCFUtils.netnamedPipeBinding, name);
+            svcHost.AddServiceEndpoint(typeof(CyvaTor.Interfaces.IHostAdmin), WCFUtils.netnamedPipeBinding, name);
             // Add mex endpoint
-            endpoint = svcHost.AddServiceEndpoint(
+            svcHost.AddServiceEndpoint(
              typeof(IMetadataExchange),
              MetadataExchangeBindings.CreateMexNamedPipeBinding(),
              "mex");
-            ServiceHost formal_result = svcHost;
-            return new Tuple<string, ServiceHost>(adminUrl + "/" + name, formal_result);
+            return new Tuple<string, ServiceHost>(adminUrl + "/" + name, svcHost);
         }
 
         /// <summary>
