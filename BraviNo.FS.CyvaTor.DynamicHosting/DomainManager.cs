@@ -49,8 +49,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
           {
             // The root directory must exist; this test runs only once all three strings are
             // non-empty.
-            bool dirExistsTmp = System.IO.Directory.Exists(rootDir);
-            if (!dirExistsTmp)
+            if (!System.IO.Directory.Exists(rootDir))
             {
               string message = rootDir + "does not exist";
               throw new ArgumentException(message, "rootDir");

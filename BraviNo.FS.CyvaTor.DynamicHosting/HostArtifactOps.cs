@@ -36,8 +36,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       if (String.IsNullOrEmpty(path)) ThrowIfNullOrEmpty<Unit>("path");
       // The directory must exist when the artifact is created; a missing path throws a plain
       // Exception rather than an ArgumentException.
-      bool dirExistsTmp = System.IO.Directory.Exists(path);
-      if (!dirExistsTmp)
+      if (!System.IO.Directory.Exists(path))
       {
         string message = path + " does not exist";
         throw new Exception(message);

@@ -151,7 +151,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             var key = this.createKey(svcFullName, path);
 
             // A formatted key is never null, so this check cannot fire.
-            if (String.Equals(key, (null))) throw new Exception("key null");
+            if (String.Equals(key, null)) throw new Exception("key null");
             if (_hosts == null) throw new Exception("_hosts null");
             if (host == null) throw new Exception("IHostArtifact null");
 
@@ -190,7 +190,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             {
                 // Every host is closed before the collection is cleared; a failed close is not
                 // checked and does not stop the loop.
-                var result =  WCFCustomizations.BraviNoServiceHostOps.closeServiceHost(host.ServiceHost.Value);
+                WCFCustomizations.BraviNoServiceHostOps.closeServiceHost(host.ServiceHost.Value);
             }
             _hosts.Clear();
             this.StopPlugins();
@@ -252,10 +252,9 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                         var errStr = String.Format("Unable to find a record of the service in the database. {0}:{1}", ctx.Type, path);
                         throw new Exception(errStr);
                     }
-                    var dbSvc = dbSvcMaybe;
                     var hostwrapper = HostArtifactOps.createWithHost(
                                                 groupName,
-                                                dbSvc.Value.ID,
+                                                dbSvcMaybe.Value.ID,
                                                 serviceType.FullName,
                                                 serviceType.AssemblyQualifiedName,
                                                 serviceType.Assembly.GetName().Version.ToString().Substring(0, serviceType.Assembly.GetName().Version.ToString().LastIndexOf(".")),
@@ -304,7 +303,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     default:
                     return;
                     }
-                    var removed = Instance.Remove(ctx.AssemblyQualifiedName, path);
+                    Instance.Remove(ctx.AssemblyQualifiedName, path);
                 }
             }
         }
@@ -320,13 +319,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                                 .getInstance.Invoke(new Tuple<string, string>(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value));
                 var hostInfo = Utils.parseAssemblyQualifiedName(svcAssemblyQualifiedName);
                 var svcType = hostInfo["Type"];
-                var svcName = String.Format("{0} was not found.", hostInfo["Type"]);
-                throw new Exception(svcName);
+                var message = String.Format("{0} was not found.", hostInfo["Type"]);
+                throw new Exception(message);
             }
             var hostwrapper = hostwrapperMaybe.Value;
             // Closing does not remove the entry, so a later start sees the closed host and
             // replaces it.
-            var result = WCFCustomizations.BraviNoServiceHostOps.closeServiceHost(hostwrapper.ServiceHost.Value);
+            WCFCustomizations.BraviNoServiceHostOps.closeServiceHost(hostwrapper.ServiceHost.Value);
             DataAccess.Logger.logWarn("WCF Service host closed. ServiceName : " + svcAssemblyQualifiedName);
             {
                 var tableInst = DataAccess.CurrentServicesTable.CurrentServiceTableOps
@@ -343,8 +342,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             var hostwrapperMaybe = Instance.GetHostOf(svcFullName, path);
             if (hostwrapperMaybe == null)
             {
-                var svcName = string.Format("{0} was not found.", svcFullName);
-                throw new Exception(svcName);
+                var message = string.Format("{0} was not found.", svcFullName);
+                throw new Exception(message);
             }
             var hostwrapper = hostwrapperMaybe.Value;
             // Abort tears the host down at once without a graceful close, and the entry is then
@@ -356,7 +355,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                                     new Tuple<string, string>(
                                     ServiceHostingContext.Instance.DbProvider.Value,
                                     ServiceHostingContext.Instance.TSqlConstring.Value));
-                var removed = Instance.Remove(svcFullName, path);
+                Instance.Remove(svcFullName, path);
             }
         }
 

@@ -64,8 +64,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         if (string.IsNullOrEmpty(DBHelper.tsqlConString))
           return Operators.op_Append<Tuple<string, string>>(errors, FSharpList<Tuple<string, string>>.Cons(new Tuple<string, string>(DBHelper.dbProviderName, "When DbProvider is not System.Data.SQLite, the connection string is required"), FSharpList<Tuple<string, string>>.Empty));
         // Item1 of the ping result decides success; the rest of the result is ignored.
-        bool flag = DBManagerOps.getDbMgr.Invoke(new Tuple<string, string>(DBHelper.dbProviderName, DBHelper.tsqlConString)).Ping().Item1;
-        if (!flag)
+        if (!DBManagerOps.getDbMgr.Invoke(new Tuple<string, string>(DBHelper.dbProviderName, DBHelper.tsqlConString)).Ping().Item1)
           return Operators.op_Append<Tuple<string, string>>(errors, FSharpList<Tuple<string, string>>.Cons(new Tuple<string, string>(DBHelper.dbProviderName, "When the DbProvider is not System.Data.SQLite, the connection string is required"), FSharpList<Tuple<string, string>>.Empty));
         return errors;
       }
@@ -95,10 +94,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         try
         {
           string[] cfgKeys = ConfigurationManager.AppSettings.AllKeys;
-          FSharpList<Tuple<string, string>> settings = SeqModule.ToList<Tuple<string, string>>((IEnumerable<Tuple<string, string>>) new InitializationCheckOps.ConfigPairSequence(cfgKeys, (string) null, (IEnumerator<string>) null, 0, (Tuple<string, string>) null));
+          FSharpList<Tuple<string, string>> settings = SeqModule.ToList<Tuple<string, string>>(new InitializationCheckOps.ConfigPairSequence(cfgKeys, null, null, 0, null));
           // Keeps only pairs with an empty key or value, then tags both parts with "{empty}:". A
           // key "Port" with value "" becomes ("{empty}:Port", "{empty}:").
-          FSharpList<Tuple<string, string>> list = ListModule.Map<Tuple<string, string>, Tuple<string, string>>((FSharpFunc<Tuple<string, string>, Tuple<string, string>>) new InitializationCheckOps.EmptyValueMarker(), ListModule.Filter<Tuple<string, string>>((FSharpFunc<Tuple<string, string>, bool>) new InitializationCheckOps.IncompletePairFilter(), settings));
+          FSharpList<Tuple<string, string>> list = ListModule.Map<Tuple<string, string>, Tuple<string, string>>(new InitializationCheckOps.EmptyValueMarker(), ListModule.Filter<Tuple<string, string>>(new InitializationCheckOps.IncompletePairFilter(), settings));
           // Error order is empty settings, then missing files, then the database provider error.
           var errors = InitializationCheckOps.CheckDatabaseProvider(InitializationCheckOps.CheckFiles(list));
           if (errors.Length > 0)
@@ -109,9 +108,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
           // The ValidationException thrown above is also caught here. Callers therefore always get
           // a single error keyed "config" that holds the whole exception text, and every failure
           // is written to the event log.
-          Exception exception = ex;
-          System.Diagnostics.EventLog.WriteEntry("CyvaTor", exception.ToString());
-          throw new ValidationException(FSharpList<Tuple<string, string>>.Cons(new Tuple<string, string>("config", exception.ToString()), FSharpList<Tuple<string, string>>.Empty));
+          System.Diagnostics.EventLog.WriteEntry("CyvaTor", ex.ToString());
+          throw new ValidationException(FSharpList<Tuple<string, string>>.Cons(new Tuple<string, string>("config", ex.ToString()), FSharpList<Tuple<string, string>>.Empty));
         }
       }
 
@@ -248,17 +246,17 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       public string[] cfgKeys;
       public string Key;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      public IEnumerator<string> enum_reg;
+      public IEnumerator<string> keyEnumerator;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public int State;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public Tuple<string, string> current;
 
-      public ConfigPairSequence(string[] cfgKeys, string key, IEnumerator<string> enum_reg, int state, Tuple<string, string> current)
+      public ConfigPairSequence(string[] cfgKeys, string key, IEnumerator<string> keyEnumerator, int state, Tuple<string, string> current)
       {
         this.cfgKeys= cfgKeys;
         this.Key = key;
-        this.enum_reg = enum_reg;
+        this.keyEnumerator = keyEnumerator;
         this.State = state;
         this.current = current;
       }
@@ -271,23 +269,23 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       {
         if (this.State == 4)
         {
-          this.current = (Tuple<string, string>) null;
+          this.current = null;
           return 0;
         }
         if (this.State != 2)
         {
           if (this.State == 3)
           {
-            this.Key = (string) null;
+            this.Key = null;
           }
           else
           {
-            this.enum_reg = ((IEnumerable<string>) this.cfgKeys).GetEnumerator();
+            this.keyEnumerator = ((IEnumerable<string>) this.cfgKeys).GetEnumerator();
             this.State = 2;
           }
-          if (this.enum_reg.MoveNext())
+          if (this.keyEnumerator.MoveNext())
           {
-            this.Key = this.enum_reg.Current;
+            this.Key = this.keyEnumerator.Current;
             this.State = 3;
             // The value is read from AppSettings at the moment each key is yielded, not when the
             // sequence is built.
@@ -297,9 +295,9 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         }
         this.State = 4;
         // The key enumerator is released as soon as the keys run out, not only on Close.
-        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.enum_reg);
-        this.enum_reg = (IEnumerator<string>) null;
-        this.current = (Tuple<string, string>) null;
+        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.keyEnumerator);
+        this.keyEnumerator = null;
+        this.current = null;
         return 0;
       }
 
@@ -309,10 +307,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         if (this.State != 1 && this.State != 4)
         {
           this.State = 4;
-          LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.enum_reg);
+          LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.keyEnumerator);
         }
         this.State = 4;
-        this.current = (Tuple<string, string>) null;
+        this.current = null;
       }
 
       public override bool CheckClose
@@ -337,7 +335,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       {
         // Every enumeration starts over from state 0 over the same key array. One instance can
         // therefore be enumerated more than once.
-        return (IEnumerator<Tuple<string, string>>) new InitializationCheckOps.ConfigPairSequence(this.cfgKeys, (string) null, (IEnumerator<string>) null, 0, (Tuple<string, string>) null);
+        return new InitializationCheckOps.ConfigPairSequence(this.cfgKeys, null, null, 0, null);
       }
     }
   }

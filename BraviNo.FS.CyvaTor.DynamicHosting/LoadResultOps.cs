@@ -39,12 +39,12 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     /// </summary>
     public static ILoadResult createFromLoadResult(LoadResult loadres)
     {
-      var svcArtifactsTmp = loadres.ServiceArtifacts;
+      var sourceArtifacts = loadres.ServiceArtifacts;
       // A null artifact array is rejected up front, with the parameter name "array".
-      if (svcArtifactsTmp == null) throw new ArgumentNullException("array");
-      int lengthTmp = svcArtifactsTmp.Length;
-      var svcArtifacts = new IHostArtifact[lengthTmp];
-      for (int i = 0; i <= lengthTmp - 1; ++i) svcArtifacts[i] = mapFromHostArtifact(svcArtifactsTmp[i]);
+      if (sourceArtifacts == null) throw new ArgumentNullException("array");
+      int length = sourceArtifacts.Length;
+      var svcArtifacts = new IHostArtifact[length];
+      for (int i = 0; i <= length - 1; ++i) svcArtifacts[i] = mapFromHostArtifact(sourceArtifacts[i]);
       return createILoadResult(svcArtifacts, loadres.Assemblies, loadres.Path,
         loadres.ConfigFiles);
     }
@@ -55,11 +55,11 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     /// </summary>
     public static LoadResult createFromILoadResult(ILoadResult loadres)
     {
-      var svcArtifactsTmp = loadres.ServiceArtifacts;
-      if (svcArtifactsTmp == null) throw new ArgumentNullException("array");
-      int lengthTmp = svcArtifactsTmp.Length;
-      var svcArtifacts = new HostArtifact[lengthTmp];
-      for (int i = 0; i <= lengthTmp - 1; ++i) svcArtifacts[i] = mapToHostArtifact(svcArtifactsTmp[i]);
+      var sourceArtifacts = loadres.ServiceArtifacts;
+      if (sourceArtifacts == null) throw new ArgumentNullException("array");
+      int length = sourceArtifacts.Length;
+      var svcArtifacts = new HostArtifact[length];
+      for (int i = 0; i <= length - 1; ++i) svcArtifacts[i] = mapToHostArtifact(sourceArtifacts[i]);
       return new LoadResult(svcArtifacts, loadres.Assemblies, loadres.Path, loadres.ConfigFiles);
     }
 

@@ -27,14 +27,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       Tuple<Config.Plugins, string, string>[] instances)
     {
       if (instances == null) throw new ArgumentNullException("array");
-      int lengthTmp = instances.Length;
-      var res3 = new PluginXmlData[lengthTmp];
-      for (int i = 0; i <= lengthTmp - 1; ++i)
+      int length = instances.Length;
+      var result = new PluginXmlData[length];
+      for (int i = 0; i <= length - 1; ++i)
       {
-        var tupleTmp = instances[i];
-        res3[i] = PluginXmlDataOps.mapper(tupleTmp.Item1, tupleTmp.Item2, tupleTmp.Item3);
+        var instance = instances[i];
+        result[i] = PluginXmlDataOps.mapper(instance.Item1, instance.Item2, instance.Item3);
       }
-      return res3;
+      return result;
     }
 
     /// <summary>
@@ -44,14 +44,14 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       Tuple<string, Config.Plugins, string>[] instances)
     {
       if (instances == null) throw new ArgumentNullException("array");
-      int lengthTmp = instances.Length;
-      var res3 = new PluginXmlData[lengthTmp];
-      for (int i = 0; i <= lengthTmp - 1; ++i)
+      int length = instances.Length;
+      var result = new PluginXmlData[length];
+      for (int i = 0; i <= length - 1; ++i)
       {
-        var tupleTmp2 = instances[i];
-        res3[i] = PluginXmlDataOps.mapper2(tupleTmp2.Item1, tupleTmp2.Item2, tupleTmp2.Item3);
+        var instance = instances[i];
+        result[i] = PluginXmlDataOps.mapper2(instance.Item1, instance.Item2, instance.Item3);
       }
-      return res3;
+      return result;
     }
   }
 }
