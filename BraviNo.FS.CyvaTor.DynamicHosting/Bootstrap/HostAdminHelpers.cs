@@ -68,14 +68,14 @@ namespace Bootstrap {
         /// counts as not existing.
         /// </summary>
         internal static bool ProcessExists(int procId) {
-            bool flag;
+            bool exists;
             try {
                 Process.GetProcessById(procId);
-                flag = true;
+                exists = true;
             } catch (Exception) {
-                flag = false;
+                exists = false;
             }
-            return flag;
+            return exists;
         }
 
         #region internal classes
@@ -251,13 +251,13 @@ namespace Bootstrap {
                 Uri entryUri = tupledArg.Item1;
                 string entrySvcType = tupledArg.Item2;
                 string entryPath = tupledArg.Item3;
-                bool flag;
+                bool urlAndTypeMatch;
                 if (string.Equals(entryUri.ToString(), adminUrl)) {
-                    flag = string.Equals(entrySvcType, svcType);
+                    urlAndTypeMatch = string.Equals(entrySvcType, svcType);
                 } else {
-                    flag = false;
+                    urlAndTypeMatch = false;
                 }
-                if (flag) {
+                if (urlAndTypeMatch) {
                     return string.Equals(entryPath.ToLowerInvariant(), path.ToLowerInvariant());
                 }
                 return false;
