@@ -26,7 +26,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// hosts.
         /// </summary>
         public static ServiceDebugBehavior debugBehavior { get {
-            return HostAdminHelpers2.FaultDetailBehavior; } }
+            return HostAdminSvcHelpers.FaultDetailBehavior; } }
 
         /// <summary>
         /// This is static, so setting it changes the default for every later caller in the process,
@@ -34,8 +34,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// </summary>
         internal static ServiceDebugBehavior DebugBehaviorOverride
         {
-            get { return HostAdminHelpers2.DefaultDebugBehavior; }
-            set { HostAdminHelpers2.DefaultDebugBehavior = value; }
+            get { return HostAdminSvcHelpers.DefaultDebugBehavior; }
+            set { HostAdminSvcHelpers.DefaultDebugBehavior = value; }
         }
 
         public static Tuple<string, ServiceHost> createAdminSvcHost(string adminUrl, string name)
@@ -49,14 +49,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             // The name is a relative address, so WCF resolves it against the base address given to
             // the constructor. The returned string rebuilds that same address with a "/"
             // separator.
-            var endpoint = svcHost.AddServiceEndpoint(typeof(CyvaTor.Interfaces.IHostAdmin), WCFUtils.netnamedPipeBinding, name);
+            svcHost.AddServiceEndpoint(typeof(CyvaTor.Interfaces.IHostAdmin), WCFUtils.netnamedPipeBinding, name);
             // Add mex endpoint
-            endpoint = svcHost.AddServiceEndpoint(
+            svcHost.AddServiceEndpoint(
              typeof(IMetadataExchange),
              MetadataExchangeBindings.CreateMexNamedPipeBinding(),
              "mex");
-            ServiceHost formal_result = svcHost;
-            return new Tuple<string, ServiceHost>(adminUrl + "/" + name, formal_result);
+            return new Tuple<string, ServiceHost>(adminUrl + "/" + name, svcHost);
         }
 
         /// <summary>
