@@ -74,7 +74,8 @@ namespace Tests
             var dialog = console.WaitForm<CreateGroupForm>();
             console.Ui(() => DisplayTests.Descendants(dialog).OfType<TextBox>().Single().Text = typed);
             Ok(dialog);
-            AdminConsole.Eventually(() => console.Ui(() => Application.OpenForms.Count) == 1);
+            // The dialog leaves the open forms before ShowDialog returns and the menu's handler adds the group
+            AdminConsole.Eventually(() => console.Ui(() => Application.OpenForms.Count) == 1 && (typed.Trim() == "" || Groups().Contains(typed.Trim())));
         }
 
         [Fact]
