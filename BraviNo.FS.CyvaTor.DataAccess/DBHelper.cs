@@ -104,10 +104,10 @@ namespace BraviNo.FS.CyvaTor.DataAccess
         }
         /// <summary>
         /// Picks the SQLite or T-SQL connection string and table definition from the provider, then
-        /// returns a memoized table instance for repoName. The shared lock keeps concurrent callers
+        /// returns a memoized table instance for tableName. The shared lock keeps concurrent callers
         /// from creating the same instance twice.
         /// </summary>
-        public static B getTableInstance<A, B>(string dbProvider, string sqliteDb, string tsqlConString, A ansi, A tsql, string repoName, FSharpFunc<IDBManager, FSharpFunc<string, FSharpFunc<string, B>>> createTable)
+        public static B getTableInstance<A, B>(string dbProvider, string sqliteDb, string tsqlConString, A ansi, A tsql, string tableName, FSharpFunc<IDBManager, FSharpFunc<string, FSharpFunc<string, B>>> createTable)
         {
             var sqliteConString = String.Format("Data Source = {0};Pooling=true", sqliteDb);
             var conString       = SqlTypeProvider.isUsingSQLite(dbProvider) ? sqliteConString : tsqlConString;
@@ -115,7 +115,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             var tbl             = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : tsql;
             lock(key)
             {
-                var t = getMemoizedTableInstance<A, B>(repoName, dbProvider, createTable, db, tbl, null);
+                var t = getMemoizedTableInstance<A, B>(tableName, dbProvider, createTable, db, tbl, null);
                 return t;
             }
         }

@@ -44,15 +44,15 @@ namespace BraviNo.FS.CyvaTor.DataAccess
 
         /// <summary>
         /// Creates the table tbl describes unless its TableExist query answers 'true', then builds
-        /// the table object through createTable(db, dbProvider, repoName).
+        /// the table object through createTable(db, dbProvider, tableName).
         /// </summary>
-        public static B getMemoizedTableInstance<A, B>(string repoName, string dbProvider, FSharpFunc<IDBManager, FSharpFunc<string, FSharpFunc<string, B>>> createTable, IDBManager db, A tbl, Unit u)
+        public static B getMemoizedTableInstance<A, B>(string tableName, string dbProvider, FSharpFunc<IDBManager, FSharpFunc<string, FSharpFunc<string, B>>> createTable, IDBManager db, A tbl, Unit u)
         {
             var check = (ITableCheckSqlStatement)tbl;
             FSharpOption<object> exists = db.ExecuteScalar(check.TableExist, FSharpList<Tuple<string, object>>.Empty);
             if (exists == null || exists.Value.ToString() != "true")
                 DbTableOps.instance(db, check.CreateTable, check.TableName).CreateTable();
-            return FSharpFunc<IDBManager, string>.InvokeFast(createTable, db, dbProvider, repoName);
+            return FSharpFunc<IDBManager, string>.InvokeFast(createTable, db, dbProvider, tableName);
         }
 
         /// <summary>Creates the service's data folder, where its cyvator.db is kept (getSqliteSvcDbFile).</summary>

@@ -381,27 +381,27 @@ namespace Bootstrap
                     // Column 1 is parsed from its text form with Convert.ToBoolean, so it must
                     // hold "True" or "False" in any case; a SQLite 0/1 integer stored as "1" would
                     // throw a FormatException and end the whole load.
-                    bool a = Convert.ToBoolean(this.row.ItemArray[1].ToString());
-                    string correlationId = this.row.ItemArray[5].ToString();
+                    bool isRequest = Convert.ToBoolean(this.row.ItemArray[1].ToString());
+                    string msgId = this.row.ItemArray[5].ToString();
                     // Only the row-is-true branch reads columns 2, 3, 4 and 6; the other branch
                     // fills those fields with empty strings and DateTime.Now instead of reading
                     // them.
-                    if (a)
+                    if (isRequest)
                     {
-                        string s1 = this.row.ItemArray[3].ToString();
-                        string s2 = this.row.ItemArray[4].ToString();
-                        DateTime date = DBHelper.getDateValue(this.row.ItemArray[6]);
-                        string tag = this.row.ItemArray[2].ToString();
+                        string action = this.row.ItemArray[3].ToString();
+                        string toUrl = this.row.ItemArray[4].ToString();
+                        DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[6]);
+                        string methodName = this.row.ItemArray[2].ToString();
                         // The DTO id is always -1 here and the owning id comes from the caller, so
                         // records built this way cannot be matched back to a row by their own key.
-                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", s1, s2, a, date, tag, false);
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, msgId, this.id, "", action, toUrl, isRequest, createdDate, methodName, false);
                     }
                     else
                     {
                         // The fault check runs only when column 1 is false, and only on the text
                         // in column 0; a true row always gets false for the fault flag.
-                        bool soapFault = Utils.isSoapFault(this.row.ItemArray[0].ToString());
-                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", "", "", a, DateTime.Now, "", soapFault);
+                        bool isFault = Utils.isSoapFault(this.row.ItemArray[0].ToString());
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, msgId, this.id, "", "", "", isRequest, DateTime.Now, "", isFault);
                     }
                     return 1;
                 }
@@ -550,31 +550,22 @@ namespace Bootstrap
                     // Columns are read by position, so the SELECT behind this table must return
                     // exactly these nine columns in this order: two integers, three strings, a
                     // boolean, a string, a date and a string.
-                    int a = Convert.ToInt32(this.row.ItemArray[0].ToString());
-                    int c = Convert.ToInt32(this.row.ItemArray[1].ToString());
-                    string s1 = this.row.ItemArray[2].ToString();
-                    string s2 = this.row.ItemArray[3].ToString();
-                    string s3 = this.row.ItemArray[4].ToString();
+                    int id = Convert.ToInt32(this.row.ItemArray[0].ToString());
+                    int hostProcId = Convert.ToInt32(this.row.ItemArray[1].ToString());
+                    string message = this.row.ItemArray[2].ToString();
+                    string action = this.row.ItemArray[3].ToString();
+                    string msgId = this.row.ItemArray[4].ToString();
                     // Like the other boolean columns, this one must convert from its text form;
                     // "True" or "False" parse, while "1" or "0" throw and stop the enumeration.
-                    bool flag = Convert.ToBoolean(this.row.ItemArray[5].ToString());
-                    string s4 = this.row.ItemArray[6].ToString();
-                    DateTime date = DBHelper.getDateValue(this.row.ItemArray[7]);
-                    string s5 = this.row.ItemArray[8].ToString();
-                    int arg1 = a;
-                    string s3_1 = s3;
-                    int arg2 = c;
-                    string s1_1 = s1;
-                    string s2_1 = s2;
-                    string s4_1 = s4;
-                    bool arg3 = flag;
-                    DateTime dateTime1 = date;
-                    string s5_1 = s5;
+                    bool isRequest = Convert.ToBoolean(this.row.ItemArray[5].ToString());
+                    string toUrl = this.row.ItemArray[6].ToString();
+                    DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[7]);
+                    string methodName = this.row.ItemArray[8].ToString();
                     // A row whose column 5 is true is never checked for a fault, so only rows
                     // where that flag is false can be marked as faults, judged by the text in
                     // column 2.
-                    bool flag1 = flag ? false : Utils.isSoapFault(s1);
-                    _bk.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(arg1, s3_1, arg2, s1_1, s2_1, s4_1, arg3, dateTime1, s5_1, flag1);
+                    bool isFault = isRequest ? false : Utils.isSoapFault(message);
+                    _bk.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(id, msgId, hostProcId, message, action, toUrl, isRequest, createdDate, methodName, isFault);
                     return 1;
                 }
                 this.State = 4;

@@ -63,8 +63,8 @@ namespace Bootstrap
         /// Ordinal, case-sensitive match; any other method contributes 0, so summing over all rows
         /// gives the total for methodName only.
         /// </summary>
-        internal static double SelectDurationForMethod(string methodName, string m2, double ms2) => 
-                                                    string.Equals(m2, methodName) ? ms2: 0;
+        internal static double SelectDurationForMethod(string methodName, string rowMethodName, double durationMs) => 
+                                                    string.Equals(rowMethodName, methodName) ? durationMs: 0;
 
         internal static IEnumerable<MessageStatisticsCountsDTO> CountsDtoSequence(DataTable dt)
         {
@@ -73,10 +73,10 @@ namespace Bootstrap
                 // Columns are read by position: name, then three integer counts. The query's
                 // select order must match.
                 string methodName = row.ItemArray[0].ToString();
-                int first = Convert.ToInt32(row.ItemArray[1].ToString());
-                int second = Convert.ToInt32(row.ItemArray[2].ToString());
-                int third = Convert.ToInt32(row.ItemArray[3].ToString());
-                yield return new MessageStatisticsCountsDTO(methodName, first, second, third);
+                int requestCount = Convert.ToInt32(row.ItemArray[1].ToString());
+                int responseCount = Convert.ToInt32(row.ItemArray[2].ToString());
+                int faultsCount = Convert.ToInt32(row.ItemArray[3].ToString());
+                yield return new MessageStatisticsCountsDTO(methodName, requestCount, responseCount, faultsCount);
             }
         }
 
@@ -84,13 +84,13 @@ namespace Bootstrap
         {
             foreach (DataRow row in dt.Rows)
             {
-                // Only id, requester and the two dates are read; the other fields get -1, empty
+                // Only id, method name and the two dates are read; the other fields get -1, empty
                 // strings or false, so callers must not rely on them.
-                DateTime respDate = DBHelper.getDateValue(row.ItemArray[2]);
-                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[3]);
-                string requester = row.ItemArray[1].ToString();
+                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[2]);
+                DateTime respDate = DBHelper.getDateValue(row.ItemArray[3]);
+                string methodName = row.ItemArray[1].ToString();
                 int id = Convert.ToInt32(row.ItemArray[0].ToString());
-                yield return new MessageStatisticsDTO(id, -1, "", "", "", "", -1L, respDate, -1L, reqDate, requester, false);
+                yield return new MessageStatisticsDTO(id, -1, "", "", "", "", -1L, reqDate, -1L, respDate, methodName, false);
             }
         }
 
@@ -98,31 +98,31 @@ namespace Bootstrap
         {
             foreach (DataRow row in dt.Rows)
             {
-                int argsHashCode = Convert.ToInt32(row.ItemArray[1].ToString());
-                string hostName = row.ItemArray[2].ToString();
-                string methodName = row.ItemArray[3].ToString();
-                string argsInput = row.ItemArray[4].ToString();
-                string argsOutput = row.ItemArray[5].ToString();
-                long respTime = Convert.ToInt64(row.ItemArray[6].ToString());
-                DateTime respDate = DBHelper.getDateValue(row.ItemArray[7]);
-                long reqTime = Convert.ToInt64(row.ItemArray[8].ToString());
-                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[9]);
-                object stateValue = row.ItemArray[10];
-                bool state;
-                // A null, empty or whitespace state column maps to false; any other text must
+                int hostProcId = Convert.ToInt32(row.ItemArray[1].ToString());
+                string action = row.ItemArray[2].ToString();
+                string msgId = row.ItemArray[3].ToString();
+                string toUrl = row.ItemArray[4].ToString();
+                string encoder = row.ItemArray[5].ToString();
+                long reqSize = Convert.ToInt64(row.ItemArray[6].ToString());
+                DateTime reqDate = DBHelper.getDateValue(row.ItemArray[7]);
+                long respSize = Convert.ToInt64(row.ItemArray[8].ToString());
+                DateTime respDate = DBHelper.getDateValue(row.ItemArray[9]);
+                object isFaultValue = row.ItemArray[10];
+                bool isFault;
+                // A null, empty or whitespace fault column maps to false; any other text must
                 // parse as a boolean or Convert throws.
-                if (stateValue != null && !string.IsNullOrEmpty(stateValue.ToString().Trim()))
+                if (isFaultValue != null && !string.IsNullOrEmpty(isFaultValue.ToString().Trim()))
                 {
-                    state = Convert.ToBoolean(stateValue.ToString());
+                    isFault = Convert.ToBoolean(isFaultValue.ToString());
                 }
                 else
                 {
-                    state = false;
+                    isFault = false;
                 }
-                string requester = row.ItemArray[11].ToString();
+                string methodName = row.ItemArray[11].ToString();
                 int id = Convert.ToInt32(row.ItemArray[0].ToString());
-                yield return new MessageStatisticsDTO(id, argsHashCode, hostName, methodName, argsInput, argsOutput,
-                                                      respTime, respDate, reqTime, reqDate, requester, state);
+                yield return new MessageStatisticsDTO(id, hostProcId, action, msgId, toUrl, encoder,
+                                                      reqSize, reqDate, respSize, respDate, methodName, isFault);
             }
         }
     }

@@ -154,17 +154,16 @@ namespace Bootstrap
           row = @enum.Current;
           pc = 3;
           var _this = this;
-          // Columns are read by position, not name: 0 employee ID, 1 max concurrent calls, 2
-          // average call duration, 3 average call wait time, 4 update timestamp. Reordering the
-          // query's select list breaks this mapping.
-          int employeeID = Convert.ToInt32(row.ItemArray[0].ToString());
-          int maxConcurrentCalls = Convert.ToInt32(row.ItemArray[1].ToString());
+          // Columns are read by position, not name: 0 ID, 1 host process ID, 2 processor time, 3
+          // working set, 4 created date. Reordering the query's select list breaks this mapping.
+          int id = Convert.ToInt32(row.ItemArray[0].ToString());
+          int hostProcId = Convert.ToInt32(row.ItemArray[1].ToString());
           // Values pass through ToString before conversion, so a DBNull becomes an empty string
           // and the conversion throws rather than yielding zero.
-          double averageCallDuration = Convert.ToDouble(row.ItemArray[2].ToString());
-          double averageCallWaitTime = Convert.ToDouble(row.ItemArray[3].ToString());
-          DateTime updateTimestamp = BraviNo.FS.CyvaTor.DataAccess.DBHelper.getDateValue(row.ItemArray[4]);
-          _this.current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(employeeID, maxConcurrentCalls, averageCallDuration, averageCallWaitTime, updateTimestamp);
+          double processorTime = Convert.ToDouble(row.ItemArray[2].ToString());
+          double workingSet = Convert.ToDouble(row.ItemArray[3].ToString());
+          DateTime createdDate = BraviNo.FS.CyvaTor.DataAccess.DBHelper.getDateValue(row.ItemArray[4]);
+          _this.current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(id, hostProcId, processorTime, workingSet, createdDate);
           return 1;
         }
         // The enumerator is disposed and cleared once rows run out, so a later Close finds state 4

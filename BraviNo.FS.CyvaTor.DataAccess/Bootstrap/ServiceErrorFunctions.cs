@@ -110,9 +110,9 @@ namespace Bootstrap
 
     /// <summary>
     /// Lazy sequence over the table's rows. State 0 is not started, 2 is enumerator open, 3 is a
-    /// row yielded and 4 is finished. Each step yields a DTO holding only a name and a flag.
+    /// row yielded and 4 is finished. Each step yields a DTO holding only a method name and a flag.
     /// </summary>
-    internal sealed class ServiceErrorIdSequence : GeneratedSequenceBase<ServiceErrorDTO>
+    internal sealed class DistinctMethodSequence : GeneratedSequenceBase<ServiceErrorDTO>
     {
       public DataTable table;
       public DataRow row;
@@ -123,7 +123,7 @@ namespace Bootstrap
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public ServiceErrorDTO current;
 
-      public ServiceErrorIdSequence(DataTable table, DataRow row, IEnumerator<DataRow> @enum, int state, ServiceErrorDTO current)
+      public DistinctMethodSequence(DataTable table, DataRow row, IEnumerator<DataRow> @enum, int state, ServiceErrorDTO current)
       {
         this.table = table;
         this.row = row;
@@ -157,9 +157,9 @@ namespace Bootstrap
           {
             this.row = this.@enum.Current;
             this.state = 3;
-            // Column 0 becomes the name and column 1 the flag. Column 1 is parsed from its text,
-            // so values other than "True" or "False" throw FormatException. Id and service id are
-            // 0, and the date is the current time, not a stored value.
+            // Column 0 becomes the method name and column 1 the flag. Column 1 is parsed from its
+            // text, so values other than "True" or "False" throw FormatException. Id and host
+            // process id are 0, and the date is the current time, not a stored value.
             this.current = new ServiceErrorDTO(0, 0, this.row.ItemArray[0].ToString(), Convert.ToBoolean(this.row.ItemArray[1].ToString()), "", "", "", DateTime.Now);
             return 1;
           }
@@ -205,7 +205,7 @@ namespace Bootstrap
       {
         // Each GetEnumerator starts again from state 0 on the same table, so the sequence can be
         // enumerated more than once.
-        return new ServiceErrorIdSequence(this.table, null, null, 0, null);
+        return new DistinctMethodSequence(this.table, null, null, 0, null);
       }
     }
 
@@ -268,7 +268,7 @@ namespace Bootstrap
     }
 
     /// <summary>
-    /// Same state machine as ServiceErrorIdSequence, but it yields the text of column 0 of each
+    /// Same state machine as DistinctMethodSequence, but it yields the text of column 0 of each
     /// row. A DBNull there becomes an empty string.
     /// </summary>
     internal sealed class StringSequence : GeneratedSequenceBase<string>
@@ -430,8 +430,8 @@ namespace Bootstrap
     }
 
     /// <summary>
-    /// Yields full DTOs from rows whose eight columns are in this order: id, service id, name,
-    /// flag, source, message, details, created date.
+    /// Yields full DTOs from rows whose eight columns are in this order: ID, HostProcessID,
+    /// Method, IsWcfMethod, ExceptionType, Error, FullError, CreatedDate.
     /// </summary>
     internal sealed class ServiceErrorDtoSequence : GeneratedSequenceBase<ServiceErrorDTO>
     {
@@ -475,19 +475,19 @@ namespace Bootstrap
           {
             this.row = this.@enum.Current;
             this.state = 3;
-            // Id and service id are parsed from their text, so DBNull (which gives an empty
+            // Id and host process id are parsed from their text, so DBNull (which gives an empty
             // string) or non-numeric values throw FormatException partway through enumeration.
             int id = Convert.ToInt32(this.row.ItemArray[0].ToString());
-            int serviceId = Convert.ToInt32(this.row.ItemArray[1].ToString());
-            string name = this.row.ItemArray[2].ToString();
-            bool flag = Convert.ToBoolean(this.row.ItemArray[3].ToString());
-            string source = this.row.ItemArray[4].ToString();
-            string message = this.row.ItemArray[5].ToString();
-            string details = this.row.ItemArray[6].ToString();
+            int hostProcId = Convert.ToInt32(this.row.ItemArray[1].ToString());
+            string methodName = this.row.ItemArray[2].ToString();
+            bool isWcfMethod = Convert.ToBoolean(this.row.ItemArray[3].ToString());
+            string excType = this.row.ItemArray[4].ToString();
+            string error = this.row.ItemArray[5].ToString();
+            string fullError = this.row.ItemArray[6].ToString();
             // The created date goes through DBHelper.getDateValue instead of ToString, so the raw
             // column value reaches that helper unchanged.
             DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[7]);
-            ServiceErrorDTO serviceErrorDTO = new ServiceErrorDTO(id, serviceId, name, flag, source, message, details, createdDate);
+            ServiceErrorDTO serviceErrorDTO = new ServiceErrorDTO(id, hostProcId, methodName, isWcfMethod, excType, error, fullError, createdDate);
             this.current = serviceErrorDTO;
             return 1;
           }

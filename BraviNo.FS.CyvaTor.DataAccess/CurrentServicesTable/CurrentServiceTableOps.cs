@@ -31,7 +31,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
         internal partial class CurrentServiceInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal CurrentServiceInstanceFactory() {
             }
-            public override Table Invoke(IDBManager db, string prov, string repo) {
+            public override Table Invoke(IDBManager db, string prov, string tableName) {
                 return new Table(db, prov);
             }
         }

@@ -20,7 +20,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable {
         internal partial class LogTableInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal LogTableInstanceFactory() {
             }
-            public override Table Invoke(IDBManager db, string prov, string repo) {
+            public override Table Invoke(IDBManager db, string prov, string tableName) {
                 return new Table(db, prov);
             }
         }

@@ -48,9 +48,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector
 
         internal class MessageInspectorTableBuilder : OptimizedClosures.FSharpFunc<IDBManager, string, string, Table>
         {
-            public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+            public override Table Invoke(IDBManager dbMgr, string dbProv, string tableName)
             {
-                return new Table(dbMgr, dbProv, rp);
+                return new Table(dbMgr, dbProv, tableName);
             }
         }
 

@@ -93,25 +93,22 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
             // Partition puts matches of the predicate in Item1 and everything else in Item2; the
             // loops below copy fault flags from Item2 rows to Item1 rows that share a msgId.
             Tuple<MessageInspectorDTO[], MessageInspectorDTO[]> arr = Microsoft.FSharp.Collections.ArrayModule.Partition<MessageInspectorDTO>(new Bootstrap.MessageInspectorLoader.IsRequestPredicate(), Bootstrap.MessageInspectorLoader.LoadMessages(this, id, sql, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty))));
-            MessageInspectorDTO[] requests = arr.Item2;
-            MessageInspectorDTO[] qTable = arr.Item1;
-            Dictionary<string, bool> queryMap = new Dictionary<string, bool>();
+            MessageInspectorDTO[] responses = arr.Item2;
+            MessageInspectorDTO[] requests = arr.Item1;
+            Dictionary<string, bool> faultByMsgId = new Dictionary<string, bool>();
+            for(int i = 0; i < responses.Length; i++) {
+                var response = responses[i];
+                // Add throws if two Item2 rows share a msgId.
+                faultByMsgId.Add(response.msgId, response._isFault);
+            }
             for(int i = 0; i < requests.Length; i++) {
                 var request = requests[i];
-                // Add throws if two Item2 rows share a msgId.
-                queryMap.Add(request.msgId, request._isFault);
-            }
-            for(int i = 0; i < qTable.Length; i++) {
-                var query = qTable[i];
-                Tuple<bool, bool> __result;
-                var _out = false;
-                __result = new Tuple<bool, bool>(queryMap.TryGetValue(query.msgId, out _out), _out);
-                _out = __result.Item2;
+                var isFault = false;
                 // Rows with no partner keep their own fault flag.
-                if (__result.Item1)
-                    query._isFault = _out;
+                if (faultByMsgId.TryGetValue(request.msgId, out isFault))
+                    request._isFault = isFault;
             }
-            return qTable;
+            return requests;
         }
         /// <summary>
         /// Returns an empty array when the query yields no table or no rows.

@@ -13,15 +13,15 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             // The local database file is kept under the app data folder in a subfolder named after
             // the repo, so each repo gets its own cyvator.db file.
             string path = Path.Combine(Utils.appDataPath, repoName);
-            string localFileConString = Path.Combine(path, "cyvator.db");
+            string dbPath = Path.Combine(path, "cyvator.db");
             // The repo name must contain a "-"; the part after the first dash names the table, so
             // "repo-42" becomes T42_MessageStatistics. A name with no dash throws
             // IndexOutOfRangeException, and only the second segment is used.
-            string str = repoName.Split("-".ToCharArray())[1];
-            string tableName = "T" + str + "_" + "MessageStatistics";
+            string repoNumber = repoName.Split("-".ToCharArray())[1];
+            string tableName = "T" + repoNumber + "_" + "MessageStatistics";
             // The ANSI statements get no table name while the T-SQL statements are bound to the
             // per-repo table name, so only the T-SQL path uses the name built above.
-            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, localFileConString, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
+            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, dbPath, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
         }
 
         [CompilationMapping(SourceConstructFlags.Value)]
@@ -40,9 +40,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         {
             internal TableFactory() { }
 
-            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(IDBManager dbMgr, string dbProv, string tableName)
             {
-                return new BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table(dbMgr, dbProv, rp);
+                return new BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table(dbMgr, dbProv, tableName);
             }
         }
 

@@ -11,15 +11,14 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics
         {
             // Each repoName gets its own folder under the app data path, holding a SQLite file
             // with a fixed name.
-            string repositoriesRootPath = Path.Combine(Utils.appDataPath, repoName);
-            string sqliteFilePath = Path.Combine(repositoriesRootPath, "cyvator.db");
+            string dataFolder = Path.Combine(Utils.appDataPath, repoName);
+            string sqliteFilePath = Path.Combine(dataFolder, "cyvator.db");
 
             // repoName must contain at least one '-'; without one, index 1 is out of range and
-            // this throws. The era is the text between the first and second dashes.
-            var eraNameArray = repoName.Split('-');
-            var containerEra = eraNameArray[1];
+            // this throws. The repository number is the text between the first and second dashes.
+            var repoNumber = repoName.Split('-')[1];
             // For example, repoName "x-42-y" gives the table "T42_ProcessStatistics".
-            string tblName = "T" + containerEra + "_" + "ProcessStatistics";
+            string tblName = "T" + repoNumber + "_" + "ProcessStatistics";
 
             return DBHelper.getTableInstance<ISqlStatements, Table>
                                                (
@@ -50,7 +49,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ProcessStatistics
             {
             }
 
-            public override Table Invoke(IDBManager dbManager, string dbProv, string tname) => new Table(dbManager, dbProv, tname);
+            public override Table Invoke(IDBManager dbManager, string dbProv, string tableName) => new Table(dbManager, dbProv, tableName);
         }
 
         [Serializable]

@@ -34,7 +34,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths
 
         internal class RecentPathsTableBuilder : OptimizedClosures.FSharpFunc<IDBManager, string, string, Table>
         {
-            public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+            public override Table Invoke(IDBManager dbMgr, string dbProv, string tableName)
             {
                 return new Table(dbMgr, dbProv);
             }

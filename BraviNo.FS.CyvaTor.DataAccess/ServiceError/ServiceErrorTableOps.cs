@@ -31,9 +31,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
     internal class ServiceErrorTableFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager,string,string,Table>
     { 
       internal ServiceErrorTableFactory() { } 
-      public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+      public override Table Invoke(IDBManager dbMgr, string dbProv, string tableName)
       {
-        return new Table(dbMgr, dbProv, rp);
+        return new Table(dbMgr, dbProv, tableName);
       }
     }
     

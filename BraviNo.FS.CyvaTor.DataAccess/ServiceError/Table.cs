@@ -104,7 +104,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return SeqModule.ToArray(new Bootstrap.ServiceErrorFunctions.ServiceErrorIdSequence(dt, null, null, 0, null));
+                    return SeqModule.ToArray(new Bootstrap.ServiceErrorFunctions.DistinctMethodSequence(dt, null, null, 0, null));
             }
             return new ServiceErrorDTO[0];
 

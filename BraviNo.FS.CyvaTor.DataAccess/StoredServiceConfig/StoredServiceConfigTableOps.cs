@@ -43,7 +43,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
         /// </summary>
         internal class StoredServiceConfigTableBuilder : OptimizedClosures.FSharpFunc<IDBManager, string, string, Table>
         {
-            public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
+            public override Table Invoke(IDBManager dbMgr, string dbProv, string tableName)
             {
                 return new Table(dbMgr, dbProv);
             }
