@@ -119,7 +119,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess
 
       static AppLogger()
       {
-        Startup.InitializationState = 0;
+        Startup.InitTrigger = 0;
       }
     }
 

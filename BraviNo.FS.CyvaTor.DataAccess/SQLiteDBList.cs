@@ -22,8 +22,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
         internal static int InitState;
 
         static SQLiteDBList() {
-            global::Bootstrap.SqliteDbListInitializer.SqliteDbListVersion = 0;
-            _ = global::Bootstrap.SqliteDbListInitializer.SqliteDbListVersion;
+            global::Bootstrap.SqliteDbListInitializer.InitTrigger = 0;
+            _ = global::Bootstrap.SqliteDbListInitializer.InitTrigger;
         }
 
         public static global::BraviNo.FS.CyvaTor.DataAccess.SQLiteDBList Instance {

@@ -19,7 +19,7 @@ namespace Bootstrap
     internal static class CurrentServiceQueries
     {
         internal static readonly FSharpFunc<Tuple<string, string>, CurrentServicesTable.Table> MemoizedServiceTable;
-        internal static int ServiceTableVersion;
+        internal static int InitTrigger;
 
         static CurrentServiceQueries()
         {

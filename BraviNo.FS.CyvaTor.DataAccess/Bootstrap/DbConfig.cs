@@ -20,7 +20,7 @@ namespace Bootstrap
         internal static readonly ConnectionStringSettings CyvaTorConnection;
         internal static readonly string HostDbPath;
         internal static readonly object LockKey;
-        internal static int InitCount;
+        internal static int InitTrigger;
 
         static DbConfig()
         {

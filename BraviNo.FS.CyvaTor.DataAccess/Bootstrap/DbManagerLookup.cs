@@ -18,7 +18,7 @@ namespace Bootstrap
     internal static readonly global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<string, string>, global::BraviNo.FS.CyvaTor.DataAccess.IDBManager> ManagerByConnection = global::BraviNo.FS.CyvaTor.Common.Utils.memoize<global::System.Tuple<string, string>, global::BraviNo.FS.CyvaTor.DataAccess.IDBManager>(new global::BraviNo.FS.CyvaTor.DataAccess.DBManagerOps.DbManagerFactory());
 
     [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    internal static int Generation = 0;
+    internal static int InitTrigger = 0;
   }
 
 

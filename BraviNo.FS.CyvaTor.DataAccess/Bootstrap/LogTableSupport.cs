@@ -10,7 +10,7 @@ using Microsoft.FSharp.Collections;
 namespace Bootstrap {
     internal static class LogTableSupport {
         internal static readonly Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, BraviNo.FS.CyvaTor.DataAccess.LogTable.Table> MemoizedInstanceFactory;
-        internal static int LookupCounter;
+        internal static int InitTrigger;
         static LogTableSupport() {
             // The factory is wrapped once in memoize, so every call with the same (provider,
             // connection string) pair returns the same Table and the table setup runs only once

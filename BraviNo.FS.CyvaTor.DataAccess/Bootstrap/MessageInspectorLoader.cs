@@ -21,7 +21,7 @@ namespace Bootstrap
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static readonly FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table> MemoizedTableFactory;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static int Revision;
+        internal static int InitTrigger;
         /// <summary>
         /// Returns an empty array, never null, when the query gives no option, a null table, null
         /// rows or zero rows; the caller's id is stamped on every record built.

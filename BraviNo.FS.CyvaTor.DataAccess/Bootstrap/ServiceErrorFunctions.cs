@@ -17,7 +17,7 @@ namespace Bootstrap
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal static readonly FSharpFunc<Tuple<string, string, string>, ServiceError.Table> ErrorTableFactory;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static int InitializationState;
+    internal static int InitTrigger;
 
     static ServiceErrorFunctions()
     {

@@ -8,7 +8,7 @@ namespace Bootstrap
 {
     internal static class SqliteDbListInitializer
     {
-        internal static int SqliteDbListVersion;
+        internal static int InitTrigger;
 
         static SqliteDbListInitializer()
         {

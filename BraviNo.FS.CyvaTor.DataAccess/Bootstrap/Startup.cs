@@ -4,7 +4,7 @@ namespace Bootstrap {
         internal static readonly BraviNo.FS.CyvaTor.Interfaces.IWriter PrimaryWriter;
         internal static readonly BraviNo.FS.CyvaTor.Interfaces.IWriter SecondaryWriter;
         internal static readonly Microsoft.FSharp.Collections.FSharpList<BraviNo.FS.CyvaTor.Interfaces.IWriter> DefaultWriters;
-        internal static int InitializationState;
+        internal static int InitTrigger;
         static Startup() {
             // The application logger is created lazily: the factory runs only on first access of
             // the instance, not here.

@@ -20,7 +20,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
             ISqlStatements ansi = new AnsiSqlStatement();
             ISqlStatements tsql = new TSqlStatement();
             this.sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : tsql;
-            this.selectByDbProv = new Bootstrap.RecentPathsCache.RecentPathsSqlSelector(dbProvider);
+            this.selectByDbProv = new Bootstrap.RecentPathsQueries.RecentPathsSqlSelector(dbProvider);
         }
         public RecentPathsDTO[] GetAllPaths() {
             Tuple<string, FSharpList<string>> it_4 = this.sql.GetAllPaths;
@@ -38,7 +38,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
             string machineName = Environment.MachineName;
             // The values bind in the order path, machine name, matching the two parameters of the
             // delete statement.
-            return DBHelper.execNonQuery(this.db, new Bootstrap.RecentPathsCache.RecentPathsDeleteLogsQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Empty)));
+            return DBHelper.execNonQuery(this.db, new Bootstrap.RecentPathsQueries.RecentPathsDeleteLogsQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Empty)));
         }
         public void InsertRow(string path) {
             string machineName = Environment.MachineName;
@@ -49,7 +49,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
             Microsoft.FSharp.Core.FSharpFunc<object, Microsoft.FSharp.Core.FSharpFunc<object, object>> selectByDbProv = this.selectByDbProv;
             // The date argument goes last, matching @dtNow in the insert.
             var usage = Microsoft.FSharp.Core.FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
-            DBHelper.execNonQueryAsync(this.db, new Bootstrap.RecentPathsCache.RecentPathsInsertRowQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Cons(usage, FSharpList<object>.Empty))));
+            DBHelper.execNonQueryAsync(this.db, new Bootstrap.RecentPathsQueries.RecentPathsInsertRowQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Cons(usage, FSharpList<object>.Empty))));
         }
         internal RecentPathsDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args) {
             FSharpOption<DataTable> result = this.db.GetDataTable(sql2, args);
@@ -57,7 +57,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
                 DataTable table = result.Value;
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;
                 if (hasRows) {
-                    return SeqModule.ToArray<RecentPathsDTO>(new Bootstrap.RecentPathsCache.RecentPathsDtoSequence(table, null, null, 0, null));
+                    return SeqModule.ToArray<RecentPathsDTO>(new Bootstrap.RecentPathsQueries.RecentPathsDtoSequence(table, null, null, 0, null));
                 }
             }
             return new RecentPathsDTO[0];

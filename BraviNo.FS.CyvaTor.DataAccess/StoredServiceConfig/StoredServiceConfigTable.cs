@@ -21,7 +21,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             DbManager = db;
             // SQLite gets the ANSI statement set. Every other provider gets the T-SQL set.
             sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? (ISqlStatements)new AnsiSqlStatement() : (ISqlStatements)new TSqlStatement();
-            selectByDbProv = new StoredServiceConfigCache.SqlStatementSelector(dbProvider);
+            selectByDbProv = new StoredServiceConfigQueries.SqlStatementSelector(dbProvider);
         }
 
         public StoredServiceConfigDTO GetConfigByID(int id)
@@ -65,7 +65,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
 
         public void DeleteByID(int id)
         {
-            DBHelper.execNonQuery(DbManager, new StoredServiceConfigCache.DeleteByIdQuery(this), FSharpList<object>.Cons((object)id, FSharpList<object>.Empty));
+            DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.DeleteByIdQuery(this), FSharpList<object>.Cons((object)id, FSharpList<object>.Empty));
         }
 
         public int InsertRow(string svcName, string svcVersion, string svcQualifed, string content, string desc, string savedBy)
@@ -75,7 +75,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
             // This order must match the insert statement's placeholders.
             FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualifed, content, desc, savedBy, svr_datetime, svr_datetime });
-            FSharpOption<object> results = DBHelper.execScalar(DbManager, new StoredServiceConfigCache.InsertRowQuery(this), args);
+            FSharpOption<object> results = DBHelper.execScalar(DbManager, new StoredServiceConfigQueries.InsertRowQuery(this), args);
             // -1 means the insert returned no scalar, so there is no new id.
             if (results != null)
             {
@@ -89,7 +89,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
             // rowId is last. The order must match the update statement's placeholders.
             FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, svr_datetime, rowId });
-            return DBHelper.execNonQuery(DbManager, new StoredServiceConfigCache.UpdateRowQuery(this), args);
+            return DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.UpdateRowQuery(this), args);
         }
 
         internal StoredServiceConfigDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args)
@@ -103,7 +103,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
                 // A missing table, a null table or zero rows all give an empty array, never null.
                 if (table != null && table.Rows != null && table.Rows.Count > 0)
                 {
-                    IEnumerable<StoredServiceConfigDTO> rows = new StoredServiceConfigCache.StoredServiceConfigDtoSequence(table, null, null, 0, null);
+                    IEnumerable<StoredServiceConfigDTO> rows = new StoredServiceConfigQueries.StoredServiceConfigDtoSequence(table, null, null, 0, null);
                     return SeqModule.ToArray(rows);
                 }
             }

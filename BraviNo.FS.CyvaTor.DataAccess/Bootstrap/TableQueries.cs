@@ -52,7 +52,7 @@ namespace Bootstrap
         }
     }
 
-    internal static class RecentPathsCache
+    internal static class RecentPathsQueries
     {
         [Serializable]
         internal class RecentPathsSqlSelector : MessageInspectorLoader.DbDialectSelector
@@ -82,7 +82,7 @@ namespace Bootstrap
         }
     }
 
-    internal static class StoredServiceConfigCache
+    internal static class StoredServiceConfigQueries
     {
         [Serializable]
         internal class SqlStatementSelector : MessageInspectorLoader.DbDialectSelector
