@@ -115,8 +115,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess
             var tbl             = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : tsql;
             lock(key)
             {
-                var t = getMemoizedTableInstance<A, B>(tableName, dbProvider, createTable, db, tbl, null);
-                return t;
+                return getMemoizedTableInstance<A, B>(tableName, dbProvider, createTable, db, tbl, null);
             }
         }
         /// <summary>

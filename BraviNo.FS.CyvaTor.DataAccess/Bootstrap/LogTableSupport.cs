@@ -104,8 +104,7 @@ namespace Bootstrap {
                     if (pc == 3) {
                         row = null;
                     } else {
-                        System.Data.DataRowCollection rows = dt.Rows;
-                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.RowEnumeratorFactory(rows), new LogTableSupport.RowMoveNextFunc(), new LogTableSupport.RowCurrentFunc()).GetEnumerator();
+                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.RowEnumeratorFactory(dt.Rows), new LogTableSupport.RowMoveNextFunc(), new LogTableSupport.RowCurrentFunc()).GetEnumerator();
                         pc = 2;
                     }
                     if (@enum.MoveNext()) {
@@ -227,8 +226,7 @@ namespace Bootstrap {
                     if (pc == 3) {
                         row = null;
                     } else {
-                        System.Data.DataRowCollection rows = dt.Rows;
-                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.LogRowEnumeratorFactory(rows), new LogTableSupport.LogRowMoveNextFunc(), new LogTableSupport.LogRowCurrentFunc()).GetEnumerator();
+                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.LogRowEnumeratorFactory(dt.Rows), new LogTableSupport.LogRowMoveNextFunc(), new LogTableSupport.LogRowCurrentFunc()).GetEnumerator();
                         pc = 2;
                     }
                     // Columns are read by position, not by name: 0 id, 1 process id, 2 level, 3

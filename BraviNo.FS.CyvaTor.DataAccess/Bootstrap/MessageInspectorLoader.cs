@@ -26,30 +26,27 @@ namespace Bootstrap
         /// Returns an empty array, never null, when the query gives no option, a null table, null
         /// rows or zero rows; the caller's id is stamped on every record built.
         /// </summary>
-        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[] LoadMessages(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x, int id, string sql3, FSharpList<Tuple<string, object>> args)
+        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[] LoadMessages(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x, int id, string sql, FSharpList<Tuple<string, object>> args)
         {
-            FSharpOption<DataTable> a = x.db.GetDataTable(sql3, args);
-            FSharpOption<DataTable> d;
-            if (a != (FSharpOption<DataTable>)null)
+            FSharpOption<DataTable> result = x.db.GetDataTable(sql, args);
+            if (result != null)
             {
-                d = a;
-                DataTable e = d.Value;
-                bool h;
-                if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataTable>(e, (DataTable)null))
-                    h = !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataRowCollection>(e.Rows, (DataRowCollection)null);
+                DataTable table = result.Value;
+                bool hasRowCollection;
+                if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataTable>(table, null))
+                    hasRowCollection = !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataRowCollection>(table.Rows, null);
                 else
-                    h = false;
-                bool i;
-                if (h)
-                    i = ((InternalDataCollectionBase)e.Rows).Count > 0;
+                    hasRowCollection = false;
+                bool hasRows;
+                if (hasRowCollection)
+                    hasRows = table.Rows.Count > 0;
                 else
-                    i = false;
-                if (i)
+                    hasRows = false;
+                if (hasRows)
                 {
-                    e = d.Value;
                     // ToArray consumes the lazy sequence here, so a conversion error in any row
                     // throws from this call and no partial array is returned.
-                    return SeqModule.ToArray<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>((IEnumerable<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(id, e, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null));
+                    return SeqModule.ToArray<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>(new MessageInspectorLoader.MessageInspectorDtoSequence(id, table, null, null, 0, null));
                 }
             }
             return new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[0];
@@ -60,7 +57,7 @@ namespace Bootstrap
             // Tables are cached by their (provider, connection string, repo) tuple, so each
             // distinct triple is built once and reused; a changed connection string creates a
             // second instance.
-            MessageInspectorLoader.MemoizedTableFactory = BraviNo.FS.CyvaTor.Common.Utils.memoize<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>((FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>)new BraviNo.FS.CyvaTor.DataAccess.MessageInspector.MessageInspectorTableOps.MessageInspectorTupleFactory());
+            MessageInspectorLoader.MemoizedTableFactory = BraviNo.FS.CyvaTor.Common.Utils.memoize<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>(new BraviNo.FS.CyvaTor.DataAccess.MessageInspector.MessageInspectorTableOps.MessageInspectorTupleFactory());
         }
 
         [Serializable]
@@ -122,7 +119,7 @@ namespace Bootstrap
                 // The row limit is substituted into placeholder {0} of the SQL text; for example,
                 // "SELECT TOP {0} ..." with max 50 becomes "SELECT TOP 50 ...". Any other brace in
                 // the text must be doubled, or string.Format throws.
-                return new Tuple<string, FSharpList<string>>(string.Format(this.sqlText, (object)this.max), (FSharpList<string>)this.sqlParams);
+                return new Tuple<string, FSharpList<string>>(string.Format(this.sqlText, this.max), this.sqlParams);
             }
         }
 
@@ -138,7 +135,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -202,12 +199,10 @@ namespace Bootstrap
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    RowIdSequence _ba = this;
-                    DataRowCollection rows = this.Data.Rows;
-                    _ba.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.RowCollectionEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.RowCollectionMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.RowCollectionCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.RowCollectionEnumeratorFactory(this.Data.Rows), new MessageInspectorLoader.RowCollectionMoveNext(), new MessageInspectorLoader.RowCollectionCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 // When index is 0 the MoveNext call is skipped and the enumerator is disposed, so
@@ -225,8 +220,8 @@ namespace Bootstrap
                 // The row enumerator is disposed and cleared once it runs dry, so a second call
                 // after the end reports done through state 4 and does not touch a disposed
                 // enumerator.
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
                 this.current = 0;
                 return 0;
@@ -240,7 +235,7 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
                 this.current = 0;
@@ -270,7 +265,7 @@ namespace Bootstrap
                 // Each call to GetEnumerator starts a new walk over the same DataTable at state 0,
                 // so a sequence can be enumerated more than once and each pass reads the rows
                 // again.
-                return (IEnumerator<int>)new MessageInspectorLoader.RowIdSequence(this.Data, (DataRow)null, (IEnumerator<DataRow>)null, 0, 0);
+                return new MessageInspectorLoader.RowIdSequence(this.Data, null, null, 0, 0);
             }
         }
 
@@ -302,7 +297,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -362,16 +357,14 @@ namespace Bootstrap
                 int index = this.State - 2;
                 if (index == 2)
                 {
-                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    this.current = null;
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    MessageInspectorDtoSequence _bf = this;
-                    DataRowCollection rows = this.SourceTable.Rows;
-                    _bf.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DataRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DataRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DataRowCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.DataRowEnumeratorFactory(this.SourceTable.Rows), new MessageInspectorLoader.DataRowMoveNext(), new MessageInspectorLoader.DataRowCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 if (index != 0 && this.@enum.MoveNext())
@@ -406,10 +399,10 @@ namespace Bootstrap
                     return 1;
                 }
                 this.State = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
                 return 0;
             }
 
@@ -419,10 +412,10 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
             }
 
             public override bool CheckClose
@@ -446,7 +439,7 @@ namespace Bootstrap
             [DebuggerNonUserCode]
             public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
             {
-                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(this.id, this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
+                return new MessageInspectorLoader.MessageInspectorDtoSequence(this.id, this.SourceTable, null, null, 0, null);
             }
         }
 
@@ -475,7 +468,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -530,23 +523,20 @@ namespace Bootstrap
                 int index = this.State - 2;
                 if (index == 2)
                 {
-                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    this.current = null;
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    MessageInspectorDtoRowSequence _bk = this;
-                    DataRowCollection rows = this.SourceTable.Rows;
-                    _bk.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DtoRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DtoRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DtoRowCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.DtoRowEnumeratorFactory(this.SourceTable.Rows), new MessageInspectorLoader.DtoRowMoveNext(), new MessageInspectorLoader.DtoRowCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 if (index != 0 && this.@enum.MoveNext())
                 {
                     this.row = this.@enum.Current;
                     this.State = 3;
-                    MessageInspectorDtoRowSequence _bk = this;
                     // Columns are read by position, so the SELECT behind this table must return
                     // exactly these nine columns in this order: two integers, three strings, a
                     // boolean, a string, a date and a string.
@@ -565,14 +555,14 @@ namespace Bootstrap
                     // where that flag is false can be marked as faults, judged by the text in
                     // column 2.
                     bool isFault = isRequest ? false : Utils.isSoapFault(message);
-                    _bk.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(id, msgId, hostProcId, message, action, toUrl, isRequest, createdDate, methodName, isFault);
+                    this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(id, msgId, hostProcId, message, action, toUrl, isRequest, createdDate, methodName, isFault);
                     return 1;
                 }
                 this.State = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
                 return 0;
             }
 
@@ -582,10 +572,10 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
             }
 
             public override bool CheckClose
@@ -609,7 +599,7 @@ namespace Bootstrap
             [DebuggerNonUserCode]
             public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
             {
-                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoRowSequence(this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
+                return new MessageInspectorLoader.MessageInspectorDtoRowSequence(this.SourceTable, null, null, 0, null);
             }
         }
     }

@@ -47,12 +47,11 @@ namespace Bootstrap
         {
             // A missing response date reads as MinValue and counts as zero, which keeps unanswered
             // calls from producing a large negative duration.
-            if (respDate == DateTime.MinValue) return (double)0;
+            if (respDate == DateTime.MinValue) return 0;
 
             // No clamping: a response stamped before its request gives a negative value, e.g. resp
             // 10:00:00.000, req 10:00:00.250 gives -250.
-            TimeSpan x = respDate - reqDate;
-            return x.TotalMilliseconds;
+            return (respDate - reqDate).TotalMilliseconds;
         }
 
         internal static Tuple<string,double> ToMethodDuration(MessageStatisticsDTO m) =>

@@ -55,18 +55,18 @@ namespace Bootstrap
     { 
       public FSharpList<string> sqlParams;
       
-      public string sql2;
+      public string sqlTemplate;
       
       public int max;
       
-      internal MaxRowsQuery(FSharpList<string> sqlParams, string sql2, int max) { this.sqlParams = sqlParams;this.sql2 = sql2;this.max = max; } 
+      internal MaxRowsQuery(FSharpList<string> sqlParams, string sqlTemplate, int max) { this.sqlParams = sqlParams;this.sqlTemplate = sqlTemplate;this.max = max; } 
       
       public override Tuple<string,FSharpList<string>> Invoke(Unit unitVar0)
       {
         // The limit is placed into the {0} slot of the format string; with "SELECT TOP {0} ..."
         // and max 50 this gives "SELECT TOP 50 ...". Any other braces in the SQL text would have
         // to be doubled to survive string.Format.
-        return new Tuple<string,FSharpList<string>>(string.Format(sql2, max), sqlParams);
+        return new Tuple<string,FSharpList<string>>(string.Format(sqlTemplate, max), sqlParams);
       }
     }
     
@@ -79,9 +79,7 @@ namespace Bootstrap
       
       public override IEnumerator Invoke(Unit unitVar)
       {
-        DataRowCollection dataRows = null;
-        dataRows = inputSequence;
-        return ((System.Collections.IEnumerable)dataRows).GetEnumerator();
+        return inputSequence.GetEnumerator();
       }
     }
 
@@ -142,18 +140,15 @@ namespace Bootstrap
         }
         else if (!finished)
         {
-          var _this = this;
-          DataRowCollection x = _this.dt.Rows;
           // The enumerator is created lazily on the first GenerateNext call, so building the
           // sequence does not read the table until enumeration starts.
-          _this.@enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<IEnumerator,DataRow>(new RowEnumeratorFactory(x), new RowEnumeratorMoveNext(), new CurrentRowSelector()).GetEnumerator();
+          @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<IEnumerator,DataRow>(new RowEnumeratorFactory(dt.Rows), new RowEnumeratorMoveNext(), new CurrentRowSelector()).GetEnumerator();
           pc = 2;
         }
         if (!finished && @enum.MoveNext())
         {
           row = @enum.Current;
           pc = 3;
-          var _this = this;
           // Columns are read by position, not name: 0 ID, 1 host process ID, 2 processor time, 3
           // working set, 4 created date. Reordering the query's select list breaks this mapping.
           int id = Convert.ToInt32(row.ItemArray[0].ToString());
@@ -163,7 +158,7 @@ namespace Bootstrap
           double processorTime = Convert.ToDouble(row.ItemArray[2].ToString());
           double workingSet = Convert.ToDouble(row.ItemArray[3].ToString());
           DateTime createdDate = BraviNo.FS.CyvaTor.DataAccess.DBHelper.getDateValue(row.ItemArray[4]);
-          _this.current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(id, hostProcId, processorTime, workingSet, createdDate);
+          current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(id, hostProcId, processorTime, workingSet, createdDate);
           return 1;
         }
         // The enumerator is disposed and cleared once rows run out, so a later Close finds state 4

@@ -487,8 +487,7 @@ namespace Bootstrap
             // The created date goes through DBHelper.getDateValue instead of ToString, so the raw
             // column value reaches that helper unchanged.
             DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[7]);
-            ServiceErrorDTO serviceErrorDTO = new ServiceErrorDTO(id, hostProcId, methodName, isWcfMethod, excType, error, fullError, createdDate);
-            this.current = serviceErrorDTO;
+            this.current = new ServiceErrorDTO(id, hostProcId, methodName, isWcfMethod, excType, error, fullError, createdDate);
             return 1;
           }
         }

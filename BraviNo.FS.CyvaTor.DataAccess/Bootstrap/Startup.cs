@@ -12,8 +12,7 @@ namespace Bootstrap {
             BraviNo.FS.CyvaTor.DataAccess.Logger.AppLogger.InitializationState = 2;
             // The start time is captured once at type initialization and fixed into the formatter
             // for the life of the process.
-            System.DateTime startTime = System.DateTime.Now;
-            TimestampFormatter = new BraviNo.FS.CyvaTor.DataAccess.Logger.DateFormatter(startTime);
+            TimestampFormatter = new BraviNo.FS.CyvaTor.DataAccess.Logger.DateFormatter(System.DateTime.Now);
             PrimaryWriter = new BraviNo.FS.CyvaTor.DataAccess.Logger.TraceWriter();
             SecondaryWriter = new BraviNo.FS.CyvaTor.DataAccess.Logger.NullWriter();
             // The default writer list holds only the diagnostics trace writer.

@@ -3,7 +3,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
     /// The implementation of the database functions exposed by ITable for CurrentServices.
     /// </summary>
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static partial class CurrentServiceTableOps {
+    public static class CurrentServiceTableOps {
         /// <summary>
         /// The function to initialize the database for CurrentServices
         /// </summary>
@@ -28,7 +28,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
             }
         }
         [System.Serializable]
-        internal partial class CurrentServiceInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
+        internal class CurrentServiceInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal CurrentServiceInstanceFactory() {
             }
             public override Table Invoke(IDBManager db, string prov, string tableName) {

@@ -202,7 +202,6 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
         internal Table(global::BraviNo.FS.CyvaTor.DataAccess.IDBManager db, string dbProvider) {
             this.db = db;
             {
-                global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.Table res;
                 global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.ISqlStatements ansiSql = new global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.AnsiSqlStatement();
                 global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.ISqlStatements tSql = new global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.TSqlStatement();
                 global::BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable.ISqlStatements chosen;
@@ -212,8 +211,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
                 else {
                     chosen = tSql;
                 }
-                res = this;
-                res.sql = chosen;
+                this.sql = chosen;
             }
         }
 

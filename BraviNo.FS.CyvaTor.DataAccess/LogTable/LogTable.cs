@@ -129,8 +129,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
             else
                 sql = tsql;
 
-            bool isSQLite = SqlTypeProvider.isUsingSQLite(dbProvider);
-            if (isSQLite)
+            if (SqlTypeProvider.isUsingSQLite(dbProvider))
                 selectByDbProv = (sqliteVal, sqlserverVal) => sqliteVal;
             else
                 selectByDbProv = (sqliteVal, sqlserverVal) => sqlserverVal;

@@ -1,6 +1,6 @@
 namespace BraviNo.FS.CyvaTor.DataAccess.LogTable {
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static partial class LogTableOps {
+    public static class LogTableOps {
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
         public static Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, Table> getInstance {
             get {
@@ -17,7 +17,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable {
             return DBHelper.getTableInstance<ISqlStatements, Table>(dbProvider, DBHelper.hostDbPath, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(), "Log", new LogTableOps.LogTableInstanceFactory());
         }
         [System.Serializable]
-        internal partial class LogTableInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
+        internal class LogTableInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
             internal LogTableInstanceFactory() {
             }
             public override Table Invoke(IDBManager db, string prov, string tableName) {

@@ -36,43 +36,39 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
             }
         }
         public void InsertRow(int maxRows, string msgId, int hostProcId, string msgAsXml, string action, string toUrl, bool isRequest, string methodName) {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.InsertRow;
-            FSharpList<string> argNames = it_4.Item2;
-            string sql = it_4.Item1;
-            Microsoft.FSharp.Core.FSharpFunc<object, Microsoft.FSharp.Core.FSharpFunc<object, object>> selectByDbProv = this.selectByDbProv;
+            Tuple<string, FSharpList<string>> statement = this.sql.InsertRow;
+            FSharpList<string> argNames = statement.Item2;
+            string sql = statement.Item1;
             // The string form keeps milliseconds and the UTC offset, for example "2024-01-02
             // 03:04:05.678+01:00", so text columns still sort by time.
-            var usage = Microsoft.FSharp.Core.FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
-            int maxRows_;
+            var dtNow = Microsoft.FSharp.Core.FSharpFunc<object, object>.InvokeFast<object>(this.selectByDbProv, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            int limit;
             // A zero or negative cap means "keep what is there now": the current row count becomes
             // the limit, and 100 is used if the count query returns nothing.
             if (maxRows <= 0) {
                 FSharpOption<object> rowCount = DBHelper.execScalar(this.db, new Bootstrap.MessageInspectorLoader.CountRowsQuery(this), FSharpList<object>.Empty);
-                maxRows_ = rowCount == null ? 100 : Convert.ToInt32(rowCount.Value);
+                limit = rowCount == null ? 100 : Convert.ToInt32(rowCount.Value);
             } else {
-                maxRows_ = maxRows;
+                limit = maxRows;
             }
             // Arguments are matched to argNames by position, so this order must follow the
             // parameter list of the InsertRow statement. The write is queued asynchronously, so it
             // may not be visible when this method returns.
-            DBHelper.execNonQueryAsync(this.db, new Bootstrap.MessageInspectorLoader.FormattedQuery(argNames, sql, maxRows_), FSharpList<object>.Cons((object)hostProcId, FSharpList<object>.Cons((object)msgAsXml, FSharpList<object>.Cons((object)action, FSharpList<object>.Cons((object)msgId, FSharpList<object>.Cons((object)isRequest, FSharpList<object>.Cons((object)toUrl, FSharpList<object>.Cons(usage, FSharpList<object>.Cons((object)methodName, FSharpList<object>.Empty)))))))));
+            DBHelper.execNonQueryAsync(this.db, new Bootstrap.MessageInspectorLoader.FormattedQuery(argNames, sql, limit), FSharpList<object>.Cons(hostProcId, FSharpList<object>.Cons(msgAsXml, FSharpList<object>.Cons(action, FSharpList<object>.Cons(msgId, FSharpList<object>.Cons(isRequest, FSharpList<object>.Cons(toUrl, FSharpList<object>.Cons(dtNow, FSharpList<object>.Cons(methodName, FSharpList<object>.Empty)))))))));
         }
         public MessageInspectorDTO[] GetMessagesByHostProcessId<T>(T id) {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.GetMessagesByHostProcessId;
-            FSharpList<string> argNames = it_4.Item2;
-            MessageInspectorDTO[] patternInput = this.getRows(it_4.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty)));
-            return patternInput;
+            Tuple<string, FSharpList<string>> statement = this.sql.GetMessagesByHostProcessId;
+            FSharpList<string> argNames = statement.Item2;
+            return this.getRows(statement.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons(id, FSharpList<object>.Empty)));
         }
         public MessageInspectorDTO[] GetMessagesByMessageId(string msgId) {
-            Tuple<string, FSharpList<string>> it_2 = this.sql.GetMessagesByMessageId;
-            FSharpList<string> argNames = it_2.Item2;
-            MessageInspectorDTO[] patternInput = this.getRows(it_2.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)msgId, FSharpList<object>.Empty)));
-            return patternInput;
+            Tuple<string, FSharpList<string>> statement = this.sql.GetMessagesByMessageId;
+            FSharpList<string> argNames = statement.Item2;
+            return this.getRows(statement.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons(msgId, FSharpList<object>.Empty)));
         }
         public int[] GetAllProcessIds() {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.GetAllProcessIds;
-            string sql = it_4.Item1;
-            FSharpOption<DataTable> result = this.db.GetDataTable(sql, FSharpList<Tuple<string, object>>.Empty);
+            Tuple<string, FSharpList<string>> statement = this.sql.GetAllProcessIds;
+            FSharpOption<DataTable> result = this.db.GetDataTable(statement.Item1, FSharpList<Tuple<string, object>>.Empty);
             if (result != null) {
                 DataTable table = result.Value;
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;
@@ -84,15 +80,15 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
             return new int[0];
         }
         public int DeleteLogsByHostProcesscId(int id) {
-            return DBHelper.execNonQuery(this.db, new Bootstrap.MessageInspectorLoader.DeleteLogsQuery(this), FSharpList<object>.Cons((object)id, FSharpList<object>.Empty));
+            return DBHelper.execNonQuery(this.db, new Bootstrap.MessageInspectorLoader.DeleteLogsQuery(this), FSharpList<object>.Cons(id, FSharpList<object>.Empty));
         }
         public MessageInspectorDTO[] GetRequestsByHostProcessId(int id) {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.GetRequestsByHostProcessId;
-            FSharpList<string> argNames = it_4.Item2;
-            string sql = it_4.Item1;
+            Tuple<string, FSharpList<string>> statement = this.sql.GetRequestsByHostProcessId;
+            FSharpList<string> argNames = statement.Item2;
+            string sql = statement.Item1;
             // Partition puts matches of the predicate in Item1 and everything else in Item2; the
             // loops below copy fault flags from Item2 rows to Item1 rows that share a msgId.
-            Tuple<MessageInspectorDTO[], MessageInspectorDTO[]> arr = Microsoft.FSharp.Collections.ArrayModule.Partition<MessageInspectorDTO>(new Bootstrap.MessageInspectorLoader.IsRequestPredicate(), Bootstrap.MessageInspectorLoader.LoadMessages(this, id, sql, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty))));
+            Tuple<MessageInspectorDTO[], MessageInspectorDTO[]> arr = Microsoft.FSharp.Collections.ArrayModule.Partition<MessageInspectorDTO>(new Bootstrap.MessageInspectorLoader.IsRequestPredicate(), Bootstrap.MessageInspectorLoader.LoadMessages(this, id, sql, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons(id, FSharpList<object>.Empty))));
             MessageInspectorDTO[] responses = arr.Item2;
             MessageInspectorDTO[] requests = arr.Item1;
             Dictionary<string, bool> faultByMsgId = new Dictionary<string, bool>();
@@ -113,8 +109,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
         /// <summary>
         /// Returns an empty array when the query yields no table or no rows.
         /// </summary>
-        internal MessageInspectorDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args) {
-            FSharpOption<DataTable> result = this.db.GetDataTable(sql2, args);
+        internal MessageInspectorDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args) {
+            FSharpOption<DataTable> result = this.db.GetDataTable(sql, args);
             if (result != null) {
                 DataTable table = result.Value;
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;

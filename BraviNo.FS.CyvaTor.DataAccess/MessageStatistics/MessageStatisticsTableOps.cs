@@ -21,7 +21,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             string tableName = "T" + repoNumber + "_" + "MessageStatistics";
             // The ANSI statements get no table name while the T-SQL statements are bound to the
             // per-repo table name, so only the T-SQL path uses the name built above.
-            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, dbPath, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
+            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, dbPath, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
         }
 
         [CompilationMapping(SourceConstructFlags.Value)]

@@ -24,20 +24,19 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             this.db = db;
             this.dbProvider = dbProvider;
             ISqlStatements ansi = new AnsiSqlStatement();
-            ISqlStatements t = new TSqlStatement(tableName);
+            ISqlStatements tsql = new TSqlStatement(tableName);
             // Only the server statements take the table name, so with SQLite the tableName
             // argument goes unused.
-            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : t;
+            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? ansi : tsql;
         }
 
         /// <summary>
-        /// Picks the form a date parameter must take: SQLite gets the preformatted string x, any
-        /// other provider gets the DateTime y. Both must describe the same moment.
+        /// Picks the form a date parameter must take: SQLite gets the preformatted string text, any
+        /// other provider gets the DateTime date. Both must describe the same moment.
         /// </summary>
-        internal object selectByDbProv(string x, DateTime y)
+        internal object selectByDbProv(string text, DateTime date)
         {
-            bool isSQLite = SqlTypeProvider.isUsingSQLite(dbProvider);
-            return isSQLite ? (object)x : y;
+            return SqlTypeProvider.isUsingSQLite(dbProvider) ? (object)text : date;
         }
 
         /// save request
@@ -45,7 +44,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         {
             // The timestamp format keeps milliseconds and the offset, e.g. "2024-01-05
             // 13:04:09.120+01:00", so stored text values sort in time order.
-            object c = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            object dtNow = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
             Tuple<string, FSharpList<string>> saveRequest = sql.SaveRequest;
             string SQL = saveRequest.Item1;
 
@@ -71,7 +70,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
 
             // The limit is spliced into the SQL with string.Format because it sits in a LIMIT/TOP
             // clause; the value array must keep the order of the statement's parameter names.
-            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => Tuple.Create(string.Format(SQL, limit), saveRequest.Item2)), ListModule.OfArray(new object[] { hostProcId, action, msgId, toUrl, encoder, reqSize, c, 0L, sqlMinDate, null, methodName }));
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => Tuple.Create(string.Format(SQL, limit), saveRequest.Item2)), ListModule.OfArray(new object[] { hostProcId, action, msgId, toUrl, encoder, reqSize, dtNow, 0L, sqlMinDate, null, methodName }));
         }
 
         /// save response
@@ -79,8 +78,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         {
             // Matches the request row by msgId, so a response whose request was never saved, or
             // was trimmed away, updates nothing.
-            object b = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
-            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => sql.SaveResponse), ListModule.OfArray(new object[] { encoder, b, respSize, isFault, msgId }));
+            object dtNow = selectByDbProv(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            DBHelper.execNonQueryAsync(db, FSharpFunc<Unit, Tuple<string, FSharpList<string>>>.FromConverter(_ => sql.SaveResponse), ListModule.OfArray(new object[] { encoder, dtNow, respSize, isFault, msgId }));
         }
 
         /// <summary>
@@ -114,13 +113,13 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         {
             // The bounds go through the same provider switch as stored dates so that the
             // comparison in SQL uses matching types.
-            object f = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
-            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+            object fromValue = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
+            object toValue = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
 
             Tuple<string, FSharpList<string>> statement = sql.GetResponseTimesByDate;
             string SQL = statement.Item1;
             FSharpList<string> PARAM = statement.Item2;
-            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { id, f, t });
+            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { id, fromValue, toValue });
             return getRows(SQL, ListModule.Zip(PARAM, PARAM_VALS));
         }
 
@@ -130,8 +129,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         /// </summary>
         public Dictionary<string, double> GetAveMethodResponseTimesbyDate(int id, DateTime fromDate, DateTime toDate)
         {
-            object f = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
-            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+            object fromValue = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
+            object toValue = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
 
             Tuple<string, FSharpList<string>> statement = sql.GetAveMethodResponseTimesbyDate;
             string SQL = statement.Item1;
@@ -139,37 +138,37 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
 
             // Sorting by ordinal name makes the dictionary's insertion order, and so its
             // enumeration order, stable.
-            Tuple<string, double>[] dr = Bootstrap.MessageStatisticsFunctions.GetMessageStatistics(this, id, f, t, SQL, PARAM, null)
+            Tuple<string, double>[] durations = Bootstrap.MessageStatisticsFunctions.GetMessageStatistics(this, id, fromValue, toValue, SQL, PARAM, null)
                             .OrderBy(x => x.methodName, StringComparer.Ordinal)
                             .Select(Bootstrap.MessageStatisticsFunctions.ToMethodDuration)
                             .ToArray();
 
-            var es = new Dictionary<string, double>();
-            foreach (Tuple<string, double> item in dr)
+            var totals = new Dictionary<string, double>();
+            foreach (Tuple<string, double> item in durations)
             {
                 // Several rows for one method are summed before the share is worked out.
-                if (es.ContainsKey(item.Item1))
-                    es[item.Item1] = es[item.Item1] + item.Item2;
+                if (totals.ContainsKey(item.Item1))
+                    totals[item.Item1] = totals[item.Item1] + item.Item2;
                 else
-                    es.Add(item.Item1, item.Item2);
+                    totals.Add(item.Item1, item.Item2);
             }
 
             // If every time is 0, each share is 0/0 and comes out as NaN; with no rows the result
             // is empty.
-            double SUM = es.Values.Sum();
+            double SUM = totals.Values.Sum();
             var result = new Dictionary<string, double>();
-            foreach (KeyValuePair<string, double> x in es)
+            foreach (KeyValuePair<string, double> x in totals)
                 result.Add(x.Key, x.Value / SUM);
             return result;
         }
 
         public MessageStatisticsDTO[] GetResponseTimesGreaterThanId(int hostid, int id, DateTime toDate)
         {
-            object t = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
+            object toValue = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
             Tuple<string, FSharpList<string>> statement = sql.GetResponseTimesGreaterThanId;
             string SQL = statement.Item1;
             FSharpList<string> PARAM = statement.Item2;
-            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { hostid, id, t });
+            FSharpList<object> PARAM_VALS = ListModule.OfArray(new object[] { hostid, id, toValue });
             return getRows(SQL, ListModule.Zip(PARAM, PARAM_VALS));
         }
 

@@ -23,22 +23,20 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
             this.selectByDbProv = new Bootstrap.RecentPathsQueries.RecentPathsSqlSelector(dbProvider);
         }
         public RecentPathsDTO[] GetAllPaths() {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.GetAllPaths;
-            RecentPathsDTO[] patternInput = this.getRows(it_4.Item1, FSharpList<Tuple<string, object>>.Empty);
-            return patternInput;
+            Tuple<string, FSharpList<string>> statement = this.sql.GetAllPaths;
+            return this.getRows(statement.Item1, FSharpList<Tuple<string, object>>.Empty);
         }
         public RecentPathsDTO[] GetAllPathsOnThisServer() {
-            Tuple<string, FSharpList<string>> it_4 = this.sql.GetAllPathsOnThisServer;
-            FSharpList<string> argNames = it_4.Item2;
+            Tuple<string, FSharpList<string>> statement = this.sql.GetAllPathsOnThisServer;
+            FSharpList<string> argNames = statement.Item2;
             // Limits the result to rows recorded under Environment.MachineName.
-            RecentPathsDTO[] patternInput = this.getRows(it_4.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons((object)Environment.MachineName, FSharpList<object>.Empty)));
-            return patternInput;
+            return this.getRows(statement.Item1, ListModule.Zip<string, object>(argNames, FSharpList<object>.Cons(Environment.MachineName, FSharpList<object>.Empty)));
         }
         public int DeleteLogsByPathAndMachineName(string path) {
             string machineName = Environment.MachineName;
             // The values bind in the order path, machine name, matching the two parameters of the
             // delete statement.
-            return DBHelper.execNonQuery(this.db, new Bootstrap.RecentPathsQueries.RecentPathsDeleteLogsQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Empty)));
+            return DBHelper.execNonQuery(this.db, new Bootstrap.RecentPathsQueries.RecentPathsDeleteLogsQuery(this), FSharpList<object>.Cons(path, FSharpList<object>.Cons(machineName, FSharpList<object>.Empty)));
         }
         public void InsertRow(string path) {
             string machineName = Environment.MachineName;
@@ -46,13 +44,12 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
             // path, so a repeated use moves that path to the newest date. The delete runs
             // synchronously, but the insert below is queued asynchronously.
             this.DeleteLogsByPathAndMachineName(path);
-            Microsoft.FSharp.Core.FSharpFunc<object, Microsoft.FSharp.Core.FSharpFunc<object, object>> selectByDbProv = this.selectByDbProv;
             // The date argument goes last, matching @dtNow in the insert.
-            var usage = Microsoft.FSharp.Core.FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
-            DBHelper.execNonQueryAsync(this.db, new Bootstrap.RecentPathsQueries.RecentPathsInsertRowQuery(this), FSharpList<object>.Cons((object)path, FSharpList<object>.Cons((object)machineName, FSharpList<object>.Cons(usage, FSharpList<object>.Empty))));
+            var dtNow = Microsoft.FSharp.Core.FSharpFunc<object, object>.InvokeFast<object>(this.selectByDbProv, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
+            DBHelper.execNonQueryAsync(this.db, new Bootstrap.RecentPathsQueries.RecentPathsInsertRowQuery(this), FSharpList<object>.Cons(path, FSharpList<object>.Cons(machineName, FSharpList<object>.Cons(dtNow, FSharpList<object>.Empty))));
         }
-        internal RecentPathsDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args) {
-            FSharpOption<DataTable> result = this.db.GetDataTable(sql2, args);
+        internal RecentPathsDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args) {
+            FSharpOption<DataTable> result = this.db.GetDataTable(sql, args);
             if (result != null) {
                 DataTable table = result.Value;
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;

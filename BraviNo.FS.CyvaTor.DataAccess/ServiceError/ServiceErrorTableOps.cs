@@ -17,7 +17,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
       string tableName = ("T" + tableSuffix) + "_ServiceError";
       // Only the T-SQL statements receive the table name; the ANSI statements are built without
       // it.
-      return DBHelper.getTableInstance<ISqlStatements,Table>(dbProvider, sqliteDB, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new ServiceErrorTableFactory());
+      return DBHelper.getTableInstance<ISqlStatements,Table>(dbProvider, sqliteDB, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(tableName), tableName, new ServiceErrorTableFactory());
     }
     [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
     public static Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string,string,string>,Table> getInstance

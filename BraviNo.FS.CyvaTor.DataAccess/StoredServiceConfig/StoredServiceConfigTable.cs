@@ -20,7 +20,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
         {
             DbManager = db;
             // SQLite gets the ANSI statement set. Every other provider gets the T-SQL set.
-            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? (ISqlStatements)new AnsiSqlStatement() : (ISqlStatements)new TSqlStatement();
+            sql = SqlTypeProvider.isUsingSQLite(dbProvider) ? (ISqlStatements)new AnsiSqlStatement() : new TSqlStatement();
             selectByDbProv = new StoredServiceConfigQueries.SqlStatementSelector(dbProvider);
         }
 
@@ -31,7 +31,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             Tuple<string, FSharpList<string>> statement = sql.GetConfigByID;
             FSharpList<string> parameters = statement.Item2;
             string sqlText = statement.Item1;
-            StoredServiceConfigDTO[] result = getRows(sqlText, ListModule.Zip<string, object>(parameters, FSharpList<object>.Cons((object)id, FSharpList<object>.Empty)));
+            StoredServiceConfigDTO[] result = getRows(sqlText, ListModule.Zip<string, object>(parameters, FSharpList<object>.Cons(id, FSharpList<object>.Empty)));
             // An unknown id is reported as an error, not as a null result.
             if (result.Length == 0)
             {
@@ -54,27 +54,27 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
                 throw new ArgumentNullException("array");
             }
 
-            int[] res = new int[result.Length];
+            int[] ids = new int[result.Length];
             for (int i = 0; i < result.Length; i++)
             {
-                res[i] = result[i].id;
+                ids[i] = result[i].id;
             }
 
-            return res;
+            return ids;
         }
 
         public void DeleteByID(int id)
         {
-            DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.DeleteByIdQuery(this), FSharpList<object>.Cons((object)id, FSharpList<object>.Empty));
+            DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.DeleteByIdQuery(this), FSharpList<object>.Cons(id, FSharpList<object>.Empty));
         }
 
         public int InsertRow(string svcName, string svcVersion, string svcQualifed, string content, string desc, string savedBy)
         {
             // The selector gets both a text timestamp and a DateTime and picks one by provider.
             // Both date arguments get the same value, so they match exactly.
-            object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
+            object dtNow = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
             // This order must match the insert statement's placeholders.
-            FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualifed, content, desc, savedBy, svr_datetime, svr_datetime });
+            FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualifed, content, desc, savedBy, dtNow, dtNow });
             FSharpOption<object> results = DBHelper.execScalar(DbManager, new StoredServiceConfigQueries.InsertRowQuery(this), args);
             // -1 means the insert returned no scalar, so there is no new id.
             if (results != null)
@@ -86,15 +86,15 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
 
         public int UpdateRow(int rowId, string content, string desc, string savedBy)
         {
-            object svr_datetime = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, (object)DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), (object)DateTime.Now);
+            object dtNow = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
             // rowId is last. The order must match the update statement's placeholders.
-            FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, svr_datetime, rowId });
+            FSharpList<object> args = ListModule.OfArray(new object[] { content, desc, savedBy, dtNow, rowId });
             return DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.UpdateRowQuery(this), args);
         }
 
-        internal StoredServiceConfigDTO[] getRows(string sql2, FSharpList<Tuple<string, object>> args)
+        internal StoredServiceConfigDTO[] getRows(string sql, FSharpList<Tuple<string, object>> args)
         {
-            FSharpOption<DataTable> dt = DbManager.GetDataTable(sql2, args);
+            FSharpOption<DataTable> dt = DbManager.GetDataTable(sql, args);
 
             if (dt != null)
             {
@@ -103,8 +103,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
                 // A missing table, a null table or zero rows all give an empty array, never null.
                 if (table != null && table.Rows != null && table.Rows.Count > 0)
                 {
-                    IEnumerable<StoredServiceConfigDTO> rows = new StoredServiceConfigQueries.StoredServiceConfigDtoSequence(table, null, null, 0, null);
-                    return SeqModule.ToArray(rows);
+                    return SeqModule.ToArray(new StoredServiceConfigQueries.StoredServiceConfigDtoSequence(table, null, null, 0, null));
                 }
             }
 
