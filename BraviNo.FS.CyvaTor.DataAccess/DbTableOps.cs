@@ -22,14 +22,14 @@ namespace BraviNo.FS.CyvaTor.DataAccess
         this.tableName = tableName;
       }
 
-      public string get_CreateTableSql()
+      public string CreateTableSql
       {
-        return createTableSql;
+        get { return createTableSql; }
       }
 
-      public string get_TableName()
+      public string TableName
       {
-        return tableName;
+        get { return tableName; }
       }
 
       /// <summary>
@@ -41,9 +41,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess
         dbMgr.ExecuteNonQuery(createTableSql, Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, object>>.Empty);
       }
 
-      public global::BraviNo.FS.CyvaTor.DataAccess.IDBManager get_DbMgr()
+      public global::BraviNo.FS.CyvaTor.DataAccess.IDBManager DbMgr
       {
-        return dbMgr;
+        get { return dbMgr; }
       }
     }
 

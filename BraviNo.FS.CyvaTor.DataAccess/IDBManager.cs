@@ -13,16 +13,16 @@ namespace BraviNo.FS.CyvaTor.DataAccess
   public interface IDBManager
   {
     [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
-    FSharpOption<object> ExecuteScalar(string p0, FSharpList<Tuple<string, object>> p1);
+    FSharpOption<object> ExecuteScalar(string sql, FSharpList<Tuple<string, object>> namedArgs);
     [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
-    int ExecuteNonQuery(string p0, FSharpList<Tuple<string, object>> p1);
+    int ExecuteNonQuery(string sql, FSharpList<Tuple<string, object>> namedArgs);
     /// <summary>
     /// Returns void, so no row count reaches the caller, unlike ExecuteNonQuery.
     /// </summary>
     [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
-    void ExecuteNonQueryAsync(string p0, FSharpList<Tuple<string, object>> p1);
+    void ExecuteNonQueryAsync(string sql, FSharpList<Tuple<string, object>> namedArgs);
     [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
-    FSharpOption<DataTable> GetDataTable(string p0, FSharpList<Tuple<string, object>> p1);
+    FSharpOption<DataTable> GetDataTable(string sql, FSharpList<Tuple<string, object>> namedArgs);
     void CompressDb();
     void Close();
     void Setup();

@@ -344,9 +344,9 @@ namespace Bootstrap
 
             public override FSharpOption<CurrentServiceDTO> Invoke(Tuple<string, string> tupledArg)
             {
-                string first = tupledArg.Item1;
-                string second = tupledArg.Item2;
-                return ServicesTable.GetService<string, string>(first, second);
+                string adminUrl = tupledArg.Item1;
+                string svcName = tupledArg.Item2;
+                return ServicesTable.GetService<string, string>(adminUrl, svcName);
             }
         }
 

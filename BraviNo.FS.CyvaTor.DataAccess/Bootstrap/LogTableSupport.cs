@@ -73,7 +73,7 @@ namespace Bootstrap {
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         [System.Runtime.CompilerServices.SpecialName]
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-        internal sealed class RowIdSequence : Microsoft.FSharp.Core.CompilerServices.GeneratedSequenceBase<int> {
+        internal sealed class ProcessIdSequence : Microsoft.FSharp.Core.CompilerServices.GeneratedSequenceBase<int> {
             public System.Data.DataTable dt;
             public System.Data.DataRow row;
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -82,7 +82,7 @@ namespace Bootstrap {
             public int pc;
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public int current;
-            public RowIdSequence(System.Data.DataTable dt, System.Data.DataRow row, System.Collections.Generic.IEnumerator<System.Data.DataRow> @enum, int pc, int current) {
+            public ProcessIdSequence(System.Data.DataTable dt, System.Data.DataRow row, System.Collections.Generic.IEnumerator<System.Data.DataRow> @enum, int pc, int current) {
                 this.dt = dt;
                 this.row = row;
                 this.@enum = @enum;
@@ -149,7 +149,7 @@ namespace Bootstrap {
             }
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             public override System.Collections.Generic.IEnumerator<int> GetFreshEnumerator() {
-                return new LogTableSupport.RowIdSequence(dt, null, null, 0, 0);
+                return new LogTableSupport.ProcessIdSequence(dt, null, null, 0, 0);
             }
         }
         [System.Serializable]

@@ -167,7 +167,7 @@ namespace Bootstrap
 
         [CompilationMapping(SourceConstructFlags.Closure)]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-        internal sealed class RowIdSequence : GeneratedSequenceBase<int>
+        internal sealed class ProcessIdSequence : GeneratedSequenceBase<int>
         {
             public DataTable Data;
             public DataRow row;
@@ -178,7 +178,7 @@ namespace Bootstrap
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public int current;
 
-            public RowIdSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, int current)
+            public ProcessIdSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, int current)
             {
                 this.Data = dt;
                 this.row = row;
@@ -265,7 +265,7 @@ namespace Bootstrap
                 // Each call to GetEnumerator starts a new walk over the same DataTable at state 0,
                 // so a sequence can be enumerated more than once and each pass reads the rows
                 // again.
-                return new MessageInspectorLoader.RowIdSequence(this.Data, null, null, 0, 0);
+                return new MessageInspectorLoader.ProcessIdSequence(this.Data, null, null, 0, 0);
             }
         }
 

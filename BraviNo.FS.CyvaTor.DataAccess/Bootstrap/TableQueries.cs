@@ -73,7 +73,7 @@ namespace Bootstrap
         /// <summary>Columns: 0 ID, 1 Path, 2 MachineName, 3 CreatedDate.</summary>
         internal sealed class RecentPathsDtoSequence : RowSequence<RecentPathsDTO>
         {
-            internal RecentPathsDtoSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, RecentPathsDTO current) : base(dt) { }
+            internal RecentPathsDtoSequence(DataTable dt) : base(dt) { }
 
             protected override RecentPathsDTO map(object[] c)
             {
@@ -108,7 +108,7 @@ namespace Bootstrap
         /// <summary>Columns: 0 ID, 1 ServiceName, 2 ServiceVersion, 3 ServiceAssemblyQualifiedName, 4 ConfigContent, 5 Description, 6 SavedBy, 7 CreatedDate, 8 UpdatedDate.</summary>
         internal sealed class StoredServiceConfigDtoSequence : RowSequence<StoredServiceConfigDTO>
         {
-            internal StoredServiceConfigDtoSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, StoredServiceConfigDTO current) : base(dt) { }
+            internal StoredServiceConfigDtoSequence(DataTable dt) : base(dt) { }
 
             protected override StoredServiceConfigDTO map(object[] c)
             {

@@ -179,7 +179,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
             {
                 DataTable dt = result.Value;
                 if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
-                    return SeqModule.ToArray(new Bootstrap.LogTableSupport.RowIdSequence(dt, null, null, 0, 0));
+                    return SeqModule.ToArray(new Bootstrap.LogTableSupport.ProcessIdSequence(dt, null, null, 0, 0));
             }
             return new int[0];
         }

@@ -74,7 +74,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;
                 if (hasRows) {
                     // An empty or missing table gives an empty array, never null.
-                    return SeqModule.ToArray<int>(new Bootstrap.MessageInspectorLoader.RowIdSequence(table, null, null, 0, 0));
+                    return SeqModule.ToArray<int>(new Bootstrap.MessageInspectorLoader.ProcessIdSequence(table, null, null, 0, 0));
                 }
             }
             return new int[0];

@@ -20,7 +20,8 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
     Tuple<string, FSharpList<string>> GetResponseTimesByDate { get; }
 
     /// <summary>
-    /// Returns per-method averages, not single response times.
+    /// Returns each message's ID, method name and dates; the per-method figures are worked out
+    /// from them afterwards.
     /// </summary>
     Tuple<string, FSharpList<string>> GetAveMethodResponseTimesbyDate { get; }
 

@@ -54,7 +54,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.RecentPaths {
                 DataTable table = result.Value;
                 bool hasRows = table != null && table.Rows != null && table.Rows.Count > 0;
                 if (hasRows) {
-                    return SeqModule.ToArray<RecentPathsDTO>(new Bootstrap.RecentPathsQueries.RecentPathsDtoSequence(table, null, null, 0, null));
+                    return SeqModule.ToArray<RecentPathsDTO>(new Bootstrap.RecentPathsQueries.RecentPathsDtoSequence(table));
                 }
             }
             return new RecentPathsDTO[0];

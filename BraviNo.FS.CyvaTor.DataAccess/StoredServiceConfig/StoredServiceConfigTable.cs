@@ -103,7 +103,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
                 // A missing table, a null table or zero rows all give an empty array, never null.
                 if (table != null && table.Rows != null && table.Rows.Count > 0)
                 {
-                    return SeqModule.ToArray(new StoredServiceConfigQueries.StoredServiceConfigDtoSequence(table, null, null, 0, null));
+                    return SeqModule.ToArray(new StoredServiceConfigQueries.StoredServiceConfigDtoSequence(table));
                 }
             }
 
