@@ -19,7 +19,7 @@ namespace Bootstrap
     internal static class CurrentServiceQueries
     {
         internal static readonly FSharpFunc<Tuple<string, string>, CurrentServicesTable.Table> MemoizedServiceTable;
-        internal static int ServiceTableVersion;
+        internal static int InitTrigger;
 
         static CurrentServiceQueries()
         {
@@ -344,9 +344,9 @@ namespace Bootstrap
 
             public override FSharpOption<CurrentServiceDTO> Invoke(Tuple<string, string> tupledArg)
             {
-                string first = tupledArg.Item1;
-                string second = tupledArg.Item2;
-                return ServicesTable.GetService<string, string>(first, second);
+                string adminUrl = tupledArg.Item1;
+                string svcName = tupledArg.Item2;
+                return ServicesTable.GetService<string, string>(adminUrl, svcName);
             }
         }
 

@@ -55,18 +55,18 @@ namespace Bootstrap
     { 
       public FSharpList<string> sqlParams;
       
-      public string sql2;
+      public string sqlTemplate;
       
       public int max;
       
-      internal MaxRowsQuery(FSharpList<string> sqlParams, string sql2, int max) { this.sqlParams = sqlParams;this.sql2 = sql2;this.max = max; } 
+      internal MaxRowsQuery(FSharpList<string> sqlParams, string sqlTemplate, int max) { this.sqlParams = sqlParams;this.sqlTemplate = sqlTemplate;this.max = max; } 
       
       public override Tuple<string,FSharpList<string>> Invoke(Unit unitVar0)
       {
         // The limit is placed into the {0} slot of the format string; with "SELECT TOP {0} ..."
         // and max 50 this gives "SELECT TOP 50 ...". Any other braces in the SQL text would have
         // to be doubled to survive string.Format.
-        return new Tuple<string,FSharpList<string>>(string.Format(sql2, max), sqlParams);
+        return new Tuple<string,FSharpList<string>>(string.Format(sqlTemplate, max), sqlParams);
       }
     }
     
@@ -79,9 +79,7 @@ namespace Bootstrap
       
       public override IEnumerator Invoke(Unit unitVar)
       {
-        DataRowCollection dataRows = null;
-        dataRows = inputSequence;
-        return ((System.Collections.IEnumerable)dataRows).GetEnumerator();
+        return inputSequence.GetEnumerator();
       }
     }
 
@@ -142,29 +140,25 @@ namespace Bootstrap
         }
         else if (!finished)
         {
-          var _this = this;
-          DataRowCollection x = _this.dt.Rows;
           // The enumerator is created lazily on the first GenerateNext call, so building the
           // sequence does not read the table until enumeration starts.
-          _this.@enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<IEnumerator,DataRow>(new RowEnumeratorFactory(x), new RowEnumeratorMoveNext(), new CurrentRowSelector()).GetEnumerator();
+          @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<IEnumerator,DataRow>(new RowEnumeratorFactory(dt.Rows), new RowEnumeratorMoveNext(), new CurrentRowSelector()).GetEnumerator();
           pc = 2;
         }
         if (!finished && @enum.MoveNext())
         {
           row = @enum.Current;
           pc = 3;
-          var _this = this;
-          // Columns are read by position, not name: 0 employee ID, 1 max concurrent calls, 2
-          // average call duration, 3 average call wait time, 4 update timestamp. Reordering the
-          // query's select list breaks this mapping.
-          int employeeID = Convert.ToInt32(row.ItemArray[0].ToString());
-          int maxConcurrentCalls = Convert.ToInt32(row.ItemArray[1].ToString());
+          // Columns are read by position, not name: 0 ID, 1 host process ID, 2 processor time, 3
+          // working set, 4 created date. Reordering the query's select list breaks this mapping.
+          int id = Convert.ToInt32(row.ItemArray[0].ToString());
+          int hostProcId = Convert.ToInt32(row.ItemArray[1].ToString());
           // Values pass through ToString before conversion, so a DBNull becomes an empty string
           // and the conversion throws rather than yielding zero.
-          double averageCallDuration = Convert.ToDouble(row.ItemArray[2].ToString());
-          double averageCallWaitTime = Convert.ToDouble(row.ItemArray[3].ToString());
-          DateTime updateTimestamp = BraviNo.FS.CyvaTor.DataAccess.DBHelper.getDateValue(row.ItemArray[4]);
-          _this.current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(employeeID, maxConcurrentCalls, averageCallDuration, averageCallWaitTime, updateTimestamp);
+          double processorTime = Convert.ToDouble(row.ItemArray[2].ToString());
+          double workingSet = Convert.ToDouble(row.ItemArray[3].ToString());
+          DateTime createdDate = BraviNo.FS.CyvaTor.DataAccess.DBHelper.getDateValue(row.ItemArray[4]);
+          current = new BraviNo.FS.CyvaTor.DataAccess.ProcessStatisticsDTO(id, hostProcId, processorTime, workingSet, createdDate);
           return 1;
         }
         // The enumerator is disposed and cleared once rows run out, so a later Close finds state 4
@@ -213,63 +207,6 @@ namespace Bootstrap
         // Each new enumerator restarts from state 0 over the same DataTable, so the sequence can
         // be enumerated more than once.
         return new ProcessStatisticsSequence(dt, null, null, 0, null);
-      }
-    }
-  }
-}
-
-namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
-{
-  [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-  public static class ServiceErrorTableOps
-  { 
-    internal static Table instance(string dbProvider, string tsqlConString, string repoName)
-    {
-      // The SQLite file lives in a per-repository folder under the application data path, for
-      // example <appData>/repo-7/cyvator.db.
-      string dataFolder = System.IO.Path.Combine(BraviNo.FS.CyvaTor.Common.Utils.appDataPath, repoName);
-      string sqliteDB = System.IO.Path.Combine(dataFolder, "cyvator.db");
-      // The repository name must contain a hyphen; the text after the first one becomes the table
-      // suffix ("repo-7" gives T7_ServiceError). A name without a hyphen throws
-      // IndexOutOfRangeException. Text after a second hyphen is dropped, so "a-b-c" and "x-b" map
-      // to the same table.
-      string tableSuffix = repoName.Split("-".ToCharArray())[1];
-      string tableName = ("T" + tableSuffix) + "_ServiceError";
-      // Only the T-SQL statements receive the table name; the ANSI statements are built without
-      // it.
-      return DBHelper.getTableInstance<ISqlStatements,Table>(dbProvider, sqliteDB, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new ServiceErrorTableFactory());
-    }
-    [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
-    public static Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string,string,string>,Table> getInstance
-    {
-      get
-      {
-          return global::Bootstrap.ServiceErrorFunctions.ErrorTableFactory;
-      }
-    }
-    [System.Serializable]
-    internal class ServiceErrorTableFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager,string,string,Table>
-    { 
-      internal ServiceErrorTableFactory() { } 
-      public override Table Invoke(IDBManager dbMgr, string dbProv, string rp)
-      {
-        return new Table(dbMgr, dbProv, rp);
-      }
-    }
-    
-    [System.Serializable]
-    internal class ServiceErrorInstanceFromTuple : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string,string,string>,BraviNo.FS.CyvaTor.DataAccess.ServiceError.Table>
-    { 
-      internal ServiceErrorInstanceFromTuple() { } 
-      /// <summary>
-      /// Unpacks the tuple so that a memoizing wrapper can key on a single argument.
-      /// </summary>
-      public override Table Invoke(System.Tuple<string,string,string> tupledArg)
-      {
-        string dbProvider = tupledArg.Item1;
-        string tsqlConString = tupledArg.Item2;
-        string repoName = tupledArg.Item3;
-        return ServiceErrorTableOps.instance(dbProvider, tsqlConString, repoName);
       }
     }
   }

@@ -8,113 +8,9 @@ using System.Data.SQLite;
 using Microsoft.FSharp.Collections;
 
 namespace Bootstrap {
-    internal static class Startup {
-        internal static readonly Microsoft.FSharp.Core.FSharpFunc<string, string> TimestampFormatter;
-        internal static readonly BraviNo.FS.CyvaTor.Interfaces.IWriter PrimaryWriter;
-        internal static readonly BraviNo.FS.CyvaTor.Interfaces.IWriter SecondaryWriter;
-        internal static readonly Microsoft.FSharp.Collections.FSharpList<BraviNo.FS.CyvaTor.Interfaces.IWriter> DefaultWriters;
-        internal static int InitializationState;
-        static Startup() {
-            // The application logger is created lazily: the factory runs only on first access of
-            // the instance, not here.
-            BraviNo.FS.CyvaTor.DataAccess.Logger.AppLogger._instance = Microsoft.FSharp.Control.LazyExtensions.Create<BraviNo.FS.CyvaTor.DataAccess.Logger.AppLogger>(new BraviNo.FS.CyvaTor.DataAccess.Logger.AppLoggerFactory());
-            BraviNo.FS.CyvaTor.DataAccess.Logger.AppLogger.InitializationState = 2;
-            // The start time is captured once at type initialization and fixed into the formatter
-            // for the life of the process.
-            System.DateTime startTime = System.DateTime.Now;
-            TimestampFormatter = new BraviNo.FS.CyvaTor.DataAccess.Logger.DateFormatter(startTime);
-            PrimaryWriter = new BraviNo.FS.CyvaTor.DataAccess.Logger.TraceWriter();
-            SecondaryWriter = new BraviNo.FS.CyvaTor.DataAccess.Logger.NullWriter();
-            // The default writer list holds only the diagnostics trace writer.
-            DefaultWriters = Microsoft.FSharp.Collections.FSharpList<BraviNo.FS.CyvaTor.Interfaces.IWriter>.Cons(BraviNo.FS.CyvaTor.DataAccess.Logger.diagnosticsTraceWriter, Microsoft.FSharp.Collections.FSharpList<BraviNo.FS.CyvaTor.Interfaces.IWriter>.Empty);
-        }
-    }
-}
-namespace BraviNo.FS.CyvaTor.DataAccess {
-    /// <summary>
-    /// A Helper to create an IWriter instance
-    /// </summary>
-    [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static class DbLogWriter {
-        /// <summary>
-        /// Builds a writer that stores each message as a log row tagged with the given process name
-        /// and id.
-        /// </summary>
-        public static BraviNo.FS.CyvaTor.Interfaces.IWriter writer(string procName, string dbProvider, string tsqlConString, int procId) {
-            // The table comes from the memoized getInstance, so many writers created for the same
-            // provider and connection string share one Table.
-            BraviNo.FS.CyvaTor.DataAccess.LogTable.Table table = BraviNo.FS.CyvaTor.DataAccess.LogTable.LogTableOps.getInstance.Invoke(new System.Tuple<string, string>(dbProvider, tsqlConString));
-            return new DbLogWriter.TableLogWriter(procName, procId, table);
-        }
-        [System.Serializable]
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-        [System.Runtime.CompilerServices.SpecialName]
-        [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-        internal sealed class TableLogWriter : BraviNo.FS.CyvaTor.Interfaces.IWriter {
-            public string procName;
-            public int procId;
-            public BraviNo.FS.CyvaTor.DataAccess.LogTable.Table tbl;
-            public TableLogWriter(string procName, int procId, BraviNo.FS.CyvaTor.DataAccess.LogTable.Table tbl) {
-                this.procName = procName;
-                this.procId = procId;
-                this.tbl = tbl;
-            }
-            /// <summary>
-            /// Every Write inserts one row synchronously through the shared Table; a database
-            /// failure surfaces as an exception from this call.
-            /// </summary>
-            public void Write(string msg, BraviNo.FS.CyvaTor.Entities.LogLevel logLevel) {
-                tbl.InsertRow<string>(procName, procId, logLevel, msg);
-            }
-        }
-    }
-}
-namespace BraviNo.FS.CyvaTor.DataAccess.LogTable {
-    [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static partial class LogTableOps {
-        [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
-        public static Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, Table> getInstance {
-            get {
-                return Bootstrap.LogTableSupport.MemoizedInstanceFactory;
-            }
-        }
-        public static Table getInstanceForCS(string dbProvider, string tsqlConString) {
-            return getInstance.Invoke(new System.Tuple<string, string>(dbProvider, tsqlConString));
-        }
-        /// <summary>
-        /// The Log table of the host database (SQLite) or of the CyvaTorDB database.
-        /// </summary>
-        internal static Table instance(string dbProvider, string tsqlConString) {
-            return DBHelper.getTableInstance<ISqlStatements, Table>(dbProvider, DBHelper.hostDbPath, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(), "Log", new LogTableOps.LogTableInstanceFactory());
-        }
-        [System.Serializable]
-        internal partial class LogTableInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
-            internal LogTableInstanceFactory() {
-            }
-            public override Table Invoke(IDBManager db, string prov, string repo) {
-                return new Table(db, prov);
-            }
-        }
-        [System.Serializable]
-        internal class LogTableInstanceFunc : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, Table> {
-            internal LogTableInstanceFunc() {
-            }
-            /// <summary>
-            /// Unpacks the (provider, connection string) key used by the memoized cache and creates
-            /// a new log Table for it.
-            /// </summary>
-            public override Table Invoke(System.Tuple<string, string> tupledArg) {
-                string dbProvider = tupledArg.Item1;
-                string tsqlConString = tupledArg.Item2;
-                return LogTableOps.instance(dbProvider, tsqlConString);
-            }
-        }
-    }
-}
-namespace Bootstrap {
     internal static class LogTableSupport {
         internal static readonly Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, BraviNo.FS.CyvaTor.DataAccess.LogTable.Table> MemoizedInstanceFactory;
-        internal static int LookupCounter;
+        internal static int InitTrigger;
         static LogTableSupport() {
             // The factory is wrapped once in memoize, so every call with the same (provider,
             // connection string) pair returns the same Table and the table setup runs only once
@@ -177,7 +73,7 @@ namespace Bootstrap {
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         [System.Runtime.CompilerServices.SpecialName]
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-        internal sealed class RowIdSequence : Microsoft.FSharp.Core.CompilerServices.GeneratedSequenceBase<int> {
+        internal sealed class ProcessIdSequence : Microsoft.FSharp.Core.CompilerServices.GeneratedSequenceBase<int> {
             public System.Data.DataTable dt;
             public System.Data.DataRow row;
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -186,7 +82,7 @@ namespace Bootstrap {
             public int pc;
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public int current;
-            public RowIdSequence(System.Data.DataTable dt, System.Data.DataRow row, System.Collections.Generic.IEnumerator<System.Data.DataRow> @enum, int pc, int current) {
+            public ProcessIdSequence(System.Data.DataTable dt, System.Data.DataRow row, System.Collections.Generic.IEnumerator<System.Data.DataRow> @enum, int pc, int current) {
                 this.dt = dt;
                 this.row = row;
                 this.@enum = @enum;
@@ -208,8 +104,7 @@ namespace Bootstrap {
                     if (pc == 3) {
                         row = null;
                     } else {
-                        System.Data.DataRowCollection rows = dt.Rows;
-                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.RowEnumeratorFactory(rows), new LogTableSupport.RowMoveNextFunc(), new LogTableSupport.RowCurrentFunc()).GetEnumerator();
+                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.RowEnumeratorFactory(dt.Rows), new LogTableSupport.RowMoveNextFunc(), new LogTableSupport.RowCurrentFunc()).GetEnumerator();
                         pc = 2;
                     }
                     if (@enum.MoveNext()) {
@@ -254,7 +149,7 @@ namespace Bootstrap {
             }
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             public override System.Collections.Generic.IEnumerator<int> GetFreshEnumerator() {
-                return new LogTableSupport.RowIdSequence(dt, null, null, 0, 0);
+                return new LogTableSupport.ProcessIdSequence(dt, null, null, 0, 0);
             }
         }
         [System.Serializable]
@@ -331,8 +226,7 @@ namespace Bootstrap {
                     if (pc == 3) {
                         row = null;
                     } else {
-                        System.Data.DataRowCollection rows = dt.Rows;
-                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.LogRowEnumeratorFactory(rows), new LogTableSupport.LogRowMoveNextFunc(), new LogTableSupport.LogRowCurrentFunc()).GetEnumerator();
+                        @enum = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.EnumerateFromFunctions<System.Collections.IEnumerator, System.Data.DataRow>(new LogTableSupport.LogRowEnumeratorFactory(dt.Rows), new LogTableSupport.LogRowMoveNextFunc(), new LogTableSupport.LogRowCurrentFunc()).GetEnumerator();
                         pc = 2;
                     }
                     // Columns are read by position, not by name: 0 id, 1 process id, 2 level, 3
@@ -385,59 +279,6 @@ namespace Bootstrap {
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             public override System.Collections.Generic.IEnumerator<BraviNo.FS.CyvaTor.DataAccess.LogDTO> GetFreshEnumerator() {
                 return new LogTableSupport.LogDtoSequence(dt, null, null, 0, null);
-            }
-        }
-    }
-}
-namespace BraviNo.FS.CyvaTor.DataAccess.CurrentServicesTable {
-    /// <summary>
-    /// The implementation of the database functions exposed by ITable for CurrentServices.
-    /// </summary>
-    [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static partial class CurrentServiceTableOps {
-        /// <summary>
-        /// The function to initialize the database for CurrentServices
-        /// </summary>
-        /// <param name="dbProvider">The name of the IDB implementation to initialize</param>
-        /// <param name="tsqlConString">If external database, then this accepts the connection string</param>
-        /// <returns>Returns the CurrentServices table to perform a database operations on</returns>
-        internal static Table instance(string dbProvider, string tsqlConString) {
-            // The table name and both statement sets are passed so DBHelper can pick the SQLite
-            // path or the external connection string, depending on the provider.
-            return DBHelper.getTableInstance<ISqlStatements, Table>(dbProvider, DBHelper.hostDbPath, tsqlConString, new AnsiSqlStatement(), new TSqlStatement(), "CurrentServicesTable", new CurrentServiceTableOps.CurrentServiceInstanceFactory());
-        }
-        /// <summary>
-        /// The function to return a singleton instance of database initialization function, so that it can be shared across.
-        /// </summary>
-        /// <returns>It returns a CurrentServices.Table instance by ensuring only one actually initializes the database for each implementation</returns>
-        [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
-        public static Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, Table> getInstance {
-            get {
-                // Returns the shared memoized function, so callers with the same provider and
-                // connection string always get the same CurrentServices Table.
-                return Bootstrap.CurrentServiceQueries.MemoizedServiceTable;
-            }
-        }
-        [System.Serializable]
-        internal partial class CurrentServiceInstanceFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<IDBManager, string, string, Table> {
-            internal CurrentServiceInstanceFactory() {
-            }
-            public override Table Invoke(IDBManager db, string prov, string repo) {
-                return new Table(db, prov);
-            }
-        }
-        [System.Serializable]
-        internal class CurrentServiceInstanceFunc : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<string, string>, Table> {
-            internal CurrentServiceInstanceFunc() {
-            }
-            /// <summary>
-            /// Cache-miss path of the memoized lookup: unpacks the key and creates the
-            /// CurrentServices Table for it.
-            /// </summary>
-            public override Table Invoke(System.Tuple<string, string> tupledArg) {
-                string dbProvider = tupledArg.Item1;
-                string tsqlConString = tupledArg.Item2;
-                return CurrentServiceTableOps.instance(dbProvider, tsqlConString);
             }
         }
     }

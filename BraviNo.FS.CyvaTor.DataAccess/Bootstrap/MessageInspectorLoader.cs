@@ -21,35 +21,32 @@ namespace Bootstrap
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static readonly FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table> MemoizedTableFactory;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static int Revision;
+        internal static int InitTrigger;
         /// <summary>
         /// Returns an empty array, never null, when the query gives no option, a null table, null
         /// rows or zero rows; the caller's id is stamped on every record built.
         /// </summary>
-        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[] LoadMessages(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x, int id, string sql3, FSharpList<Tuple<string, object>> args)
+        internal static BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[] LoadMessages(BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table x, int id, string sql, FSharpList<Tuple<string, object>> args)
         {
-            FSharpOption<DataTable> a = x.db.GetDataTable(sql3, args);
-            FSharpOption<DataTable> d;
-            if (a != (FSharpOption<DataTable>)null)
+            FSharpOption<DataTable> result = x.db.GetDataTable(sql, args);
+            if (result != null)
             {
-                d = a;
-                DataTable e = d.Value;
-                bool h;
-                if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataTable>(e, (DataTable)null))
-                    h = !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataRowCollection>(e.Rows, (DataRowCollection)null);
+                DataTable table = result.Value;
+                bool hasRowCollection;
+                if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataTable>(table, null))
+                    hasRowCollection = !LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<DataRowCollection>(table.Rows, null);
                 else
-                    h = false;
-                bool i;
-                if (h)
-                    i = ((InternalDataCollectionBase)e.Rows).Count > 0;
+                    hasRowCollection = false;
+                bool hasRows;
+                if (hasRowCollection)
+                    hasRows = table.Rows.Count > 0;
                 else
-                    i = false;
-                if (i)
+                    hasRows = false;
+                if (hasRows)
                 {
-                    e = d.Value;
                     // ToArray consumes the lazy sequence here, so a conversion error in any row
                     // throws from this call and no partial array is returned.
-                    return SeqModule.ToArray<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>((IEnumerable<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(id, e, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null));
+                    return SeqModule.ToArray<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>(new MessageInspectorLoader.MessageInspectorDtoSequence(id, table, null, null, 0, null));
                 }
             }
             return new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO[0];
@@ -60,7 +57,7 @@ namespace Bootstrap
             // Tables are cached by their (provider, connection string, repo) tuple, so each
             // distinct triple is built once and reused; a changed connection string creates a
             // second instance.
-            MessageInspectorLoader.MemoizedTableFactory = BraviNo.FS.CyvaTor.Common.Utils.memoize<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>((FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>)new BraviNo.FS.CyvaTor.DataAccess.MessageInspector.MessageInspectorTableOps.MessageInspectorTupleFactory());
+            MessageInspectorLoader.MemoizedTableFactory = BraviNo.FS.CyvaTor.Common.Utils.memoize<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageInspector.Table>(new BraviNo.FS.CyvaTor.DataAccess.MessageInspector.MessageInspectorTableOps.MessageInspectorTupleFactory());
         }
 
         [Serializable]
@@ -122,7 +119,7 @@ namespace Bootstrap
                 // The row limit is substituted into placeholder {0} of the SQL text; for example,
                 // "SELECT TOP {0} ..." with max 50 becomes "SELECT TOP 50 ...". Any other brace in
                 // the text must be doubled, or string.Format throws.
-                return new Tuple<string, FSharpList<string>>(string.Format(this.sqlText, (object)this.max), (FSharpList<string>)this.sqlParams);
+                return new Tuple<string, FSharpList<string>>(string.Format(this.sqlText, this.max), this.sqlParams);
             }
         }
 
@@ -138,7 +135,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -170,7 +167,7 @@ namespace Bootstrap
 
         [CompilationMapping(SourceConstructFlags.Closure)]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-        internal sealed class RowIdSequence : GeneratedSequenceBase<int>
+        internal sealed class ProcessIdSequence : GeneratedSequenceBase<int>
         {
             public DataTable Data;
             public DataRow row;
@@ -181,7 +178,7 @@ namespace Bootstrap
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public int current;
 
-            public RowIdSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, int current)
+            public ProcessIdSequence(DataTable dt, DataRow row, IEnumerator<DataRow> @enum, int pc, int current)
             {
                 this.Data = dt;
                 this.row = row;
@@ -202,12 +199,10 @@ namespace Bootstrap
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    RowIdSequence _ba = this;
-                    DataRowCollection rows = this.Data.Rows;
-                    _ba.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.RowCollectionEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.RowCollectionMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.RowCollectionCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.RowCollectionEnumeratorFactory(this.Data.Rows), new MessageInspectorLoader.RowCollectionMoveNext(), new MessageInspectorLoader.RowCollectionCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 // When index is 0 the MoveNext call is skipped and the enumerator is disposed, so
@@ -225,8 +220,8 @@ namespace Bootstrap
                 // The row enumerator is disposed and cleared once it runs dry, so a second call
                 // after the end reports done through state 4 and does not touch a disposed
                 // enumerator.
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
                 this.current = 0;
                 return 0;
@@ -240,7 +235,7 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
                 this.current = 0;
@@ -270,7 +265,7 @@ namespace Bootstrap
                 // Each call to GetEnumerator starts a new walk over the same DataTable at state 0,
                 // so a sequence can be enumerated more than once and each pass reads the rows
                 // again.
-                return (IEnumerator<int>)new MessageInspectorLoader.RowIdSequence(this.Data, (DataRow)null, (IEnumerator<DataRow>)null, 0, 0);
+                return new MessageInspectorLoader.ProcessIdSequence(this.Data, null, null, 0, 0);
             }
         }
 
@@ -302,7 +297,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -362,16 +357,14 @@ namespace Bootstrap
                 int index = this.State - 2;
                 if (index == 2)
                 {
-                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    this.current = null;
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    MessageInspectorDtoSequence _bf = this;
-                    DataRowCollection rows = this.SourceTable.Rows;
-                    _bf.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DataRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DataRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DataRowCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.DataRowEnumeratorFactory(this.SourceTable.Rows), new MessageInspectorLoader.DataRowMoveNext(), new MessageInspectorLoader.DataRowCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 if (index != 0 && this.@enum.MoveNext())
@@ -381,35 +374,35 @@ namespace Bootstrap
                     // Column 1 is parsed from its text form with Convert.ToBoolean, so it must
                     // hold "True" or "False" in any case; a SQLite 0/1 integer stored as "1" would
                     // throw a FormatException and end the whole load.
-                    bool a = Convert.ToBoolean(this.row.ItemArray[1].ToString());
-                    string correlationId = this.row.ItemArray[5].ToString();
+                    bool isRequest = Convert.ToBoolean(this.row.ItemArray[1].ToString());
+                    string msgId = this.row.ItemArray[5].ToString();
                     // Only the row-is-true branch reads columns 2, 3, 4 and 6; the other branch
                     // fills those fields with empty strings and DateTime.Now instead of reading
                     // them.
-                    if (a)
+                    if (isRequest)
                     {
-                        string s1 = this.row.ItemArray[3].ToString();
-                        string s2 = this.row.ItemArray[4].ToString();
-                        DateTime date = DBHelper.getDateValue(this.row.ItemArray[6]);
-                        string tag = this.row.ItemArray[2].ToString();
+                        string action = this.row.ItemArray[3].ToString();
+                        string toUrl = this.row.ItemArray[4].ToString();
+                        DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[6]);
+                        string methodName = this.row.ItemArray[2].ToString();
                         // The DTO id is always -1 here and the owning id comes from the caller, so
                         // records built this way cannot be matched back to a row by their own key.
-                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", s1, s2, a, date, tag, false);
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, msgId, this.id, "", action, toUrl, isRequest, createdDate, methodName, false);
                     }
                     else
                     {
                         // The fault check runs only when column 1 is false, and only on the text
                         // in column 0; a true row always gets false for the fault flag.
-                        bool soapFault = Utils.isSoapFault(this.row.ItemArray[0].ToString());
-                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, correlationId, this.id, "", "", "", a, DateTime.Now, "", soapFault);
+                        bool isFault = Utils.isSoapFault(this.row.ItemArray[0].ToString());
+                        this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(-1, msgId, this.id, "", "", "", isRequest, DateTime.Now, "", isFault);
                     }
                     return 1;
                 }
                 this.State = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
                 return 0;
             }
 
@@ -419,10 +412,10 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
             }
 
             public override bool CheckClose
@@ -446,7 +439,7 @@ namespace Bootstrap
             [DebuggerNonUserCode]
             public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
             {
-                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoSequence(this.id, this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
+                return new MessageInspectorLoader.MessageInspectorDtoSequence(this.id, this.SourceTable, null, null, 0, null);
             }
         }
 
@@ -475,7 +468,7 @@ namespace Bootstrap
 
             public override IEnumerator Invoke(Unit unitVar)
             {
-                return ((InternalDataCollectionBase)this.inputSequence).GetEnumerator();
+                return this.inputSequence.GetEnumerator();
             }
         }
 
@@ -530,58 +523,46 @@ namespace Bootstrap
                 int index = this.State - 2;
                 if (index == 2)
                 {
-                    this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                    this.current = null;
                     return 0;
                 }
                 if (index == 1)
-                    this.row = (DataRow)null;
+                    this.row = null;
                 else if (index != 0)
                 {
-                    MessageInspectorDtoRowSequence _bk = this;
-                    DataRowCollection rows = this.SourceTable.Rows;
-                    _bk.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>((FSharpFunc<Unit, IEnumerator>)new MessageInspectorLoader.DtoRowEnumeratorFactory(rows), (FSharpFunc<IEnumerator, bool>)new MessageInspectorLoader.DtoRowMoveNext(), (FSharpFunc<IEnumerator, DataRow>)new MessageInspectorLoader.DtoRowCurrent()).GetEnumerator();
+                    this.@enum = RuntimeHelpers.EnumerateFromFunctions<IEnumerator, DataRow>(new MessageInspectorLoader.DtoRowEnumeratorFactory(this.SourceTable.Rows), new MessageInspectorLoader.DtoRowMoveNext(), new MessageInspectorLoader.DtoRowCurrent()).GetEnumerator();
                     this.State = 2;
                 }
                 if (index != 0 && this.@enum.MoveNext())
                 {
                     this.row = this.@enum.Current;
                     this.State = 3;
-                    MessageInspectorDtoRowSequence _bk = this;
                     // Columns are read by position, so the SELECT behind this table must return
                     // exactly these nine columns in this order: two integers, three strings, a
                     // boolean, a string, a date and a string.
-                    int a = Convert.ToInt32(this.row.ItemArray[0].ToString());
-                    int c = Convert.ToInt32(this.row.ItemArray[1].ToString());
-                    string s1 = this.row.ItemArray[2].ToString();
-                    string s2 = this.row.ItemArray[3].ToString();
-                    string s3 = this.row.ItemArray[4].ToString();
+                    int id = Convert.ToInt32(this.row.ItemArray[0].ToString());
+                    int hostProcId = Convert.ToInt32(this.row.ItemArray[1].ToString());
+                    string message = this.row.ItemArray[2].ToString();
+                    string action = this.row.ItemArray[3].ToString();
+                    string msgId = this.row.ItemArray[4].ToString();
                     // Like the other boolean columns, this one must convert from its text form;
                     // "True" or "False" parse, while "1" or "0" throw and stop the enumeration.
-                    bool flag = Convert.ToBoolean(this.row.ItemArray[5].ToString());
-                    string s4 = this.row.ItemArray[6].ToString();
-                    DateTime date = DBHelper.getDateValue(this.row.ItemArray[7]);
-                    string s5 = this.row.ItemArray[8].ToString();
-                    int arg1 = a;
-                    string s3_1 = s3;
-                    int arg2 = c;
-                    string s1_1 = s1;
-                    string s2_1 = s2;
-                    string s4_1 = s4;
-                    bool arg3 = flag;
-                    DateTime dateTime1 = date;
-                    string s5_1 = s5;
+                    bool isRequest = Convert.ToBoolean(this.row.ItemArray[5].ToString());
+                    string toUrl = this.row.ItemArray[6].ToString();
+                    DateTime createdDate = DBHelper.getDateValue(this.row.ItemArray[7]);
+                    string methodName = this.row.ItemArray[8].ToString();
                     // A row whose column 5 is true is never checked for a fault, so only rows
                     // where that flag is false can be marked as faults, judged by the text in
                     // column 2.
-                    bool flag1 = flag ? false : Utils.isSoapFault(s1);
-                    _bk.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(arg1, s3_1, arg2, s1_1, s2_1, s4_1, arg3, dateTime1, s5_1, flag1);
+                    bool isFault = isRequest ? false : Utils.isSoapFault(message);
+                    this.current = new BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO(id, msgId, hostProcId, message, action, toUrl, isRequest, createdDate, methodName, isFault);
                     return 1;
                 }
                 this.State = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
-                this.@enum = (IEnumerator<DataRow>)null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
+                this.@enum = null;
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
                 return 0;
             }
 
@@ -591,10 +572,10 @@ namespace Bootstrap
                 if (index != 0 && index != 3)
                 {
                     this.State = 4;
-                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>((IEnumerator<DataRow>)this.@enum);
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<DataRow>>(this.@enum);
                 }
                 this.State = 4;
-                this.current = (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null;
+                this.current = null;
             }
 
             public override bool CheckClose
@@ -618,70 +599,7 @@ namespace Bootstrap
             [DebuggerNonUserCode]
             public override IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO> GetFreshEnumerator()
             {
-                return (IEnumerator<BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO>)new MessageInspectorLoader.MessageInspectorDtoRowSequence(this.SourceTable, (DataRow)null, (IEnumerator<DataRow>)null, 0, (BraviNo.FS.CyvaTor.DataAccess.MessageInspectorDTO)null);
-            }
-        }
-    }
-}
-
-namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
-{
-    [CompilationMapping(SourceConstructFlags.Module)]
-    public static class MessageStatisticsTableOps
-    {
-        internal static BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table instance(string dbProvider, string tsqlConString, string repoName)
-        {
-            // The local database file is kept under the app data folder in a subfolder named after
-            // the repo, so each repo gets its own cyvator.db file.
-            string path = Path.Combine(Utils.appDataPath, repoName);
-            string localFileConString = Path.Combine(path, "cyvator.db");
-            // The repo name must contain a "-"; the part after the first dash names the table, so
-            // "repo-42" becomes T42_MessageStatistics. A name with no dash throws
-            // IndexOutOfRangeException, and only the second segment is used.
-            string str = repoName.Split("-".ToCharArray())[1];
-            string tableName = "T" + str + "_" + "MessageStatistics";
-            // The ANSI statements get no table name while the T-SQL statements are bound to the
-            // per-repo table name, so only the T-SQL path uses the name built above.
-            return DBHelper.getTableInstance<ISqlStatements, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>(dbProvider, localFileConString, tsqlConString, (ISqlStatements)new AnsiSqlStatement(), (ISqlStatements)new TSqlStatement(tableName), tableName, new MessageStatisticsTableOps.TableFactory());
-        }
-
-        [CompilationMapping(SourceConstructFlags.Value)]
-        public static FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table> getInstance
-        {
-            get
-            {
-                // This hands out the shared cached factory, so callers get the same Table for the
-                // same triple instead of a new instance on each call.
-                return Bootstrap.MessageStatisticsFunctions.TableFactoryCache;
-            }
-        }
-
-        [Serializable]
-        internal class TableFactory : OptimizedClosures.FSharpFunc<IDBManager, string, string, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>
-        {
-            internal TableFactory() { }
-
-            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(IDBManager dbMgr, string dbProv, string rp)
-            {
-                return new BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table(dbMgr, dbProv, rp);
-            }
-        }
-
-        [Serializable]
-        internal class TupledInstanceFactory : FSharpFunc<Tuple<string, string, string>, BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table>
-        {
-            internal TupledInstanceFactory() { }
-
-            /// <summary>
-            /// Unpacks the cache key tuple as provider, connection string and repo name, in that
-            /// order; the cache key must be built in the same order.
-            /// </summary>
-            public override BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.Table Invoke(Tuple<string, string, string> tupledArg)
-            {
-                string dbProvider = tupledArg.Item1;
-                string tsqlConString = tupledArg.Item2;
-                string repoName = tupledArg.Item3;
-                return BraviNo.FS.CyvaTor.DataAccess.MessageStatistics.MessageStatisticsTableOps.instance(dbProvider, tsqlConString, repoName);
+                return new MessageInspectorLoader.MessageInspectorDtoRowSequence(this.SourceTable, null, null, 0, null);
             }
         }
     }
