@@ -130,18 +130,18 @@ namespace BraviNo.CS.CyvaTor.Display
         /// </summary>
         private bool TestPathsExist(StringBuilder error)
         {
-            var diskDrivers = Directory.GetLogicalDrives().ToList();
+            var diskDrives = Directory.GetLogicalDrives().ToList();
             // Adds the UNC prefix so network share paths are checked as well.
-            diskDrivers.Add(@"\\");
+            diskDrives.Add(@"\\");
             // Lower-casing both sides makes the prefix match case-insensitive, e.g. "C:\Logs"
             // matches "c:\".
-            diskDrivers = diskDrivers.Select(d => d.ToLowerInvariant()).ToList();
+            diskDrives = diskDrives.Select(d => d.ToLowerInvariant()).ToList();
 
             var appSettingAdds = doc.SelectNodes(appSettingsValuesXp).Cast<XmlNode>().Where(n => n != null && !string.IsNullOrEmpty(n.InnerText));
 
             foreach (var appsetting in appSettingAdds.Select(n => n.InnerText.ToLowerInvariant()))
             {
-                foreach (string disk in diskDrivers)
+                foreach (string disk in diskDrives)
                 {
                     if (appsetting.StartsWith(disk))
                     {

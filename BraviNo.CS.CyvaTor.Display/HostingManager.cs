@@ -496,7 +496,7 @@ namespace BraviNo.CS.CyvaTor.Display
 							icon = Image.FromFile(iconPath) as Bitmap;
 							// Larger icons are scaled to 32x32, so a 64x48 image becomes 32x32
 							// while a 16x16 one is kept as is.
-							if (icon.Width > 32 || icon.Height > 32) using (var original = icon) icon = Utils.reizeImage(original, new Size(32, 32)) as Bitmap;
+							if (icon.Width > 32 || icon.Height > 32) using (var original = icon) icon = Utils.resizeImage(original, new Size(32, 32)) as Bitmap;
 						}
 						catch
 						{

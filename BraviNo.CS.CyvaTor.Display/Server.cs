@@ -57,8 +57,8 @@ namespace BraviNo.CS.CyvaTor.Display
         {
             // Names are compared after trimming, so names differing only in outer spaces count as
             // duplicates and the new group is ignored.
-            bool GroupAlreadyExits = Groups.FirstOrDefault(g2 => g2.Name.Trim() == g.Name.Trim()) != null;
-            if (!GroupAlreadyExits)
+            bool GroupAlreadyExists = Groups.FirstOrDefault(g2 => g2.Name.Trim() == g.Name.Trim()) != null;
+            if (!GroupAlreadyExists)
             {
                 Groups.Add(g);
             }

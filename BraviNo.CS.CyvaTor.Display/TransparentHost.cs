@@ -89,11 +89,11 @@ namespace BraviNo.CS.CyvaTor.Display
             this.Text = "Host";
             this.WindowState = FormWindowState.Minimized;
             this.FormClosing += new FormClosingEventHandler(TransparentHost_FormClosing);
-            this.Load += new EventHandler(TransaparentHost_Load);
+            this.Load += new EventHandler(TransparentHost_Load);
             this.ResumeLayout(false);               
         }
 
-        private void TransaparentHost_Load(object sender, EventArgs e)
+        private void TransparentHost_Load(object sender, EventArgs e)
         {
             // Setup runs before the admin host, then the service host; startup is logged only if
             // none of them throws.

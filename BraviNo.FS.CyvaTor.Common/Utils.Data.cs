@@ -99,7 +99,7 @@ namespace BraviNo.FS.CyvaTor.Common
             }
         }
 
-        public static readonly FSharpFunc<string, string> xmlPrettryPrintUTF8 =
+        public static readonly FSharpFunc<string, string> xmlPrettyPrintUTF8 =
             FSharpFunc<string, string>.FromConverter(xml => xmlPrettyPrint(Encoding.UTF8, xml));
 
         public static readonly FSharpFunc<string, DateTime> toDateTime =

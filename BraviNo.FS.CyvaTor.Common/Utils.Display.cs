@@ -29,7 +29,7 @@ namespace BraviNo.FS.CyvaTor.Common
             return File.ReadAllText(path);
         }
 
-        public static Image reizeImage(Image img, Size size)
+        public static Image resizeImage(Image img, Size size)
         {
             return new Bitmap(img, size);
         }

@@ -87,7 +87,7 @@ namespace BraviNo.FS.CyvaTor.Common
         }
 
         /// <summary>The text as an XML document; None (null) when it is not XML.</summary>
-        public static FSharpOption<XmlDocument> tryGetXml2(string xml)
+        public static FSharpOption<XmlDocument> tryParseXml(string xml)
         {
             if (string.IsNullOrWhiteSpace(xml)) return null;
             try

@@ -53,13 +53,13 @@ namespace BraviNo.FS.CyvaTor.Config
     {
         internal MatchType _matchType;
         internal string _valueToMatch;
-        internal List<Except> _excemptionList;
+        internal List<Except> _exemptionList;
 
         public MatchingRule()
         {
             this._matchType = MatchType.ExactMatch; //matchType: exactMatch, pattern
             this._valueToMatch = "";
-            this._excemptionList = new List<Except>();
+            this._exemptionList = new List<Except>();
         }
 
         public MatchType MatchType

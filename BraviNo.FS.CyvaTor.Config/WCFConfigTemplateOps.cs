@@ -242,7 +242,7 @@ namespace BraviNo.FS.CyvaTor.Config
                 // The content is passed through the UTF-8 XML pretty printer before it reaches
                 // disk, so it has to be well-formed XML. Text that the printer cannot handle fails
                 // here, and the write is never attempted.
-                Utils.stringToFile(fullPath, Utils.xmlPrettryPrintUTF8.Invoke(content));
+                Utils.stringToFile(fullPath, Utils.xmlPrettyPrintUTF8.Invoke(content));
             }
         }
 

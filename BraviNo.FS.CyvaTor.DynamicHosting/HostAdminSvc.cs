@@ -62,19 +62,19 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             withLog<Unit>(new HostAdminSvcHelpers.UpdateGroupTask(this, newGroupName, svcName));
         }
 
-        void IHostAdminOperations.Setup(string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
+        void IHostAdminOperations.Setup(string groupName, string adminUrl, string[] svcAssemblyQualifiedNames, string path, string dbProvider, string tsqlConString)
         {
             withLog<Unit>(FSharpFunc<Unit, Unit>.FromConverter(_ =>
             {
                 // The admin service and every listed service share one group; repeated names
                 // overwrite earlier entries.
                 _groupNames[HostAdminSvcOps.adminSvcName] = groupName;
-                foreach (string svcAssemblyQualfiedName in svcAssemblyQualfiedNames)
+                foreach (string svcAssemblyQualifiedName in svcAssemblyQualifiedNames)
                 {
-                    _groupNames[svcAssemblyQualfiedName] = groupName;
+                    _groupNames[svcAssemblyQualifiedName] = groupName;
                 }
 
-                new HostAdminSvcHelpers.SetupTask(this, groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString).Invoke(null);
+                new HostAdminSvcHelpers.SetupTask(this, groupName, adminUrl, svcAssemblyQualifiedNames, path, dbProvider, tsqlConString).Invoke(null);
                 return null;
             }));
         }

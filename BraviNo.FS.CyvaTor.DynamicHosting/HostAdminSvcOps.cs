@@ -299,7 +299,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 return WCFUtils.execProxy<IHostAdmin, PluginStatus[]>(new LoadPluginsOperation(file, plugins), factory);
             }
 
-            public void Setup(string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
+            public void Setup(string groupName, string adminUrl, string[] svcAssemblyQualifiedNames, string path, string dbProvider, string tsqlConString)
             {
                 var binding = WCFUtils.netnamedPipeBinding;
                 // Setup connects to its adminUrl argument, not to this.adminUrl, and sends that
@@ -307,7 +307,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 // the one this client was built for.
                 var factory = new ChannelFactory<IHostAdmin>(binding, adminUrl);
                 WCFUtils.execProxy<IHostAdmin, Unit>(
-                    new SetupOperation(groupName, adminUrl, svcAssemblyQualfiedNames, path, dbProvider, tsqlConString), factory);
+                    new SetupOperation(groupName, adminUrl, svcAssemblyQualifiedNames, path, dbProvider, tsqlConString), factory);
             }
 
             public ServiceDetails[] GetDetails()

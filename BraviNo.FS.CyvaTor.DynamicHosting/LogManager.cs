@@ -26,7 +26,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         /// <summary>Removes every log entry.</summary>
         internal void Cleanup()
         {
-            logTable.DeletAllLogs();
+            logTable.DeleteAllLogs();
         }
 
         /// <summary>Removes the log entries of this process.</summary>

@@ -11,7 +11,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     /// <summary>One manifest's plugins matched to a service: the manifest file and its plugins' document element.</summary>
     internal static PluginXmlData mapper(Config.Plugins plugins, string file, string svc)
     {
-      return new PluginXmlData(file, file, BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(BraviNo.FS.CyvaTor.Common.Utils.serialize(plugins)).Value.DocumentElement);
+      return new PluginXmlData(file, file, BraviNo.FS.CyvaTor.Common.Utils.tryParseXml(BraviNo.FS.CyvaTor.Common.Utils.serialize(plugins)).Value.DocumentElement);
     }
 
     internal static PluginXmlData mapper2(string file, Config.Plugins plugins, string svc)

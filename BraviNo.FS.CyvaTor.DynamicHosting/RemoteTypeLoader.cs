@@ -227,7 +227,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         {
             // A manifest string that does not parse as XML gives an error, as a failed
             // deserialization does, so the caller returns an invalid-manifest entry.
-            FSharpOption<XmlDocument> pluginDoc = BraviNo.FS.CyvaTor.Common.Utils.tryGetXml2(pluginElemStr);
+            FSharpOption<XmlDocument> pluginDoc = BraviNo.FS.CyvaTor.Common.Utils.tryParseXml(pluginElemStr);
             var parsed = pluginDoc == null
                 ? new Tuple<FSharpOption<Config.Plugins>, FSharpOption<Exception>>(null, FSharpOption<Exception>.Some(new XmlException("The manifest is not well-formed XML.")))
                 : ServiceDiscovery.TryDeserializePlugins(pluginDoc.Value.DocumentElement);

@@ -10,7 +10,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     public static void enableTracing(XmlDocument config, string path, string svcName)
     {
       disableTracing(config);
-      XmlDocument trace = Utils.tryGetXml2(traceXml.Replace("{Path}", path).Replace("{SvcName}", svcName)).Value;
+      XmlDocument trace = Utils.tryParseXml(traceXml.Replace("{Path}", path).Replace("{SvcName}", svcName)).Value;
       config.DocumentElement.AppendChild(config.ImportNode(trace.DocumentElement, true));
     }
 

@@ -44,13 +44,13 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
       switch (stat)
       {
         case PerfCounterState.Off:
-          diagnostics = Utils.tryGetXml2(DiagnosticsTemplate.Replace("{PerfCounterState}", "Off")).Value;
+          diagnostics = Utils.tryParseXml(DiagnosticsTemplate.Replace("{PerfCounterState}", "Off")).Value;
           break;
         case PerfCounterState.ServiceOnly:
-          diagnostics = Utils.tryGetXml2(DiagnosticsTemplate.Replace("{PerfCounterState}", "ServiceOnly")).Value;
+          diagnostics = Utils.tryParseXml(DiagnosticsTemplate.Replace("{PerfCounterState}", "ServiceOnly")).Value;
           break;
         case PerfCounterState.All:
-          diagnostics = Utils.tryGetXml2(DiagnosticsTemplate.Replace("{PerfCounterState}", "All")).Value;
+          diagnostics = Utils.tryParseXml(DiagnosticsTemplate.Replace("{PerfCounterState}", "All")).Value;
           break;
         // An unknown state throws before the document is edited.
         default:

@@ -79,7 +79,7 @@ namespace BraviNo.FS
        string baseXp;
        typeArray = ArrayModule.Choose<Type, Type>(new ServiceContractInterfaceChooserUntyped(), svcTypeToHost.GetInterfaces());
        if (typeArray.Length > 0)
-       { doc = Utils.tryGetXml2(File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
+       { doc = Utils.tryParseXml(File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
          if (doc != null)
          { baseXp = Config.WCFConfig.serviceBaseAddrXpath(svcTypeToHost.FullName);
            // The XPath is built from the service type's full name, so each service looks up its

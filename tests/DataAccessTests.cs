@@ -105,7 +105,7 @@ namespace Tests
             var m = t.GetMessagesByHostProcessId(Host).Single();
             Assert.Equal(new object[] { "m1", "<a/>", "http://x", true, "Echo" }, new object[] { m.MessageID, m.Message, m.To, m.IsRequest, m.MethodName });
             Assert.Single(t.GetMessagesByMessageId("m1"));
-            t.DeleteLogsByHostProcesscId(Host);
+            t.DeleteLogsByHostProcessId(Host);
             Assert.Empty(t.GetMessagesByHostProcessId(Host));
         }
 

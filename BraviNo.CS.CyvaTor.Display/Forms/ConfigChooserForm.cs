@@ -780,7 +780,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
         {
             // OK only goes through when the run-as account checks out. An invalid account keeps
             // the dialog open.
-            if (this.CheckTargetHostIdentitiy())
+            if (this.CheckTargetHostIdentity())
             {
                 base.OnOKClick(sender, args);
             }
@@ -849,14 +849,14 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 
         private void btnTryIt_Click(object sender, EventArgs e)
         {
-            this.CheckTargetHostIdentitiy();
+            this.CheckTargetHostIdentity();
         }
 
         /// <summary>
-        /// Checks the target host identitiy.
+        /// Checks the target host identity.
         /// </summary>
         /// <returns>true ok</returns>
-        private bool CheckTargetHostIdentitiy()
+        private bool CheckTargetHostIdentity()
         {
             // It starts as true, so using the current user always passes without any check.
             bool valid = true;

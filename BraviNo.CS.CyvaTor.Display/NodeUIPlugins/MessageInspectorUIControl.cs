@@ -292,7 +292,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
             {
                 // Rows are deleted first, then the database file under appDataPath/RepositoryName
                 // is compressed. The tree is cleared only after both calls return.
-                _table.DeleteLogsByHostProcesscId(_svc.HostProcessId);
+                _table.DeleteLogsByHostProcessId(_svc.HostProcessId);
 
                 var dbPath = Path.Combine(Path.Combine(BraviNo.FS.CyvaTor.Common.Utils.appDataPath, _svc.RepositoryName), Constants.svcDb);
                 DBHelper.compressDb(DBHelper.dbProviderName, dbPath);

@@ -21,7 +21,7 @@ namespace BraviNo.CS.CyvaTor.Display.NodeUIPlugins
         public void DisplayXml(string text)
         {
             RawText = text;
-            IsXml = Utils.tryGetXml2(text) != null;
+            IsXml = Utils.tryParseXml(text) != null;
             textBox.Text = IsXml ? Utils.xmlPrettyPrint(Encoding.UTF8, text) : text;
         }
 

@@ -281,7 +281,7 @@ namespace Bootstrap
 
             public override Tuple<string, FSharpList<string>> Invoke(Unit unitVar0)
             {
-                return this.SourceTable.sql.DeleteLogsByHostProcesscId;
+                return this.SourceTable.sql.DeleteLogsByHostProcessId;
             }
         }
 

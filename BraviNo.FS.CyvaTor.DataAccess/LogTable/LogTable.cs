@@ -202,7 +202,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.LogTable
                 ListModule.OfArray(new object[] { id }));
         }
 
-        public void DeletAllLogs()
+        public void DeleteAllLogs()
         {
             DBHelper.execNonQueryAsync(db, FuncConvert.ToFSharpFunc<Unit, Statement>(_ => sql.DeleteAllLogs),
                 FSharpList<object>.Empty);

@@ -19,7 +19,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector
 
     Tuple<string, FSharpList<string>> GetAllProcessIds { get; }
 
-    Tuple<string, FSharpList<string>> DeleteLogsByHostProcesscId { get; }
+    Tuple<string, FSharpList<string>> DeleteLogsByHostProcessId { get; }
 
     /// <summary>
     /// The same member name appears in the statistics sets too.

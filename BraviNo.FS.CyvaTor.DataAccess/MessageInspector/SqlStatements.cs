@@ -45,7 +45,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector
         Tuple<string, FSharpList<string>> ISqlStatements.GetMessagesByMessageId { get { return Tuple.Create("SELECT * FROM MessageInspector WHERE MessageID = @msgId", ListModule.OfArray(new[] { "@msgId" })); } }
         Tuple<string, FSharpList<string>> ISqlStatements.GetRequestsByHostProcessId { get { return Tuple.Create("SELECT Message, IsRequest, MethodName, Action, ToUrl, MessageID, CreatedDate FROM MessageInspector WHERE  HostProcessID = @hostProcId", ListModule.OfArray(new[] { "@hostProcId" })); } }
         Tuple<string, FSharpList<string>> ISqlStatements.GetAllProcessIds { get { return Tuple.Create("SELECT DISTINCT(HostProcessID) FROM MessageInspector", FSharpList<string>.Empty); } }
-        Tuple<string, FSharpList<string>> ISqlStatements.DeleteLogsByHostProcesscId { get { return Tuple.Create("DELETE FROM MessageInspector WHERE HostProcessID = @hostProcId", ListModule.OfArray(new[] { "@hostProcId" })); } }
+        Tuple<string, FSharpList<string>> ISqlStatements.DeleteLogsByHostProcessId { get { return Tuple.Create("DELETE FROM MessageInspector WHERE HostProcessID = @hostProcId", ListModule.OfArray(new[] { "@hostProcId" })); } }
 
         string ITableCheckSqlStatement.CreateTable
         {
@@ -113,7 +113,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector
         Tuple<string, FSharpList<string>> ISqlStatements.GetMessagesByMessageId { get { return Tuple.Create(string.Format("SELECT * FROM {0} WHERE MessageID = @msgId", tableName), ListModule.OfArray(new[] { "@msgId" })); } }
         Tuple<string, FSharpList<string>> ISqlStatements.GetRequestsByHostProcessId { get { return Tuple.Create(string.Format("SELECT Message, IsRequest, MethodName, Action, ToUrl, MessageID, CreatedDate FROM {0} WHERE  HostProcessID = @hostProcId", tableName), ListModule.OfArray(new[] { "@hostProcId" })); } }
         Tuple<string, FSharpList<string>> ISqlStatements.GetAllProcessIds { get { return Tuple.Create(string.Format("SELECT DISTINCT(HostProcessID) FROM {0}", tableName), FSharpList<string>.Empty); } }
-        Tuple<string, FSharpList<string>> ISqlStatements.DeleteLogsByHostProcesscId { get { return Tuple.Create(string.Format("DELETE FROM {0} WHERE HostProcessID = @hostProcId", tableName), ListModule.OfArray(new[] { "@hostProcId" })); } }
+        Tuple<string, FSharpList<string>> ISqlStatements.DeleteLogsByHostProcessId { get { return Tuple.Create(string.Format("DELETE FROM {0} WHERE HostProcessID = @hostProcId", tableName), ListModule.OfArray(new[] { "@hostProcId" })); } }
 
         string ITableCheckSqlStatement.CreateTable
         {

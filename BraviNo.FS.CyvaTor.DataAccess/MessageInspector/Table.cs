@@ -79,7 +79,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageInspector {
             }
             return new int[0];
         }
-        public int DeleteLogsByHostProcesscId(int id) {
+        public int DeleteLogsByHostProcessId(int id) {
             return DBHelper.execNonQuery(this.db, new Bootstrap.MessageInspectorLoader.DeleteLogsQuery(this), FSharpList<object>.Cons(id, FSharpList<object>.Empty));
         }
         public MessageInspectorDTO[] GetRequestsByHostProcessId(int id) {

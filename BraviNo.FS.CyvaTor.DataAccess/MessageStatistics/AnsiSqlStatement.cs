@@ -112,7 +112,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             }
         }
 
-        Tuple<string, FSharpList<string>> ISqlStatements.GetAveMethodResponseTimesbyDate
+        Tuple<string, FSharpList<string>> ISqlStatements.GetAveMethodResponseTimesByDate
         {
             get
             {

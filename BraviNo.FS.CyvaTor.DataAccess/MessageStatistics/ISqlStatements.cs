@@ -23,7 +23,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
     /// Returns each message's ID, method name and dates; the per-method figures are worked out
     /// from them afterwards.
     /// </summary>
-    Tuple<string, FSharpList<string>> GetAveMethodResponseTimesbyDate { get; }
+    Tuple<string, FSharpList<string>> GetAveMethodResponseTimesByDate { get; }
 
     Tuple<string, FSharpList<string>> GetResponseTimesGreaterThanId { get; }
 

@@ -113,7 +113,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
             }
         }
 
-        Tuple<string, FSharpList<string>> ISqlStatements.GetAveMethodResponseTimesbyDate
+        Tuple<string, FSharpList<string>> ISqlStatements.GetAveMethodResponseTimesByDate
         {
             get
             {

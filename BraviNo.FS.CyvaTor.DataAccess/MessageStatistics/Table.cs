@@ -127,12 +127,12 @@ namespace BraviNo.FS.CyvaTor.DataAccess.MessageStatistics
         /// Returns each method's share of the total response time in the range. For example, A=30
         /// and B=10 give A=0.75 and B=0.25.
         /// </summary>
-        public Dictionary<string, double> GetAveMethodResponseTimesbyDate(int id, DateTime fromDate, DateTime toDate)
+        public Dictionary<string, double> GetAveMethodResponseTimesByDate(int id, DateTime fromDate, DateTime toDate)
         {
             object fromValue = selectByDbProv(fromDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), fromDate);
             object toValue = selectByDbProv(toDate.ToString("yyyy-MM-dd HH:mm:ss.fffK"), toDate);
 
-            Tuple<string, FSharpList<string>> statement = sql.GetAveMethodResponseTimesbyDate;
+            Tuple<string, FSharpList<string>> statement = sql.GetAveMethodResponseTimesByDate;
             string SQL = statement.Item1;
             FSharpList<string> PARAM = statement.Item2;
 

@@ -58,16 +58,16 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             string excName = exc.GetType().Name;
 
             string methodName = "";
-            bool isSyncMehod = false;
+            bool isSyncMethod = false;
             if (exc.StackTrace != null)
             {
                 try
                 {
                     // IndexOf returns -1 when the marker is absent; methodName then stays empty
-                    // and isSyncMehod false.
+                    // and isSyncMethod false.
                     int startIndex = exc.StackTrace.IndexOf("SyncInvoke");
                     string extract = startIndex < 0 ? "" : exc.StackTrace.Substring(startIndex + "SyncInvoke".Length);
-                    isSyncMehod = startIndex > 0;
+                    isSyncMethod = startIndex > 0;
                     methodName = extract.Split('(')[0];
                     // Restores the "Sys" prefix when the text following the marker begins with
                     // "tem.", giving a "System." name.
@@ -77,7 +77,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
                 catch (Exception)
                 {
                     // Any parsing failure stores an empty name and a false sync flag.
-                    isSyncMehod = false;
+                    isSyncMethod = false;
                     methodName = "";
                 }
             }
@@ -93,7 +93,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess.ServiceError
             // returns.
             DBHelper.execNonQueryAsync(db
                 , query(() => Tuple.Create(string.Format(sqlTemplate, maxRows), paramNames))
-                , ListModule.OfArray(new object[] { hostProcId, methodName, isSyncMehod, excName, exc.Message, exc.ToString(), createdDate }));
+                , ListModule.OfArray(new object[] { hostProcId, methodName, isSyncMethod, excName, exc.Message, exc.ToString(), createdDate }));
         }
 
         public ServiceErrorDTO[] GetDistinctMethods()

@@ -253,17 +253,17 @@ namespace Bootstrap
             public HostAdminSvc adminSvc;
             public string groupName;
             public string adminUrl;
-            public string[] svcAssemblyQualfiedNames;
+            public string[] svcAssemblyQualifiedNames;
             public string path;
             public string dbProvider;
             public string tsqlConString;
 
-            internal SetupTask(HostAdminSvc adminSvc, string groupName, string adminUrl, string[] svcAssemblyQualfiedNames, string path, string dbProvider, string tsqlConString)
+            internal SetupTask(HostAdminSvc adminSvc, string groupName, string adminUrl, string[] svcAssemblyQualifiedNames, string path, string dbProvider, string tsqlConString)
             {
                 this.adminSvc = adminSvc;
                 this.groupName = groupName;
                 this.adminUrl = adminUrl;
-                this.svcAssemblyQualfiedNames = svcAssemblyQualfiedNames;
+                this.svcAssemblyQualifiedNames = svcAssemblyQualifiedNames;
                 this.path = path;
                 this.dbProvider = dbProvider;
                 this.tsqlConString = tsqlConString;
@@ -275,7 +275,7 @@ namespace Bootstrap
             /// </summary>
             public override Unit Invoke(Unit unitVar)
             {
-                ServiceHostingContext.Instance.Setup(adminUrl, path, svcAssemblyQualfiedNames, dbProvider, tsqlConString); 
+                ServiceHostingContext.Instance.Setup(adminUrl, path, svcAssemblyQualifiedNames, dbProvider, tsqlConString); 
                 foreach (var ctx in ServiceHostingContext.Instance.ServiceContexts.Value)
                 {
                     // Every service in this setup call gets the same group name. Later tasks look
@@ -642,12 +642,12 @@ namespace Bootstrap
 
             /// <summary>
             /// Item3 must be Some, or .Value throws. The Plugins value is serialized and parsed
-            /// back, and the result is None when tryGetXml2 yields nothing.
+            /// back, and the result is None when tryParseXml yields nothing.
             /// </summary>
             public override FSharpOption<XmlDocument> Invoke(Tuple<bool, string, FSharpOption<Plugins>> tupledArg)
             {
                 Plugins plugins = tupledArg.Item3.Value;
-                return Utils.tryGetXml2(Utils.serialize<Plugins>(plugins));
+                return Utils.tryParseXml(Utils.serialize<Plugins>(plugins));
             }
         }
 
