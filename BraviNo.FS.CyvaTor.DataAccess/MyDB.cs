@@ -18,8 +18,9 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
         }
 
         /// <summary>
-        /// Every read goes through the factory again and nothing is cached here, so each call gets
-        /// a new manager. Pooling is on.
+        /// Every read goes through the factory again and nothing is cached here; the factory keeps
+        /// one manager per connection string, so each call for this file gets the same one. Pooling
+        /// is on.
         /// </summary>
         public global::BraviNo.FS.CyvaTor.DataAccess.IDBManager DbMgr {
             get {

@@ -230,7 +230,7 @@ namespace Bootstrap {
                         pc = 2;
                     }
                     // Columns are read by position, not by name: 0 id, 1 process id, 2 level, 3
-                    // message, 4 timestamp, 5 process name, 6 the last LogDTO argument. The select
+                    // message, 4 timestamp, 5 process name, 6 domain name. The select
                     // that fills this table must keep that column order.
                     if (@enum.MoveNext()) {
                         row = @enum.Current;
