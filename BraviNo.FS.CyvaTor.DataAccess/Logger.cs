@@ -63,8 +63,7 @@ namespace BraviNo.FS.CyvaTor.DataAccess
       // message reaches the database before trace output. SetOnce means only the first call's list
       // is kept.
       FSharpList<IWriter> writers = Operators.op_Append<IWriter>(FSharpList<IWriter>.Cons(dbWriter, FSharpList<IWriter>.Empty), Logger.defaultWriters);
-      Logger.AppLogger instance = Logger.AppLogger.Instance;
-      instance._writers.SetOnce(writers);
+      Logger.AppLogger.Instance._writers.SetOnce(writers);
     }
 
     public static void logDebug(string msg) { Logger.AppLogger.Instance.Write(msg, LogLevel.Debug); }

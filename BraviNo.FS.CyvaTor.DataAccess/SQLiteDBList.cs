@@ -23,7 +23,6 @@ namespace BraviNo.FS.CyvaTor.DataAccess {
 
         static SQLiteDBList() {
             global::Bootstrap.SqliteDbListInitializer.InitTrigger = 0;
-            _ = global::Bootstrap.SqliteDbListInitializer.InitTrigger;
         }
 
         public static global::BraviNo.FS.CyvaTor.DataAccess.SQLiteDBList Instance {

@@ -68,13 +68,13 @@ namespace BraviNo.FS.CyvaTor.DataAccess.StoredServiceConfig
             DBHelper.execNonQuery(DbManager, new StoredServiceConfigQueries.DeleteByIdQuery(this), FSharpList<object>.Cons(id, FSharpList<object>.Empty));
         }
 
-        public int InsertRow(string svcName, string svcVersion, string svcQualifed, string content, string desc, string savedBy)
+        public int InsertRow(string svcName, string svcVersion, string svcQualified, string content, string desc, string savedBy)
         {
             // The selector gets both a text timestamp and a DateTime and picks one by provider.
             // Both date arguments get the same value, so they match exactly.
             object dtNow = FSharpFunc<object, object>.InvokeFast<object>(selectByDbProv, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffK"), DateTime.Now);
             // This order must match the insert statement's placeholders.
-            FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualifed, content, desc, savedBy, dtNow, dtNow });
+            FSharpList<object> args = ListModule.OfArray(new object[] { svcName, svcVersion, svcQualified, content, desc, savedBy, dtNow, dtNow });
             FSharpOption<object> results = DBHelper.execScalar(DbManager, new StoredServiceConfigQueries.InsertRowQuery(this), args);
             // -1 means the insert returned no scalar, so there is no new id.
             if (results != null)
