@@ -206,7 +206,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             if (null == foundSvc)
                 return;
             Uri admin = foundSvc.Value.Item1;
-            string svcAssemblyQualifieldName = foundSvc.Value.Item2;
+            string svcFQName = foundSvc.Value.Item2;
             IHostAdmin client = HostAdminSvcOps.client(admin.ToString());
 
             for (int i = 1; i < 31; i++)
@@ -215,7 +215,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     FSharpFunc<ServiceDetails, bool>.FromConverter(
                         d => string.Equals(
                             d.ServiceName, 
-                            svcAssemblyQualifieldName)),
+                            svcFQName)),
                     client.GetDetails());
                 for (int j = 0; j < details.Length; j++)
                 {
@@ -287,10 +287,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                 return;
             Uri admin = foundSvc.Value.Item1;
             string serviceQualifiedName = foundSvc.Value.Item2;
-            string groupName = foundSvc.Value.Item3;
+            string path = foundSvc.Value.Item3;
             try
             {
-                HostAdminHelpers.StopHostedService(this, uri, admin, serviceQualifiedName, groupName, null);
+                HostAdminHelpers.StopHostedService(this, uri, admin, serviceQualifiedName, path, null);
             }
             catch (Exception)
             {

@@ -107,8 +107,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             Tuple<string, XmlElement[]> plugins)
         {
             var pluginElements = plugins.Item2;
-            var pluginGroups = plugins.Item1;
-            var pluginLoader = new Bootstrap.HostingOps.PluginXmlLoader(this, group, svcType, svcVersion, path, pluginGroups);
+            var pluginFile = plugins.Item1;
+            var pluginLoader = new Bootstrap.HostingOps.PluginXmlLoader(this, group, svcType, svcVersion, path, pluginFile);
             // Plugins run in element order, each receiving the host returned by the one before it,
             // starting from the default host.
             return pluginElements.Aggregate(new FSharpOption<ServiceHost>(defaultHost), (acc, t) =>

@@ -7,7 +7,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     /// </summary>
     void CheckLicense();
     void CheckConfiguration();
-    void CheckDatabase(string connectionString);
+    void CheckDatabase(string procName);
     bool IsRegistered();
   }
 }

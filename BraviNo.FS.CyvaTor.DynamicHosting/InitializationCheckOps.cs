@@ -113,7 +113,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         }
       }
 
-      public void CheckDatabase(string loggingProvider)
+      public void CheckDatabase(string procName)
       {
         // The working database lives in the application data folder. The copy shipped beside the
         // executable is only the seed for it.
@@ -132,7 +132,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
         // The logger gets the current process id so that entries from different host processes can
         // be told apart.
-        DataAccess.Logger.setup(DataAccess.DbLogWriter.writer(loggingProvider, DBHelper.dbProviderName, DBHelper.tsqlConString, System.Diagnostics.Process.GetCurrentProcess().Id));
+        DataAccess.Logger.setup(DataAccess.DbLogWriter.writer(procName, DBHelper.dbProviderName, DBHelper.tsqlConString, System.Diagnostics.Process.GetCurrentProcess().Id));
       }
 
       public bool IsRegistered()

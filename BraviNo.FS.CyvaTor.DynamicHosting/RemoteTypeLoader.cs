@@ -137,10 +137,10 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             if (pluginCheckT.Item1 == null) {
                 return new[] { new Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>(false, "Invalid manifest." + pluginCheckT.Item2.Value, null) };
             }
-            var uiPlugin = pluginCheckT.Item1.Value;
+            var plugins = pluginCheckT.Item1.Value;
             var pluginCheck = pluginCheckT.Item3;
             return SeqModule.ToArray<Tuple<bool, string, FSharpOption<Config.Plugins>>>(
-                new ServiceDiscovery.PluginCheckSequence(pluginCheck, uiPlugin.NodeUIPlugins));
+                new ServiceDiscovery.PluginCheckSequence(pluginCheck, plugins.NodeUIPlugins));
         }
 
         public Tuple<bool, string, Microsoft.FSharp.Core.FSharpOption<Config.Plugins>>[] LoadServiceHostPlugins(string pluginElemStr, string svcAssemblyQualifiedName)
