@@ -177,7 +177,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         void IHostAdminAllOperations.SetupService(
             string groupName,
             string adminUrl,
-            string[] svcAssemblyQualifedNames,
+            string[] svcAssemblyQualifiedNames,
             string path,
             string provName,
             string tsqlConString)
@@ -186,7 +186,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             client.Setup(
                 groupName,
                 adminUrl,
-                svcAssemblyQualifedNames,
+                svcAssemblyQualifiedNames,
                 path,
                 provName,
                 tsqlConString);

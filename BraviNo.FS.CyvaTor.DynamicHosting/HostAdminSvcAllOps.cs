@@ -187,22 +187,22 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
     internal class SetupServiceCall : FSharpFunc<IHostAdminAll, Unit> {
       public string groupName;
       public string svcAdminUrl;
-      public string[] svcAssemblyQualifedNames;
+      public string[] svcAssemblyQualifiedNames;
       public string path;
       public string provName;
       public string tsqlConString;
       
-      internal SetupServiceCall(string groupName, string svcAdminUrl, string[] svcAssemblyQualifedNames, string path, string provName, string tsqlConString) {
+      internal SetupServiceCall(string groupName, string svcAdminUrl, string[] svcAssemblyQualifiedNames, string path, string provName, string tsqlConString) {
         this.groupName = groupName;
         this.svcAdminUrl = svcAdminUrl;
-        this.svcAssemblyQualifedNames = svcAssemblyQualifedNames;
+        this.svcAssemblyQualifiedNames = svcAssemblyQualifiedNames;
         this.path = path;
         this.provName = provName;
         this.tsqlConString = tsqlConString;
       }
       
       public override Unit Invoke(IHostAdminAll p) {
-        p.SetupService(groupName, svcAdminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString);
+        p.SetupService(groupName, svcAdminUrl, svcAssemblyQualifiedNames, path, provName, tsqlConString);
         return null;
       }
     }
@@ -520,9 +520,9 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting {
       /// The adminUrl parameter shadows the field. The field is the address this call is sent to,
       /// while the parameter is passed through as the service's own admin url.
       /// </summary>
-      public void SetupService(string groupName, string adminUrl, string[] svcAssemblyQualifedNames, string path, string provName, string tsqlConString) {
+      public void SetupService(string groupName, string adminUrl, string[] svcAssemblyQualifiedNames, string path, string provName, string tsqlConString) {
         ChannelFactory<IHostAdminAll> factory = new ChannelFactory<IHostAdminAll>(WCFUtils.netnamedPipeBinding, this.adminUrl);
-        WCFUtils.execProxy<IHostAdminAll, Unit>(new SetupServiceCall(groupName, adminUrl, svcAssemblyQualifedNames, path, provName, tsqlConString), factory);
+        WCFUtils.execProxy<IHostAdminAll, Unit>(new SetupServiceCall(groupName, adminUrl, svcAssemblyQualifiedNames, path, provName, tsqlConString), factory);
       }
       
       public PluginXmlData[] GetPluginsOfService(Uri uri, string svcName) {

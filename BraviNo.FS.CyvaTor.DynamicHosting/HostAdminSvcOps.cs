@@ -123,15 +123,15 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         {
             public string groupName;
             public string adminUrl;
-            public string[] svcAssemblyQualifiedName;
+            public string[] svcAssemblyQualifiedNames;
             public string path;
             public string dbProvider;
             public string tsqlConString;
-            internal SetupOperation(string groupName, string adminUrl, string[] svcAssemblyQualifiedName, string path, string dbProvider, string tsqlConString)
+            internal SetupOperation(string groupName, string adminUrl, string[] svcAssemblyQualifiedNames, string path, string dbProvider, string tsqlConString)
             {
                 this.groupName = groupName;
                 this.adminUrl = adminUrl;
-                this.svcAssemblyQualifiedName = svcAssemblyQualifiedName;
+                this.svcAssemblyQualifiedNames = svcAssemblyQualifiedNames;
                 this.path = path;
                 this.dbProvider = dbProvider;
                 this.tsqlConString = tsqlConString;
@@ -139,7 +139,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
 
             public override Unit Invoke(IHostAdmin p)
             {
-                p.Setup(groupName, adminUrl, svcAssemblyQualifiedName, path, dbProvider, tsqlConString);
+                p.Setup(groupName, adminUrl, svcAssemblyQualifiedNames, path, dbProvider, tsqlConString);
                 return null;
             }
         }
