@@ -50,7 +50,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
     }
 
     /// <summary>
-    /// Inverse of createFromILoadResult's sibling: maps interface artifacts back to HostArtifact,
+    /// Inverse of createFromLoadResult: maps interface artifacts back to HostArtifact,
     /// keeping order and length.
     /// </summary>
     public static LoadResult createFromILoadResult(ILoadResult loadres)

@@ -39,7 +39,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             : this(new List<Type>()) { }
 
         /// <summary>
-        /// Gets the loaded assemblies
+        /// Gets the loaded types
         /// </summary>
         public IEnumerable<Type> LoadedTypes {
             get {
