@@ -12,7 +12,7 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
         public Heartbeat()
         {
             // Fires every ten seconds, 10000 ms, and keeps repeating because AutoReset is true.
-            var tmr = new Timer((System.Convert.ToDouble(10000)));
+            var tmr = new Timer(10000);
             tmr.AutoReset = true;
             var tickHandler = new Bootstrap.TimerBindings.HostTickHandler(tmr);
             tmr.Elapsed += (sender, args) => tickHandler.Invoke(args);

@@ -233,15 +233,15 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     var tableInst = DataAccess.CurrentServicesTable.CurrentServiceTableOps
                                     .getInstance.Invoke(new Tuple<string,string>(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value));
                     var assemblyFile = System.IO.Path.GetFileName(serviceType.Assembly.Location);
-                    var dbId = tableInst.InsertRow(groupName,
-                                                   adminHostUrl,
-                                                   HostState.Hosting,
-                                                   ctx.Type,
-                                                   path,
-                                                   "", //Comment
-                                                   ctx.RepositoryName,
-                                                   ctx.UniqueId,
-                                                   assemblyFile);
+                    tableInst.InsertRow(groupName,
+                                        adminHostUrl,
+                                        HostState.Hosting,
+                                        ctx.Type,
+                                        path,
+                                        "", //Comment
+                                        ctx.RepositoryName,
+                                        ctx.UniqueId,
+                                        assemblyFile);
                     // Gives the insert a short moment before the row is read back by admin URL and
                     // type.
                     System.Threading.Thread.Sleep(100);
