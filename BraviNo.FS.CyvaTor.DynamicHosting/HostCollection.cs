@@ -107,8 +107,8 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
             Tuple<string, XmlElement[]> plugins)
         {
             var pluginElements = plugins.Item2;
-            var pluginGroups = plugins.Item1;
-            var pluginLoader = new Bootstrap.HostingOps.PluginXmlLoader(this, group, svcType, svcVersion, path, pluginGroups);
+            var pluginFile = plugins.Item1;
+            var pluginLoader = new Bootstrap.HostingOps.PluginXmlLoader(this, group, svcType, svcVersion, path, pluginFile);
             // Plugins run in element order, each receiving the host returned by the one before it,
             // starting from the default host.
             return pluginElements.Aggregate(new FSharpOption<ServiceHost>(defaultHost), (acc, t) =>
@@ -233,15 +233,15 @@ namespace BraviNo.FS.CyvaTor.DynamicHosting
                     var tableInst = DataAccess.CurrentServicesTable.CurrentServiceTableOps
                                     .getInstance.Invoke(new Tuple<string,string>(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value));
                     var assemblyFile = System.IO.Path.GetFileName(serviceType.Assembly.Location);
-                    var dbId = tableInst.InsertRow(groupName,
-                                                   adminHostUrl,
-                                                   HostState.Hosting,
-                                                   ctx.Type,
-                                                   path,
-                                                   "", //Comment
-                                                   ctx.RepositoryName,
-                                                   ctx.UniqueId,
-                                                   assemblyFile);
+                    tableInst.InsertRow(groupName,
+                                        adminHostUrl,
+                                        HostState.Hosting,
+                                        ctx.Type,
+                                        path,
+                                        "", //Comment
+                                        ctx.RepositoryName,
+                                        ctx.UniqueId,
+                                        assemblyFile);
                     // Gives the insert a short moment before the row is read back by admin URL and
                     // type.
                     System.Threading.Thread.Sleep(100);
