@@ -158,7 +158,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
                         ? new Tuple<string, string>(operationsMap[request.Headers.Action], request.Headers.Action)
                         : WCFUtils.getMethodFromMessage(request.Headers, request.Properties, "Request");
                 string methodName = names.Item1;
-                string opName = names.Item2;
+                string action = names.Item2;
                 // The id falls back to a new GUID when the request has no MessageId. It is
                 // returned in the correlation state so the reply can be matched to this request
                 // row.
@@ -166,7 +166,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations
                 var dal = MessageStatisticsTableOps.getInstance.Invoke(new Tuple<string, string, string>(ServiceHostingContext.Instance.DbProvider.Value, ServiceHostingContext.Instance.TSqlConstring.Value, Utils.getTableName(matchedSvc.ServiceName)));
                 // The encoder "unknown" and size -1 are saved on the request row. The real encoder
                 // and size come from the response write.
-                dal.SaveRequest(maxRows, Process.GetCurrentProcess().Id, opName, id, request.Headers.To.ToString(), "unknown", -1L, methodName);
+                dal.SaveRequest(maxRows, Process.GetCurrentProcess().Id, action, id, request.Headers.To.ToString(), "unknown", -1L, methodName);
                 return new CorrelationState(id, methodName);
             }
 

@@ -35,9 +35,9 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
         // stores it.
         var toUrl = request.Headers.To.ToString();
         bool isMapped;
-        var action = request.Headers.Action;
+        var headerAction = request.Headers.Action;
         // A null Action skips the map lookup, because Dictionary.ContainsKey throws on a null key.
-        if (string.Equals(action, null)) {
+        if (string.Equals(headerAction, null)) {
           isMapped = false;
         }
         else {
@@ -52,7 +52,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
           names = global::BraviNo.FS.CyvaTor.Common.WCFUtils.getMethodFromMessage(request.Headers, request.Properties, "Request");
         }
         var methodName = names.Item1;
-        var opName = names.Item2;
+        var action = names.Item2;
         var messageId = request.Headers.MessageId;
         string id;
         if (messageId != null) {
@@ -86,7 +86,7 @@ namespace BraviNo.FS.CyvaTor.WCFCustomizations {
           id,
           global::System.Diagnostics.Process.GetCurrentProcess().Id,
           msgAsXml,
-          opName,
+          action,
           toUrl,
           true,
           methodName);
