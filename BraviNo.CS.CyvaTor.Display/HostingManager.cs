@@ -259,9 +259,9 @@ namespace BraviNo.CS.CyvaTor.Display
 				var group = ServerProject.Server.Groups.FirstOrDefault(g2 => g2.Name == groupName);
 				if (group == null)
 				{
-					var tmp = new Group(groupName);
-					ServerProject.Server.AddGroup(tmp);
-					group = tmp;
+					var newGroup = new Group(groupName);
+					ServerProject.Server.AddGroup(newGroup);
+					group = newGroup;
 				}
 
 				if (groupNode != null && group != null)
@@ -528,8 +528,7 @@ namespace BraviNo.CS.CyvaTor.Display
 					group.Name = newGroupName;
 					foreach (var svc in group.Services)
 					{
-						var temp = svc;
-						var matchHost = AdminClient.GetAllHostedServices().FirstOrDefault(h=>h.ServiceDetails!=null && h.ServiceDetails.ServiceName==temp.Name && h.ServiceDetails.Path == temp.Path);
+						var matchHost = AdminClient.GetAllHostedServices().FirstOrDefault(h=>h.ServiceDetails!=null && h.ServiceDetails.ServiceName==svc.Name && h.ServiceDetails.Path == svc.Path);
 						if(matchHost!=null)
 						{
 							AdminClient.ChangeGroup(new Uri(matchHost.HostAdminUrl), svc.AssemblyQualifiedName, newGroupName);
