@@ -717,7 +717,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
             if (e.RowIndex >= 0)
             {
                 // This is the collection key, not the counter's category.
-                string categ = _selectedPerfInstance;
+                string collectionKey = _selectedPerfInstance;
                 string instName = dgvCounterSelection.Rows[e.RowIndex].Cells[(int)DataGridviewColumnIndex.Instance].Value.ToString();
                 if (e.ColumnIndex == (int)DataGridviewColumnIndex.Select)
                 {
@@ -730,11 +730,11 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
 
                     if (newSelected)
                     {
-                        _colxn.Select(categ, counterName, instName);
+                        _colxn.Select(collectionKey, counterName, instName);
                     }
                     else
                     {
-                        _colxn.UnSelect(categ, counterName, instName);
+                        _colxn.UnSelect(collectionKey, counterName, instName);
                     }
 
                     // Every counter is replotted at once: this adds a sample to selected ones and
@@ -750,7 +750,7 @@ namespace BraviNo.CS.CyvaTor.Display.Forms
                 }
                 else if (e.ColumnIndex == (int)DataGridviewColumnIndex.Info)
                 {
-                    var counter = _colxn.GetCounter(categ, dgvCounterSelection.Rows[e.RowIndex].Cells[(int)DataGridviewColumnIndex.CounterName].Value.ToString(), instName);
+                    var counter = _colxn.GetCounter(collectionKey, dgvCounterSelection.Rows[e.RowIndex].Cells[(int)DataGridviewColumnIndex.CounterName].Value.ToString(), instName);
                     string title = "Help for " + counter.Counter.CounterName;
                     var counterForm = new TextBoxForm(title, counter.Counter.CounterHelp);
                     // Integer division: a width of 301 becomes (301 / 4) * 3 = 225.
